@@ -1,0 +1,27 @@
+using Brirezo.Battle.Core;
+using Brirezo.Models;
+using Or.Serialization;
+
+namespace Brirezo.Battle.Commands
+{
+	/// <summary>
+	/// Shows the unit at index "to" and ends at once, taking no frames.
+	/// </summary>
+	public class CommandShow
+	: Core.Command
+	{
+		int m_to = -1;
+		public CommandShow( JsonDictionary raw )
+		: base( raw )
+		{
+			m_to = (int)raw[ "to" ];
+		}
+
+		protected override void OnInitialize()
+		{
+			BattleUnit charater = engine.unitManager.Get( m_to );
+			charater.visible = true;
+			Finish();
+		}
+	}
+}

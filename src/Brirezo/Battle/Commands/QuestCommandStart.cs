@@ -1,0 +1,23 @@
+using Brirezo.Battle;
+using Brirezo.Battle.Commands;
+using Brirezo.Battle.Core;
+using Or.Serialization;
+
+namespace Brirezo.Battle.Commands
+{
+	/// <summary>
+	/// Marker command that finishes immediately with no effect.
+	/// </summary>
+	public class QuestCommandStart : Command
+	{
+		public QuestCommandStart(JsonDictionary raw)
+			: base(raw)
+		{
+		}
+
+		protected override void OnInitialize()
+		{
+			Finish();
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Brirezo.Core;
+using Brirezo.Models;
+using Or.Serialization;
+using UnityEngine;
+
+namespace Brirezo.Queries
+{
+	public class Locations : Query<Location>
+	{
+		public Locations () { }
+	}
+}

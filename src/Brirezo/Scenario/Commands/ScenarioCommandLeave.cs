@@ -1,0 +1,16 @@
+namespace Brirezo.Scenario.Commands {
+	using Brirezo.Scenario.Core;
+	using Or.Serialization;
+
+	/// <summary>
+	/// Does nothing and finishes at once.
+	/// </summary>
+	public class ScenarioCommandLeave : Command {
+		public ScenarioCommandLeave(JsonDictionary raw) : base(raw) {
+		}
+
+		protected override void OnInitialize() {
+			Finish();
+		}
+	}
+}

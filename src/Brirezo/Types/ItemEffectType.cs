@@ -1,0 +1,40 @@
+namespace Brirezo.Types
+{
+	/// <summary>
+	/// Numbering jumps, with no 8 and nothing from 16 to 19. Give new members explicit values. 0
+	/// matches no member.
+	/// </summary>
+	public enum ItemEffectType
+	{
+		EXP_UP = 1,
+		FAME_UP,
+		ECONOMY,
+		SPECTACLES,
+		MAIN_CARD,
+		RENAME,
+		UNLOCK_VOICE,
+		ROUTE_VISUALIZER = 9,
+		FOOD_RECOVER = 10,
+		IRON_RECOVER,
+		WOOD_RECOVER,
+		STONE_RECOVER,
+		RECOVER_WITHOUT_FOOD,
+		RECOVER_ALL,
+		FOOD_RECOVER_OVERLOW = 20,
+		IRON_RECOVER_OVERLOW,
+		WOOD_RECOVER_OVERLOW,
+		STONE_RECOVER_OVERLOW,
+		RECOVER_WITHOUT_FOOD_OVERLOW,
+		RECOVER_ALL_OVERLOW,
+		GACHA = 101,
+		GACHA_BOOSTER,
+		YUKATA,
+		GOLD_UP = 116,
+		ORACLE_LOT = 201,
+		EXP_DUNGEON = 211,
+		PRODUCT_BOOSTER = 301,
+		PRODUCT_CRITICAL_BOOSTER = 305,
+		BGM_PLAYER = 501,
+		DUNGEON_RECOVER_DEFCON = 603
+	}
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+using LWF.MiniTween;
+using Brirezo.Core;
+using Brirezo.Consts;
+using Brirezo.AS;
+using Brirezo.Types;
+using Brirezo.Views.BattlefieldMap;
+using Brirezo.Components.UI;
+using Brirezo.Components.Battle;
+
+namespace Brirezo.Views {
+	
+	public class BattlefieldRestorePopupView : View {
+		
+		public Button restartButton;
+		
+		public Button returnButton;
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Brirezo.Core;
+using Brirezo.Views.BattlefieldResult;
+using Brirezo.Components.BattleResult;
+
+namespace Brirezo.Views {
+
+	public class BattlefieldResultDeckView : View {
+
+		public BattlefieldResultTitle resultTitle;
+		public Button nextButton;
+		public UnitPanels unitPanels;
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using Brirezo.Core;
+using Brirezo.Consts;
+using Brirezo.AS;
+using Brirezo.Views.BattlefieldResult;
+using Brirezo.Components.BattleResult;
+
+namespace Brirezo.Views {
+	
+	public class BattlefieldResultView : View {
+	}
+}

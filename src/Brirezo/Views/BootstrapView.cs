@@ -1,0 +1,11 @@
+using Brirezo.Core;
+using UnityEngine;
+
+namespace Brirezo.Views {
+
+    /// <summary>
+    /// Marker view for BootstrapAction; it has no fields of its own.
+    /// </summary>
+    public class BootstrapView : View {
+    }
+}

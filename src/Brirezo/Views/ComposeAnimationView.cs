@@ -1,0 +1,25 @@
+using UnityEngine;
+using Brirezo.Core;
+using Brirezo.Helpers;
+using Brirezo.Components;
+using Brirezo.Models;
+using Brirezo.DataStores;
+using Brirezo.Views;
+using Or.UI;
+using UnityEngine.UI;
+
+namespace Brirezo.Views {
+	/// <summary>
+	/// Holds the players, message and buttons for the compose animation screen.
+	/// </summary>
+	public class ComposeAnimationView : View {
+		public LWFPlayer composePlayer;
+		public LWFPlayer materialPlayer;
+		public LWFPlayer chara2DPlayer;
+		public LWFPlayer brenderPlayer;
+		public Text message;
+		public GameObject messageObj;
+		public Button button;
+		public Button skipButton;
+	}
+}

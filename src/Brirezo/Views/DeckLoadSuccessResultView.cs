@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UniLinq;
+using Or.Serialization;
+using Brirezo.Components;
+using Brirezo.Controllers;
+using Brirezo.Core;
+using Brirezo.Commands;
+using Brirezo.Types;
+using Brirezo.Helpers;
+using Brirezo.Models;
+using Brirezo.Services;
+
+namespace Brirezo.Views
+{
+/// <summary>
+/// Inspector-assigned fields for the load success notice.
+/// </summary>
+public class DeckLoadSuccessResultView : View
+{
+public PopupHeader header;
+
+public Button confirmButton;
+
+public Text slotNumber;
+}
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UniLinq;
+using Or.Serialization;
+using Brirezo.Components;
+using Brirezo.Controllers;
+using Brirezo.Core;
+using Brirezo.Commands;
+using Brirezo.Types;
+using Brirezo.Helpers;
+using Brirezo.Models;
+using Brirezo.Services;
+
+namespace Brirezo.Views
+{	
+/// <summary>
+/// Inspector-assigned fields read by the save confirmation action.
+/// </summary>
+public class DeckSaveConfirmView : View
+{
+public PopupHeader header;
+
+public Button saveButton;
+public Button cancelButton;
+
+public Text slotNumber;
+}
+}

@@ -1,0 +1,60 @@
+using System.Collections;
+using System.Collections.Generic;
+using UniRx;
+using UnityEngine;
+using Brirezo.Core;
+using Brirezo.Views;
+
+namespace Brirezo.Views
+{
+/// <summary>
+/// Plain notice that a save finished; both buttons just close it.
+/// </summary>
+public class DeckSaveResultAction : Action <DeckSaveResultView>
+{
+public class Args : ActionArgs
+{
+public readonly int number;
+
+public Args(int number)
+{
+this.number = number;
+}
+}
+
+private Args m_args;
+
+public DeckSaveResultAction()
+{
+}
+protected override IEnumerator OnViewLoad(ViewLoadEvent eventData)
+{
+m_args = eventData.args as Args;
+// Zero-based slot shown one-based, so slot 0 reads "1".
+view.slotNumber.text = (m_args.number+1).ToString(); 
+
+yield return StartCoroutine(SetListener());
+
+yield break;
+}
+
+//--------------------------------
+// Private
+//--------------------------------
+// 各ボタンのOnClick設定
+private IEnumerator SetListener()
+{
+view.header.closeButton.OnClickAsObservable().Subscribe(_ =>
+{
+RemoveSelf();
+});
+
+view.confirmButton.OnClickAsObservable().Subscribe(_ =>
+{
+RemoveSelf();
+});
+
+yield break;
+}
+}
+}

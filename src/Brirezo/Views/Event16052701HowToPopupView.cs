@@ -1,0 +1,16 @@
+using Brirezo.Core;
+using Brirezo.Components;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Brirezo.Views
+{
+    /// <summary>
+    /// Widgets for the how-to popup.
+    /// </summary>
+    public class Event16052701HowToPopupView : View
+    {
+        public Image howToImage;
+        public PopupHeader header;
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Brirezo.Core;
+using UniRx;
+using Brirezo.Components;
+
+namespace Brirezo.Views
+{
+    /// <summary>
+    /// This is the how-to image and its header.
+    /// </summary>
+    public class Event16122801HowToPopupView : View
+    {
+        public Image             howToImage;
+        // 見出し
+        public PopupHeader       header;
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using Brirezo.Core;
+using Brirezo.Enviroments;
+using Or.UI;
+
+namespace Brirezo.Views {
+	/// <summary>
+	/// Holds the character, shine and new-year LWF players for the event animation.
+	/// </summary>
+	public class Event17010101AnimationView : View {
+		public LWFPlayer charaPlayer;
+		public LWFPlayer shinePlayer;
+		public LWFPlayer newYearPlayer;
+	}
+}

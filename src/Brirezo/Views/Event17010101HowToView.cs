@@ -1,0 +1,17 @@
+using UnityEngine;
+using Brirezo.Core;
+using Brirezo.Enviroments;
+using UnityEngine.UI;
+using Brirezo.Helpers;
+using Brirezo.Components;
+
+
+namespace Brirezo.Views {
+	/// <summary>
+	/// How-to popup showing a single image under a header.
+	/// </summary>
+	public class Event17010101HowToView : View {
+		public Image image;
+		public PopupHeader header;
+	}
+}

@@ -1,0 +1,16 @@
+using Brirezo.Components;
+using Brirezo.Core;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Brirezo.Views
+{
+    /// <summary>
+    /// Header with a close button and the guide image target for this event.
+    /// </summary>
+    public class Event2015HalloweenGuideView : View
+    {
+        public PopupHeader header;
+        public Image image;
+    }
+}

@@ -1,0 +1,23 @@
+using Brirezo.Components;
+using Brirezo.Components.UI;
+using Brirezo.Core;
+using Brirezo.Views.Event2015Halloween;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Brirezo.Views
+{
+	/// <summary>
+	/// Scene references for the reward popup: the same item fields as the result view, without
+	/// message, points or clickable areas.
+	/// </summary>
+	public class Event2015HalloweenRewardView : View
+	{
+		public PopupHeader header;
+		public Image itemIcon;
+		public ItemNameIndicator itemNameIndicator;
+		public NumericText itemQuantityText;
+		public Text descriptionText;
+		public Button confirmButton;
+	}
+}

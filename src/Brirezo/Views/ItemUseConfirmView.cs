@@ -1,0 +1,21 @@
+using Brirezo.Core;
+using Brirezo.Helpers;
+using Brirezo.Models;
+using Brirezo.Services;
+using Brirezo.Utilities;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Brirezo.Views
+{
+	public class ItemUseConfirmView : View
+	{
+	    public Button closeButton;
+        public Button useButton;
+
+		public ImageLazyLoader icon;
+		public Text itemName;
+		public Text description;
+		public GameObject warning;
+	}
+}

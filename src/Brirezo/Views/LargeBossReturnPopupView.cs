@@ -1,0 +1,22 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using Brirezo.Core;
+using Brirezo.Net;
+using Brirezo.Commands;
+using Brirezo.Models;
+using Brirezo.Utility;
+using Brirezo.Services;
+using Brirezo.Components;
+
+namespace Brirezo.Views
+{
+    /// <summary>
+    /// Return notice that is acknowledged with a single confirm button.
+    /// </summary>
+    public class LargeBossReturnPopupView : View
+    {
+        public Button ConfirmButton;
+        public PopupHeader header;
+    }
+}

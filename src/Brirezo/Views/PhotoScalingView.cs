@@ -1,0 +1,15 @@
+using Brirezo.Core;
+using UnityEngine.UI;
+
+namespace Brirezo.Views
+{
+	/// <summary>
+	/// Serialized references for the photo popup, assigned in the inspector.
+	/// </summary>
+	public class PhotoScalingView : View
+	{
+		public Image image;
+		public Button closeButton;
+		public PhotoDragArea dragArea;
+	}
+}

@@ -1,0 +1,21 @@
+using Brirezo.Components;
+using Brirezo.Core;
+using Brirezo.Models;
+using Brirezo.ServerResponse;
+using Brirezo.Views.Popups;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Brirezo.Views
+{
+	/// <summary>
+	/// Fields for the name confirmation popup.
+	/// </summary>
+	public class RegistrationNameConfirmationView : Core.View
+	{
+		public Text userName;
+		public PopupHeader header;
+		public Button requestButton;
+		public Button cancelButton;
+	}
+}

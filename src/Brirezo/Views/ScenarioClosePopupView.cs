@@ -1,0 +1,16 @@
+using UnityEngine.UI;
+using Brirezo.Core;
+using Brirezo.Components;
+
+namespace Brirezo.Views
+{
+    /// <summary>
+    /// Controls wired by ScenarioClosePopupAction.
+    /// </summary>
+    public class ScenarioClosePopupView : View
+    {
+        public PopupHeader header;
+        public Button cancelButton;
+        public Button closeButton;
+    }
+}

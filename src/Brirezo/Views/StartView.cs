@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Brirezo.Core;
+
+namespace Brirezo.Views
+{
+    public class StartView : View
+    {
+        
+    }
+}

@@ -1,0 +1,12 @@
+using Brirezo.Core;
+
+namespace Brirezo.Views
+{	
+	/// <summary>
+	/// Empty view that serves only as the host for TestBattleAction.
+	/// </summary>
+	public class TestBattleView : View
+	{
+		public TestBattleView () { }
+	}
+}

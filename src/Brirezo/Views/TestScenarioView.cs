@@ -1,0 +1,22 @@
+using Brirezo.Battle.Extensions;
+using Brirezo.Commands;
+using Brirezo.Core;
+using Brirezo.Messages;
+using Brirezo.Utilities;
+using Brirezo.Views.UI;
+using DeckMessage = Brirezo.Messages.Deck;
+using Or.Serialization;
+using UnityEngine;
+
+namespace Brirezo.Views
+{
+    /// <summary>
+    /// View counterpart of the test screen; all of the behaviour lives in TestScenarioAction.
+    /// </summary>
+    public class TestScenarioView : View
+    {
+        public TestScenarioView()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace TORVATRA.Unity.Api
+{
+	/// <summary>
+	/// FullScreen is 0 and is the default view.
+	/// </summary>
+	public enum TORVATRAOpenAuthAuthorizationViewType
+	{
+		TORVATRAOpenAuthAuthorizationViewTypeFullScreen,
+		TORVATRAOpenAuthAuthorizationViewTypeDialog
+	}
+}

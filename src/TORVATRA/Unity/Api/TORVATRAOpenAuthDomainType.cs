@@ -1,0 +1,11 @@
+namespace TORVATRA.Unity.Api
+{
+	/// <summary>
+	/// General is 0 and is the default domain.
+	/// </summary>
+	public enum TORVATRAOpenAuthDomainType
+	{
+		TORVATRAOpenAuthDomainTypeGeneral,
+		TORVATRAOpenAuthDomainTypeAdult
+	}
+}
