@@ -1,0 +1,175 @@
+// Part of the Unity stand-in: blank placeholders for the art, prefabs and views that are not in
+// this project. A prefab or view asked for by name is a new GameObject carrying the MonoBehaviour
+// whose class has that name (if one exists), with its serialized fields of Unity object types
+// filled with blank objects of those types (arrays left empty). A sprite, texture, clip, font or
+// material is a blank one. A blank GameObject made for a plain GameObject field has no known
+// shape, so it takes on whatever component the code asks it for.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class Blank
+    {
+        const int MaxDepth = 3;
+        static readonly HashSet<GameObject> s_shapeless = new HashSet<GameObject>();
+        static Dictionary<string, Type> s_behaviours;
+
+        internal static bool IsShapeless(GameObject go) { return s_shapeless.Contains(go); }
+        internal static void CopyFlag(GameObject src, GameObject dst) { if (s_shapeless.Contains(src)) s_shapeless.Add(dst); }
+
+        // The MonoBehaviour class with this simple name, if the loaded assemblies hold one.
+        internal static Type BehaviourNamed(string name)
+        {
+            if (s_behaviours == null)
+            {
+                var map = new Dictionary<string, Type>();
+                foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().OrderBy(a => a == typeof(Object).Assembly ? 1 : 0))
+                {
+                    Type[] types;
+                    try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                    foreach (var t in types.OrderBy(t => t.FullName, StringComparer.Ordinal))
+                        if (typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition && !map.ContainsKey(t.Name))
+                            map[t.Name] = t;
+                }
+                s_behaviours = map;
+            }
+            Type found;
+            return s_behaviours.TryGetValue(name, out found) ? found : null;
+        }
+
+        internal static string NameOf(string path)
+        {
+            var n = path.Replace('\\', '/');
+            n = n.Substring(n.LastIndexOf('/') + 1);
+            int dot = n.LastIndexOf('.');
+            return dot > 0 ? n.Substring(0, dot) : n;
+        }
+
+        /// <summary>A blank asset of the type asked for, named after the path.</summary>
+        internal static Object Make(Type type, string path)
+        {
+            var name = NameOf(path);
+            if (type == null || type == typeof(Object)) type = typeof(GameObject);
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                var go = Prefab(name, type);
+                return type == typeof(GameObject) ? (Object)go : go.GetComponent(type);
+            }
+            if (type.IsAbstract)
+            {
+                if (type == typeof(Texture)) type = typeof(Texture2D);
+                else if (type == typeof(ScriptableObject)) return null;
+                else return null;
+            }
+            Object asset;
+            if (typeof(ScriptableObject).IsAssignableFrom(type)) asset = ScriptableObject.CreateInstance(type);
+            else if (type == typeof(Sprite)) asset = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+            else if (type == typeof(TextAsset)) asset = new TextAsset(string.Empty);
+            else asset = (Object)Cloner.New(type);
+            asset.name = name;
+            asset.m_isAsset = true;
+            return asset;
+        }
+
+        // A prefab: a root carrying the behaviour named like it (or the component asked for).
+        static GameObject Prefab(string name, Type wanted)
+        {
+            var go = new GameObject(name, true);
+            var type = wanted != typeof(GameObject) && !wanted.IsAbstract ? wanted : BehaviourNamed(name);
+            if (type != null && type != typeof(Transform))
+            {
+                var c = go.AddComponent(type);
+                if (c != null) Fill(c, 0, new HashSet<Type> { type });
+            }
+            else s_shapeless.Add(go);
+            return go;
+        }
+
+        /// <summary>Fills the empty serialized fields of a component with blank objects.</summary>
+        internal static void Fill(Component c, int depth, HashSet<Type> chain)
+        {
+            foreach (var f in Cloner.SerializedFields(c.GetType()))
+            {
+                var v = f.GetValue(c);
+                if (v != null && !(v is Object o && Object.IsNull(o))) continue;
+                var value = BlankValue(f.FieldType, f.Name, c, depth, chain);
+                if (value != null) f.SetValue(c, value);
+            }
+        }
+
+        static object BlankValue(Type t, string name, Component owner, int depth, HashSet<Type> chain)
+        {
+            if (t == typeof(string)) return string.Empty;
+            if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+            if (!typeof(Object).IsAssignableFrom(t))
+            {
+                if (t.IsValueType || depth >= MaxDepth || chain.Contains(t)) return null;
+                var inner = Cloner.New(t);
+                chain.Add(t);
+                foreach (var f in Cloner.SerializedFields(t))
+                    if (f.GetValue(inner) == null) f.SetValue(inner, BlankValue(f.FieldType, f.Name, owner, depth + 1, chain));
+                chain.Remove(t);
+                return inner;
+            }
+            if (t == typeof(GameObject))
+            {
+                var g = Child(owner, name);
+                s_shapeless.Add(g);
+                return g;
+            }
+            if (typeof(Component).IsAssignableFrom(t))
+            {
+                var ct = Concrete(t);
+                if (ct == null || depth >= MaxDepth || chain.Contains(ct)) return null;
+                var g = Child(owner, name);
+                if (ct == typeof(Transform)) return g.transform;
+                var comp = g.AddComponent(ct);
+                if (comp == null) return null;
+                if (ct.Assembly != typeof(Object).Assembly)
+                {
+                    chain.Add(ct);
+                    Fill(comp, depth + 1, chain);
+                    chain.Remove(ct);
+                }
+                return comp;
+            }
+            return t.IsAbstract && t != typeof(Texture) ? null : Make(t, name);
+        }
+
+        static Type Concrete(Type t)
+        {
+            if (!t.IsAbstract && !t.IsInterface) return t;
+            if (t == typeof(UI.Graphic) || t == typeof(UI.MaskableGraphic)) return typeof(UI.Image);
+            if (t == typeof(UI.Selectable)) return typeof(UI.Button);
+            return null;
+        }
+
+        static GameObject Child(Component owner, string name)
+        {
+            // Built as an asset so nothing wakes before its fields are filled; Shape wakes it.
+            var g = new GameObject(name, true);
+            if (owner.transform is RectTransform) g.AddComponent<RectTransform>();
+            g.transform.m_parent = owner.transform;
+            owner.transform.m_children.Add(g.transform);
+            return g;
+        }
+
+        /// <summary>A component asked of a shapeless blank object: added on first request.</summary>
+        internal static Component Shape(GameObject go, Type type)
+        {
+            var ct = Concrete(type);
+            if (ct == null || !typeof(Component).IsAssignableFrom(ct) || typeof(Transform).IsAssignableFrom(ct)) return null;
+            s_shapeless.Remove(go);
+            var c = Scene.AddComponent(go, ct, false);
+            if (c != null && ct.Assembly != typeof(Object).Assembly) Fill(c, 1, new HashSet<Type> { ct });
+            s_shapeless.Add(go);
+            if (!go.m_isAsset) { Scene.SetAssetFlag(go, false); Scene.AwakeTree(go); }
+            return c;
+        }
+    }
+}
