@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Or.Serialization;
-using ModelCore;
 using Brirezo.Services;
 using Brirezo.Helpers;
 using UnityEngine.UI;

@@ -4,14 +4,10 @@ using System;
 
 using UnityEngine.UI;
 using Or.Serialization;
-using Or.Resource;
 using Or.DI;
 
 using Brirezo.Core;
-using Brirezo.Animations;
-using Brirezo.DLC;
 using Brirezo.Components.UI;
-using Brirezo.Notification;
 using Brirezo.Services;
 
 using Button = UnityEngine.UI.Button;

@@ -2,16 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using Or.Serialization;
 using Or.DI;
-using Or.Resource;
 using System;
 
 using Brirezo.Core;
 using Brirezo.Helpers;
-using Brirezo.Animations;
-using Brirezo.DLC;
-using Brirezo.Scenes;
-using Brirezo.Scenes.Navigation;
-using Brirezo.Types.Bootstrap;
 using Brirezo.Services;
 
 /// <summary>

@@ -4,7 +4,6 @@ using Or.Serialization;
 using System.Collections.Generic;
 using Brirezo.Models;
 using Brirezo.Helpers;
-using AchievementAPI;
 using UniLinq;
 
 /// <summary>

@@ -5,16 +5,10 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Brirezo;
-using Brirezo.App;
-using Brirezo.Commons;
 using Brirezo.Components.UI;
-using Brirezo.Managers;
 using Brirezo.Services;
 using Brirezo.Helpers;
 using Or.Serialization;
-using Brirezo.Services.Master;
-using Brirezo.Services.Master.Caches.Extensions;
-using Brirezo.DataObjects;
 
 /// <summary>
 /// Drives one bath conversation: staff talk plays page by page as balloons or in the message

@@ -3,13 +3,8 @@ using UnityEngine.UI;
 using UniRx;
 using Or.Serialization;
 using Brirezo.Views;
-using Brirezo.UI;
-using Brirezo.Managers.UI;
 using Brirezo.Services;
-using Brirezo.Messages;
-using Brirezo.Messages.UI;
 using Brirezo.Helpers;
-using BeatsUI;
 
 /// <summary>
 /// Shows one staff icon, either lazily from a path or from a sprite already loaded.

@@ -10,8 +10,6 @@ using Brirezo.Models;
 using Brirezo.Helpers;
 using Brirezo.Core;
 using Brirezo.Services;
-using Brirezo.Events;
-using Brirezo.Constants;
 
 /// <summary>
 /// One selectable soundtrack button; it reports its position index, not its BGM number, when

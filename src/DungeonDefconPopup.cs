@@ -1,12 +1,9 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Or.DefinitionModels;
 using Brirezo.Components;
 using Brirezo.Components.UI;
-using Brirezo.Components.Enemies;
 using Brirezo.Services;
-using Brirezo.Stores;
 
 public class DungeonDefconPopup : MonoBehaviour {
 

@@ -1,9 +1,7 @@
 using System;
-using Brirezo.Controllers;
 using Brirezo.Helpers;
 using Brirezo.Services;
 using Brirezo.Types;
-using Or.Async;
 using Or.DI;
 using Or.UI;
 using UnityEngine;

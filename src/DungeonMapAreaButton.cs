@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Brirezo;
-using Brirezo.Data;
 using System;
 using Brirezo.Types;
 

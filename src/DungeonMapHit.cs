@@ -7,13 +7,8 @@ using Or;
 using Or.DI;
 using MimeTia;
 using Or.Net;
-using Or.Crypto;
-using Or.Geom;
-using Or.AS;
 
 using Brirezo.Core;
-using Brirezo.DB;
-using Brirezo.UI;
 
 
 

@@ -5,14 +5,8 @@ using Or.Serialization;
 
 using Brirezo;
 using Brirezo.Models;
-using Brirezo.UI;
-using Brirezo.Serialization;
-using Brirezo.Tools;
 using Brirezo.Services;
-using Brirezo.UI;
-using Brirezo.DB;
 using Brirezo.AS;
-using Brirezo.Systems;
 using Brirezo.Components;
 using Brirezo.Commands;
 

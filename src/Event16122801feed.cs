@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using UniLinq;
 using Brirezo.Components.UI;
-using Or.DataStore;
 using Or.DI;
-using Brirezo.UI;
 using Or.Serialization;
 using Brirezo.Core;
 using Brirezo.Services;
@@ -12,9 +10,6 @@ using Brirezo.Models;
 using Brirezo.Types;
 using UnityEngine.UI;
 using Brirezo.Helpers;
-using Brirezo.Consts;
-using Or.GameEngine;
-using Brirezo.Models.Battle.Context.Moves;
 
 /// <summary>
 /// This builds the news feed lines from server message lists. Each entry carries "color" and

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using Brirezo.Components.UI;
 using System;
-using Brirezo.Data;
-using Brirezo.Tools;
 using Brirezo.Types;
 using Or.DI;
 using Brirezo.Services;

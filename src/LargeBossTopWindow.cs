@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Or.MiniJSON;
 using Brirezo.Services;
 using Brirezo.Core;
 

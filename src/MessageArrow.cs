@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
-using UnityEngine.Assertions;
 
 /// <summary>
 /// Bobs the child icon up and back down in a loop, pausing for LimitTime between cycles.

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using Or.DI;
 using Or.Serialization;
 using Brirezo.Helpers;
-using Brirezo.Entities;
 using Brirezo.Services;
 using Brirezo.Types;
 

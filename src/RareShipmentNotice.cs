@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Brirezo.Helpers;
-using Brirezo.UI.Views;
 using UnityEngine.UI;
 using Or.DI;
 using Or.Serialization;

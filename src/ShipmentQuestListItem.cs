@@ -1,4 +1,3 @@
-using Brirezo.Entities;
 using Brirezo.Helpers;
 using Or.Serialization;
 using System;

@@ -3,12 +3,10 @@ using UnityEngine.UI;
 using Or.DI;
 using Or.Serialization;
 
-using Brirezo.Entities;
 using Brirezo.Helpers;
 using Brirezo.Types;
 using Brirezo.Services;
 using Brirezo.Components.UI;
-using Brirezo.Components.UI.Renderers;
 
 public class SpecialPrizeListItem : MonoBehaviour
 {

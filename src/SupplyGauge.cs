@@ -5,11 +5,9 @@ using Brirezo.Components.UI;
 using Or.DI;
 using Or.Serialization;
 
-using Brirezo.Entities;
 using Brirezo.Helpers;
 using Brirezo.Types;
 using Brirezo.Services;
-using Brirezo.Components.UI.Renderers;
 
 /// <summary>
 /// Gauge whose width follows a percentage and whose sprite follows a level.

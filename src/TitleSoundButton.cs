@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Brirezo.Services;
 using Or.DI;
-using Brirezo.Utils;
 
 public class TitleSoundButton : MonoBehaviour {
 

@@ -2,8 +2,6 @@ using UnityEngine;
 using Or.DI;
 using Brirezo.Services;
 using Brirezo.Core;
-using Brirezo.Models.TransitionParams;
-using Brirezo.Auth;
 using UnityEngine.UI;
 using UniRx;
 

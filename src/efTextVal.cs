@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Or.UI;
-using Or.MiniJSON;
 using Or.Serialization;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Brirezo;
-using Brirezo.CBT.UI;
 using Or.UI;
 
 public class mapShop : MonoBehaviour {

@@ -4,7 +4,6 @@ using UnityEngine;
 
 using Or.Serialization;
 using Or.DI;
-using TeltenorModal;
 using Brirezo.Core;
 using Brirezo.Models;
 using Brirezo.Net;

@@ -5,7 +5,6 @@ namespace Brirezo.Battle
     using Or.Serialization;
     using Or.DI;
     using Brirezo.Core;
-    using Brirezo.UI;
     using Brirezo.Services;
     using Brirezo.Net;
     using Brirezo.Models;

@@ -4,16 +4,13 @@ namespace Brirezo.Battle
     using Or.Serialization;
     using Or.DI;
     using Brirezo.Net;
-    using Brirezo.UI;
     using Brirezo.Core;
-    using Brirezo.UI.Components;
     using Brirezo.Sound;
     using Brirezo.Services;
     using Brirezo.Components;
     using Brirezo.Components.Battle;
     using Brirezo.Models;
     using Brirezo.Dungeon;
-    using Brirezo.Dungeon.EventBoards.Battle.Dialog;
     using Brirezo.Commands;
     using Brirezo.Battle.Commands;
     using Brirezo.Battle.Extensions;

@@ -1,7 +1,6 @@
 using System;
 using Or.Serialization;
 using MC = Brirezo.AS.MovieClass;
-using ENUM = Brirezo.Enums;
 using Brirezo.Models;
 using System.Collections;
 using Brirezo.Battle.Extensions;

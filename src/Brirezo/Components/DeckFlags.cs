@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using Or.Serialization;
-using Or.Linq;
 
 namespace Brirezo.Components
 {

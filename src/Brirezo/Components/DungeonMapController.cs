@@ -9,7 +9,6 @@ using Brirezo.Commands;
 using Or.Serialization;
 using Or.DI;
 using Or.UI;
-using Brirezo.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Components.Battle;

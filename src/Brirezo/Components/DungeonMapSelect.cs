@@ -6,14 +6,8 @@ using Or.Serialization;
 using Or.DI;
 
 using Brirezo;
-using Brirezo.UI;
-using Brirezo.Serialization;
-using Brirezo.Tools;
 using Brirezo.Services;
-using Brirezo.UI;
-using Brirezo.DB;
 using Brirezo.AS;
-using Brirezo.Systems;
 using Brirezo.Commands;
 
 using DG.Tweening;

@@ -1,6 +1,4 @@
-using Brirezo.Common;
 using Brirezo.Core;
-using Brirezo.Core.UI;
 using Brirezo.Helpers;
 using Brirezo.Models;
 using Brirezo.Services;

@@ -4,7 +4,6 @@ using UniRx;
 using UniRx.Triggers;
 using Brirezo.Core;
 using Brirezo.Views;
-using Brirezo.Naming;
 using Brirezo.Components;
 using Brirezo.Services;
 

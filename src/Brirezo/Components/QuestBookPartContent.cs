@@ -1,7 +1,5 @@
 using System;
 using Brirezo.Helpers;
-using MessagePack;
-using Or.Extensions;
 using Or.Net;
 using Or.Serialization;
 using Or.UI;

@@ -4,10 +4,8 @@ using UnityEngine.UI;
 using Brirezo.Types;
 using Brirezo.Core;
 using Brirezo.Services;
-using Brirezo.Collections;
 using UniRx;
 using Brirezo.Models;
-using Brirezo.Apis;
 using Brirezo.Views;
 using Debug = UnityEngine.Debug;
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Or.Helper;
 using Or.IO;
 
 namespace Brirezo.Components

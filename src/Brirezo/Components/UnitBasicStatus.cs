@@ -5,7 +5,6 @@ namespace Brirezo.Components
 {
 	using Components.UI;
 	using Models;
-	using Components.Exploring;
 
 	/**
 	 * ユニットのレベルなどの情報を表示するコンポーネントです

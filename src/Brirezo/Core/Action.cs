@@ -4,7 +4,6 @@ using Brirezo.Net;
 using Brirezo.Types;
 using UnityEngine;
 using System;
-using Brirezo.Enums;
 using System.Collections.Generic;
 
 namespace Brirezo.Core

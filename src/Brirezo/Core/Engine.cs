@@ -136,7 +136,7 @@ namespace Brirezo.Core
             yield return null;
 
             // エラー時の遷移とアラートメッセージ
-            Action onConfirmed = () =>
+            System.Action onConfirmed = () =>
             {
 				// An error with no follow-up action falls back to the bootstrap screen, the same
 				// default Start uses.

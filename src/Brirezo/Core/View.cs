@@ -3,7 +3,6 @@ using UnityEngine;
 using Or;
 using Or.DI;
 using Or.Display;
-using Or.Extensions;
 using Brirezo.Core;
 
 namespace Brirezo.Core {

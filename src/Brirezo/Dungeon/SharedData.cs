@@ -5,7 +5,6 @@ using Brirezo.Models;
 using Brirezo.Services;
 using Or;
 using Or.DI;
-using Or.State;
 
 namespace Brirezo.Dungeon {
 	/// <summary>

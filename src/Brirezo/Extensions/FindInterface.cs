@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using System;
-using Or.ExEx;
-using Or.Extensions;
 
 namespace Brirezo.Extensions {
     public static class FindInterface {

@@ -1,10 +1,8 @@
 using MimeTia;
 using Or.DI;
-using Or.Validation;
 using Or.Serialization;
 using Brirezo.Models;
 using Brirezo.Core;
-using Brirezo.Mediators;
 using Brirezo.Queries;
 using Brirezo.Services;
 

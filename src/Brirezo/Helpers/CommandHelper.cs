@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Or.Scene;
 using MimeTia;
 using Or.DI;
 using Brirezo.Services;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Brirezo.Services;
-using Brirezo.Messengers;
-using Brirezo.Resources;
 using Brirezo.Models;
 using Or.DI;
 using Or.Serialization;

@@ -1,7 +1,4 @@
 using Brirezo.Services;
-using Brirezo.Messengers;
-using Brirezo.Scenes;
-using Brirezo.Resources;
 using Brirezo.Types;
 
 namespace Brirezo.Helpers

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Services;
-using Brirezo.Messengers;
-using Brirezo.Resources;
 using Brirezo.Types;
 using Brirezo.Models;
 using Or.Serialization;

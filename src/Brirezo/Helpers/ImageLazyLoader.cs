@@ -4,7 +4,6 @@ using System.Collections;
 using Brirezo.Services;
 using MimeTia;
 using Or.DI;
-using Brirezo.Messengers;
 
 namespace Brirezo.Helpers
 {

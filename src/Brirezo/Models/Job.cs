@@ -2,7 +2,6 @@ using UnityEngine;
 using Or.DI;
 using Or.Serialization;
 using Brirezo.Core;
-using Brirezo.Collections;
 using Brirezo.Services;
 using Brirezo.Queries;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 using Or.Serialization;
 
 using Brirezo.Core;
-using Brirezo.Collections;
 
 namespace Brirezo.Models {
     /// <summary>

@@ -1,9 +1,7 @@
 using UnityEngine;
 using Or.DI;
 using Or.Serialization;
-using Brirezo.Constants;
 using Brirezo.Core;
-using Brirezo.Collections;
 using Brirezo.Services;
 using Brirezo.Queries;
 

@@ -1,7 +1,6 @@
 using Or.Serialization;
 
 using Brirezo.Core;
-using Brirezo.Collections;
 
 namespace Brirezo.Models {
     /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Or.DI;
 using Or.Serialization;
-using Brirezo.Collections;
 using Brirezo.Core;
 using Brirezo.Helpers;
 

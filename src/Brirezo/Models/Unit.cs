@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using Or.Serialization;
 using Brirezo.Core;
-using Brirezo.Collections;
 
 namespace Brirezo.Models {
     /// <summary>

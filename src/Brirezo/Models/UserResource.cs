@@ -2,7 +2,6 @@ using Or.Serialization;
 using Or.DI;
 
 using Brirezo.Core;
-using Brirezo.Collections;
 
 namespace Brirezo.Models {
 	/// <summary>

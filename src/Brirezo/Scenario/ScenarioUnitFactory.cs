@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Brirezo.Models;
 using Brirezo.Battle;
-using Or.Tweens;
 using Brirezo.Battle.Extensions;
 using System;
 using Brirezo.Services;

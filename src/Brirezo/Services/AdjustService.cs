@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using com.adjust.sdk;
-using Store;
 
 namespace Brirezo.Services {
 	/*

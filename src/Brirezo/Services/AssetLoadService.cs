@@ -10,7 +10,6 @@ using MimeTia;
 using Or.Serialization;
 using Brirezo;
 using Brirezo.Core;
-using Brirezo.IO;
 using Brirezo.Net;
 using Brirezo.Security;
 using Brirezo.Helpers;

@@ -46,7 +46,7 @@ namespace Brirezo.Services
 
 		public abstract Coroutine Authorize();
 
-		public abstract void Login(Action<object> onSuccess, Action onFailure, Action onCancel);
+		public abstract void Login(System.Action<object> onSuccess, System.Action onFailure, System.Action onCancel);
 
 		public abstract void SetWidgetVisibility(bool visibility);
 

@@ -12,7 +12,6 @@ using Brirezo.Types;
 using UnityEngine;
 using Brirezo.Net;
 
-using UnityJson = UnityEngine.JsonUtility;
 
 
 namespace Brirezo.Services

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UniLinq;
 using Or;
 using Or.Serialization;
-using Brirezo.Enums;
 using Brirezo.Services;
 using Brirezo.Helpers;
 

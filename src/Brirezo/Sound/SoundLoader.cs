@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Brirezo.Services;
-using Brirezo.Enums;
 using Brirezo.Helpers;
 using Or;
 

@@ -4,7 +4,6 @@ using Brirezo.Battle.Helpers;
 using Brirezo.Helpers;
 using Brirezo.Talk.Commands;
 using Brirezo.Talk.Extensions;
-using Or.Extension.Unity;
 using Or.Serialization;
 
 namespace Brirezo.Talk

@@ -3,7 +3,6 @@ using UnityEngine;
 using Or.DI;
 using Brirezo.AS;
 using Brirezo.Components.Battle;
-using Brirezo.Battle.Entities;
 using Brirezo.Services;
 
 namespace Brirezo.Talk

@@ -1,5 +1,4 @@
 using System.Collections;
-using Brirezo.Actions;
 using Brirezo.Commands;
 using Brirezo.Components;
 using Brirezo.Core;

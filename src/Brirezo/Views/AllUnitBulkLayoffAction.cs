@@ -1,14 +1,12 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Core;
-using Brirezo.Enums;
 using Brirezo.Models;
 using Brirezo.Views.AllUnit;
 using System;
 using UniRx;
 using System.Collections;
 using UniLinq;
-using Brirezo.Modal;
 
 namespace Brirezo.Views
 {

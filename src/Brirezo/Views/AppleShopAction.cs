@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Core;
 using Brirezo.Helpers;
-using Brirezo.Types.Primitives;
 using Brirezo.Services;
 using Or.Serialization;
 using UniRx;

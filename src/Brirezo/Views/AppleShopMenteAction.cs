@@ -4,7 +4,6 @@ using Brirezo.Helpers;
 using Brirezo.Components;
 using Brirezo.Components.UI;
 using System.Collections;
-using Brirezo.Types.Primitives;
 using UniRx;
 using UniRx.Triggers;
 

@@ -1,12 +1,10 @@
 using Brirezo.Core;
 using Brirezo.Services;
-using Brirezo.Types.Primitives;
 using System.Collections.Generic;
 using UnityEngine;
 using Brirezo.Commands;
 using UniRx;
 using UniRx.Triggers;
-using Platform = Brirezo.Shop.Payment.Platform;
 
 namespace Brirezo.Views
 {

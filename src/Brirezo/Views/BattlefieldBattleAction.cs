@@ -8,14 +8,12 @@ using Brirezo.Battlefield;
 using Brirezo.Helpers;
 using Brirezo.Commands;
 using Brirezo.Net;
-using Brirezo.Views.TopContent;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using Or.Serialization;
 using Or.DI;
 using System;
-using Brirezo.Data;
 using UniLinq;
 
 namespace Brirezo.Views

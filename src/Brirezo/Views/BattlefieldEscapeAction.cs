@@ -2,7 +2,6 @@ using System.Collections;
 using Brirezo.Core;
 using Brirezo.Services;
 using Brirezo.Views.BattlefieldMap;
-using Brirezo.Views.GoldenEgg;
 using Brirezo.Commands;
 using Brirezo.Components;
 using Brirezo.Components.Battle;

@@ -6,16 +6,13 @@ using UniRx;
 
 using Or.DI;
 using Or.Net;
-using MimeTia.Panels;
 using Or.Serialization;
 using Brirezo.Core;
 using Brirezo.Services;
 using Brirezo.Net;
 using Brirezo.Types;
 using Brirezo.Models;
-using Brirezo.Batllefield;
 using Brirezo.Components;
-using Brirezo.Components.NicknameElement;
 using Brirezo.Battle.Extensions;
 using Brirezo.Battle;
 using Brirezo.Helpers;

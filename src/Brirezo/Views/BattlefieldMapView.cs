@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using LWF.MiniTween;
 using Brirezo.Core;
-using Brirezo.Consts;
 using Brirezo.AS;
 using Brirezo.Types;
 using Brirezo.Views.BattlefieldMap;

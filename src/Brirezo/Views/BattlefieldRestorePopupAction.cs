@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using Brirezo.Core;
 using Brirezo.Services;
-using Brirezo.Consts;
 using Or.Serialization;
 using UniRx;
 

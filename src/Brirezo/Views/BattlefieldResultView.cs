@@ -1,6 +1,5 @@
 using UnityEngine;
 using Brirezo.Core;
-using Brirezo.Consts;
 using Brirezo.AS;
 using Brirezo.Views.BattlefieldResult;
 using Brirezo.Components.BattleResult;

@@ -11,9 +11,7 @@ using UniLinq;
 using UnityEngine;
 using UnityEngine.UI;
 using Or.DI;
-using Or.JsonFlic;
 using UniRx;
-using UniRx.Toolkit;
 using UniRx.Triggers;
 using System.Text.RegularExpressions;
 

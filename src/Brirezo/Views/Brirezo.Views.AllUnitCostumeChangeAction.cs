@@ -13,11 +13,8 @@ using Or.Serialization;
 using UniLinq;
 using UnityEngine;
 using UnityEngine.UI;
-using Or.Localize;
 using Or.DI;
-using Or.JsonFlic;
 using UniRx;
-using UniRx.Toolkit;
 using UniRx.Triggers;
 
 

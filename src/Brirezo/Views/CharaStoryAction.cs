@@ -8,8 +8,6 @@ using UnityEngine.UI;
 using UniRx;
 using UniLinq;
 using Or.DI;
-using Or.Component;
-using Or.String;
 using Or.UI;
 using Or.Serialization;
 

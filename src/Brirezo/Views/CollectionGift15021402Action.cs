@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Brirezo.AssetBundles;
 using Brirezo.Commands;
 using Brirezo.Components;
 using Brirezo.Core;

@@ -1,10 +1,8 @@
 using Brirezo.Commands;
 using Brirezo.Components;
 using Brirezo.Core;
-using Brirezo.Data;
 using Brirezo.Helpers;
 using Brirezo.Net;
-using Brirezo.Serialization;
 using Brirezo.Services;
 using LWF;
 using Or.DI;

@@ -1,12 +1,9 @@
 using Brirezo.Commands;
 using Brirezo.Components;
 using Brirezo.Core;
-using Brirezo.Data;
 using Brirezo.Net;
-using Brirezo.Serialization;
 using Brirezo.Services;
 using LWF;
-using Message;
 using Or.DI;
 using Or.UI;
 using System.Collections;

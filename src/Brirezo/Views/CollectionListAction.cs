@@ -5,7 +5,6 @@ using Brirezo.Core;
 using Or.DI;
 using Brirezo.Services;
 using Brirezo.Helpers;
-using Brirezo.Helpers.Extensions;
 using Brirezo.Commands;
 using Brirezo.Components;
 using Brirezo.Components.UI;

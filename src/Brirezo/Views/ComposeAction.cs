@@ -7,7 +7,6 @@ using Brirezo.Net;
 using Brirezo.Queries;
 using Brirezo.Services;
 using Brirezo.Types;
-using Brirezo.Views.Compose.SackCharacters;
 using Or.DI;
 using Or.Serialization;
 using System.Collections;

@@ -8,14 +8,11 @@ namespace Brirezo.Views
 {
     using Core;
     using Helpers;
-    using Messages;
     using Models;
     using Net;
     using Queries;
     using Services;
-    using Stores;
     using Types;
-    using Utility;
 
     /// <summary>
     /// Plays the fusion animation after the fusion request returns. It loads the character and

@@ -3,7 +3,6 @@ using Brirezo.Core;
 using Brirezo.Helpers;
 using Brirezo.Components;
 using Brirezo.Models;
-using Brirezo.DataStores;
 using Brirezo.Views;
 using Or.UI;
 using UnityEngine.UI;

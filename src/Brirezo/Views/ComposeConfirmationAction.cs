@@ -6,11 +6,9 @@ namespace Brirezo.Views
 {
     using Commands;
     using Core;
-    using Messages;
     using Models;
     using Net;
     using Queries;
-    using Stores;
 
     /// <summary>
     /// Confirmation dialog that shows the base card, the materials and the cost, then sends the

@@ -7,11 +7,9 @@ namespace Brirezo.Views
 {
     using Commands;
     using Core;
-    using Messages;
     using Models;
     using Net;
     using Queries;
-    using Stores;
     using Types;
 
     /// <summary>

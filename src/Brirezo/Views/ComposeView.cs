@@ -7,7 +7,6 @@ using Brirezo.Models;
 using System.Linq;
 using System.Collections.Generic;
 using Or.UI;
-using Brirezo.DataStores;
 using UnityEngine.UI;
 
 namespace Brirezo.Views {

@@ -3,36 +3,24 @@ using System.Collections;
 using System.Collections.Generic;
 using UniLinq;
 
-using Or.Commands;
-using Or.Diagnostics;
 using Or.DI;
 using Or.Events;
-using Or.Logging;
 using Or.Serialization;
 using Or.UI;
-using Or.Unity.Logging;
 using UnityEngine.UI;
 using UniRx;
 
 using Brirezo.Commands;
 using Brirezo.Components;
 using Brirezo.Core;
-using Brirezo.Delegates;
 using Brirezo.Helpers;
-using Brirezo.Helpers.Const;
 using Brirezo.Models;
 using Brirezo.Net;
 using Brirezo.Services;
 using Brirezo.Types;
 using Brirezo.Views.Deck;
 
-using Resource   = Or.Resource;
-using TimeUtil   = Brirezo.Helpers.TimeUtil;
-using Achievment = Brirezo.Models.Achievment;
-using BuyItem    = Brirezo.Delegates.BuyItem;
 using Color      = UnityEngine.Color;
-using GameTime   = Brirezo.Helpers.GameTime;
-using WaitTime   = Brirezo.Commands.WaitTime;
 using Unit       = Brirezo.Components.Unit;
 using Array      = System.Array;
 

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UniLinq;
 using Or.Serialization;
 using Brirezo.Components;
-using Brirezo.Controllers;
 using Brirezo.Core;
 using Brirezo.Commands;
 using Brirezo.Types;

@@ -5,7 +5,6 @@ using UnityEngine;
 using Brirezo.Core;
 using Brirezo.Views;
 using Or.Serialization;
-using Brirezo.Controllers;
 
 namespace Brirezo.Views
 {

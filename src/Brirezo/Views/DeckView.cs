@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Or.Collections;
 using Or.DI;
 using Or.Serialization;
 using Or.UI;
@@ -9,15 +8,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Commands;
 using Brirezo.Components;
-using Brirezo.Components.Moders;
 using Brirezo.Core;
 using Brirezo.Helpers;
 using Brirezo.Models;
 using Brirezo.Services;
 using Brirezo.Types;
-using Brirezo.Services.Restrictions;
 using Brirezo.Components.UI;
-using Brirezo.Components.Views;
 using Brirezo.Views.Deck;
 
 namespace Brirezo.Views

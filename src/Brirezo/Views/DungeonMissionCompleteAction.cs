@@ -2,16 +2,12 @@
 // @brief ダンジョン報酬確認
 
 using Brirezo.Core;
-using Brirezo.Systems;
 using Brirezo.Components;
 using Brirezo.Models;
-using Brirezo.Models.Services;
 using Brirezo.Services;
-using Brirezo.UI;
 using Brirezo.Net;
 using Brirezo.Views;
 using Brirezo.Commands;
-using Brirezo.Overlays;
 
 using System;
 using System.Collections;
@@ -22,7 +18,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Facebook.Unity;
-using Common.Services;
 
 namespace Brirezo.Views
 {

@@ -1,7 +1,5 @@
 using Brirezo.Components;
 using Brirezo.Core;
-using Brirezo.Overlays;
-using Brirezo.UI;
 
 
 using DG.Tweening;

@@ -9,10 +9,8 @@ using Or.Serialization;
 
 using Brirezo;
 using Brirezo.Commands;
-using Brirezo.Systems;
 using Brirezo.Core;
 using Brirezo.Models;
-using Brirezo.UI;
 using Brirezo.Services;
 using Brirezo.Components;
 

@@ -6,17 +6,11 @@ using MimeTia;
 
 using Brirezo;
 using Brirezo.Core;
-using Brirezo.UI;
-using Brirezo.DB;
 using Brirezo.AS;
-using Brirezo.Systems;
 using Brirezo.Components;
 using Brirezo.Services;
-using Brirezo.Overlays;
-using Brirezo.Character;
 
 using UnityEngine.UI;
-using Brirezo.UI.Animations;
 using DG.Tweening;
 
 namespace Brirezo.Views

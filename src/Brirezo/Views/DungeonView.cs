@@ -1,17 +1,10 @@
 using System.Runtime.CompilerServices;
 using Brirezo.Components;
-using Brirezo.Controllers;
 using Brirezo.Core;
 using Brirezo.Helpers;
 using Brirezo.Models;
-using Brirezo.Modules;
-using Brirezo.Popups;
 using Brirezo.Services;
 using Brirezo.Types;
-using Brirezo.UI;
-using Brirezo.UI.Events;
-using Or.Async;
-using Or.Async.Awaiters;
 using Or.DI;
 using Or.Serialization;
 using UnityEngine;

@@ -1,17 +1,9 @@
 using System;
 using System.Collections;
-using Brirezo.Controllers;
 using Brirezo.Core;
-using Brirezo.Dispatchers;
-using Brirezo.Events;
 using Brirezo.Helpers;
-using Brirezo.Layers;
 using Brirezo.Models;
-using Brirezo.Scenes;
 using Brirezo.Services;
-using Brirezo.Utils;
-using Brirezo.Validators;
-using OrFramework;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,8 +1,6 @@
 using Brirezo.Components;
 using Brirezo.Core;
-using Brirezo.Events;
 using Brirezo.Helpers;
-using Brirezo.Mediators.Miscs;
 using Or.UI;
 using UnityEngine;
 using UnityEngine.UI;

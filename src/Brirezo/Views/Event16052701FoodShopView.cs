@@ -1,5 +1,4 @@
 using UnityEngine;
-using Brirezo.UI;
 using UnityEngine.UI;
 using Brirezo.Core;
 using Brirezo.Components;

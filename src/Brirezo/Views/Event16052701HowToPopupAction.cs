@@ -2,7 +2,6 @@ using System.Collections;
 using Brirezo.Core;
 using Brirezo.Helpers;
 using Brirezo.Extensions;
-using Brirezo.Tutorials;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,7 +7,6 @@ using Brirezo.Core;
 using Brirezo.Helpers;
 using Brirezo.Models;
 using Brirezo.Services;
-using Brirezo.Settings;
 using Brirezo.Types;
 using Brirezo.Views;
 using Or;

@@ -6,9 +6,7 @@ using Or.Serialization;
 using Brirezo.Components;
 using Brirezo.Core;
 using Brirezo.Services;
-using Brirezo.Services.Game;
 using Brirezo.Types;
-using Brirezo.Models.Game;
 
 namespace Brirezo.Views
 {

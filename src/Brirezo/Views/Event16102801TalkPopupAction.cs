@@ -6,23 +6,14 @@ using UnityEngine;
 using Or.DI;
 using Or.Serialization;
 using Brirezo.Commands;
-using Brirezo.Commands.Game;
 using Brirezo.Components;
 using Brirezo.Components.UI;
-using Brirezo.Datas;
-using Brirezo.Types.Game;
 using Brirezo.Core;
-using Brirezo.Datas.Json;
 using Brirezo.Helpers;
 using Brirezo.Services;
-using Brirezo.Services.Game;
-using Brirezo.Services.Game.GameService;
-using Brirezo.Stores;
 using Brirezo.Types;
 using Brirezo.Models;
 using UnityEngine.UI;
-using Asset;
-using Brirezo.Models.Game;
 
 namespace Brirezo.Views
 {

@@ -3,9 +3,7 @@ using UnityEngine.UI;
 using Or.Serialization;
 using Brirezo.Components;
 using Brirezo.Core;
-using Brirezo.Services.Game;
 using Brirezo.Types;
-using Brirezo.Types.Game;
 using Brirezo.Components.UI;
 
 namespace Brirezo.Views

@@ -4,15 +4,12 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Brirezo.Core;
-using Brirezo.Scenes;
 using Brirezo.Components;
-using Brirezo.Constants;
 using Brirezo.Helpers;
 using System;
 using Brirezo.Services;
 using Brirezo.Commands;
 using Or.Serialization;
-using Brirezo.Views.Product;
 using UniRx;
 
 namespace Brirezo.Views

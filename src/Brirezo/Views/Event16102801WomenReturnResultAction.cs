@@ -4,7 +4,6 @@ using Brirezo.Core;
 using Brirezo.Services;
 using Or.DI;
 using Or.Serialization;
-using Or.Utilities;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Brirezo.Components;
-using Or.Tween;
 using Or.UI;
 using UnityEngine.UI;
 using UnityEngine;

@@ -7,7 +7,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
-using UnityEngine.Scripting;
 
 using Brirezo;
 using Brirezo.Core;

@@ -14,8 +14,6 @@ using Brirezo.Types;
 using Brirezo.Models;
 using Brirezo.Components;
 using Brirezo.Helpers;
-using Brirezo.Consts;
-using Brirezo.Events;
 using Or.Serialization;
 using Brirezo.Views;
 using Brirezo.Views.Event16122801;

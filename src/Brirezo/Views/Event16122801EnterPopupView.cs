@@ -4,7 +4,6 @@ using UniRx;
 
 using Brirezo.Components;
 using Brirezo.Components.UI;
-using Brirezo.Consts;
 using Brirezo.Core;
 
 namespace Brirezo.Views

@@ -6,7 +6,6 @@ using Brirezo.Models;
 using Brirezo.Components;
 using Brirezo.Commands;
 using Brirezo.Helpers;
-using Brirezo.Common;
 using Brirezo.Services;
 
 namespace Brirezo.Views

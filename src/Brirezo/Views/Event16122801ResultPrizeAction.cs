@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Core;
 using Brirezo.Models;
-using Brirezo.Common;
-using Brirezo.Masters;
 using Brirezo.Components;
 using UniRx;
 using Or.Serialization;

@@ -11,8 +11,6 @@ using Brirezo.Services;
 using Brirezo.Types;
 using Brirezo.Models;
 using Brirezo.Helpers;
-using Brirezo.Consts;
-using Brirezo.Events;
 using Or.Serialization;
 using Brirezo.Views;
 

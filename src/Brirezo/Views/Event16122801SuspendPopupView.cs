@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Components;
 using Brirezo.Core;
-using Brirezo.Events;
 
 namespace Brirezo.Views
 {

@@ -5,8 +5,6 @@ using Or.UI;
 
 using Brirezo.Core;
 using Brirezo.Components;
-using Brirezo.UI;
-using Or.Extensions;
 using Brirezo.Components.UI;
 using Brirezo.Helpers;
 

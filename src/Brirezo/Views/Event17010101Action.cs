@@ -1,9 +1,6 @@
 using Brirezo.Commands;
 using Brirezo.Core;
-using Brirezo.Core.UI;
 using Brirezo.Helpers;
-using Brirezo.Libraries;
-using Brirezo.Libraries.Extensions;
 using Brirezo.Models;
 using Brirezo.Services;
 using Brirezo.Types;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Brirezo.Core;
-using Brirezo.Enviroments;
 using Or.UI;
 
 namespace Brirezo.Views {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Brirezo.Core;
-using Brirezo.Enviroments;
 using Brirezo.Components;
 using UnityEngine.UI;
 using Brirezo.Helpers;

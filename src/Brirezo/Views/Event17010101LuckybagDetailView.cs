@@ -1,6 +1,5 @@
 using UnityEngine;
 using Brirezo.Core;
-using Brirezo.Enviroments;
 using UnityEngine.UI;
 using Brirezo.Components;
 using Brirezo.Components.UI;

@@ -1,6 +1,4 @@
 using Brirezo.Commands;
-using Brirezo.Database;
-using Brirezo.Entities.Events;
 using Brirezo.Services;
 using Brirezo.Types;
 using Or.Serialization;

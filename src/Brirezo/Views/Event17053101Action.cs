@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Or;
 using Brirezo.Types;
-using Brirezo.Types.Quest;
 using Or.Serialization;
 using Brirezo.Core;
 using Brirezo.Services;

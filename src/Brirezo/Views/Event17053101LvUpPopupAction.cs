@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Brirezo.Commands;
 using Brirezo.Core;
-using Brirezo.Scenes;
 using Brirezo.Services;
 using UnityEngine;
 using Or.DI;

@@ -2,9 +2,7 @@ using System;
 
 using Brirezo.Core;
 using Brirezo.Services;
-using Brirezo.Modals;
 using Brirezo.Models;
-using Brirezo.Bgm;
 using Brirezo.Commands;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Brirezo.Commands;
 using Brirezo.Core;
-using Brirezo.Data;
 using Brirezo.Helpers;
 using Brirezo.Services;
 using Or.DI;

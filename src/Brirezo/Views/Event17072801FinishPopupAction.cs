@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Brirezo.Core;
-using Brirezo.Data;
 using Brirezo.Services;
 using Brirezo.Extensions;
 using Or.DI;

@@ -5,7 +5,6 @@ using Brirezo.Extensions;
 using Brirezo.Helpers;
 using Brirezo.Models;
 using Brirezo.Services;
-using Brirezo.TempModels;
 using Or.DI;
 using Or.Serialization;
 using LitJson;

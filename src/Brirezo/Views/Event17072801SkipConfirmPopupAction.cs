@@ -1,7 +1,6 @@
 using Brirezo.Components;
 using Brirezo.Components.UI;
 using Brirezo.Core;
-using Brirezo.DataContainers;
 using Or.Serialization;
 using UnityEngine;
 using UnityEngine.UI;

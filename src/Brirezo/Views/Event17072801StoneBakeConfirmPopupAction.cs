@@ -1,13 +1,11 @@
 using Brirezo.Components;
 using Brirezo.Components.UI;
 using Brirezo.Core;
-using Brirezo.DataContainers;
 using Brirezo.Models;
 using Brirezo.Net;
 using Brirezo.Services;
 using Or.DI;
 using Or.Serialization;
-using Or.Util;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Brirezo.DataContainers;
 using Brirezo.Components;
 using Brirezo.Components.UI;
 using Brirezo.Core;

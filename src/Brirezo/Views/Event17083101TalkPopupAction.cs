@@ -7,8 +7,6 @@ using UnityEngine.UI;
 using Brirezo.Core;
 using Or;
 using Or.Serialization;
-using Brirezo.Callbacks;
-using Brirezo.Consts;
 using Brirezo.Helpers;
 using UnityEngine.Events;
 

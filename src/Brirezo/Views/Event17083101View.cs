@@ -1,19 +1,15 @@
-using Brirezo.Commands.TMP;
 using Brirezo.Core;
 using Or.Serialization;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Helpers;
-using Brirezo.Controls.Event;
 using Brirezo.Components;
 using Brirezo.Components.UI;
 using Or.UI;
 using Brirezo.Types;
 using Or.DI;
 using Brirezo.Services;
-using Brirezo.Net.Events;
-using Brirezo.Consts;
 
 namespace Brirezo.Views
 {

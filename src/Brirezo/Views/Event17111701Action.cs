@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Core;
 using Brirezo.Services;
-using Brirezo.DataSources;
 using Brirezo.Helpers;
 using Brirezo.Types;
 using Or.Serialization;

@@ -1,16 +1,13 @@
 using System.Collections;
 using System.Collections.Generic;
 
-using Brirezo.Cookie;
 using Brirezo.Core;
 using Brirezo.Commands;
 using Brirezo.Components.UI;
-using Brirezo.Database;
 using Brirezo.Helpers;
 using Brirezo.Services;
 using Brirezo.Types;
 using Or.DI;
-using Or.Ext;
 using Or.Serialization;
 using Or.UI;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using Brirezo.Core;
 using System.Collections;
-using Brirezo.Consts;
 using Brirezo.Types;
 using Or;
 using Or.Serialization;
@@ -13,7 +12,6 @@ using Brirezo.Net;
 using Brirezo.Services;
 using LWF;
 using UniRx;
-using Brirezo.Events;
 
 namespace Brirezo.Views
 {

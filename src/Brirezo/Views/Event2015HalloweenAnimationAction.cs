@@ -4,7 +4,6 @@ using Brirezo.Types;
 using UnityEngine;
 using LWF;
 using Brirezo.Components.UI;
-using Brirezo.Consts;
 using UniRx;
 
 namespace Brirezo.Views

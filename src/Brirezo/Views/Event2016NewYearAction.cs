@@ -9,7 +9,6 @@ using Brirezo.Net;
 using Brirezo.Views;
 using Brirezo.Commands;
 using Brirezo.Services;
-using Brirezo.Constants;
 using Brirezo.Types;
 using Types = Brirezo.Types;
 

@@ -8,10 +8,8 @@ using Brirezo.Net;
 using Brirezo.Views;
 using Brirezo.Commands;
 using Brirezo.Services;
-using Brirezo.Constants;
 using Brirezo.Helpers;
 using Brirezo.Types;
-using Brirezo.Messages;
 using Types = Brirezo.Types;
 using Or.Serialization;
 

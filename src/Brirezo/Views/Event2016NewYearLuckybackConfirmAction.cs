@@ -10,7 +10,6 @@ using Brirezo.Views;
 using Brirezo.Commands;
 using Brirezo.Components.UI;
 using Brirezo.Helpers;
-using Brirezo.Assets;
 using Brirezo.Views.Event2016NewYear;
 
 namespace Brirezo.Views

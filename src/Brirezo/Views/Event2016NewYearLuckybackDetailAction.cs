@@ -7,7 +7,6 @@ using Brirezo.Services;
 using Brirezo.Views;
 using UnityEngine.SceneManagement;
 using Brirezo.Commands;
-using Brirezo.Assets;
 using Brirezo.Helpers;
 
 namespace Brirezo.Views

@@ -7,7 +7,6 @@ using Brirezo.Net;
 using Brirezo.Services;
 using Brirezo.Views;
 using Brirezo.Commands;
-using Brirezo.Assets;
 using System.Collections.Generic;
 using Brirezo.Views.Event2016NewYear;
 using UniLinq;

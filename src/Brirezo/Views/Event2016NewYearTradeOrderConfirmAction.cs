@@ -8,7 +8,6 @@ using Brirezo.Services;
 using Brirezo.Views;
 using UnityEngine.SceneManagement;
 using Brirezo.Commands;
-using Brirezo.Assets;
 using Brirezo.Helpers;
 using Brirezo.Exclusion;
 using UniLinq;

@@ -7,12 +7,9 @@ using Or.Serialization;
 using UniRx;
 using Brirezo.Core;
 using Brirezo.Services;
-using Brirezo.Net.Rpc;
 using Brirezo.Commands;
 using Brirezo.Views;
 using Brirezo.Helpers;
-using Brirezo.Shop;
-using Brirezo.Exceptions;
 using Brirezo.Extensions;
 using Brirezo.Exclusion.Everyone;
 namespace Brirezo.Views

@@ -12,8 +12,6 @@ using Brirezo.Services;
 using Brirezo.Commands;
 using Brirezo.Views;
 using Brirezo.Helpers;
-using Brirezo.Net.Rpc;
-using Brirezo.Exceptions;
 using Brirezo.Extensions;
 namespace Brirezo.Views
 {

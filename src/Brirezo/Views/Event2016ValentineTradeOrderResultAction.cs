@@ -10,7 +10,6 @@ using Brirezo.Services;
 using Brirezo.Commands;
 using Brirezo.Views;
 using Brirezo.Helpers;
-using Brirezo.Exceptions;
 using Brirezo.Extensions;
 namespace Brirezo.Views
 {

@@ -1,6 +1,5 @@
 namespace Brirezo.Views
 {
-    using UnityEngine.Assertions;
     using Brirezo.Commands;
     using Brirezo.Core;
     using Brirezo.Models;

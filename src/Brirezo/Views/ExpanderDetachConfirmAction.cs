@@ -12,7 +12,6 @@ namespace Brirezo.Views
     using System.Collections.Generic;
     using UniLinq;
     using UniRx;
-    using UnityEngine.Assertions;
 
 	/// <summary>
 	/// Confirm screen for detaching expanders: shows equipment before and after, then calls the

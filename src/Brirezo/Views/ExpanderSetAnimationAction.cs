@@ -10,7 +10,6 @@ using Brirezo.Commands;
 using Brirezo.Helpers;
 using Brirezo.Net;
 using Brirezo.Services;
-using Brirezo.Popups;
 using Brirezo.Types;
 
 namespace Brirezo.Views

@@ -11,7 +11,6 @@ using Brirezo.Commands;
 using Brirezo.Helpers;
 using Brirezo.Net;
 using Brirezo.Services;
-using Brirezo.Popups;
 
 namespace Brirezo.Views
 {

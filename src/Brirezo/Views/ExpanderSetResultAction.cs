@@ -5,13 +5,11 @@ using System.Collections;
 using System.Collections.Generic;
 using UniRx;
 using Or.Serialization;
-using PartsEx;
 using Brirezo.Core;
 using Brirezo.Commands;
 using Brirezo.Helpers;
 using Brirezo.Net;
 using Brirezo.Services;
-using Brirezo.Popups;
 using Brirezo.Types;
 
 namespace Brirezo.Views

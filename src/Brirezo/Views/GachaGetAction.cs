@@ -7,7 +7,6 @@ using Brirezo.Components;
 using Brirezo.Services;
 using Brirezo.Types;
 using Brirezo.Views;
-using Brirezo.Scenes;
 using UnityEngine;
 using Or.DI;
 using Or.Serialization;

@@ -3,7 +3,6 @@ using Brirezo.Commands;
 using Brirezo.Services;
 using Brirezo.Views;
 using Brirezo.Components;
-using Brirezo.Scenes;
 using UnityEngine;
 using UnityEngine.UI;
 using Or.DI;

@@ -1,18 +1,15 @@
 using System;
 using Brirezo.Components;
-using Brirezo.Constants;
 using Brirezo.Components.UI;
 using Brirezo.Core;
 using Brirezo.Models;
 using Brirezo.Queries;
 using Brirezo.Services;
-using Brirezo.Serializers;
 using Brirezo.Types;
 
 using Or.Serialization;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 
 namespace Brirezo.Views {
 	/// <summary>

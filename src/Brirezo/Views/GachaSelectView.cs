@@ -11,7 +11,6 @@ using Brirezo.Commands;
 using Brirezo.Net;
 using Brirezo.Types;
 using Brirezo.Helpers;
-using Brirezo.Constants;
 using Brirezo.Services;
 using Or.DI;
 using DG.Tweening;

@@ -4,7 +4,6 @@ using Brirezo.Core;
 using Brirezo.Helpers;
 using Brirezo.Models;
 using Brirezo.Services;
-using Brirezo.Utilities;
 using Or.DI;
 using Or.Serialization;
 using UnityEngine;

@@ -2,7 +2,6 @@ using Brirezo.Core;
 using Brirezo.Helpers;
 using Brirezo.Models;
 using Brirezo.Services;
-using Brirezo.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 

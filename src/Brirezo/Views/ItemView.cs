@@ -6,7 +6,6 @@ using Brirezo.Helpers;
 using Brirezo.Components.UI;
 using Brirezo.Models;
 using Brirezo.Services;
-using Brirezo.Utilities;
 using Brirezo.Views.Item;
 
 namespace Brirezo.Views

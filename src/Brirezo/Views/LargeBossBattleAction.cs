@@ -4,18 +4,14 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
 using Or.Serialization;
-using Brirezo.Actions;
 using Brirezo.Core;
 using Brirezo.Battle;
 using Brirezo.Battle.Extensions;
 using Brirezo.Views.Battle;
-using Brirezo.Components.Modals;
 using Brirezo.Helpers;
 using Brirezo.Components.Battle;
 using Brirezo.Extensions;
-using Brirezo.Components.Controls;
 using Brirezo.Commands;
-using Brirezo.Components.Skills;
 using Brirezo.Services;
 using Brirezo.Battle.Commands;
 

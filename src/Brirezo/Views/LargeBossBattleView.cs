@@ -9,7 +9,6 @@ using Brirezo.Views.LargeBoss;
 using Or.Serialization;
 using UnityEngine;
 using UnityEngine.UI;
-using Modal = Brirezo.Models.Modals.Modal;
 using MasterService = Brirezo.Services.MasterService;
 
 namespace Brirezo.Views

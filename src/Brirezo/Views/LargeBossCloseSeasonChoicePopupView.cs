@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Core;
-using Brirezo.Effects;
 using Brirezo.Views;
 
 namespace Brirezo.Views

@@ -15,11 +15,9 @@ using Brirezo.Types;
 using Brirezo.Models;
 using Brirezo.Commands;
 using Brirezo.Views;
-using Brirezo.Views.Popups;
 using Brirezo.Services;
 using Brirezo.Views.Item;
 
-using AssetManager;
 using Brirezo.Helpers;
 
 namespace Brirezo.Views

@@ -4,10 +4,8 @@ using Brirezo.Core;
 using Brirezo.Commands;
 using UnityEngine;
 using Or.Serialization;
-using Or.Iterators;
 using Brirezo.Services;
 using Brirezo.Models;
-using Brirezo.Communicators;
 using Brirezo.Views.Item;
 
 using UnityEngine.UI;

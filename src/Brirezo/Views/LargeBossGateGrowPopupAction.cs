@@ -8,7 +8,6 @@ using Or.UI;
 using Or.Serialization;
 using Brirezo.Core;
 using Brirezo.Models;
-using Brirezo.Communicators;
 using Brirezo.Services;
 using Brirezo.Commands;
 using Brirezo.Types;

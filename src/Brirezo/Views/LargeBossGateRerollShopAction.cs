@@ -8,7 +8,6 @@ using Brirezo.Commands;
 using Brirezo.Components;
 using Brirezo.Core;
 using Brirezo.Helpers;
-using Brirezo.Net.Logics;
 using Brirezo.Services;
 using Brirezo.Types;
 using Or.Events;

@@ -6,7 +6,6 @@ using Brirezo.Commands;
 using Brirezo.Core;
 using Brirezo.Helpers;
 using Brirezo.Models;
-using Brirezo.Net.Logics;
 using Brirezo.Services;
 using Brirezo.Types;
 using UnityEngine.UI;

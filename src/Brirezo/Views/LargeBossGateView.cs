@@ -11,7 +11,6 @@ using Brirezo.Components;
 using Or.Events;
 using Or.DI;
 using UniRx;
-using Brirezo.Logics;
 
 
 

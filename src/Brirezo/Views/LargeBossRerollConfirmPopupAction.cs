@@ -1,5 +1,4 @@
 using System.Collections;
-using Or.MiniJSON;
 using Or.Serialization;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,7 +8,6 @@ using Brirezo.Core;
 using Brirezo.Net;
 using Brirezo.Commands;
 using Brirezo.Models;
-using Brirezo.Utility;
 using Brirezo.Services;
 
 namespace Brirezo.Views

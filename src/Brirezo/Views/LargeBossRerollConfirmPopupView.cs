@@ -1,13 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Or.MiniJSON;
 using Or.Serialization;
 
 using Brirezo.Core;
 using Brirezo.Net;
 using Brirezo.Commands;
 using Brirezo.Models;
-using Brirezo.Utility;
 using Brirezo.Services;
 
 using UI = Brirezo.Components.UI;

@@ -3,7 +3,6 @@ using System.Collections;
 using UniLinq;
 using Brirezo.Core;
 using Brirezo.Views;
-using Brirezo.Views.BarrackWaypoint;
 using Brirezo.Components.BattleResult;
 using Brirezo.Services;
 using Or.Serialization;

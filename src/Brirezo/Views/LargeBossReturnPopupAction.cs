@@ -7,7 +7,6 @@ using Brirezo.Core;
 using Brirezo.Net;
 using Brirezo.Commands;
 using Brirezo.Models;
-using Brirezo.Utility;
 using Brirezo.Services;
 
 namespace Brirezo.Views

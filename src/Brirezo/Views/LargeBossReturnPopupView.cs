@@ -5,7 +5,6 @@ using Brirezo.Core;
 using Brirezo.Net;
 using Brirezo.Commands;
 using Brirezo.Models;
-using Brirezo.Utility;
 using Brirezo.Services;
 using Brirezo.Components;
 

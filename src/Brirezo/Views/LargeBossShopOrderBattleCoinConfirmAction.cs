@@ -3,14 +3,12 @@ using Brirezo.Core;
 using Brirezo.Components.UI;
 using Brirezo.Helpers;
 using Or.DI;
-using Brirezo.Services.BattleCore;
 using System.Collections;
 using Brirezo.Models;
 using Or.Serialization;
 using UnityEngine.UI;
 using UniRx;
 using Brirezo.Services;
-using Brirezo.Views.BarrackGacha;
 
 namespace Brirezo.Views {
   /// <summary>

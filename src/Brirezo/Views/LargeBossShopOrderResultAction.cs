@@ -1,6 +1,5 @@
 using Brirezo.Core;
 using Brirezo.Helpers;
-using Brirezo.Types.Primitives;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;

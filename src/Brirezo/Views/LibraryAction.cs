@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using Or.Serialization;
-using Brirezo.Types.Primitives;
 
 namespace Brirezo.Views
 {

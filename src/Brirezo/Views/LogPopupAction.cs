@@ -5,7 +5,6 @@ using Brirezo.Components;
 using Brirezo.Core;
 using Brirezo.Models;
 using Brirezo.Services;
-using Or.Collections;
 using Or.Serialization;
 using UniRx;
 using UniRx.Triggers;

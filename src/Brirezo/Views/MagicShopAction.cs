@@ -7,7 +7,6 @@ using UnityEngine.UI;
 
 using UnityEngine.Purchasing;
 
-using Stores;
 
 using Or.DI;
 using Or.Serialization;
@@ -25,7 +24,6 @@ using Brirezo.Helpers;
 using Brirezo.Views;
 using Brirezo.View.MagicShop;
 
-using Brirezo.Net.Error;
 
 namespace Brirezo.Views
 {

@@ -2,12 +2,10 @@ using System.Collections;
 using System.Collections.Generic;
 using Brirezo.Commands;
 using Brirezo.Core;
-using Brirezo.Core.Error;
 using Brirezo.Services;
 using Brirezo.Views.Mail;
 using Or.DI;
 using Or.Serialization;
-using Or.Serialization.JsonObjectSerializer;
 using UniRx;
 using UnityEngine;
 

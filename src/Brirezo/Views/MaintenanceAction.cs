@@ -1,4 +1,3 @@
-using Brirezo.CriWare;
 using Brirezo.Core;
 using UnityEngine.UI;
 using UniRx;

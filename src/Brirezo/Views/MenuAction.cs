@@ -1,8 +1,6 @@
 using System.Collections;
 using Brirezo.Core;
-using Brirezo.Torvatra;
 using Brirezo.Helpers;
-using Brirezo.Main;
 using Brirezo.Models;
 using Brirezo.Queries;
 using Brirezo.Services;

@@ -1,6 +1,5 @@
 using Brirezo.Components;
 using Brirezo.Core;
-using Brirezo.Torvatra;
 using UnityEngine.UI;
 
 namespace Brirezo.Views

@@ -7,7 +7,6 @@ using Or.Serialization;
 using Or.DI;
 using Brirezo.Commands;
 using UniLinq;
-using Brirezo.Utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,14 +1,11 @@
 using System;
 using Brirezo.Core;
 using Brirezo.Services;
-using Brirezo.Events;
-using Brirezo.Constants;
 using Brirezo.Models;
 using UniRx;
 using UnityEngine;
 using Or.DI;
 using System.Collections;
-using Or.Native;
 
 namespace Brirezo.Views
 {

@@ -3,11 +3,8 @@ using System;
 using System.Collections;
 using UniRx;
 
-using Or.Logger;
-using AssetBundleLoader;
 using Brirezo.Types;
 using Brirezo.Core;
-using Brirezo.Managers;
 
 namespace Brirezo.Views
 {

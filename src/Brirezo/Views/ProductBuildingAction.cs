@@ -17,7 +17,6 @@ using Brirezo.Helpers;
 using Brirezo.Types;
 using Brirezo.Views;
 using Brirezo.Views.Territory;
-using Local = Brirezo.Services.LocalizationService;
 
 namespace Brirezo.Views
 {

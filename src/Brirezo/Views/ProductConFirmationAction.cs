@@ -13,7 +13,6 @@ using Brirezo.Types;
 using Brirezo.Helpers;
 using Brirezo.Views;
 using Brirezo.Views.Territory;
-using Local = Brirezo.Services.LocalizationService;
 
 namespace Brirezo.Views
 {

@@ -7,7 +7,6 @@ using Brirezo.Core;
 using Brirezo.Helpers;
 using Brirezo.Services;
 using Brirezo.Types;
-using Brirezo.Views.Components;
 
 
 namespace Brirezo.Views

@@ -6,12 +6,9 @@ using UnityEngine.UI;
 using Or.DI;
 using Brirezo.Queries;
 using Or.Serialization;
-using Brirezo.Caches;
-using Brirezo.Libraries;
 using Brirezo.Services;
 using Brirezo.Commands;
 using Brirezo.Helpers;
-using Brirezo.Actions;
 namespace Brirezo.Views
 {
     public class QuestBookView : Core.View

@@ -9,7 +9,6 @@ using Or.Serialization;
 using UnityEngine.UI;
 using UniRx;
 using UniLinq;
-using Stores;
 using UnityEngine;
 
 namespace Brirezo.Views

@@ -4,7 +4,6 @@ using Brirezo.Core;
 using Brirezo.Components;
 using Brirezo.Commands;
 using Brirezo.Services;
-using Brirezo.Constants;
 using Brirezo.Models;
 using Brirezo.Extensions;
 

@@ -1,13 +1,9 @@
 using Brirezo.Components;
 using Brirezo.Core;
-using Brirezo.Utils.Tween;
 using Brirezo.Views.Quest;
 using UnityEngine;
 using UnityEngine.UI;
 using Or.Serialization;
-using UnityEngine.Video;
-using Brirezo.Sounds;
-using UnityEngine.Analytics;
 using DG.Tweening;
 
 namespace Brirezo.Views

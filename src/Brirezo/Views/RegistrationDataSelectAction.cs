@@ -2,7 +2,6 @@ using Brirezo.Components;
 using Brirezo.Core;
 using Brirezo.Services;
 using Brirezo.Types;
-using Brirezo.Utils;
 using Brirezo.Views;
 using Or.DI;
 using Or.Serialization;

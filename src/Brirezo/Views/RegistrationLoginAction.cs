@@ -2,7 +2,6 @@ using System.Collections;
 using Brirezo.Commands;
 using Brirezo.Core;
 using Brirezo.Net;
-using Brirezo.ServerResponse;
 using Brirezo.Services;
 using Or.DI;
 using Or.Serialization;

@@ -1,8 +1,6 @@
 using Brirezo.Components;
 using Brirezo.Core;
 using Brirezo.Models;
-using Brirezo.ServerResponse;
-using Brirezo.Views.Popups;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,9 +1,5 @@
 using Brirezo.Components;
 using Brirezo.Models;
-using Brirezo.Services.Helpers;
-using Brirezo.ServerResponse;
-using kRPC;
-using Brirezo.Views.Popups;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using Brirezo.Commands;
 using Brirezo.Core;
 using Brirezo.Net;
-using Brirezo.ServerResponse;
 using Brirezo.Services;
 using Or.DI;
 using UniRx;

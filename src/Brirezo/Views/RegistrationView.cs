@@ -5,9 +5,6 @@ using UnityEngine.UI;
 using Brirezo.Components;
 using Brirezo.Core;
 using Brirezo.Models;
-using Brirezo.Services.Helpers;
-using Brirezo.ServerResponse;
-using Brirezo.Views.Popups;
 
 namespace Brirezo.Views
 {

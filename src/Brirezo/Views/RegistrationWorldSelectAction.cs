@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Or.Serialization;
 using Brirezo.Core;
 using Brirezo.Services;
-using Brirezo.Services.Helpers;
-using Or.Serialization.JsonParser;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System.Collections;
 using Or.Serialization;
 using Brirezo.Core;
 using Brirezo.Services;
-using Brirezo.Services.Helpers;
 using UniRx;
 using UnityEngine;
 

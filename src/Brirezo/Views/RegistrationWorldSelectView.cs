@@ -1,9 +1,7 @@
 using Brirezo.Core;
 using Brirezo.Models;
-using Brirezo.ServerResponse;
 using Brirezo.Services;
 using Or.Serialization;
-using Or.Serialization.JsonParser;
 using UnityEngine;
 
 namespace Brirezo.Views

@@ -3,9 +3,7 @@ using UnityEngine.UI;
 using Brirezo.Models;
 using Brirezo.Components;
 using Brirezo.Services;
-using Brirezo.Services.Helpers;
 using Brirezo.Components.UI;
-using Brirezo.ServerResponse;
 
 namespace Brirezo.Views
 {

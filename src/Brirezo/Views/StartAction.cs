@@ -3,7 +3,6 @@ using UnityEngine;
 using Brirezo.Core;
 using Brirezo.Commands;
 using Brirezo.Services;
-using Brirezo.Battle.Data;
 using Brirezo.Models;
 using Brirezo.Battle.Extensions;
 using Or.Serialization;

@@ -1,11 +1,9 @@
-using Ninject;
 using Or.DI;
 using Or.Serialization;
 using Brirezo.Core;
 using Brirezo.Commands;
 using Brirezo.Net;
 using Brirezo.Services;
-using Brirezo.Services.Stores;
 using Brirezo.Views;
 using Brirezo.Helpers;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Ninject;
 using Or.DI;
 using UnityEngine;
 using UnityEngine.UI;

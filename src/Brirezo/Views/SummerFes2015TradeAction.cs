@@ -1,15 +1,12 @@
-using Ninject;
 using Or.DI;
 using System;
 using Brirezo.Core;
 using System.Collections;
 using System.Collections.Generic;
 using Brirezo.Views;
-using Brirezo.Services.Stores;
 using Brirezo.Services;
 using Brirezo.Commands;
 using Brirezo.Net;
-using Brirezo.Services.Net;
 using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Components;

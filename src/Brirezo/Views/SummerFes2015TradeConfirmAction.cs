@@ -1,4 +1,3 @@
-using Ninject;
 using Or.DI;
 using Brirezo.Core;
 using System.Collections;
@@ -9,7 +8,6 @@ using UniLinq;
 using Brirezo.Commands;
 using Brirezo.Helpers;
 using Brirezo.Services;
-using Brirezo.Services.Stores;
 namespace Brirezo.Views
 {
     /// <summary>

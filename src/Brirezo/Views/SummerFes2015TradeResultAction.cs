@@ -4,8 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using Or;
 using Or.Serialization;
-using Or.Common;
-using Brirezo.Core.StackableManager;
 using Brirezo.Views;
 using Brirezo.Services;
 using Brirezo.Helpers;

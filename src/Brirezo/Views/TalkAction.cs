@@ -9,11 +9,9 @@ using Or.DI;
 using Or.Serialization;
 using Brirezo;
 using Brirezo.AS;
-using Brirezo.API;
 using Brirezo.Core;
 using Brirezo.Battle;
 using Brirezo.Components.UI;
-using Brirezo.Stores;
 using Brirezo.Services;
 using Brirezo.Talk;
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using Sight;
-using Stores;
 using Brirezo.Models;
 using System;
 using Or.Serialization;
@@ -10,7 +8,6 @@ using Brirezo.Services;
 using Or.DI;
 using Brirezo.Net;
 using Brirezo.Commands;
-using Brirezo.Lib;
 using Brirezo.Types;
 using Brirezo.Views.Territory;
 

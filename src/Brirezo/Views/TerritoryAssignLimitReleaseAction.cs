@@ -1,5 +1,4 @@
 using System;
-using Sight;
 using System.Collections.Generic;
 using Or.Serialization;
 
@@ -9,7 +8,6 @@ using UnityEngine.UI;
 using Brirezo.Net;
 using Brirezo.Commands;
 using Brirezo.Models;
-using Stores;
 
 namespace Brirezo.Views {
 	public class TerritoryAssignLimitReleaseAction : Brirezo.Core.Action<TerritoryAssignLimitReleaseView> {

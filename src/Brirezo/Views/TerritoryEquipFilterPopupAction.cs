@@ -6,7 +6,6 @@ using Brirezo.Commands;
 using Brirezo.Net;
 using Brirezo.Models;
 using Brirezo.Types;
-using Brirezo.Views.Widgets;
 using System.Collections.Generic;
 using UnityEngine.UI;
 

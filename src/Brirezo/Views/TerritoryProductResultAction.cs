@@ -9,9 +9,7 @@ using Brirezo.Net;
 using Brirezo.Types;
 using Brirezo.Services;
 using Brirezo.Helpers;
-using Brirezo.Commands.Contents;
 using System.Linq;
-using Brirezo.Libraries;
 
 namespace Brirezo.Views
 {

@@ -6,7 +6,6 @@ using Brirezo.Net;
 using Or.DI;
 using Brirezo.Services;
 using Or.Serialization;
-using Brirezo.Libraries;
 using UnityEngine.UI;
 using UnityEngine;
 using Brirezo.Types;

@@ -1,13 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Or.UI;
-using Or.UI.Layout;
 using Brirezo.Core;
 using Brirezo.Models;
-using Brirezo.Collections;
 using Brirezo.Services;
 using Brirezo.Helpers;
-using Brirezo.Enums;
 using Brirezo.Components;
 using Brirezo.Components.UI;
 using Brirezo.Views.Item;

@@ -3,11 +3,7 @@ using System.Collections;
 using Brirezo.Battle.Extensions;
 using Brirezo.Commands;
 using Brirezo.Core;
-using Brirezo.Messages;
 using Brirezo.Models;
-using Brirezo.Utilities;
-using Brirezo.Views.UI;
-using DeckMessage = Brirezo.Messages.Deck;
 using Or.Serialization;
 using UnityEngine;
 

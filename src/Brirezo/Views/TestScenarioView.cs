@@ -1,10 +1,6 @@
 using Brirezo.Battle.Extensions;
 using Brirezo.Commands;
 using Brirezo.Core;
-using Brirezo.Messages;
-using Brirezo.Utilities;
-using Brirezo.Views.UI;
-using DeckMessage = Brirezo.Messages.Deck;
 using Or.Serialization;
 using UnityEngine;
 

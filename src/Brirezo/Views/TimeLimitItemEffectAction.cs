@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Brirezo.Core;
-using Brirezo.Events;
 using Brirezo.Commands;
 using Brirezo.Services;
 using Brirezo.Views.Mypage;

@@ -5,9 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Core;
 using Brirezo.Services;
-using Brirezo.Loggers;
-using Brirezo.Models.TransitionParams;
-using Brirezo.Utils;
 using Brirezo.Types;
 using UniRx;
 

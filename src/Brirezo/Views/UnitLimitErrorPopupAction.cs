@@ -1,7 +1,6 @@
 using Brirezo.Components;
 using Brirezo.Core;
 using Brirezo.Models;
-using Brirezo.Serialization;
 using Brirezo.Views;
 using Or.Serialization;
 using System.Collections;

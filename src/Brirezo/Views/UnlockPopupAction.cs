@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Brirezo.Actions;
 using Brirezo.Core;
 using Brirezo.Queries;
 using Brirezo.Models;
@@ -8,9 +7,7 @@ using Or.Serialization;
 using Brirezo.Views;
 using Brirezo.Helpers;
 using Brirezo.Services;
-using Brirezo.Exceptions;
 using UnityEngine;
-using Brirezo.Models.Constants;
 using Or.DI;
 using Brirezo.Components;
 

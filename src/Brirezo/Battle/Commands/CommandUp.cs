@@ -1,7 +1,6 @@
 using Brirezo.Components.Battle;
 using Brirezo.Battle.Core;
 using Brirezo.Models;
-using Logger = Or.Diagnostics.Logger;
 using Or.Serialization;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using Or.Serialization;
 
 using Brirezo.Battle.Core;
 using Brirezo.Models;
-using Or.Diagnostics;
 using Brirezo.Helpers;
 
 namespace Brirezo.Battle.Commands

@@ -1,5 +1,4 @@
 using System.Collections;
-using Or.Objects;
 using Brirezo.Battle.Commands;
 using Brirezo.Battle.Extensions;
 

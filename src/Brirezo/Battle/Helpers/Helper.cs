@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Brirezo.CBF.Command;
 
 namespace Brirezo.Battle.Helpers
 {

@@ -3,7 +3,6 @@ using Or.Serialization;
 using Or.DI;
 using Brirezo.Net;
 using Brirezo.Services;
-using Cache;
 using Brirezo.Helpers;
 using Brirezo.Commands;
 

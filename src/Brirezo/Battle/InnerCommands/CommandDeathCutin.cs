@@ -1,7 +1,5 @@
 using Brirezo.AS;
 using Brirezo.Battle.Core;
-using Brirezo.Enums;
-using Brirezo.Foundation;
 using Brirezo.Helpers;
 using Brirezo.Services;
 using Or.DI;

@@ -1,4 +1,3 @@
-using Brirezo.Enums;
 using Brirezo.Helpers;
 using Brirezo.Models;
 using Brirezo.Services;

@@ -1,9 +1,7 @@
 using Or.Serialization;
-using Brirezo.Enums;
 using Brirezo.Helpers;
 using Brirezo.Models;
 using Brirezo.Services;
-using Brirezo.Scenes.Quest.LargeBossRaid.Model;
 
 namespace Brirezo.Battle.InnerCommands
 {

@@ -1,18 +1,12 @@
 using System;
-using Brirezo.ApiResponses;
 using Brirezo.Components.UI;
 using Brirezo.Models;
-using Brirezo.Database.Collections;
 using Or.DI;
 using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Services;
 using Brirezo.Types;
 using Brirezo.Helpers;
-using Brirezo.Constants;
-using Brirezo.Utilities;
-using Brirezo.Factories;
-using Brirezo.IoC;
 
 namespace Brirezo.Components.Battle
 {

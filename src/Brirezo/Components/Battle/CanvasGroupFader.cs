@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using RSG;
 
 namespace Brirezo.Components.Battle
 {

@@ -1,16 +1,13 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using RSG;
 using UniRx;
-using Brirezo.Cache;
 using Brirezo.Components.UI;
 using Brirezo.Models;
 using Brirezo.Types;
 using Brirezo.Helpers;
 using Brirezo.Services;
 using Or;
-using Or.Personal.Common;
 
 namespace Brirezo.Components.Battle
 {

@@ -1,4 +1,3 @@
-using Brirezo.Constants;
 using Brirezo.Services;
 using Or.UI;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using Models = Brirezo.Models;
-using CustomMathf = Brirezo.Core.CustomMathf;
 using Brirezo.Helpers;
 using Or.Serialization;
 using Brirezo.Components.Battle;

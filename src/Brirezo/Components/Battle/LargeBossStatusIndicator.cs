@@ -6,9 +6,7 @@ using Brirezo.Models;
 using Or.Serialization;
 using UniRx;
 using UnityEngine;
-using Const = Brirezo.BattleConst;
 using Unit = Brirezo.Models.Unit;
-using UnitCollection = Brirezo.Collections.UnitCollection;
 
 namespace Brirezo.Components.Battle
 {

@@ -1,4 +1,3 @@
-using Brirezo.IoC;
 using Brirezo.Models;
 using Brirezo.Services;
 using UnityEngine;

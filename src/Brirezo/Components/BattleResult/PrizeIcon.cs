@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using Or.Components;
 using Brirezo.Helpers;
 using Brirezo.Models;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Or.DI;
-using Or.DI.Scripts;
 using Or.Serialization;
 using Brirezo.Services;
 using Brirezo.Models;

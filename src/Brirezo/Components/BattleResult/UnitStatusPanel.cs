@@ -1,11 +1,8 @@
 using Brirezo.Components.UI;
-using Brirezo.Components.UI.Popups.Cards;
 using Brirezo.Helpers;
 using Brirezo.Models;
 using Brirezo.Services;
-using LayoutFramework;
 using Or.DI;
-using Or.Logger;
 using Or.Serialization;
 using Or.UI;
 using System;

@@ -8,9 +8,6 @@ using UniRx;
 using Or.Serialization;
 
 
-using Brirezo.Data;
-using Brirezo.Constants;
-using Brirezo.Options;
 using DI = Or.DI;
 using Brirezo.Services;
 

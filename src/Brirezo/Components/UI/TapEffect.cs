@@ -1,8 +1,6 @@
 using Brirezo.Services;
-using Brirezo.Serializables;
 using Or;
 using Or.DI;
-using Or.Util;
 using Or.UI;
 using UnityEngine;
 using LWF;

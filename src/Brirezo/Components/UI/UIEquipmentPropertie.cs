@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Or.UI;
-using Or.BattleScene;
-using Or.Common;
 using Or.DI;
 
 namespace Brirezo.Components.UI

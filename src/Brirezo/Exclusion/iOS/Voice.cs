@@ -2,7 +2,6 @@ using System.Linq;
 using Or.DI;
 using Brirezo.Core;
 using Brirezo.Services;
-using Brirezo.DataStores;
 
 namespace Brirezo.Exclusion.iOS {
 	public static class Voice {

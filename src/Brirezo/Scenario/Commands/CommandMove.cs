@@ -1,6 +1,5 @@
 using Brirezo.Battle;
 using Or.Serialization;
-using TweenLWF.Tween.Easing;
 using UnityEngine;
 
 namespace Brirezo.Scenario.Commands

@@ -1,9 +1,7 @@
 using Brirezo.Components.UI;
-using Brirezo.Exclusion.Prologue;
 using Brirezo.Helpers;
 using Brirezo.Models;
 using Brirezo.Services;
-using Brirezo.Services.BattleCore;
 using Or.DI;
 using Or.Serialization;
 using System;

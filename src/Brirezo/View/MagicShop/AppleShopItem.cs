@@ -1,5 +1,4 @@
 using Brirezo.Core;
-using Brirezo.Utility;
 using Brirezo.Components.UI;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -10,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using Or.Serialization;
 
-using Platform = Brirezo.Shop.Payment.Platform;
 
 namespace Brirezo.View.MagicShop {
   /// <summary>

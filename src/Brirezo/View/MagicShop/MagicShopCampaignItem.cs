@@ -1,6 +1,5 @@
 using System;
 using Brirezo.Components.UI;
-using Or.Debugs;
 using Or.Serialization;
 using UnityEngine;
 using UnityEngine.UI;

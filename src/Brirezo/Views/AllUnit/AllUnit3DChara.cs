@@ -1,7 +1,6 @@
 #region 
 
 using System;
-using LoginLogiestics;
 using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Models;

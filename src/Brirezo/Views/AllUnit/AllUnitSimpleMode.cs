@@ -9,7 +9,6 @@ using Brirezo.Components;
 using Brirezo.Commands;
 using Or.UI;
 using Brirezo.Models;
-using Signals;
 
 namespace Brirezo.Views.AllUnit
 {

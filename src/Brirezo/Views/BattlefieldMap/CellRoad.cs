@@ -2,13 +2,11 @@ using UnityEngine;
 using LWF;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Brirezo.Consts;
 using Brirezo.Models;
 using Brirezo.Components;
 using Or.Display;
 using Brirezo.Battle;
 using Brirezo.AS;
-using Or.Component;
 using Brirezo.Components.UI;
 using Brirezo.Services;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using LWF;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Brirezo.Consts;
 using Brirezo.Models;
 using Brirezo.Components;
 using Or.Display;

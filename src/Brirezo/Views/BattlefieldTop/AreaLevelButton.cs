@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Brirezo.Consts;
 using Brirezo.Models;
 using Brirezo.Components.UI;
 

@@ -1,12 +1,9 @@
-using Brirezo.Adapters;
 using Brirezo.Components;
 using Brirezo.Components.UI;
-using Brirezo.Consts;
 using Brirezo.Core;
 using Brirezo.Models;
 using Brirezo.Services;
 using Brirezo.Views.BattlefieldMap;
-using Or.Component;
 using Or.Serialization;
 using UniRx;
 using UnityEngine;

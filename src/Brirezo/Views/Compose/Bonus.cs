@@ -1,5 +1,4 @@
 using UnityEngine;
-using Brirezo.DataStores;
 using Or.Serialization;
 using UniRx;
 

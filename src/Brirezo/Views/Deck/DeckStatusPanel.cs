@@ -1,12 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Or.ObjectModel;
 using Brirezo.Models;
 using Brirezo.Components;
 using Brirezo.Services;
 using Brirezo.Helpers;
 using Brirezo.Components.UI;
-using JType = Or.Serialization.JsonType;
 using Brirezo.Commands;
 
 namespace Brirezo.Views.Deck

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Or.Serialization;
-using Brirezo.Constants;
 using Brirezo.Services;
 using Brirezo.Helpers;
 using Brirezo.Components;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Or.Serialization;
 using Or.DI;
-using Brirezo.Constants;
-using Brirezo.Scenes;
 using Brirezo.Services;
 using Brirezo.Helpers;
 using Brirezo.Commands;

@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Sprites;
 using Or.Serialization;
-using Brirezo.Constants;
 using Brirezo.Components;
 using Brirezo.Components.UI;
 using Brirezo.Components.BattleResult;

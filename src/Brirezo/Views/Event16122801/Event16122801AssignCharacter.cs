@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Brirezo.Components;
-using Brirezo.Core.UI;
-using Brirezo.Events;
 
 
 namespace Brirezo.Views.Event16122801

@@ -7,7 +7,6 @@ using System;
 using Or.DI;
 using Brirezo.Services;
 using Brirezo.Models;
-using Brirezo.Enviroments;
 using Brirezo.Components.UI;
 
 namespace Brirezo.Views.Event17010101 {

@@ -3,11 +3,8 @@ using UnityEngine.UI;
 using System;
 using System.Text.RegularExpressions;
 using Or.Serialization;
-using Brirezo.Components.Slots;
 using Brirezo.Components.UI;
 using Brirezo.Helpers;
-using Brirezo.Reporting;
-using Brirezo.Shop;
 
 namespace Brirezo.Views.Event2016Valentine
 {

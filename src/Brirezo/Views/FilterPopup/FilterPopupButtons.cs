@@ -1,7 +1,5 @@
-using MicroMVC;
 using UnityEngine.UI;
 using Brirezo.Commands;
-using Brirezo.Api;
 using Brirezo.Net;
 using Brirezo.Services;
 using Or.DI;

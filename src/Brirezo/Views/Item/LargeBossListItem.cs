@@ -10,9 +10,7 @@ using Or.Serialization;
 using Or.DI;
 using Brirezo.Services;
 using Brirezo.Views;
-using Brirezo.Logics;
 using System;
-using Brirezo.Utils;
 
 namespace Brirezo.Views.Item
 {

@@ -8,7 +8,6 @@ using Brirezo.Helpers;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine;
-using Brirezo.Environment;
 
 namespace Brirezo.Views.Item
 {

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Models;
 using Brirezo.Core;
-using Brirezo.Components.Tutorial;
 using Brirezo.Helpers;
 
 namespace Brirezo.Views.Mypage

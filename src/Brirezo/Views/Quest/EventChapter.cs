@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Brirezo;
 using Brirezo.Services;
-using Brirezo.Services.Rpc.Responses;
 using Brirezo.Models;
 using Or.Serialization;
 

@@ -4,7 +4,6 @@ using UniRx;
 using Brirezo.Models;
 using Brirezo.Commands;
 using Brirezo.Services;
-using Brirezo.Constants;
 using Or.Serialization;
 using Brirezo.Helpers;
 using Or.DI;

@@ -5,7 +5,6 @@ using Brirezo.Models;
 using Brirezo.Types;
 using Brirezo.Components;
 using Brirezo.Services;
-using Brirezo.Services.Helpers;
 
 namespace Brirezo.Views.ResourceFoodShop
 {

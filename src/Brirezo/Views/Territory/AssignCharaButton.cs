@@ -6,7 +6,6 @@ using Brirezo.Types;
 using Or.Serialization;
 using UnityEngine;
 using UnityEngine.UI;
-using Brirezo.Components.MeshText;
 
 namespace Brirezo.Views.Territory
 {

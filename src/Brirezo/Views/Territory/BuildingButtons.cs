@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using Brirezo.Catalog;
 using Brirezo.Models;
 using Brirezo.Helpers;
 

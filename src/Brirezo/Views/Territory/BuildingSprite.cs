@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using Brirezo.Catalog;
 using Brirezo.Models;
 using Brirezo.Helpers;
 

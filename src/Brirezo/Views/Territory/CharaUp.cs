@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using Brirezo.Catalog;
 using Brirezo.Models;
 using Brirezo.Components.iOS;
 

@@ -5,7 +5,6 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
 using UniRx;
-using Brirezo.Catalog;
 using Brirezo.Components;
 using Brirezo.Helpers;
 using Brirezo.Models;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using Brirezo.Catalog;
 using Brirezo.Models;
 using Brirezo.Helpers;
 using System.Linq;

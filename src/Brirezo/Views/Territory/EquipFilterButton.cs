@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Brirezo.Catalog;
 using Brirezo.Components;
 using Brirezo.Models;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Brirezo.Catalog;
 
 namespace Brirezo.Views.Territory {
 	/// <summary>

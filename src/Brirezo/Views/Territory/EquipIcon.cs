@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Brirezo.Models;
 using Brirezo.Helpers;
 using Brirezo.Components;
-using Brirezo.Catalog;
 
 namespace Brirezo.Views.Territory {
 	/// <summary>

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Brirezo.Catalog;
 using Brirezo.Components;
 using Brirezo.Helpers;
 using Brirezo.Models;

@@ -13,16 +13,9 @@ using Brirezo.Commands;
 using MimeTia;
 using Or.DI;
 using Or.Serialization;
-using Or.Exceptions;
 using Brirezo.Helpers;
 using Brirezo.Core;
-using Brirezo.DataProviders.Ranking;
 using UniRx;
-using Brirezo.Common;
-using Brirezo.Mixins;
-using Brirezo.Views.Refine;
-using Brirezo.Views.Generics;
-using Brirezo.Manager;
 using Brirezo.Components;
 using Brirezo.Components.UI;
 namespace Brirezo.Views.Territory

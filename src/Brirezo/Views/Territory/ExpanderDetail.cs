@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using Brirezo.Components;
 using Brirezo.Helpers;
-using Brirezo.Manager;
 using Brirezo.Models;
 using Or.Serialization;
 

@@ -6,9 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using MimeTia;
-using Or.Components.UI;
 using Or.Serialization;
-using Or.Types;
 using UniRx;
 using Or.DI;
 

@@ -1,5 +1,4 @@
 using Or.DI;
-using MimeTia.Serialization;
 using Or.Serialization;
 using UnityEngine;
 using UnityEngine.UI;

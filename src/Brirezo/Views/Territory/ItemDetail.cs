@@ -4,7 +4,6 @@ using Brirezo.Components;
 using Brirezo.Views.Item;
 using Brirezo.Helpers;
 using Or.Serialization;
-using Stores;
 using UnityEngine;
 using UnityEngine.UI;
 

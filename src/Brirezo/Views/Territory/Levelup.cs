@@ -3,7 +3,6 @@ using Brirezo.Helpers;
 using Brirezo.Models;
 using Brirezo.Views.Item;
 using Or.Serialization;
-using Stores;
 using UnityEngine;
 using UnityEngine.UI;
 using Brirezo.Components.UI;

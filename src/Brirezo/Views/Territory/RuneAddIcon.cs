@@ -5,7 +5,6 @@ using UniRx;
 using UniRx.Triggers;
 using Or.Serialization;
 using Or.DI;
-using Brirezo.Systems;
 using Brirezo.Helpers;
 using Brirezo.Services;
 

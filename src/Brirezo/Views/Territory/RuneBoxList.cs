@@ -7,7 +7,6 @@ using UniRx.Triggers;
 using Or.Serialization;
 using Or.DI;
 using Brirezo.Components;
-using Brirezo.Systems;
 using Brirezo.Helpers;
 using Brirezo.Services;
 

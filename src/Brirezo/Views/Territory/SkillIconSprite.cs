@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Assertions;
 using Or.UI;
 
 namespace Brirezo.Views.Territory {

@@ -8,8 +8,6 @@ namespace Brirezo.Views.Territory {
   using Or;
   using Or.UI;
   using Or.DI;
-  using Or.Util;
-  using Or.Wrapper;
   using Or.Serialization;
   using Brirezo.Services;
   using Brirezo.Commands;
@@ -17,9 +15,7 @@ namespace Brirezo.Views.Territory {
   using Brirezo.Views;
   using Brirezo.Components;
   using Brirezo.Types;
-  using Brirezo.Master;
   using Brirezo.Core;
-  using Gaia.Core;
 
   public class SkillInfo : MonoBehaviour {
 

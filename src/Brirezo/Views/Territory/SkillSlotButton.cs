@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Assertions;
 using Or.Serialization;
 using Or.UI;
 using Brirezo.Components;

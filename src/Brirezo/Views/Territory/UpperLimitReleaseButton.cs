@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 using Or.UI;
 using Or.Serialization;
 using Or.DI;

@@ -1,5 +1,4 @@
 using System;
-using AOT;
 
 namespace TORVATRA.Unity.Api
 {

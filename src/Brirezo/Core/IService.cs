@@ -1,0 +1,9 @@
+namespace Brirezo.Core
+{
+    /// <summary>
+    /// サービスであることを示すインターフェース.
+    /// </summary>
+    public interface IService
+    {
+    }
+}
