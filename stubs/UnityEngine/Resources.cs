@@ -30,6 +30,16 @@ namespace UnityEngine
 
         /// <summary>Set when the game calls Application.Quit.</summary>
         public static bool QuitRequested { get; set; }
+
+        /// <summary>Places into the scene, under parent, an object carrying the behaviour with its
+        /// serialized fields filled with blank objects, as a scene in the editor would hold it.</summary>
+        public static GameObject Place(Type behaviour, Transform parent)
+        {
+            var prefab = ((Component)Blank.Make(behaviour, behaviour.Name)).gameObject;
+            var go = (GameObject)Object.Instantiate(prefab, parent);
+            go.name = behaviour.Name;
+            return go;
+        }
     }
 
     public static class Resources
