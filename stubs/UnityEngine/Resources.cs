@@ -98,6 +98,16 @@ namespace UnityEngine
             }
         }
 
+        static Type FindType(string fullName)
+        {
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                var t = asm.GetType(fullName);
+                if (t != null) return t;
+            }
+            return null;
+        }
+
         static object Convert(JsonElement v, Type t)
         {
             if (v.ValueKind == JsonValueKind.Null) return null;
@@ -108,6 +118,9 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(t))
             {
                 if (v.ValueKind == JsonValueKind.String) return Load(v.GetString(), t);
+                // As in Unity's asset files, m_Script names the class of the object (a subclass of the field's type).
+                JsonElement script;
+                if (v.TryGetProperty("m_Script", out script)) t = FindType(script.GetString()) ?? t;
                 var o = typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : (Object)Cloner.New(t);
                 o.m_isAsset = true;
                 Populate(o, v);

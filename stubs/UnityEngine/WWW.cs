@@ -91,6 +91,7 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !m_done; } }
         public float progress { get { return m_done ? 1f : 0.5f; } }
         public float uploadProgress { get { return m_done ? 1f : 0.5f; } }
+        public int size { get { return m_done && m_bytes != null ? m_bytes.Length : 0; } }
         public int bytesDownloaded { get { return m_bytes == null ? 0 : m_bytes.Length; } }
         public string error { get { return m_done ? m_error : null; } }
         public byte[] bytes { get { return m_done && m_bytes != null ? m_bytes : new byte[0]; } }

@@ -42,6 +42,18 @@ namespace Brirezo.Security
 			return enc;
 		}
 
+		// バージョンに依存しない暗号化 (端末に保存するデータ用)
+		public static byte[] Encrypt (string text, string password)
+		{
+			return Encrypt (text, password, string.Empty);
+		}
+
+		// バージョンに依存しない複合化
+		public static string Decrypt (byte[] bytes, string password)
+		{
+			return Decrypt (bytes, password, string.Empty);
+		}
+
 		// 複合化
 		public static string Decrypt (byte[] bytes, string password, string version)
 		{
