@@ -122,9 +122,9 @@ public class AchievementDataItem : AchievementUIbase
 	/// <summary>ビューの矩形</summary>
 	private Rect _viewRect;
 
-	public event Action<string> MoveEvent;
+	public event System.Action<string> MoveEvent;
 
-	public event Action<bool> DataZoomEvent;
+	public event System.Action<bool> DataZoomEvent;
 
 	/// <summary>
 	/// ButtonInit -

@@ -24,7 +24,7 @@ public class AchievementDataUI : AchievementUIbase
 	private JsonCollection m_achievement_all = default;
 
 
-    public event Action<bool> DataZoomEvent;
+    public event System.Action<bool> DataZoomEvent;
 
     /// <summary>
 	/// setAchievement -

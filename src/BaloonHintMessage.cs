@@ -137,7 +137,7 @@ public class BaloonHintMessage : MonoBehaviour
 	/// <summary>
 	/// バルーンメッセージの入力を受け取れる状態にする.
 	/// </summary>
-	public void MessageChangeWaitFinalize(Action _act)
+	public void MessageChangeWaitFinalize(System.Action _act)
 	{
 		m_isMessageChange = false;
 	}

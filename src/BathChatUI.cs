@@ -19,7 +19,7 @@ public class BathChatUI : MonoBehaviour
 {
     public GameObject MessageWindowRoot;
     public GameObject WindowIcon;
-    public Image WindowIconImage;
+    public UnityEngine.UI.Image WindowIconImage;
     public Text WindowName;
     public Text WindowHonerName;
     public BathArrow WindowArrow;
@@ -51,7 +51,7 @@ public class BathChatUI : MonoBehaviour
     private System.Action m_onCompletePlayText;
 
 	public Button NoListenButton;
-	public Image NoListenImage;
+	public UnityEngine.UI.Image NoListenImage;
 	public Sprite CEO_Image;
 
 	public bool m_isIOS = false;

@@ -37,7 +37,7 @@ public class BgmPlayerItem : MonoBehaviour
 
   string BgmFileName = string.Empty;
 
-  public event Action<int> SelectedEvent;
+  public event System.Action<int> SelectedEvent;
 
   public void setBgmFileName(string name)
   {

@@ -8,7 +8,7 @@ using Or.UI;
 
 public class DungeonDefcon : MonoBehaviour {
 
-	[SerializeField] Image DefconImagePanel;
+	[SerializeField] UnityEngine.UI.Image DefconImagePanel;
 	[SerializeField] LWFPX DefconLWFPanel;
 
 	private bool isLwfInit = false;

@@ -40,7 +40,7 @@ public class Event17022401_QuestUIParts : MonoBehaviour
     private Button  enterButton;
 
     [SerializeField]
-    private Image   bgImage;
+    private UnityEngine.UI.Image   bgImage;
 
     //背景などのファイル名
     private string[] ImageTypeNames = new string[]
@@ -55,7 +55,7 @@ public class Event17022401_QuestUIParts : MonoBehaviour
     };
 
     [SerializeField]
-    private Image IllustImage;
+    private UnityEngine.UI.Image IllustImage;
 
 
     #region Resouce

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class mapPoints : MonoBehaviour {
+public partial class mapPoints : MonoBehaviour {
 
 	public RectTransform[] mapRectT; // ボタン類の配列
 

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Transforms marking each room's position on the map.
 /// </summary>
-public class mapPoints : MonoBehaviour
+public partial class mapPoints : MonoBehaviour
 {
     public Transform[] roomPoints;
 }

@@ -43,12 +43,12 @@ namespace Brirezo.Battle
 
         #region Delegate
 
-        public event Action<Action> WinEvent;
-        public event Action<Action<JsonObject>> LoseEvent;
-        public event Action<JsonDictionary, Action> FinishEvent;
-        public event Action<JsonCollection, Action<string>> ShowChoicesEvent;
-        public event Action<Action> QuestClearEvent;
-        public event Action GiveUpEvent;
+        public event System.Action<System.Action> WinEvent;
+        public event System.Action<System.Action<JsonObject>> LoseEvent;
+        public event System.Action<JsonDictionary, System.Action> FinishEvent;
+        public event System.Action<JsonCollection, System.Action<string>> ShowChoicesEvent;
+        public event System.Action<System.Action> QuestClearEvent;
+        public event System.Action GiveUpEvent;
 
         #endregion
 
@@ -113,7 +113,7 @@ namespace Brirezo.Battle
         protected bool m_isActivate;
         protected bool m_isPlay;
         protected bool m_isResourceLoading;
-        private Action<float> m_currentState;
+        private System.Action<float> m_currentState;
         private bool m_isForceSkip;
         private JsonDictionary m_questJson;
         private JsonDictionary m_finishJson;
@@ -222,7 +222,7 @@ namespace Brirezo.Battle
         {
             m_isPlay = false;
         }
-        public void LazyPause(Action callback)
+        public void LazyPause(System.Action callback)
         {
             battleCommandManager.LazyPause(() => { callback(); });
         }
@@ -360,7 +360,7 @@ namespace Brirezo.Battle
 
         #region Battle Method
 
-        public void InvokePlayerSkill(PlayerSkill playerSkill)
+        public void InvokePlayerSkill(Brirezo.Models.PlayerSkill playerSkill)
         {
             Container.Get<Engine>().interactable = false;
 
@@ -382,19 +382,19 @@ namespace Brirezo.Battle
             battleCommandManager.Entry(chain);
         }
 
-        public void Win(Action onComplete){
+        public void Win(System.Action onComplete){
             // WinEvent, LoseEvent and QuestClearEvent are invoked without a null check and must
             // have a subscriber; GiveUpEvent below is optional.
             WinEvent(onComplete);
         }
-        public void Lose(Action<JsonObject> onRetry){
+        public void Lose(System.Action<JsonObject> onRetry){
             LoseEvent(onRetry);
         }
-        public void QuestClear(Action onComplete){
+        public void QuestClear(System.Action onComplete){
             ClearAllResources();
             QuestClearEvent(onComplete);
         }
-        public void Finish(JsonDictionary result, Action onComplete = null){
+        public void Finish(JsonDictionary result, System.Action onComplete = null){
             // A null callback is replaced with a no-op so FinishEvent handlers can always invoke
             // it.
             onComplete = (onComplete == null) ? () => {} : onComplete;
@@ -412,7 +412,7 @@ namespace Brirezo.Battle
             battleCommandManager.Build(raw, stopTurns);
         }
 
-        public void PlayRound(int round, Action onComplete)
+        public void PlayRound(int round, System.Action onComplete)
         {
             // isBattleStarted becomes true only after the round effect finishes, so battle
             // commands do not update during the effect.

@@ -104,7 +104,7 @@ namespace Brirezo.Battle
         }
         
 
-        public void AddLoadUri(Unit unit, string side, string motionName)
+        public void AddLoadUri(Brirezo.Models.Unit unit, string side, string motionName)
         {
             AddLoadUri(unit, side, new string[] { motionName });
         }
@@ -114,7 +114,7 @@ namespace Brirezo.Battle
         /// JobAnimations row with a key for every motion; otherwise the lookups return null and
         /// dereferencing them throws.
         /// </summary>
-        public virtual void AddLoadUri(Unit unit, string side, string[] motionNames)
+        public virtual void AddLoadUri(Brirezo.Models.Unit unit, string side, string[] motionNames)
         {
             var jobAnimations = DI.Container.Get<MasterService>().Get<Queries.JobAnimations>();
             var animation = jobAnimations.rows.Find(i => i.jobId == (int)unit.jobId);
@@ -237,7 +237,7 @@ namespace Brirezo.Battle
         /// Returns whatever the sprite cache holds for this motion; nothing here queues a load when
         /// it is absent.
         /// </summary>
-        public SpritePack GetSpritePack(Unit model, string side, string motionName)
+        public SpritePack GetSpritePack(Brirezo.Models.Unit model, string side, string motionName)
         {
             string uri = MotionFactory.GetMotionImageUri(model, side, motionName);
             

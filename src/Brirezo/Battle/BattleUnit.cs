@@ -31,14 +31,14 @@ namespace Brirezo.Battle
         }
         private CharaBoard m_charaboard;
         
-        public Unit model
+        public Brirezo.Models.Unit model
         {
             get
             {
                 return m_model;
             }
         }
-        private Unit m_model;
+        private Brirezo.Models.Unit m_model;
 
         public int cardId
         {
@@ -156,7 +156,7 @@ namespace Brirezo.Battle
         /// the result becomes the ResetPosition target, so m_height and offset should already be
         /// set.
         /// </summary>
-        public virtual void Initialize(Unit model)
+        public virtual void Initialize(Brirezo.Models.Unit model)
         {
             m_model = model;
             charaboard.CompleteAnimationEvent += () =>

@@ -34,7 +34,7 @@ namespace Brirezo.Battle
         bool isRestoreStart = false;
 
         bool m_pauseRound = false;
-        Action m_onPaused = null;
+        System.Action m_onPaused = null;
 
         /// <summary>
         /// Dungeon event type, for example "boss", "door" or "rare". It selects the boss flags and
@@ -475,7 +475,7 @@ namespace Brirezo.Battle
         }
         //KpcFlag@e 特殊ボイス
 
-        public void InvokeDungeonPlayerSkill(PlayerSkill playerSkill)
+        public void InvokeDungeonPlayerSkill(Brirezo.Models.PlayerSkill playerSkill)
         {
             Or.DI.Container.Get<Engine>().interactable = false;
 

@@ -18,17 +18,17 @@ namespace Brirezo.Components
     public class DungeonMapController : MonoBehaviour
     {
         // 転送専用
-        public event Action<JsonDictionary> DungeonEnterEvent;
-        public event Action<JsonDictionary, int[]> BattleStartEvent;
-        public event Action<JsonDictionary, string> DungeonFinishEvent;
-        public event Action EnterItemOverEvent;
-        public event Action EnterUnitOverEvent;
-        public event Action EnterTreasureOverEvent;
-        public event Action DungeonRestoreEndEvent;
-        public event Action<Brirezo.Models.PrizeBoxes,int[]> GiveUpEvent;
-        public event Action<string> FairyStartEvent;
-        public event Action<int> FairyClickEvent;
-        public event Action FairyCancelEvent;
+        public event System.Action<JsonDictionary> DungeonEnterEvent;
+        public event System.Action<JsonDictionary, int[]> BattleStartEvent;
+        public event System.Action<JsonDictionary, string> DungeonFinishEvent;
+        public event System.Action EnterItemOverEvent;
+        public event System.Action EnterUnitOverEvent;
+        public event System.Action EnterTreasureOverEvent;
+        public event System.Action DungeonRestoreEndEvent;
+        public event System.Action<Brirezo.Models.PrizeBoxes,int[]> GiveUpEvent;
+        public event System.Action<string> FairyStartEvent;
+        public event System.Action<int> FairyClickEvent;
+        public event System.Action FairyCancelEvent;
 
         //---------------
         [SerializeField] private MapImageController MapImage_Controller;
@@ -1264,7 +1264,7 @@ namespace Brirezo.Components
         }
 
         // エフェクトLWF
-        public void EffectLwfInit(string _flaName, string event_type, JsonDictionary eventDic = null,Action _OnComplete = null)
+        public void EffectLwfInit(string _flaName, string event_type, JsonDictionary eventDic = null,System.Action _OnComplete = null)
         {
             GameObject _Lwfobj = EffectLwf_Instantiate(_flaName);
             RectTransform _Rect = _Lwfobj.GetComponentInChildren<RectTransform>();
@@ -2179,7 +2179,7 @@ namespace Brirezo.Components
             }
         }
 
-        private void FairyEffect(string _fairy_type, string _loopType, Action _OnComplete = null)
+        private void FairyEffect(string _fairy_type, string _loopType, System.Action _OnComplete = null)
         {
             GameObject _FairyLwfobj = null;
             if (_loopType == "loop")
@@ -2231,7 +2231,7 @@ namespace Brirezo.Components
         }
 
         //アイテム使用時
-        private void FairyResourceText(string _resourcetype, int _quantity, Action _OnComplete = null)
+        private void FairyResourceText(string _resourcetype, int _quantity, System.Action _OnComplete = null)
         {
             GameObject _FairyLwfobj = null;
 
@@ -2245,7 +2245,7 @@ namespace Brirezo.Components
             _EffectLwf.Fairy_RresourceText_Init(_resourcetype, _quantity, m_CellOffset[myUnitCellID]);
         }
 
-        private void FairyBoxText(Action _OnComplete = null)
+        private void FairyBoxText(System.Action _OnComplete = null)
         {
             GameObject _FairyLwfobj = null;
 

@@ -15,7 +15,7 @@ namespace Brirezo.Components
 	[RequireComponent(typeof(Image), typeof(Button))]
 	public class MypageBackground : MonoBehaviour
 	{
-		public event Action ClickEvent = () => {/** no action */};
+		public event System.Action ClickEvent = () => {/** no action */};
 
 		private UserStatus m_status;
 		private Image m_image;

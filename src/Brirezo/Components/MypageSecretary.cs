@@ -22,7 +22,7 @@ namespace Brirezo.Components {
 	public class MypageSecretary : MonoBehaviour,IService {
 		private const float VOICE_TIME = 180f;
 		private const float THREE_VOICE_TIME = 120f;
-		public event Action SecretaryAnimationCompleteEvent;
+		public event System.Action SecretaryAnimationCompleteEvent;
 
 		private string[] BASIC_CLICK_VOICES = new string[]{"v004","v015","v016"};
 

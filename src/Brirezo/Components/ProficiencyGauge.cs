@@ -34,7 +34,7 @@ namespace Brirezo.Components {
 		public Sprite normalSprite;
 		public Sprite maxSprite;
 
-		public Image target;
+		public UnityEngine.UI.Image target;
 		public ImageSelector itemIcon;
 		public UILWFObject levelupUI;
 

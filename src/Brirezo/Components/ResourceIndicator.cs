@@ -25,8 +25,8 @@ namespace Brirezo.Components
 		public ResourceGauge ironUI;
 		public ResourceGauge magicUI;
 
-		Action<string> m_onClickEvent;
-		public event Action<string> clickEvent
+		System.Action<string> m_onClickEvent;
+		public event System.Action<string> clickEvent
 		{
 			add { m_onClickEvent += value; }
 			remove { m_onClickEvent -= value; }

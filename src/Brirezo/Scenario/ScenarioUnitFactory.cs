@@ -75,7 +75,7 @@ namespace Brirezo.Scenario
             return battleUnit;
         }
 
-        private void TransmigrationEffect(Unit _model, BattleUnit _unit)
+        private void TransmigrationEffect(Brirezo.Models.Unit _model, BattleUnit _unit)
         {
 			if (_model.transmigrationCount > 0)
 			{
@@ -84,7 +84,7 @@ namespace Brirezo.Scenario
 			}
         }
 
-        private void WeaponEffect(Unit _model, BattleUnit _unit, string _effectName, string _effectType="normal")
+        private void WeaponEffect(Brirezo.Models.Unit _model, BattleUnit _unit, string _effectName, string _effectType="normal")
         {
             // A random start frame between 0 and 23 keeps weapon effects on several units out of
             // step.

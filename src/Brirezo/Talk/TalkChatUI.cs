@@ -22,9 +22,9 @@ namespace Brirezo.Talk
         [SerializeField]
         private FastforwardButton m_fastforwardButton = null;
         [SerializeField]
-        private Image m_characterImage = null;
+        private UnityEngine.UI.Image m_characterImage = null;
         [SerializeField]
-        private Image m_characterIcon = null;
+        private UnityEngine.UI.Image m_characterIcon = null;
         [SerializeField]
         private Text m_characterName = null;
         [SerializeField]

@@ -32,11 +32,11 @@ namespace Brirezo.Tutorial
         public Rayguard rayguard;
         public TutorialFairy fairy;
         public GameObject arrow;
-        public Image image;
+        public UnityEngine.UI.Image image;
         public ImageSelector imageSelector;
 
-        event Action _endEvent;
-        public event Action EndEvent {
+        event System.Action _endEvent;
+        public event System.Action EndEvent {
             add { _endEvent += value; }
             remove { _endEvent -= value; }
         }

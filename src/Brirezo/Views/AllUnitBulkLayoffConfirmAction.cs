@@ -16,7 +16,7 @@ using Brirezo.Types;
 
 namespace Brirezo.Views
 {
-    public class AllUnitBulkLayoffConfirmView : View
+    public class AllUnitBulkLayoffConfirmView : Brirezo.Core.View
     {
         public Brirezo.Components.PopupHeader header;
         public GameObject body;

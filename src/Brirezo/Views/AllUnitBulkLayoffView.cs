@@ -14,7 +14,7 @@ namespace Brirezo.Views
     {
         #region unity serialize
         [SerializeField]
-        private ScrollRect m_scrollRect;
+        private UnityEngine.UI.ScrollRect m_scrollRect;
 
         [SerializeField]
         private AllUnitBulkLayoffRow m_rowBase;

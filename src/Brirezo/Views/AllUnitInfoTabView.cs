@@ -14,7 +14,7 @@ using Brirezo.Components;
 
 namespace Brirezo.Views
 {
-	public class AllUnitInfoTabView : View
+	public class AllUnitInfoTabView : Brirezo.Core.View
 	{
 		/* === InspectorからInjectionされるフィールド === */
 		public GameObject headerGroup;

@@ -10,7 +10,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Holds the header, dismissal panel, dismiss button and the stamp movie that the panel uses.
 	/// </summary>
-	public class AllUnitLayoffView : View
+	public class AllUnitLayoffView : Brirezo.Core.View
 	{
 		public PopupHeader header;
 		public AllUnitLayoffPanel layoffPanel;

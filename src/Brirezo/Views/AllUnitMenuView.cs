@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace Brirezo.Views
 {
-	public class AllUnitMenuView : View
+	public class AllUnitMenuView : Brirezo.Core.View
 	{
 		public enum TabTypes 
 		{ 

@@ -9,7 +9,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Holds the view's full and simple mode parts.
 	/// </summary>
-	public class AllUnitView : View
+	public class AllUnitView : Brirezo.Core.View
 	{
 		public AllUnitAllMode allMode;
 		public AllUnitSimpleMode simpleMode;

@@ -191,7 +191,7 @@ namespace Brirezo.Views
 			engine.spriteCache.RemoveAll();
 		}
 
-		void OnWin(Action onComplete)
+		void OnWin(System.Action onComplete)
 		{
 			battleEngine.giveupButton.Disable();
 			battleEngine.ShowPresident();
@@ -213,7 +213,7 @@ namespace Brirezo.Views
 			engine.userSettings.Save();
 		}
 
-		void OnLose(Action<JsonObject> onRetry)
+		void OnLose(System.Action<JsonObject> onRetry)
 		{
 			// Challenger battles skip the loss effect and retry popup and finish the quest
 			// straight away.
@@ -244,7 +244,7 @@ namespace Brirezo.Views
 			});
 		}
 
-		void OnBattleFinish(JsonDictionary result, Action onComplete)
+		void OnBattleFinish(JsonDictionary result, System.Action onComplete)
 		{
 			// チュートリアルならメニューへ
 			var tutorialService = Or.DI.Container.Get<TutorialService>();
@@ -309,7 +309,7 @@ namespace Brirezo.Views
 			dispatcher.MoveAction<BattleResultAction>(new BattleResultAction.Args(m_questInfo, result, string.Empty, 0));
 		}
 
-		void OnShowChoices(JsonCollection choicesJson, Action<string> callback)
+		void OnShowChoices(JsonCollection choicesJson, System.Action<string> callback)
 		{
 			dispatcher.AddAction<BattleChoicesAction>(new BattleChoicesAction.Args(choicesJson), delegate (Brirezo.Core.Action _)
 			{
@@ -323,7 +323,7 @@ namespace Brirezo.Views
 			});
 		}
 
-		void OnQuestClear(Action onComplete)
+		void OnQuestClear(System.Action onComplete)
 		{
 			engine.sound.Bgm.Stop();
 			battleEngine.giveupButton.Disable();
@@ -382,7 +382,7 @@ namespace Brirezo.Views
 			});
 		}
 
-		void ShowLosePopup(Action onRetry)
+		void ShowLosePopup(System.Action onRetry)
 		{
 			dispatcher.AddPopupAction<BattleLosePopupAction>(null, delegate (Brirezo.Core.Action _)
 			{
@@ -409,7 +409,7 @@ namespace Brirezo.Views
 			});
 		}
 
-		void ShowContinuePopup(Action callback)
+		void ShowContinuePopup(System.Action callback)
 		{
 			dispatcher.AddPopupAction<BattleContinuePopupAction>(null, delegate (Brirezo.Core.Action _)
 			{
@@ -431,7 +431,7 @@ namespace Brirezo.Views
 			});
 		}
 
-		void ShowGiveupPopup(Action callback)
+		void ShowGiveupPopup(System.Action callback)
 		{
 			var questType = (battleEngine.shared.isChallenger ? BattleGiveupPopupAction.QuestType.CHALLENGER : BattleGiveupPopupAction.QuestType.QUEST);
 			dispatcher.AddPopupAction<BattleGiveupPopupAction>(

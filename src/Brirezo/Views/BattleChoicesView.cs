@@ -8,7 +8,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Holds the container and the two prefabs used by BattleChoicesAction.
 	/// </summary>
-	public class BattleChoicesView : View
+	public class BattleChoicesView : Brirezo.Core.View
 	{
 		public RectTransform choicesUI;
 		public Choice choiceEasyPrefab;

@@ -1,6 +1,6 @@
 namespace Brirezo.Views
 {
-  using Battle.Extensions;
+  using Brirezo.Battle.Extensions;
   using Components.BattleResult;
   using Commands;
   using Brirezo.Core;

@@ -21,11 +21,11 @@ namespace Brirezo.Views
     /// Result screen for a newly won card: loads its portrait and voice, then fills name, flavour
     /// text, stats and job from the card and the Jobs master table.
     /// </summary>
-    public class BattleResultGachaAction : Action<BattleResultGachaView>
+    public class BattleResultGachaAction : Brirezo.Core.Action<BattleResultGachaView>
     {
         private Card m_card;
 
-        public event Action ClickNextButtonEvent = () => { };
+        public event System.Action ClickNextButtonEvent = () => { };
 
         protected override System.Collections.IEnumerator OnViewLoad(ViewLoadEvent eventData)
         {

@@ -11,7 +11,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Fields are wired in the scene; BattleResultGachaAction fills them once from the new card.
     /// </summary>
-    public class BattleResultGachaView : View
+    public class BattleResultGachaView : Brirezo.Core.View
     {
         public BattleResult.ResultQuestTitle resultTitle;
         public Button nextButton;
@@ -20,7 +20,7 @@ namespace Brirezo.Views
         // View
 
         // キャラ絵
-        public Image charaImage;
+        public UnityEngine.UI.Image charaImage;
 
         // 職業情報
         public JobIcon jobIconUI;

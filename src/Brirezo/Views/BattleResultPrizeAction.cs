@@ -20,9 +20,9 @@ namespace Brirezo.Views
     /// Result screen for quest rewards: counts up experience and resources, then lists dropped
     /// items whose icons open a description popup.
     /// </summary>
-    public class BattleResultPrizeAction : Action<BattleResultPrizeView>
+    public class BattleResultPrizeAction : Brirezo.Core.Action<BattleResultPrizeView>
     {
-        public event Action ClickNextButtonEvent = () => { };
+        public event System.Action ClickNextButtonEvent = () => { };
 
         private PrizeIcon m_selectedIcon;
 

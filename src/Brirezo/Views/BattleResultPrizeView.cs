@@ -12,7 +12,7 @@ namespace Brirezo.Views
     /// Counters and the prize list for BattleResultPrizeAction; new icons from prizeIconPrefab are
     /// added under content.
     /// </summary>
-    public class BattleResultPrizeView : View
+    public class BattleResultPrizeView : Brirezo.Core.View
     {
         // クエスト情報.
         public BattleResult.ResultQuestTitle resultTitle;

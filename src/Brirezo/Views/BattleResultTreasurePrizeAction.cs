@@ -20,9 +20,9 @@ namespace Brirezo.Views
     /// Result screen that lists only the treasure boxes from a dungeon run, each with a tappable
     /// description popup.
     /// </summary>
-    public class BattleResultTreasurePrizeAction : Action<BattleResultTreasurePrizeView>
+    public class BattleResultTreasurePrizeAction : Brirezo.Core.Action<BattleResultTreasurePrizeView>
     {
-        public event Action ClickNextButtonEvent = () => { };
+        public event System.Action ClickNextButtonEvent = () => { };
 
         private PrizeIcon m_selectedIcon;
 

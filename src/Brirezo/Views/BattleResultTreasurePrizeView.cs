@@ -11,7 +11,7 @@ namespace Brirezo.Views
     /// <summary>
     /// warningText is toggled on load from the user's treasure box status.
     /// </summary>
-    public class BattleResultTreasurePrizeView : View
+    public class BattleResultTreasurePrizeView : Brirezo.Core.View
     {
         // クエスト情報.
         public BattleResult.ResultQuestTitle resultTitle;

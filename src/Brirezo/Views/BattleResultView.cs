@@ -9,7 +9,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Root view for the battle result screens; it declares no fields of its own.
     /// </summary>
-    public class BattleResultView : View
+    public class BattleResultView : Brirezo.Core.View
     {
     }
 }

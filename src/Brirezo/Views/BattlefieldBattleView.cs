@@ -9,7 +9,7 @@ namespace Brirezo.Views
 /// <summary>
 /// Scene references for the battle screen, assigned in the inspector.
 /// </summary>
-public class BattlefieldBattleView : View
+public class BattlefieldBattleView : Brirezo.Core.View
 {
   public Text        tacticsText;
   public EscapeButton escapeButton;

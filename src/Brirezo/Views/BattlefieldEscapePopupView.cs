@@ -7,7 +7,7 @@ namespace Brirezo.Views
 /// <summary>
 /// Popup buttons and prize count labels, assigned in the inspector.
 /// </summary>
-public class BattlefieldEscapePopupView : View
+public class BattlefieldEscapePopupView : Brirezo.Core.View
 {
   public PopupHeader header;
   public Button      cancelButton;

@@ -8,7 +8,7 @@ namespace Brirezo.Views
 /// <summary>
 /// Background and escape effect for the escape screen.
 /// </summary>
-public class BattlefieldEscapeView : View
+public class BattlefieldEscapeView : Brirezo.Core.View
 {
   public BattlefieldBackground background;
   public ScreenEffect escapeEffect;

@@ -14,7 +14,7 @@ namespace Brirezo.Views {
 	/// Holds scene references for the battlefield map screen; it only carries fields for other code
 	/// to drive.
 	/// </summary>
-	public class BattlefieldMapView : View {
+	public class BattlefieldMapView : Brirezo.Core.View {
 		
 		public BattlefieldCamera battlefieldCamera;
 		

@@ -9,7 +9,7 @@ using Brirezo.Components.Battle;
 
 namespace Brirezo.Views {
 	
-	public class BattlefieldRestorePopupView : View {
+	public class BattlefieldRestorePopupView : Brirezo.Core.View {
 		
 		public Button restartButton;
 		

@@ -6,7 +6,7 @@ using Brirezo.Components.BattleResult;
 
 namespace Brirezo.Views {
 
-	public class BattlefieldResultDeckView : View {
+	public class BattlefieldResultDeckView : Brirezo.Core.View {
 
 		public BattlefieldResultTitle resultTitle;
 		public Button nextButton;

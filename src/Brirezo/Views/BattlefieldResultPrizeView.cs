@@ -7,7 +7,7 @@ using Brirezo.Components.UI;
 
 namespace Brirezo.Views {
 	
-	public class BattlefieldResultPrizeView : View {
+	public class BattlefieldResultPrizeView : Brirezo.Core.View {
 		
 		public BattlefieldResultTitle resultTitle;
 		public Button nextButton;

@@ -6,6 +6,6 @@ using Brirezo.Components.BattleResult;
 
 namespace Brirezo.Views {
 	
-	public class BattlefieldResultView : View {
+	public class BattlefieldResultView : Brirezo.Core.View {
 	}
 }

@@ -8,7 +8,7 @@ namespace Brirezo.Views
   /// <summary>
   /// UIrootL and UIrootR are the two columns the picker alternates buttons between.
   /// </summary>
-  public class BgmPlayerPopupView : View
+  public class BgmPlayerPopupView : Brirezo.Core.View
   {
     public PopupHeader header;
 

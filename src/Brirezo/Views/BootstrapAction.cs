@@ -18,7 +18,7 @@ namespace Brirezo.Views {
 	/// First action at start-up: runs one-time device and server setup, then checks maintenance and
 	/// moves to the title screen.
 	/// </summary>
-	public class BootstrapAction : Action<BootstrapView> {
+	public class BootstrapAction : Brirezo.Core.Action<BootstrapView> {
 
 		/// <summary>
 		/// 1024 * 1024 * 1024 bytes, i.e. 1 GiB of asset cache.

@@ -6,6 +6,6 @@ namespace Brirezo.Views {
     /// <summary>
     /// Marker view for BootstrapAction; it has no fields of its own.
     /// </summary>
-    public class BootstrapView : View {
+    public class BootstrapView : Brirezo.Core.View {
     }
 }

@@ -32,7 +32,7 @@ namespace Brirezo.Views
 
 		protected int m_jobId;
 
-		public event Action<SortType, int> OnDecide;
+		public event System.Action<SortType, int> OnDecide;
 		public event System.Action OnCancel;
 
 		private Args m_args = null;

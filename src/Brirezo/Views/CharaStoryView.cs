@@ -14,7 +14,7 @@ namespace Brirezo.Views
     /// Root of the screen, holding the book, list boxes, detail panel and header references that
     /// controllers wire together.
     /// </summary>
-    public class CharaStoryView : View
+    public class CharaStoryView : Brirezo.Core.View
     {
         public CharaStory.Books books;
         public CharaStory.Boxes boxes;

@@ -6,7 +6,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// Marker view for ClientUpdateAction; it has no fields of its own.
 	/// </summary>
-	public class ClientUpdateView : View
+	public class ClientUpdateView : Brirezo.Core.View
 	{
 	}
 }

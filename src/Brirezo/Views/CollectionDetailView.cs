@@ -10,7 +10,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Widgets for the detail screen.
 	/// </summary>
-	public class CollectionDetailView : View
+	public class CollectionDetailView : Brirezo.Core.View
 	{
 		public FlexSliderRotationContent flexSliderContent;
 		public Button closeButton;

@@ -7,7 +7,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Widgets for the signed picture gift popup.
 	/// </summary>
-	public class CollectionGift15021401View : View
+	public class CollectionGift15021401View : Brirezo.Core.View
 	{
 		public Button closeButton;
 		public Image chara;

@@ -8,7 +8,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Widgets for the LWF gift animation popup.
 	/// </summary>
-	public class CollectionGift15021402View : View
+	public class CollectionGift15021402View : Brirezo.Core.View
 	{
 		public LWFPlayer lwfPlayer;
 		public GameObject message;

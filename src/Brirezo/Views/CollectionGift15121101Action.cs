@@ -14,7 +14,7 @@ using JsonObject = Or.Serialization.JsonObject;
 
 namespace Brirezo.Views
 {
-    public class CollectionGift15121101View : View
+    public class CollectionGift15121101View : Brirezo.Core.View
     {
         public PopupHeader header;
         public GameObject message;

@@ -13,7 +13,7 @@ using JsonObject = Or.Serialization.JsonObject;
 
 namespace Brirezo.Views
 {
-    public class CollectionGift16012902View : View
+    public class CollectionGift16012902View : Brirezo.Core.View
     {
         public LWFPlayer lwfPlayer;
         public GameObject message;

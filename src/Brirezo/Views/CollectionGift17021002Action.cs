@@ -14,7 +14,7 @@ using JsonObject = Or.Serialization.JsonObject;
 
 namespace Brirezo.Views
 {
-    public class CollectionGift17021002View : View
+    public class CollectionGift17021002View : Brirezo.Core.View
     {
         public LWFPlayer lwfPlayer;
         public GameObject message;

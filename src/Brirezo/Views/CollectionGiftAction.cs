@@ -9,7 +9,7 @@ using Or.UI;
 using System.Collections;
 using System.Linq;
 using UnityEngine;
-using JsonArray = Or.Serialization.JsonArray;
+using JsonArray = Or.Serialization.JsonCollection;
 using JsonObject = Or.Serialization.JsonObject;
 
 namespace Brirezo.Views
@@ -25,7 +25,7 @@ namespace Brirezo.Views
 
     }
 
-    public class CollectionGiftView : View
+    public class CollectionGiftView : Brirezo.Core.View
     {
         public UnityEngine.UI.Button closeButton;
         public UnityEngine.UI.Button honmeiButton;

@@ -9,7 +9,7 @@ namespace Brirezo.Views
     /// Scene references for the album screen. Each select* object is the highlighted state shown in
     /// place of its category button.
     /// </summary>
-    public class CollectionListView : View
+    public class CollectionListView : Brirezo.Core.View
     {
         public FlexSlider flexSlider;
         public FlexSliderRotationContent flexSliderContent;

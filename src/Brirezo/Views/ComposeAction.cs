@@ -7,6 +7,7 @@ using Brirezo.Net;
 using Brirezo.Queries;
 using Brirezo.Services;
 using Brirezo.Types;
+using static Brirezo.Views.Compose.SackCharacters;
 using Or.DI;
 using Or.Serialization;
 using System.Collections;

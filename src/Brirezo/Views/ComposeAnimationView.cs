@@ -11,7 +11,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// Holds the players, message and buttons for the compose animation screen.
 	/// </summary>
-	public class ComposeAnimationView : View {
+	public class ComposeAnimationView : Brirezo.Core.View {
 		public LWFPlayer composePlayer;
 		public LWFPlayer materialPlayer;
 		public LWFPlayer chara2DPlayer;

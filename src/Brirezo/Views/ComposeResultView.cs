@@ -11,7 +11,7 @@ namespace Brirezo.Views {
 	/// Holds the result screen fields: status, bonus and the level-up, extension and rank-up
 	/// animations.
 	/// </summary>
-	public class ComposeResultView : View {
+	public class ComposeResultView : Brirezo.Core.View {
 		public ImageLazyLoader charaImg;
 		public Text honorName;
 		public Text charaName;

@@ -10,7 +10,7 @@ using Or.UI;
 using UnityEngine.UI;
 
 namespace Brirezo.Views {
-	public class ComposeView : View {
+	public class ComposeView : Brirezo.Core.View {
 		public LWFPlayer player;
 		public Image charaImg;
 		public CardBoxListSimple cardBoxList;

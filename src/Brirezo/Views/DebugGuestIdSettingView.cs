@@ -6,7 +6,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// Input fields for setting a guest platform id and secure token by hand.
 	/// </summary>
-	public class DebugGuestIdSettingView : View {
+	public class DebugGuestIdSettingView : Brirezo.Core.View {
 		public GameObject window;
 		public InputField guestPlatformId;
 		public InputField guestSecureToken;

@@ -6,7 +6,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// Shows the user's platform ids and the linkage result.
 	/// </summary>
-	public class DebugLinkageView : View {
+	public class DebugLinkageView : Brirezo.Core.View {
 		public Text requestText;
 		public Text resultText;
 		public Button linkageButton;

@@ -6,7 +6,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// Popup for entering a debug login platform id.
 	/// </summary>
-	public class DebugLoginView : View {
+	public class DebugLoginView : Brirezo.Core.View {
 		public GameObject window;
 		public Button loginButton;
 		public InputField platformIdField;

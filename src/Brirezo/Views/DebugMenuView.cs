@@ -5,7 +5,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// Buttons for the debug menu. assetLoadButton has no handler in DebugMenuAction.
 	/// </summary>
-	public class DebugMenuView : View {
+	public class DebugMenuView : Brirezo.Core.View {
 		public Button closeButton;
 		public Button testLwfButton;
 		public Button sampleButton;

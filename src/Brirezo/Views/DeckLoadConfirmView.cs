@@ -15,7 +15,7 @@ namespace Brirezo.Views
 /// <summary>
 /// Fields are assigned in the Unity inspector; the load action reads all four.
 /// </summary>
-public class DeckLoadConfirmView : View
+public class DeckLoadConfirmView : Brirezo.Core.View
 {
 public PopupHeader header;
 

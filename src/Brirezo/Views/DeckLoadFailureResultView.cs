@@ -16,7 +16,7 @@ namespace Brirezo.Views
 /// Inspector-assigned; deck and equip are the section roots shown only when some troop is listed
 /// under them.
 /// </summary>
-public class DeckLoadFailureResultView : View
+public class DeckLoadFailureResultView : Brirezo.Core.View
 {
 public PopupHeader header;
 

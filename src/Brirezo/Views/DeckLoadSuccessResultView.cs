@@ -15,7 +15,7 @@ namespace Brirezo.Views
 /// <summary>
 /// Inspector-assigned fields for the load success notice.
 /// </summary>
-public class DeckLoadSuccessResultView : View
+public class DeckLoadSuccessResultView : Brirezo.Core.View
 {
 public PopupHeader header;
 

@@ -15,7 +15,7 @@ namespace Brirezo.Views
 /// <summary>
 /// Inspector-assigned fields read by the save confirmation action.
 /// </summary>
-public class DeckSaveConfirmView : View
+public class DeckSaveConfirmView : Brirezo.Core.View
 {
 public PopupHeader header;
 

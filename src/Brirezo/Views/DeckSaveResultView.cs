@@ -13,7 +13,7 @@ namespace Brirezo.Views
 /// <summary>
 /// Inspector-assigned fields for the save result notice.
 /// </summary>
-public class DeckSaveResultView : View
+public class DeckSaveResultView : Brirezo.Core.View
 {
 public PopupHeader header;
 public Button confirmButton;

@@ -13,7 +13,7 @@ namespace Brirezo.Views
 /// <summary>
 /// Inspector-assigned; slot buttons are instantiated under snapshotButtons.
 /// </summary>
-public class DeckSnapsShotView : View
+public class DeckSnapsShotView : Brirezo.Core.View
 {
 public PopupHeader header;
 

@@ -21,7 +21,7 @@ namespace Brirezo.Views
 /// <summary>
 /// Inspector-assigned references for the deck editing screen.
 /// </summary>
-public class DeckView : View
+public class DeckView : Brirezo.Core.View
 {
 public PopupHeader header;
 
@@ -57,7 +57,7 @@ public Button changeLeaderButton;
 public DeckStatusPanel deckStatusPanel;
 public DeckStatusPanel deckStatusPanelRight;
 
-public Image slotMaxImage;
+public UnityEngine.UI.Image slotMaxImage;
 public Button deckSaveLoadButton;
 //***********************************************************
 // Public

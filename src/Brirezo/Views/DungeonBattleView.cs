@@ -12,7 +12,7 @@ namespace Brirezo.Views
 	/// Scene references for the dungeon battle screen; the action reads tacticsText, loseEffect,
 	/// giveupEffect, playerSkillUI and fastforwardButton.
 	/// </summary>
-	public class DungeonBattleView : View
+	public class DungeonBattleView : Brirezo.Core.View
 	{
 		public Text tacticsText;
 

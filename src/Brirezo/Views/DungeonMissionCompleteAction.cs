@@ -17,7 +17,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using UnityEngine.UI;
-using Facebook.Unity;
 
 namespace Brirezo.Views
 {

@@ -12,11 +12,11 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Widgets for the mission complete screen; mission star and text arrays are indexed together.
 	/// </summary>
-	public class DungeonMissionCompleteView : View
+	public class DungeonMissionCompleteView : Brirezo.Core.View
 	{
 		public Button NextButton = null;
 
-		public BattleResult.PrizeIcon icon = null;
+		public Brirezo.Components.BattleResult.PrizeIcon icon = null;
 		public Image[] CurrentMissionStar = null;
 		public Text[] CurrentMissionText = null;
 
@@ -28,7 +28,7 @@ namespace Brirezo.Views
 		public GameObject NoItem = null;
 		public GameObject lightUI = null;
 
-		public BattleResult.InfoPopup infoPopupUI = null;
+		public Brirezo.Components.BattleResult.InfoPopup infoPopupUI = null;
 		public LWFPX completeEffectLWF = null;
 		public GameObject captionItemGet;
 		public GameObject captionItemInfo;

@@ -19,7 +19,7 @@ namespace Brirezo.Views
 	/// Yes and no buttons of the resume prompt; the action wires both and disables them after a
 	/// choice.
 	/// </summary>
-	public class DungeonReopenPopupView : View
+	public class DungeonReopenPopupView : Brirezo.Core.View
 	{
 		public Button yesButton = null;
 		public Button noButton = null;

@@ -17,7 +17,7 @@ namespace Brirezo.Views
     /// Holds the scene references for the dungeon screen: map select and quest panels, report
     /// arrows, and the magic gauge.
     /// </summary>
-    public class DungeonView : View
+    public class DungeonView : Brirezo.Core.View
     {
         public PopupHeader header;
 

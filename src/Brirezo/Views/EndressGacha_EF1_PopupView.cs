@@ -10,7 +10,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// チュートリアルのガチャ報酬ビュー
 	/// </summary>
-	public class EndressGacha_EF1_PopupView : View
+	public class EndressGacha_EF1_PopupView : Brirezo.Core.View
 	{
 
 		/// <summary>ガチャのエフェクト</summary>

@@ -7,7 +7,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// The references are assigned in the inspector and are used by ErrorAction.
 	/// </summary>
-	public class ErrorView : View
+	public class ErrorView : Brirezo.Core.View
 	{
 		public Text		caption = null;
 		public Text		message = null;

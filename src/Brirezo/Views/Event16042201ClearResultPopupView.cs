@@ -10,7 +10,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Prefab bindings for the completion reward popup; each field is set in the inspector.
     /// </summary>
-    public class Event16042201ClearResultPopupView : View
+    public class Event16042201ClearResultPopupView : Brirezo.Core.View
     {
         public Button confirmButton;
         public Text itemName;

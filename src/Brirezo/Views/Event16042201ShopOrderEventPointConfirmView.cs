@@ -9,7 +9,7 @@ namespace Brirezo.Views
     /// Fields for the confirmation dialog; "purchase" and "poor" are swapped depending on whether
     /// the player can pay.
     /// </summary>
-    public class Event16042201ShopOrderEventPointConfirmView : View
+    public class Event16042201ShopOrderEventPointConfirmView : Brirezo.Core.View
     {
         public Button cancelButton;
 

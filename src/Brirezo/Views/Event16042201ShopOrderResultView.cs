@@ -8,7 +8,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Fields for the exchange result popup; "caution" is turned on only for certain item types.
     /// </summary>
-    public class Event16042201ShopOrderResultView : View
+    public class Event16042201ShopOrderResultView : Brirezo.Core.View
     {
         public Button cancelButton;
         public Button confirmButton;

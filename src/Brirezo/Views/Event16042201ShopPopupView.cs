@@ -10,7 +10,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Fields for the shop popup; ShopItem is the row prefab cloned under "items".
     /// </summary>
-    public class Event16042201ShopPopupView : View
+    public class Event16042201ShopPopupView : Brirezo.Core.View
     {
         public GameObject ShopItem;
         public Brirezo.Components.UI.ScrollRect scrollRect;

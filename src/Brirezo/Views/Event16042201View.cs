@@ -45,7 +45,7 @@ namespace Brirezo.Views
 
         public Button QuestButton;
 
-        public ClearPopup clear_popup;
+        public BirthDayPopup clear_popup;
 
         public NumericText eventPointCount;
 

@@ -9,7 +9,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Slots in ac set the assignment limit. Their array index is used as the slot index.
     /// </summary>
-    public class Event16052701AssignPopupView : View
+    public class Event16052701AssignPopupView : Brirezo.Core.View
     {
         public PopupHeader header;
         public GameObject assignRoot;

@@ -8,7 +8,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Widgets for the entry confirmation popup.
     /// </summary>
-    public class Event16052701EnterPopupView : View
+    public class Event16052701EnterPopupView : Brirezo.Core.View
     {
         public Button ConfirmButton;
         public Button CancelButton;

@@ -15,7 +15,7 @@ using UniLinq;
 
 namespace Brirezo.Views
 {
-	public class Event16052701FoodShopAction : Action<Event16052701FoodShopView>
+	public class Event16052701FoodShopAction : Brirezo.Core.Action<Event16052701FoodShopView>
 	{
 		//-------------------------------------------------------------
 		// ActionArgs

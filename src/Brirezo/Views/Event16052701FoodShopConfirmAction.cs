@@ -16,7 +16,7 @@ using Or.Serialization;
 
 namespace Brirezo.Views
 {
-	public class Event16052701FoodShopConfirmAction : Action<Event16052701FoodShopConfirmView>
+	public class Event16052701FoodShopConfirmAction : Brirezo.Core.Action<Event16052701FoodShopConfirmView>
 	{
 		//-------------------------------------------------------------
 		// ActionArgs

@@ -5,7 +5,7 @@ using Brirezo.Components;
 
 namespace Brirezo.Views
 {
-	public class Event16052701FoodShopConfirmView : View
+	public class Event16052701FoodShopConfirmView : Brirezo.Core.View
 	{
 		public Text foodCount;
 		/// <summary>

@@ -5,7 +5,7 @@ using Brirezo.Components;
 
 namespace Brirezo.Views
 {
-	public class Event16052701FoodShopView : View
+	public class Event16052701FoodShopView : Brirezo.Core.View
 	{
 		/// <summary>
 		/// Food amount the caller needs.

@@ -8,7 +8,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Widgets for the how-to popup.
     /// </summary>
-    public class Event16052701HowToPopupView : View
+    public class Event16052701HowToPopupView : Brirezo.Core.View
     {
         public Image howToImage;
         public PopupHeader header;

@@ -17,7 +17,7 @@ using Or.Serialization;
 
 namespace Brirezo.Views
 {
-	public class Event16052701ResultDeckAction : Action<Event16052701ResultDeckView>
+	public class Event16052701ResultDeckAction : Brirezo.Core.Action<Event16052701ResultDeckView>
 	{
 		//-------------------------------------------------------------
 		// ActionArgs

@@ -5,7 +5,7 @@ using Brirezo.Components.BattleResult;
 
 namespace Brirezo.Views
 {
-	public class Event16052701ResultDeckView : View
+	public class Event16052701ResultDeckView : Brirezo.Core.View
 	{
 		/// <summary>
 		/// Floor reached in the event.

@@ -14,7 +14,7 @@ using Or.Serialization;
 
 namespace Brirezo.Views
 {
-	public class Event16052701ResultPrizeAction : Action<Event16052701ResultPrizeView>
+	public class Event16052701ResultPrizeAction : Brirezo.Core.Action<Event16052701ResultPrizeView>
 	{
 		//-------------------------------------------------------------
 		// ActionArgs
@@ -31,7 +31,7 @@ namespace Brirezo.Views
 			}
 		}
 
-		public event Action ClickNextButtonEvent = () => {};
+		public event System.Action ClickNextButtonEvent = () => {};
 		PrizeIcon m_selectedIcon;
 		bool m_animated = false;
 		int m_exp;

@@ -8,7 +8,7 @@ using Brirezo.Components.UI;
 
 namespace Brirezo.Views
 {
-	public class Event16052701ResultPrizeView : View
+	public class Event16052701ResultPrizeView : Brirezo.Core.View
 	{
 		public Text txt_FloorCount;
 		public Button nextButton;

@@ -8,7 +8,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Widgets for the suspend confirmation.
     /// </summary>
-    public class Event16052701SuspendPopupView : View
+    public class Event16052701SuspendPopupView : Brirezo.Core.View
     {
         public Button ConfirmButton;
         public Button CancelButton;

@@ -12,7 +12,7 @@ namespace Brirezo.Views
     /// Main event screen widgets: food gauge, floor and food-needed text, deck slots, start, stop
     /// and result buttons, and the log feed.
     /// </summary>
-    public class Event16052701View : View
+    public class Event16052701View : Brirezo.Core.View
     {
         public PopupHeader header;
 

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Brirezo.Components;
 
 namespace Brirezo.Views {
-	public class Event16083101UpdatePopupView : View {
+	public class Event16083101UpdatePopupView : Brirezo.Core.View {
 		/// <summary>
 		/// TextObj and Texts are indexed by update id minus 1, so each needs at least three
 		/// entries.

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Brirezo.Components;
 
 namespace Brirezo.Views {
-	public class Event16083101View : View {
+	public class Event16083101View : Brirezo.Core.View {
 		public Button QuestButton;
 		public Button VoteButton;
 		public Button update1Button;

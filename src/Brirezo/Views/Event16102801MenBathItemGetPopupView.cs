@@ -8,7 +8,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Widgets for the item popup; TopTexts is indexed by talk mode minus one.
 	/// </summary>
-	public class Event16102801MenBathItemGetPopupView : View
+	public class Event16102801MenBathItemGetPopupView : Brirezo.Core.View
 	{
 		public ImageLazyLoader ItemIconLazyLoader;
 		public Text text_ItemName;

@@ -21,7 +21,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// アクション : 男風呂 風呂トップ
 	/// </summary>
-	public class Event16102801MenBathTopAction : Action<Event16102801MenBathTopView>
+	public class Event16102801MenBathTopAction : Brirezo.Core.Action<Event16102801MenBathTopView>
 	{
 		/// <summary>
 		/// 風呂に入るタイプ : ライバル

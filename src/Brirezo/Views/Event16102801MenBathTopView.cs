@@ -14,7 +14,7 @@ namespace Brirezo.Views
 	/// Scene references for the men's bath screen. Every field is set in the inspector, and the
 	/// action reads them without null checks.
 	/// </summary>
-	public class Event16102801MenBathTopView : View
+	public class Event16102801MenBathTopView : Brirezo.Core.View
 	{
 		//背景LWF
 		public LWFPX LWF_BG01 = null;

@@ -32,7 +32,7 @@ namespace Brirezo.Views
     private Args _args;
     private int _price;
 
-    public event Action<JsonDictionary, int> ConfirmedEvent;
+    public event System.Action<JsonDictionary, int> ConfirmedEvent;
 
     protected override System.Collections.IEnumerator OnViewLoad(ViewLoadEvent eventData)
     {

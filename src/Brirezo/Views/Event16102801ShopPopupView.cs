@@ -9,7 +9,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Scene references for the shop popup; ShopItem is the prefab cloned into items for each row.
     /// </summary>
-    public class Event16102801ShopPopupView : View
+    public class Event16102801ShopPopupView : Brirezo.Core.View
     {
         public GameObject tradeItem;
         public Brirezo.Components.UI.ScrollRect scrollRect;

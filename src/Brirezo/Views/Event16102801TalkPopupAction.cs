@@ -20,7 +20,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// アクション : 女風呂 妖精チュートリアルの会話の処理
 	/// </summary>
-	public class Event16102801TalkPopupAction : Action<Event16102801TalkPopupView>
+	public class Event16102801TalkPopupAction : Brirezo.Core.Action<Event16102801TalkPopupView>
 	{
 		//引数
 		private Args m_args = null;
@@ -28,7 +28,7 @@ namespace Brirezo.Views
 		/// <summary>
 		/// 文字送り完了後に実行する処理です
 		/// </summary>
-		private Action m_onCompletePlayText;
+		private System.Action m_onCompletePlayText;
 
 		/// <summary>
 		/// TalkPages counts the entries in TalkDict, and NowTalkPage indexes the page being shown.
@@ -286,7 +286,7 @@ namespace Brirezo.Views
 		/// <summary>
 		/// 指定のテキストをアニメーション表示します 文字送り完了時は即座に完了します
 		/// </summary>
-		public void PlayText(string text, Action callbackOnce = null)
+		public void PlayText(string text, System.Action callbackOnce = null)
 		{
 			if(isClosing)
 			{

@@ -12,7 +12,7 @@ namespace Brirezo.Views
 	/// Talk popup layout; m_textAnimator and m_clickableArea have no null default and must be
 	/// assigned.
 	/// </summary>
-	public class Event16102801TalkPopupView : View
+	public class Event16102801TalkPopupView : Brirezo.Core.View
 	{
 		//テキスト表示窓
 		public GameObject MessageWindowRoot = null;
@@ -26,7 +26,7 @@ namespace Brirezo.Views
 		//テキストプレイヤー
 		public Brirezo.Components.UI.TextAnimator m_textAnimator;
 		//ライバル妖精全体図
-		public Image CharaFullImage = null;
+		public UnityEngine.UI.Image CharaFullImage = null;
 
 		public string text
 		{ get { return m_textAnimator.text; } }

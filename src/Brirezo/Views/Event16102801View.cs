@@ -11,7 +11,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Holds the event top screen's buttons, noren animations and resource displays.
     /// </summary>
-    public class Event16102801View : View
+    public class Event16102801View : Brirezo.Core.View
     {
         public ImageLazyLoader titleImage;
         public LWFPX LWF_MenNoren;

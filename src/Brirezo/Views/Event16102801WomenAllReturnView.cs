@@ -9,7 +9,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Two layouts, items only or stones plus items; SelectType turns on exactly one of them.
     /// </summary>
-    public class Event16102801WomenAllReturnView : View
+    public class Event16102801WomenAllReturnView : Brirezo.Core.View
     {
         public PopupHeader header;
         public Button returnButton;

@@ -9,7 +9,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Fields are assigned in the Unity inspector.
 	/// </summary>
-	public class Event16102801WomenBathInResultView : View
+	public class Event16102801WomenBathInResultView : Brirezo.Core.View
 	{
 		/// <summary>
 		/// Shows the experience gained from the bath.

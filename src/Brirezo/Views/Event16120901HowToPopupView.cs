@@ -8,7 +8,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Fields are assigned in the scene for the how-to popup.
     /// </summary>
-    public class Event16120901HowToPopupView : View
+    public class Event16120901HowToPopupView : Brirezo.Core.View
     {
 		public Image howToImage;
 		public PopupHeader header;

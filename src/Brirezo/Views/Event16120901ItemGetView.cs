@@ -10,7 +10,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Fields are assigned in the scene for the reward popup.
     /// </summary>
-    public class Event16120901ItemGetView : View
+    public class Event16120901ItemGetView : Brirezo.Core.View
     {
 		public PopupHeader header;
 		public ImageLazyLoader icon;

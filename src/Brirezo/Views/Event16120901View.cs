@@ -12,7 +12,7 @@ namespace Brirezo.Views
     /// Scene references for the event screen. LWF_DREAMIN_Obj is cloned under DreaminRoot on each
     /// dream effect.
     /// </summary>
-    public class Event16120901View : View
+    public class Event16120901View : Brirezo.Core.View
     {
 		public spriteLazyLoader titleImage;
 		public GameObject Cams;

@@ -12,7 +12,7 @@ namespace Brirezo.Views
     /// These are the assignment popup widgets. The length of ac sets the maximum number of assigned
     /// cards.
     /// </summary>
-    public class Event16122801AssignPopupView : View
+    public class Event16122801AssignPopupView : Brirezo.Core.View
     {
         // 見出し
         public PopupHeader       header;

@@ -12,7 +12,7 @@ namespace Brirezo.Views
     /// These are the widgets for the entry confirmation popup. text_FoodCount shows the food
     /// required.
     /// </summary>
-    public class Event16122801EnterPopupView : View
+    public class Event16122801EnterPopupView : Brirezo.Core.View
     {
         public Button            ConfirmButton;
         public Button            CancelButton;

@@ -9,7 +9,7 @@ namespace Brirezo.Views
     /// <summary>
     /// This is the how-to image and its header.
     /// </summary>
-    public class Event16122801HowToPopupView : View
+    public class Event16122801HowToPopupView : Brirezo.Core.View
     {
         public Image             howToImage;
         // 見出し

@@ -36,8 +36,8 @@ namespace Brirezo.Views {
 		 * イベント
 		 */
 
-		private Action onClickNextButtonListener;
-		public event Action ClickNextButtonEvent {
+		private System.Action onClickNextButtonListener;
+		public event System.Action ClickNextButtonEvent {
 			add { onClickNextButtonListener += value; }
 			remove { onClickNextButtonListener -= value; }
 		}

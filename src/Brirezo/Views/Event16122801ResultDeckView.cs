@@ -8,7 +8,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// Inspector-bound widgets for the deck result screen.
 	/// </summary>
-	public class Event16122801ResultDeckView : View {
+	public class Event16122801ResultDeckView : Brirezo.Core.View {
 		public Text txt_FloorCount;
 
 		public Button nextButton;

@@ -11,7 +11,7 @@ namespace Brirezo.Views
 	/// Inspector-bound widgets. content holds the PrizeIcon children, and prizeIconPrefab fills any
 	/// overflow.
 	/// </summary>
-	public class Event16122801ResultPrizeView : View 
+	public class Event16122801ResultPrizeView : Brirezo.Core.View 
 	{
 		public Text txt_FloorCount;
 		public Button nextButton;

@@ -8,7 +8,7 @@ namespace Brirezo.Views
     /// <summary>
     /// These are the buttons for the pause confirmation popup.
     /// </summary>
-    public class Event16122801SuspendPopupView : View
+    public class Event16122801SuspendPopupView : Brirezo.Core.View
     {
         public Button            ConfirmButton;
         public Button            CancelButton;

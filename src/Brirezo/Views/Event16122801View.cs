@@ -14,7 +14,7 @@ namespace Brirezo.Views
     /// This holds the main event screen widgets: progress, food gauge, assign and start or stop
     /// controls, the result button, and the news feed.
     /// </summary>
-    public class Event16122801View : View
+    public class Event16122801View : Brirezo.Core.View
     {
         public PopupHeader           header;
         public Button                HowToButton;
@@ -31,8 +31,8 @@ namespace Brirezo.Views
         public GameObject CardIcon;
         public Button            AssignButton;
 		public Button            AllRemoveButton;
-        public Image             AssignButtonImage;
-        public Image             AllRemoveButtonImage;
+        public UnityEngine.UI.Image             AssignButtonImage;
+        public UnityEngine.UI.Image             AllRemoveButtonImage;
 
         public GameObject        deckUIRootObj;
         public UnityEngine.UI.Button    startButton;

@@ -8,7 +8,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// Result popup after a dedication, showing the received item's icon, name and detail.
 	/// </summary>
-	public class Event17010101DedicationResultView : View {
+	public class Event17010101DedicationResultView : Brirezo.Core.View {
 		public ImageLazyLoader itemIcon;
 		public Text			   itemName;
 		public Text			   detail;

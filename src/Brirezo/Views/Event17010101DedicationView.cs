@@ -8,7 +8,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// Dedication confirmation popup with the required count, a caution and the order button.
 	/// </summary>
-	public class Event17010101DedicationView : View {
+	public class Event17010101DedicationView : Brirezo.Core.View {
 		public PopupHeader	header;
 		public Text			needCount;
 		public GameObject	caution;

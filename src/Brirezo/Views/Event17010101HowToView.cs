@@ -9,7 +9,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// How-to popup showing a single image under a header.
 	/// </summary>
-	public class Event17010101HowToView : View {
+	public class Event17010101HowToView : Brirezo.Core.View {
 		public Image image;
 		public PopupHeader header;
 	}

@@ -10,7 +10,7 @@ namespace Brirezo.Views {
 	/// Lucky-bag purchase confirmation; stone and gold objects are paired so one currency's icons
 	/// show for both need and have.
 	/// </summary>
-	public class Event17010101LuckybagConfirmView : View {
+	public class Event17010101LuckybagConfirmView : Brirezo.Core.View {
 		public PopupHeader	 header;
 		public ImageSelector itemIcon;
 		public Text			 itemName;

@@ -9,7 +9,7 @@ namespace Brirezo.Views {
 	/// Lucky-bag detail popup listing guaranteed and lottery contents, each built from
 	/// inItemNamePrefab.
 	/// </summary>
-	public class Event17010101LuckybagDetailView : View {
+	public class Event17010101LuckybagDetailView : Brirezo.Core.View {
 		public PopupHeader	 header;
 		public ImageSelector itemIcon;
 		public GameObject	 inItemNamePrefab;

@@ -9,7 +9,7 @@ namespace Brirezo.Views {
 	/// Result popup listing the items obtained from a lucky bag, built under content from
 	/// inItemNamePrefab.
 	/// </summary>
-	public class Event17010101LuckybagResultView : View {
+	public class Event17010101LuckybagResultView : Brirezo.Core.View {
 		public ImageSelector itemIcon;
 		public Text			 itemName;
 		public GameObject	 inItemNamePrefab;

@@ -9,7 +9,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// Main event screen; lucky-bag rows are placed under content and content2.
 	/// </summary>
-	public class Event17010101View : View {
+	public class Event17010101View : Brirezo.Core.View {
 		public PopupHeader	header;
 		public ImageLazyLoader titleImage;
 		public Button		howToButton;

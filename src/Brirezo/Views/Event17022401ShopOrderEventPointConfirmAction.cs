@@ -38,7 +38,7 @@ namespace Brirezo.Views
             }
         }
 
-        public event Action<JsonDictionary, int> ConfirmedEvent;
+        public event System.Action<JsonDictionary, int> ConfirmedEvent;
 
         protected override System.Collections.IEnumerator OnViewLoad(ViewLoadEvent eventData)
         {

@@ -19,7 +19,7 @@ namespace Brirezo.Views
         public CanvasGroup mainUI;
         public GameObject effectUI;
 
-        public Image titleImage;
+        public UnityEngine.UI.Image titleImage;
 
         public LWFPX LWF_BG;
 

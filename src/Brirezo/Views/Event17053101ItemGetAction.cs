@@ -16,7 +16,7 @@ namespace Brirezo.Views
 	/// Popup showing one event reward; the args dictionary decides whether it is drawn as an item,
 	/// a recipe or a count of stones.
 	/// </summary>
-	public class Event17053101ItemGetAction : Action<Event17053101ItemGetView>
+	public class Event17053101ItemGetAction : Brirezo.Core.Action<Event17053101ItemGetView>
 	{
 		public class Args : ActionArgs
 		{

@@ -14,7 +14,7 @@ namespace Brirezo.Views
 	{
 		public PopupHeader header;
 		public ImageLazyLoader icon;
-		public Image StoneIcon;
+		public UnityEngine.UI.Image StoneIcon;
 		public Text itemName;
 		public ImageSelector itemType;
 		public Text itemCount;

@@ -17,7 +17,7 @@ namespace Brirezo.Views
 	/// Confirms and performs a level-up for one category, then reports the new level to the caller
 	/// on close.
 	/// </summary>
-	public class Event17053101LvUpPopupAction : Action<Event17053101LvUpPopupView>
+	public class Event17053101LvUpPopupAction : Brirezo.Core.Action<Event17053101LvUpPopupView>
 	{
         public class Args : ActionArgs
         {

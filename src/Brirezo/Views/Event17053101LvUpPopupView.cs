@@ -9,7 +9,7 @@ namespace Brirezo.Views
 	/// Scene references for the level-up popup; ConfirmPopup and CompletePopup are two stages of
 	/// one window.
 	/// </summary>
-	public class Event17053101LvUpPopupView : View
+	public class Event17053101LvUpPopupView : Brirezo.Core.View
 	{
 		public PopupHeader header;
 		public GameObject ConfirmPopup;

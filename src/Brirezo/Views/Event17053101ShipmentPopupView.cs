@@ -6,7 +6,7 @@ using Brirezo.Components.UI;
 
 namespace Brirezo.Views
 {
-    public class Event17053101ShipmentPopupView : View
+    public class Event17053101ShipmentPopupView : Brirezo.Core.View
     {
 
         public PopupHeader header;    //ヘッダ

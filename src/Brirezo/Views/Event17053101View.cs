@@ -11,14 +11,14 @@ namespace Brirezo.Views
 	/// Element set for the event screen; fields are assigned in the scene and read by the screen's
 	/// action, so renaming one breaks that binding.
 	/// </summary>
-	public class Event17053101View : View
+	public class Event17053101View : Brirezo.Core.View
 	{
         public LWFPX LWF_FIRE;
 		public HerbMachineController herb_machine;
 		public PopupHeader header;
 		public CanvasGroup mainUI;
 		public GameObject effectUI;
-		public Image titleImage;
+		public UnityEngine.UI.Image titleImage;
         public Button HerbGetButton;
         /// <summary>
         /// Charge button uses a press-and-hold component rather than a plain Button, so it reports
@@ -29,8 +29,8 @@ namespace Brirezo.Views
         /// <summary>
         /// Image shown in place of the charge button when charging is unavailable.
         /// </summary>
-        public Image HerbChargeButtonOFF;
-        public Image HerbChrageMaxButtonOFF;
+        public UnityEngine.UI.Image HerbChargeButtonOFF;
+        public UnityEngine.UI.Image HerbChrageMaxButtonOFF;
 
 		public Button ChargeLvUpButton;
         public Button ProductLvUpButton;

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Brirezo.Views
 {
-    public class Event17072801BakeConfirmPopupView : View
+    public class Event17072801BakeConfirmPopupView : Brirezo.Core.View
     {
         public ImageLazyLoader ItemIconLazyLoader;
         public Text text_ItemName;

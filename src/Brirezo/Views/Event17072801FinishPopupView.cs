@@ -8,7 +8,7 @@ namespace Brirezo.Views
     /// Holds three result windows; only one is active at a time, each with its own confirm button
     /// and skip badge.
     /// </summary>
-    public class Event17072801FinishPopupView : View
+    public class Event17072801FinishPopupView : Brirezo.Core.View
     {
         public GameObject EquipmentWindowObj;
         public Button confirmButton;

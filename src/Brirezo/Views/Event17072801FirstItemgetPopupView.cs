@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 namespace Brirezo.Views
 {
-    public class Event17072801FirstItemgetPopupView : View
+    public class Event17072801FirstItemgetPopupView : Brirezo.Core.View
     {
         /// <summary>
         /// Slots are filled in order by index, one per received item; the arrays should be at least

@@ -140,7 +140,7 @@ namespace Brirezo.Views
             LoadImage("btn_vote_disabled", view.voteDisableImage); // 投票不可ボタン
         }
 
-        private void LoadImage(string _imagename, Image _image)
+        private void LoadImage(string _imagename, UnityEngine.UI.Image _image)
         {
             string path = ImageHelper.GetEventImagePath(m_event_id, _imagename, ImageHelper.EventImageTypes.PNG);
             Sprite spr = null;

@@ -48,7 +48,7 @@ namespace Brirezo.Views
         }
     }
 
-    public class Event17083101DetailView : View
+    public class Event17083101DetailView : Brirezo.Core.View
     {
         public PopupHeader header; // ヘッダー
         public Image image;        // 画像

@@ -115,11 +115,11 @@ namespace Brirezo.Views
         }
     }
 
-    public class Event17083101ItemGetView : View
+    public class Event17083101ItemGetView : Brirezo.Core.View
     {
         public PopupHeader header;      // ヘッダー
         public ImageLazyLoader icon;    // アイテム画像
-        public Image StoneIcon;         // 石の画像
+        public UnityEngine.UI.Image StoneIcon;         // 石の画像
         public ImageSelector itemType;  // アイテム種別
         public Text itemName;           // アイテム名
         public Text itemCount;          // アイテム個数

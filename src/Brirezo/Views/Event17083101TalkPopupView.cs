@@ -8,7 +8,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Scene references for the talk popup, assigned in the editor.
     /// </summary>
-    public class Event17083101TalkPopupView : View
+    public class Event17083101TalkPopupView : Brirezo.Core.View
     {
         public ImageSelector Bg;
 
@@ -27,7 +27,7 @@ namespace Brirezo.Views
 
         public TextAnimator m_textAnimator;
 
-        public Image CharaFullImage;
+        public UnityEngine.UI.Image CharaFullImage;
 
         /// <summary>
         /// Returns whatever text the animator currently holds, which mid-animation may be only part

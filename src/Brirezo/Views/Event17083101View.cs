@@ -17,7 +17,7 @@ namespace Brirezo.Views
     /// Serialized references for the Event17083101 screen, assigned in the editor; this type holds
     /// no logic.
     /// </summary>
-    public class Event17083101View : View
+    public class Event17083101View : Brirezo.Core.View
     {
 
         public PopupHeader header;
@@ -30,17 +30,17 @@ namespace Brirezo.Views
 
         public Brirezo.Components.UI.ImageSelector bg;
 
-        public Image titleImage;
+        public UnityEngine.UI.Image titleImage;
 
-        public Image updateImage;
+        public UnityEngine.UI.Image updateImage;
 
-        public Image voteImage;
+        public UnityEngine.UI.Image voteImage;
 
-        public Image voteDisableImage;
+        public UnityEngine.UI.Image voteDisableImage;
 
-        public Image rankingImage;
+        public UnityEngine.UI.Image rankingImage;
 
-        public Image questImage;
+        public UnityEngine.UI.Image questImage;
 
         /// <summary>
         /// カウントダウン

@@ -37,7 +37,7 @@ namespace Brirezo.Views
         private int _price;
         private int _hasPoint;
 
-        public event Action<JsonDictionary, int> ConfirmedEvent;
+        public event System.Action<JsonDictionary, int> ConfirmedEvent;
 
         protected override IEnumerator OnViewLoad(ViewLoadEvent eventData)
         {

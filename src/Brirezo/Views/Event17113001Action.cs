@@ -189,7 +189,7 @@ namespace Brirezo.Views
     /// With the cache flag unset, sprites are loaded from bundles and stored; otherwise they are
     /// read from the cache.
     /// </summary>
-    void setSprite(string _imagename, Image _image){
+    void setSprite(string _imagename, UnityEngine.UI.Image _image){
       var path = ImageHelper.GetEventImagePath (m_event_id, _imagename, ImageHelper.EventImageTypes.PNG);
       Sprite sprite;
       if(Container.Get<SpriteCacheService>().getIsEventImageCache() == false){

@@ -43,7 +43,7 @@ namespace Brirezo.Views
         private int _price = 0;
         private int _hasPoint = 0;
 
-        public event Action<JsonDictionary, int> ConfirmedEvent;
+        public event System.Action<JsonDictionary, int> ConfirmedEvent;
 
         /// <summary>
         /// Fills the pop-up from the item dictionary; the item needs "name", "type", "image_id",

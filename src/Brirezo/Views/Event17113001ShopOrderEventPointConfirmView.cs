@@ -9,7 +9,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Scene references for the confirmation pop-up, assigned in the Inspector.
     /// </summary>
-    public class Event17113001ShopOrderEventPointConfirmView : View
+    public class Event17113001ShopOrderEventPointConfirmView : Brirezo.Core.View
     {
         // キャンセルボタン
         public Button cancelButton;

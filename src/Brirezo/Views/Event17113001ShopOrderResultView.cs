@@ -9,7 +9,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Scene references for the purchase result pop-up.
     /// </summary>
-    public class Event17113001ShopOrderResultView : View
+    public class Event17113001ShopOrderResultView : Brirezo.Core.View
     {
         // キャンセルボタン
         public Button cancelButton;

@@ -8,7 +8,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// Scene references for the event shop list.
 	/// </summary>
-	public class Event17113001ShopPopupView : View {
+	public class Event17113001ShopPopupView : Brirezo.Core.View {
 		public GameObject tradeItem;					// ShopPopupの値は全てここで管理
 		public Brirezo.Components.UI.ScrollRect scrollRect;
 		public HorizontalLayoutGroup items;

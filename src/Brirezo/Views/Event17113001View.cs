@@ -16,14 +16,14 @@ namespace Brirezo.Views
 
     public PopupHeader Header;
 
-    public Image TitleImage;
-    public Image TopImage;
-    public Image QuestImage;
-    public Image ShopImage;
-    public Image QuestButtonImage;
-    public Image ShopButtonImage;
-    public Image GachaButtonImage;
-    public Image CopylightImage;
+    public UnityEngine.UI.Image TitleImage;
+    public UnityEngine.UI.Image TopImage;
+    public UnityEngine.UI.Image QuestImage;
+    public UnityEngine.UI.Image ShopImage;
+    public UnityEngine.UI.Image QuestButtonImage;
+    public UnityEngine.UI.Image ShopButtonImage;
+    public UnityEngine.UI.Image GachaButtonImage;
+    public UnityEngine.UI.Image CopylightImage;
 
     // 所持アイテム数
     public Text EventItem;

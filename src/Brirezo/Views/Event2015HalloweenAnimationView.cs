@@ -7,7 +7,7 @@ namespace Brirezo.Views
     /// Holds the character movie and the three finishing effects, chosen by index from effectType 0
     /// to 2.
     /// </summary>
-    public class Event2015HalloweenAnimationView : View
+    public class Event2015HalloweenAnimationView : Brirezo.Core.View
     {
         public UILWFObject charaLwf;
         public UILWFObject effect1;

@@ -8,7 +8,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Header with a close button and the guide image target for this event.
     /// </summary>
-    public class Event2015HalloweenGuideView : View
+    public class Event2015HalloweenGuideView : Brirezo.Core.View
     {
         public PopupHeader header;
         public Image image;

@@ -11,19 +11,19 @@ namespace Brirezo.Views
 	/// Scene references for the result popup. messagesA pairs with backgroundImageA and messagesB
 	/// with backgroundImageB, and both are indexed by effect_type.
 	/// </summary>
-	public class Event2015HalloweenResultView : View
+	public class Event2015HalloweenResultView : Brirezo.Core.View
 	{
 		public PopupHeader header;
-		public Image itemIcon;
+		public UnityEngine.UI.Image itemIcon;
 		public ItemNameIndicator itemNameIndicator;
 		public NumericText itemQuantityText;
 		public Text messageText;
 		public NumericText pointText;
 		public Text descriptionText;
 		public Button confirmButton;
-		public Image backgroundImageA;
+		public UnityEngine.UI.Image backgroundImageA;
 		public Button clickableAreaA;
-		public Image backgroundImageB;
+		public UnityEngine.UI.Image backgroundImageB;
 		public Button clickableAreaB;
 
 		[SerializeField]

@@ -29,7 +29,7 @@ namespace Brirezo.Views
 			}
 		}
 
-		public event Action ClickCloseButtonEvent;
+		public event System.Action ClickCloseButtonEvent;
 
 		protected override IEnumerator OnViewLoad(ViewLoadEvent eventData)
 		{

@@ -11,10 +11,10 @@ namespace Brirezo.Views
 	/// Scene references for the reward popup: the same item fields as the result view, without
 	/// message, points or clickable areas.
 	/// </summary>
-	public class Event2015HalloweenRewardView : View
+	public class Event2015HalloweenRewardView : Brirezo.Core.View
 	{
 		public PopupHeader header;
-		public Image itemIcon;
+		public UnityEngine.UI.Image itemIcon;
 		public ItemNameIndicator itemNameIndicator;
 		public NumericText itemQuantityText;
 		public Text descriptionText;

@@ -10,7 +10,7 @@ namespace Brirezo.Views
 	/// Main event screen references: three item count editors, the set and make buttons, and the
 	/// pumpkin points meter.
 	/// </summary>
-	public class Event2015HalloweenView : View
+	public class Event2015HalloweenView : Brirezo.Core.View
 	{
 		public PopupHeader header;
 		public Button guideButton;

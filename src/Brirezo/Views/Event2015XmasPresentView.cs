@@ -11,7 +11,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Holds both layouts; the action turns on exactly one of One or Multiple.
 	/// </summary>
-	public class Event2015XmasPresentView : View
+	public class Event2015XmasPresentView : Brirezo.Core.View
     {
         public PopupHeader header;
 

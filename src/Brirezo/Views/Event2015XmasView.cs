@@ -11,7 +11,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Main Christmas event screen with balloon buttons, tree presents and tree animations.
 	/// </summary>
-	public class Event2015XmasView : View
+	public class Event2015XmasView : Brirezo.Core.View
     {
         public PopupHeader header;
 

@@ -7,7 +7,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Holds the scene players and background; the owning action drives the playback.
 	/// </summary>
-	public class Event2016NewYearAnimationView : View
+	public class Event2016NewYearAnimationView : Brirezo.Core.View
 	{
 		public GameObject backImg;
 		public LWFPlayer charaPlayer;

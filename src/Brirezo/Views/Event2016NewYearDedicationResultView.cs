@@ -8,7 +8,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Holds the icon, texts and button for the result of an offering.
 	/// </summary>
-	public class Event2016NewYearDedicationResultView : View 
+	public class Event2016NewYearDedicationResultView : Brirezo.Core.View 
 	{
 		public ImageLazyLoader itemIcon;
 		public Text itemName;

@@ -7,7 +7,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Holds the offering popup; items are built from the prefab under the layout.
 	/// </summary>
-	public class Event2016NewYearDedicationView : View 
+	public class Event2016NewYearDedicationView : Brirezo.Core.View 
 	{
 		public GameObject dedicationitemPrefab;
 		public Transform layout;

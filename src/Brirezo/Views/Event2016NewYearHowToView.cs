@@ -8,7 +8,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Holds the how-to popup: a header and an image that loads lazily.
 	/// </summary>
-	public class Event2016NewYearHowToView : View 
+	public class Event2016NewYearHowToView : Brirezo.Core.View 
 	{
 		public PopupHeader header;
 		public ImageLazyLoader image;

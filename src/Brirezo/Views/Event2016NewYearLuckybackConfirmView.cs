@@ -9,7 +9,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Holds the lucky bag confirm popup, with its needed and held counts and two order buttons.
 	/// </summary>
-	public class Event2016NewYearLuckybackConfirmView : View 
+	public class Event2016NewYearLuckybackConfirmView : Brirezo.Core.View 
 	{
 		public PopupHeader header;
 		public ImageSelector itemIcon;

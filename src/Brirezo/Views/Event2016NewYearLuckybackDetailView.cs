@@ -10,7 +10,7 @@ namespace Brirezo.Views
 	/// Holds the lucky bag detail popup; the contained item names come from the prefab placed under
 	/// content.
 	/// </summary>
-	public class Event2016NewYearLuckybackDetailView : View 
+	public class Event2016NewYearLuckybackDetailView : Brirezo.Core.View 
 	{
 		public PopupHeader header;
 		public ImageSelector itemIcon;

@@ -8,7 +8,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Holds the lucky bag result popup; one name row per received item goes under content.
 	/// </summary>
-	public class Event2016NewYearLuckybackResultView : View 
+	public class Event2016NewYearLuckybackResultView : Brirezo.Core.View 
 	{
 		public ImageSelector itemIcon;
 		public Text itemName;

@@ -11,7 +11,7 @@ namespace Brirezo.Views
 	/// Holds the trade confirm popup; the poor object is meant for showing that the player is short
 	/// of currency.
 	/// </summary>
-	public class Event2016NewYearTradeOrderConfirmView : View 
+	public class Event2016NewYearTradeOrderConfirmView : Brirezo.Core.View 
 	{
 		public PopupHeader header;
 		public Text  itemName;

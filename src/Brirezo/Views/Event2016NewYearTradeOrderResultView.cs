@@ -10,7 +10,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Holds the trade result popup, showing the item and the quantity received.
 	/// </summary>
-	public class Event2016NewYearTradeOrderResultView : View 
+	public class Event2016NewYearTradeOrderResultView : Brirezo.Core.View 
 	{
 		public Button confirmButton;
 		public Text itemName;

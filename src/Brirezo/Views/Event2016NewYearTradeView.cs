@@ -9,7 +9,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Holds the trade list, with the rows laid out horizontally and the mochi and ticket balances.
 	/// </summary>
-	public class Event2016NewYearTradeView : View 
+	public class Event2016NewYearTradeView : Brirezo.Core.View 
 	{
 		public GameObject tradeItem;
 

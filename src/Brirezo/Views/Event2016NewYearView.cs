@@ -10,7 +10,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Holds the New Year event top screen, with its navigation buttons and item list.
 	/// </summary>
-	public class Event2016NewYearView : View 
+	public class Event2016NewYearView : Brirezo.Core.View 
 	{
 		public PopupHeader header;
 		public Button howToButton;

@@ -4,7 +4,7 @@ using Brirezo.Core;
 
 namespace Brirezo.Views
 {
-    public class Event2016Valentine01View : View
+    public class Event2016Valentine01View : Brirezo.Core.View
     {
         public Button closeButton;
         public Image chara;

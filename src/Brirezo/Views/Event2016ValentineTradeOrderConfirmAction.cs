@@ -23,7 +23,7 @@ namespace Brirezo.Views
     {
         private Event2016ValentineTradeOrderConfirmAction.Args m_args;
         private long m_priceItem;
-        public event Action<JsonDictionary,long> ConfirmedEvent;
+        public event System.Action<JsonDictionary,long> ConfirmedEvent;
 
         protected override IEnumerator OnViewLoad (ViewLoadEvent eventData){
             m_args = eventData.args as Event2016ValentineTradeOrderConfirmAction.Args;

@@ -9,7 +9,7 @@ namespace Brirezo.Views
     /// <summary>
     /// イベント報酬(アイテムのみ）インターフェースで取得した結果を確認するだけのポップアップ用
     /// </summary>
-    public class EventItemGetPopupView : View
+    public class EventItemGetPopupView : Brirezo.Core.View
     {
         // 背景
         public PopupHeader header;

@@ -9,7 +9,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Layout shared by every filter pop-up.
 	/// </summary>
-	public class FilterPopupView : View
+	public class FilterPopupView : Brirezo.Core.View
 	{
 		public PopupHeader header;
 		public Button decideButton;

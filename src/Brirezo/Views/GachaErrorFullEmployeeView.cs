@@ -8,7 +8,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// ガチャ エラー 補充可能数超え ビュー
 	/// </summary>
-	public class GachaErrorFullEmployeeView : View
+	public class GachaErrorFullEmployeeView : Brirezo.Core.View
 	{
 		/// <summary>閉じるボタン</summary>
 		public Button closeButton;

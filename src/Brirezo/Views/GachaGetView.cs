@@ -14,7 +14,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// ガチャ結果ビュー
 	/// </summary>
-	public class GachaGetView : View
+	public class GachaGetView : Brirezo.Core.View
 	{
 		/// <summary>
 		/// Plays the root movie, whose texture slots are replaced in GachaGetAction.

@@ -17,7 +17,7 @@ namespace Brirezo.Views
 	public class GachaMagicStonePopupAction : Brirezo.Core.Action<GachaMagicStonePopupView>
 	{
 		//使用ボタンを押した時のアクション。ガチャ演出に入る。
-		public event Action AcceptEvent;
+		public event System.Action AcceptEvent;
 
 		/// <summary>
 		/// Forces the purchase window while true. It is cleared after any shop popup closes.

@@ -8,7 +8,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// ガチャ魔晶石ポップアップビュー
 	/// </summary>
-	public class GachaMagicStonePopupView : View
+	public class GachaMagicStonePopupView : Brirezo.Core.View
 	{
 		/// <summary>
 		/// Shown when the player has enough stones for a draw.

@@ -46,7 +46,7 @@ namespace Brirezo.Views
 		/// bonus quantity.
 		/// </summary>
 		public GameObject Feather;
-		public Image FeatherImage;
+		public UnityEngine.UI.Image FeatherImage;
 		public LWFPX lwfpx_feather_start;
 		public LWFPX lwfpx_feather_loop;
 		

@@ -126,7 +126,7 @@ namespace Brirezo.Views {
 		}
 	}
 
-	public class GachaSelectConfirmView : View {
+	public class GachaSelectConfirmView : Brirezo.Core.View {
 		public GameObject darken;
 		public GameObject resume;
 		public GameObject buttons;

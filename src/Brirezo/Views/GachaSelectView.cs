@@ -19,7 +19,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// Scene references for the draw screen, set in the inspector; the class holds no logic.
 	/// </summary>
-	public class GachaSelectView : View {
+	public class GachaSelectView : Brirezo.Core.View {
 		
 		// エンベロープが発生する場所
 		public GameObject Envelope;

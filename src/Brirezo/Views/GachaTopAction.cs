@@ -343,11 +343,11 @@ namespace Brirezo.Views {
 		}
 	}
 	
-	public class GachaTopView : View {
+	public class GachaTopView : Brirezo.Core.View {
 		public Button adoptButton;
 		public Button notAcceptButton;
 		public Button postButton;
-		public LWFPX LWFPX_fairy;
+		public Or.UI.LWFPX LWFPX_fairy;
 		public RectTransform LWFPX_fairy_Rect;
 		public GachaLayout gachaLayouts;
 		public HeaderMenu header_menu;

@@ -15,7 +15,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// Background holder for the lottery scene.
 	/// </summary>
-	public class GachaView : View {
+	public class GachaView : Brirezo.Core.View {
 		public MypageBackground background;	// 背景演出
 	}
 }

@@ -107,7 +107,7 @@ namespace Brirezo.Views {
 		}
 	}
 
-	public class HowToPopupView : View {
+	public class HowToPopupView : Brirezo.Core.View {
 		public Image howToImage;
 		public PopupHeader header;
 	}

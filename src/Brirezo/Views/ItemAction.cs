@@ -33,7 +33,7 @@ namespace Brirezo.Views
 			}
 		}
 		
-		public class Args : ActionArgs
+		public class Args : Brirezo.Core.ActionArgs
 		{
 			public bool extra_select;
 			public string type = string.Empty;

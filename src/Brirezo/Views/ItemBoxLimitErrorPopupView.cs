@@ -11,7 +11,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// BOXの空きが足りないエラーポップアップのView.
 	/// </summary>
-	public class ItemBoxLimitErrorPopupView : View
+	public class ItemBoxLimitErrorPopupView : Brirezo.Core.View
 	{
 		#region Properties
 		

@@ -20,7 +20,7 @@ namespace Brirezo.Views
       }
     }
 
-    public event Action ConfirmedEvent = delegate {};
+    public event System.Action ConfirmedEvent = delegate {};
 
     protected override IEnumerator OnViewLoad(ViewLoadEvent eventData)
     {

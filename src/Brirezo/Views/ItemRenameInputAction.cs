@@ -16,7 +16,7 @@ namespace Brirezo.Views
   {
     private string _textId = null;
 
-    public event Action<string> ConfirmedEvent = delegate {};
+    public event System.Action<string> ConfirmedEvent = delegate {};
 
     protected override IEnumerator OnViewLoad(ViewLoadEvent eventData)
     {

@@ -11,7 +11,7 @@ namespace Brirezo.Views
   /// </summary>
   public class ItemSellAlertAction : Core.Action<ItemSellAlertView>
   {
-    public event Action ConfirmedEvent = delegate {};
+    public event System.Action ConfirmedEvent = delegate {};
 
     protected override IEnumerator OnViewLoad(ViewLoadEvent eventData)
     {

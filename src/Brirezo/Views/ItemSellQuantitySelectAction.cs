@@ -22,7 +22,7 @@ namespace Brirezo.Views
       }
     }
 
-    public event Action<int> ConfirmedEvent = delegate {};
+    public event System.Action<int> ConfirmedEvent = delegate {};
 
     protected override IEnumerator OnViewLoad(ViewLoadEvent eventData)
     {

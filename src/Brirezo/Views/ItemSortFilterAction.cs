@@ -60,7 +60,7 @@ namespace Brirezo.Views
 	/// Binds the action to the view component on the same GameObject; view looks it up on every
 	/// access.
 	/// </summary>
-	public abstract class ItemSortFilterAction<TView> : ItemSortFilterAction where TView : View
+	public abstract class ItemSortFilterAction<TView> : ItemSortFilterAction where TView : Brirezo.Core.View
 	{
 		public TView view { get { return GetComponent<TView>(); } }
 

@@ -10,7 +10,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Only FilterButtons, closeButton and acceptButton are wired by the popup action.
 	/// </summary>
-	public class ItemSortFilterPopupView : View
+	public class ItemSortFilterPopupView : Brirezo.Core.View
 	{
 		public Button closeButton;
 		public Button acceptButton;

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace Brirezo.Views
 {
-	public class ItemUseConfirmView : View
+	public class ItemUseConfirmView : Brirezo.Core.View
 	{
 	    public Button closeButton;
         public Button useButton;

@@ -13,7 +13,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Inventory screen; one detail panel is visible at a time, chosen by detailActivator.
 	/// </summary>
-	public class ItemView : View
+	public class ItemView : Brirezo.Core.View
 	{
 		public GameObject ListItem;
 	    public Button closeButton;

@@ -8,7 +8,7 @@ using Brirezo.Views.Item;
 
 namespace Brirezo.Views
 {
-	public class ItemWeaponSortFilterView : View
+	public class ItemWeaponSortFilterView : Brirezo.Core.View
 	{
 		public Button closeButton;
 		public Button acceptButton;

@@ -16,7 +16,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Scene references for the boss battle screen, filled in from the prefab.
     /// </summary>
-    public class LargeBossBattleView : View
+    public class LargeBossBattleView : Brirezo.Core.View
     {
         #region include prefabs
         public Text tacticsText;

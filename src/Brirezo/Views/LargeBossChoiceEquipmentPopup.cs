@@ -113,7 +113,7 @@ namespace Brirezo.Views
 
     }
 
-    public class LargeBossChoiceEquipmentPopupView : View
+    public class LargeBossChoiceEquipmentPopupView : Brirezo.Core.View
     {
     public LargeBossEquipmentParam GrowthEqParam;
     public LargeBossEquipmentParam SavedEqParam;

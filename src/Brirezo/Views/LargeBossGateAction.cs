@@ -22,7 +22,7 @@ using Brirezo.Helpers;
 
 namespace Brirezo.Views
 {
-	public class LargeBossGateAction : Action<LargeBossGateView>
+	public class LargeBossGateAction : Brirezo.Core.Action<LargeBossGateView>
 	{
 		const string key_count_header = "x";
 		UserStatus m_status;

@@ -10,7 +10,7 @@ namespace Brirezo.Views
     /// Scene references for the growth-type popup; the main, effect and reset-confirm panels are
     /// toggled so that only one shows at a time.
     /// </summary>
-    public class LargeBossGateEqChangePopupView : View
+    public class LargeBossGateEqChangePopupView : Brirezo.Core.View
     {
         public Button confirmButton;
         public Button cancelButton;

@@ -16,7 +16,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Read-only popup that shows equipment stats after growth or after saving; OK just closes it.
     /// </summary>
-    public class LargeBossGateFixedPopupAction : Action<LargeBossGateFixedPopupView>
+    public class LargeBossGateFixedPopupAction : Brirezo.Core.Action<LargeBossGateFixedPopupView>
     {
         private Args m_args = null;
 

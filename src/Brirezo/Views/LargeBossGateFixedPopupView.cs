@@ -8,7 +8,7 @@ namespace Brirezo.Views
     /// <summary>
     /// The two panels are shown one at a time, depending on the Args panel.
     /// </summary>
-    public class LargeBossGateFixedPopupView : View
+    public class LargeBossGateFixedPopupView : Brirezo.Core.View
     {
         public Button confirmButton;
 

@@ -19,7 +19,7 @@ namespace Brirezo.Views
     /// Plays the result of a growth attempt ("level_up", "level_max", "reroll", "fix"), then
     /// handles reroll, the shop, and the save or choice flow.
     /// </summary>
-    public class LargeBossGateGrowPopupAction : Action<LargeBossGateGrowPopupView>
+    public class LargeBossGateGrowPopupAction : Brirezo.Core.Action<LargeBossGateGrowPopupView>
     {
         private Args m_args = null;
         private string m_result_type = string.Empty;

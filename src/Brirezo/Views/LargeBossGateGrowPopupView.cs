@@ -11,7 +11,7 @@ namespace Brirezo.Views
     /// <summary>
     /// The main panel and the effect panel are switched so that only one is visible at a time.
     /// </summary>
-    public class LargeBossGateGrowPopupView : View
+    public class LargeBossGateGrowPopupView : Brirezo.Core.View
     {
         //デカボ+装備ポップ
         public GameObject MainPopup;

@@ -11,7 +11,7 @@ namespace Brirezo.Views
     /// Warns that no gear is set; Set returns isSet true, the header close returns false, and
     /// Confirm returns no result at all.
     /// </summary>
-    public class LargeBossGateNoSetCheckPopupAction : Action<LargeBossGateNoSetCheckPopupView>
+    public class LargeBossGateNoSetCheckPopupAction : Brirezo.Core.Action<LargeBossGateNoSetCheckPopupView>
     {
         protected override IEnumerator OnViewLoad(ViewLoadEvent eventData)
         {

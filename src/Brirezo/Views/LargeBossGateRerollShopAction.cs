@@ -21,7 +21,7 @@ namespace Brirezo.Views
     /// Popup that lets the player step through the shop lineup for the reroll item and open a
     /// confirm step for the selected entry.
     /// </summary>
-    public class LargeBossGateRerollShopAction : Action<LargeBossGateRerollShopView>
+    public class LargeBossGateRerollShopAction : Brirezo.Core.Action<LargeBossGateRerollShopView>
     {
         private Args m_args;
 

@@ -21,7 +21,7 @@ namespace Brirezo.Views
     /// Confirms one lineup purchase, or sends the player to the currency shop when the magic
     /// balance cannot cover it.
     /// </summary>
-    public class LargeBossGateRerollShopConfirmAction : Action<LargeBossGateRerollShopConfirmView>
+    public class LargeBossGateRerollShopConfirmAction : Brirezo.Core.Action<LargeBossGateRerollShopConfirmView>
     {
         public class Args : ActionArgs
         {

@@ -9,7 +9,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Holds both outcome panels; Initialize keeps exactly one of them active.
     /// </summary>
-    public class LargeBossGateRerollShopConfirmView : View
+    public class LargeBossGateRerollShopConfirmView : Brirezo.Core.View
     {
         //アイコン画像
         public ImageLazyLoader icon;

@@ -11,7 +11,7 @@ namespace Brirezo.Views
     /// Shows the needed and owned counts plus the quantity and magic cost of the selected lineup
     /// entry.
     /// </summary>
-    public class LargeBossGateRerollShopView : View
+    public class LargeBossGateRerollShopView : Brirezo.Core.View
     {
         public Text NeedCount;//今回のエクスチェンジに必要なアイテム数
         public Text HaveCount;//今回のエクスチェンジにしようできるアイテム数

@@ -20,7 +20,7 @@ namespace Brirezo.Views
     /// Layout references for the gate screen. Each Selected effect in InnerItemButtonSelectedEFs
     /// pairs with the button at the same index in InnerItemButtons.
     /// </summary>
-    public class LargeBossGateView : View
+    public class LargeBossGateView : Brirezo.Core.View
     {
         public Button ButtonEnter;
         public Button BackButton;

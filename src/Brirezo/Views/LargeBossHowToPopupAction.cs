@@ -20,7 +20,7 @@ namespace Brirezo.Views
     /// Paged guide. Pages are numbered from 1, so the sprite arrays use slots 1 to PAGE_LIMITER and
     /// slot 0 is always empty.
     /// </summary>
-    public class LargeBossHowToPopupAction : Action<LargeBossHowToPopupView>
+    public class LargeBossHowToPopupAction : Brirezo.Core.Action<LargeBossHowToPopupView>
     {
         private int m_currentPage = 1;
         private int PAGE_LIMITER = 9;

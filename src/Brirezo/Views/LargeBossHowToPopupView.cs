@@ -11,7 +11,7 @@ namespace Brirezo.Views
     /// PagerSwitch only walks the pagers array, so the guide needs at least one counted page to
     /// show correctly.
     /// </summary>
-    public class LargeBossHowToPopupView : View
+    public class LargeBossHowToPopupView : Brirezo.Core.View
     {
         //ページスプライト
         public Sprite[] PagerSprites;

@@ -13,7 +13,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Asked after a fight: yes retries the boss, no gives up and returns.
     /// </summary>
-    public class LargeBossReopenPopupView : View
+    public class LargeBossReopenPopupView : Brirezo.Core.View
     {
         public Button yesButton;
         public Button noButton;

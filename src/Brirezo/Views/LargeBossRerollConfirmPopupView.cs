@@ -16,7 +16,7 @@ namespace Brirezo.Views
     /// Popup asking the player to confirm a paid boss reroll; its action fills these fields from
     /// the reroll dictionary.
     /// </summary>
-    public class LargeBossRerollConfirmPopupView : View
+    public class LargeBossRerollConfirmPopupView : Brirezo.Core.View
     {
         public GameObject RerollConfirmPopup;
         public Button RerollConfirmButton;

@@ -34,7 +34,7 @@ namespace Brirezo.Views {
     public InfoPopup infoPopupUI;
     public PrizeIcon prizeIconPrefab;
 
-    public Image bossImage;
-    public Image titleImage;
+    public UnityEngine.UI.Image bossImage;
+    public UnityEngine.UI.Image titleImage;
   }
 }

@@ -13,7 +13,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Return notice that is acknowledged with a single confirm button.
     /// </summary>
-    public class LargeBossReturnPopupView : View
+    public class LargeBossReturnPopupView : Brirezo.Core.View
     {
         public Button ConfirmButton;
         public PopupHeader header;

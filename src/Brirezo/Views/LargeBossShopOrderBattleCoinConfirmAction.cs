@@ -26,7 +26,7 @@ namespace Brirezo.Views {
       }
     }
 
-    public event Action<JsonDictionary, int> ConfirmedEvent;
+    public event System.Action<JsonDictionary, int> ConfirmedEvent;
 
     Args _args;
     int _priceCoin;

@@ -16,7 +16,7 @@ namespace Brirezo.Views {
     public Text itemName;
     public NumericText quantity;
     public ImageSelector category;
-    public ImageLazyLoader itemIcon;
+    public Brirezo.Helpers.ImageLazyLoader itemIcon;
     public Text description;
     public Button orderButton;
     public NumericText price;

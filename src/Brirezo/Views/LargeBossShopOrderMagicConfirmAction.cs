@@ -34,7 +34,7 @@ namespace Brirezo.Views
         /// Raised after the popup removes itself, with the same item and quantity it was opened
         /// with.
         /// </summary>
-        public event Action<JsonDictionary, int> ConfirmedEvent;
+        public event System.Action<JsonDictionary, int> ConfirmedEvent;
         Args _args;
         int _priceMagic;
 

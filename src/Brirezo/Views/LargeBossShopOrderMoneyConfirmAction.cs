@@ -31,7 +31,7 @@ namespace Brirezo.Views
         /// Raised after the popup removes itself, carrying the item and quantity it was opened
         /// with.
         /// </summary>
-        public event Action<JsonDictionary, int> ConfirmedEvent;
+        public event System.Action<JsonDictionary, int> ConfirmedEvent;
         Args _args;
         int _priceMoney;
 

@@ -10,7 +10,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Holds the popup header, the container for log rows and the row template that gets cloned.
 	/// </summary>
-	public class LogPopupView: View
+	public class LogPopupView: Brirezo.Core.View
 	{
 		public PopupHeader header;
 		public GameObject contentArea;

@@ -18,6 +18,6 @@ namespace Brirezo.Views
 		public HorizontalLayoutGroup items;
 		public Button closeButton;
 		public Button detailButton;
-		public Image CampaignBannerImage;
+		public UnityEngine.UI.Image CampaignBannerImage;
 	}
 }

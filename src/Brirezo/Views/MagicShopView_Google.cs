@@ -18,6 +18,6 @@ namespace Brirezo.Views
 		public Button specificButton;
 		public Button closeButton;
 		public Button detailButton;
-		public Image CampaignBannerImage;
+		public UnityEngine.UI.Image CampaignBannerImage;
 	}
 }

@@ -7,7 +7,7 @@ namespace Brirezo.Views {
 	/// <summary>
 	/// The references are assigned in the inspector; MaintenanceAction uses the button.
 	/// </summary>
-	public class MaintenanceView : View
+	public class MaintenanceView : Brirezo.Core.View
 	{
 		public Text		caption = null;
 		public Text		message = null;

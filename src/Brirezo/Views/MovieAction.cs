@@ -19,9 +19,9 @@ namespace Brirezo.Views
 		{
 			public string	fileName;
 			public bool		canSkip;
-			public Action	completed;
+			public System.Action	completed;
 
-			public Args (string fileName, bool canSkip=true, Action completed=null)
+			public Args (string fileName, bool canSkip=true, System.Action completed=null)
 			{
 				this.fileName	= fileName;
 				this.canSkip	= canSkip;

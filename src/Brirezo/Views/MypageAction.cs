@@ -16,7 +16,7 @@ using UniRx;
 
 namespace Brirezo.Views
 {
-    public class MypageAction : Action<MypageView>
+    public class MypageAction : Brirezo.Core.Action<MypageView>
     {
         public class Args : ActionArgs
         {

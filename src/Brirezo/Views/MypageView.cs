@@ -19,7 +19,7 @@ namespace Brirezo.Views
   /// Home-screen view holding the scene references the page's action wires up; it has no logic
   /// beyond toggling the sub-menu information panel.
   /// </summary>
-  public class MypageView : View
+  public class MypageView : Brirezo.Core.View
   {
     public MypageSecretary secretary;
     public MypageBackground background;

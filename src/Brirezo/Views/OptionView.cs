@@ -8,7 +8,7 @@ namespace Brirezo.Views
   /// <summary>
   /// Views hold references only; OptionAction drives them.
   /// </summary>
-  public class OptionView : View
+  public class OptionView : Brirezo.Core.View
   {
     public PopupHeader header;
 

@@ -6,7 +6,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Serialized references for the photo popup, assigned in the inspector.
 	/// </summary>
-	public class PhotoScalingView : View
+	public class PhotoScalingView : Brirezo.Core.View
 	{
 		public Image image;
 		public Button closeButton;

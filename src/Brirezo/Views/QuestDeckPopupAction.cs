@@ -18,7 +18,7 @@ namespace Brirezo.Views
 	/// deck number, "large_boss" starts a boss battle, and any other kind starts a quest battle
 	/// after food and required-member checks.
 	/// </summary>
-	public class QuestDeckPopupAction : Action<QuestDeckPopupView>
+	public class QuestDeckPopupAction : Brirezo.Core.Action<QuestDeckPopupView>
 	{
 		private JsonDictionary m_selectStageInfo;
 		private JsonDictionary m_foodLineup;

@@ -12,7 +12,7 @@ namespace Brirezo.Views
 	/// <summary>
 	///   クエスト突入確認ポップアップViewクラス.
 	/// </summary>
-	public class QuestDeckPopupView : View
+	public class QuestDeckPopupView : Brirezo.Core.View
 	{
 		/// <summary>ステージ名・フードコスト.</summary>
 		public QuestDeckPopup.Title title;

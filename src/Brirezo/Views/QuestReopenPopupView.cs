@@ -12,7 +12,7 @@ namespace Brirezo.Views
 	/// <summary>
 	///   クエストリオープンポップアップ.
 	/// </summary>
-	public class QuestReopenPopupView : View
+	public class QuestReopenPopupView : Brirezo.Core.View
 	{
 		#region Public  Fields
 		

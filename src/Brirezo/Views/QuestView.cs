@@ -12,7 +12,7 @@ namespace Brirezo.Views
     /// Holds the scene references for the quest menu and switches which panels show for main
     /// chapters, special chapters, stages and the labyrinth.
     /// </summary>
-    public class QuestView : View
+    public class QuestView : Brirezo.Core.View
     {
         public ResourceIndicator resourceIndicators;
         public Button mainTabButton;

@@ -7,7 +7,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Confirmation view listing the account that will be linked.
     /// </summary>
-    public class RegistrationCooperationView : View
+    public class RegistrationCooperationView : Brirezo.Core.View
     {
         public Text cautionText;
         public Text userName;

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 namespace Brirezo.Views
 {
-    public class RegistrationDataSelectView : View
+    public class RegistrationDataSelectView : Brirezo.Core.View
     {
         public Text savedataName;
         public Button closeButton;

@@ -5,7 +5,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Empty view used only for the fetch step.
     /// </summary>
-    public class RegistrationGetSavedataView : View
+    public class RegistrationGetSavedataView : Brirezo.Core.View
     {
     }
 }

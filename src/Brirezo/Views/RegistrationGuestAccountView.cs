@@ -5,7 +5,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Empty view used only for the account creation step.
     /// </summary>
-    public class RegistrationGuestAccountView : View
+    public class RegistrationGuestAccountView : Brirezo.Core.View
     {
     }
 }

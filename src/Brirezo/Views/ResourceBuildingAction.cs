@@ -17,7 +17,7 @@ using Or.DI;
 
 namespace Brirezo.Views
 {
-	public class ResourceBuildingAction : Action<ResourceBuildingView>
+	public class ResourceBuildingAction : Brirezo.Core.Action<ResourceBuildingView>
 	{
 		private Args m_args;
 		private JsonDictionary m_resourceInfo;

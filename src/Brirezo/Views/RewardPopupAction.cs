@@ -13,7 +13,7 @@ namespace Brirezo.Views
 	/// </summary>
 	public class RewardPopupAction : Brirezo.Core.Action<RewardPopupView>
 	{
-		private Action OnClose;
+		private System.Action OnClose;
 
 		public class Args : ActionArgs
 		{
@@ -27,7 +27,7 @@ namespace Brirezo.Views
 			}
 		}
 
-		public event Action CloseEvent
+		public event System.Action CloseEvent
 		{
 			add
 			{

@@ -17,7 +17,7 @@ namespace Brirezo.Views
 		public NumericText rewardWood;
 		public NumericText rewardStone;
 		public NumericText rewardIron;
-		public Image rewardItemIcon;
+		public UnityEngine.UI.Image rewardItemIcon;
 		public Text rewardItemName;
 		public Button confirmButton;
 	}

@@ -7,7 +7,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Controls wired by ScenarioClosePopupAction.
     /// </summary>
-    public class ScenarioClosePopupView : View
+    public class ScenarioClosePopupView : Brirezo.Core.View
     {
         public PopupHeader header;
         public Button cancelButton;

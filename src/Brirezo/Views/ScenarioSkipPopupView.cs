@@ -6,7 +6,7 @@ using UniRx;
 
 namespace Brirezo.Views
 {
-    public class ScenarioSkipPopupView : View
+    public class ScenarioSkipPopupView : Brirezo.Core.View
     {
         public PopupHeader header;
         public Button cancelButton;

@@ -7,7 +7,7 @@ using Brirezo.Components;
 
 namespace Brirezo.Views
 {
-    public class ScenarioView : View
+    public class ScenarioView : Brirezo.Core.View
     {
         public GiveupButton endButton;
         public FastforwardButton autoButton;

@@ -13,7 +13,7 @@ namespace Brirezo.Views
     /// Widget references for the battle coin confirmation dialog; purchase and poor are panels
     /// shown one at a time.
     /// </summary>
-    public class ShopOrderBattleCoinConfirmView : View
+    public class ShopOrderBattleCoinConfirmView : Brirezo.Core.View
     {
         public Button cancelButton;
         public Text itemName;

@@ -13,7 +13,7 @@ namespace Brirezo.Views
     /// Widget references for the event item confirmation dialog, with extra icons for the currency
     /// item.
     /// </summary>
-    public class ShopOrderItemConfirmView : View
+    public class ShopOrderItemConfirmView : Brirezo.Core.View
     {
         public Button cancelButton;
         public Text itemName;

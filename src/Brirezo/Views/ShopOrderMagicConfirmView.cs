@@ -12,7 +12,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Widget references for the magic confirmation dialog.
     /// </summary>
-    public class ShopOrderMagicConfirmView : View
+    public class ShopOrderMagicConfirmView : Brirezo.Core.View
     {
         public Button cancelButton;
         public Text itemName;

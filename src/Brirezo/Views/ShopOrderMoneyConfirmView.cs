@@ -12,7 +12,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Widget references for the money confirmation dialog.
     /// </summary>
-    public class ShopOrderMoneyConfirmView : View
+    public class ShopOrderMoneyConfirmView : Brirezo.Core.View
     {
         public Button cancelButton;
         public Text itemName;

@@ -12,7 +12,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Widget references for the purchase result dialog.
     /// </summary>
-    public class ShopOrderResultView : View
+    public class ShopOrderResultView : Brirezo.Core.View
     {
         public Button cancelButton;
         public Button confirmButton;

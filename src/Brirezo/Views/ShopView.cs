@@ -11,7 +11,7 @@ namespace Brirezo.Views
     /// Widget references for the shop screen, including the tab group and the prefab used for event
     /// tabs.
     /// </summary>
-    public class ShopView : View
+    public class ShopView : Brirezo.Core.View
     {
         public GameObject ShopItem ;
         public Brirezo.Components.UI.ScrollRect scrollRect;

@@ -6,7 +6,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// Serialized references for the signature popup, assigned in the inspector.
 	/// </summary>
-	public class SignScalingView : View
+	public class SignScalingView : Brirezo.Core.View
 	{
 		public Image sign;
 		public Text honorName;

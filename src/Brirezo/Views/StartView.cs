@@ -4,7 +4,7 @@ using Brirezo.Core;
 
 namespace Brirezo.Views
 {
-    public class StartView : View
+    public class StartView : Brirezo.Core.View
     {
         
     }

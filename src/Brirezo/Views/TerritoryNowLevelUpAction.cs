@@ -15,7 +15,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Popup offering to finish a building's upgrade at once by paying magic stones.
     /// </summary>
-    public class TerritoryNowLevelUpAction : Action<TerritoryNowLevelUpView>
+    public class TerritoryNowLevelUpAction : Brirezo.Core.Action<TerritoryNowLevelUpView>
     {
         public class Args : ActionArgs
         {

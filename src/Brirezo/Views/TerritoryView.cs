@@ -16,7 +16,7 @@ namespace Brirezo.Views
 	// 建築物アトリエ
 	//-------------------------------------------
 	[RequireComponent (typeof(CanvasGroup))]
-	public class AtelierBuildingView : View
+	public class AtelierBuildingView : Brirezo.Core.View
 	{
 		public AtelierInfo atelierInfo;
 		public ExpanderDetach expanderDetach;
@@ -55,7 +55,7 @@ namespace Brirezo.Views
 		}
 	}
 
-    public class AtelierEquipFilterPopupView : View {
+    public class AtelierEquipFilterPopupView : Brirezo.Core.View {
 		// アトリエでの装備フィルタポップアップ
         public EquipFilterKindButton filterButtons;
         public SortSelectPanel sortSelectPanel;
@@ -69,7 +69,7 @@ namespace Brirezo.Views
 	// アトリエのエキスパンダーに関する画面ポップアップ
 	//--------------------
 
-    public class AtelierExpanderFilterPopupView : View {
+    public class AtelierExpanderFilterPopupView : Brirezo.Core.View {
 		// アトリエでのエキスパンダーフィルタポップアップ
         public SortSelectPanel sortSelectPanel;
 		public ExpanderFilterSelectPanel expanderFilterSelectPanel;
@@ -80,7 +80,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// 外すダイアログ view
 	/// </summary>
-	public class ExpanderDetachAnimationView : View
+	public class ExpanderDetachAnimationView : Brirezo.Core.View
 	{
 		public LWFPlayer charaPlayer;
 	}
@@ -88,7 +88,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// 外すダイアログ view
 	/// </summary>
-	public class ExpanderDetachConfirmView : View {
+	public class ExpanderDetachConfirmView : Brirezo.Core.View {
 		
 		public EquipmentDetailPanel beforEquipment;
 		public EquipmentDetailPanel afterEquipment;
@@ -108,7 +108,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// 外す確認ダイアログ view
 	/// </summary>
-	public class ExpanderDetachResultView : View
+	public class ExpanderDetachResultView : Brirezo.Core.View
 	{
 
 		public Button closeButton;
@@ -118,7 +118,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// 装着ダイアログ view
 	/// </summary>
-	public class ExpanderSetAnimationView : View
+	public class ExpanderSetAnimationView : Brirezo.Core.View
 	{
 		public LWFPlayer charaPlayer;
 		public ImageLazyLoader img;
@@ -127,7 +127,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// 装着ダイアログ view
 	/// </summary>
-	public class ExpanderSetConfirmView : View {
+	public class ExpanderSetConfirmView : Brirezo.Core.View {
 		
 		public EquipmentDetailPanel beforEquipment;
 		public EquipmentDetailPanel afterEquipment;
@@ -147,7 +147,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// 装着確認ダイアログ view
 	/// </summary>
-	public class ExpanderSetResultView : View
+	public class ExpanderSetResultView : Brirezo.Core.View
 	{
 		public GameObject UI;
 		public LWFPlayer player;
@@ -160,14 +160,14 @@ namespace Brirezo.Views
 	/// <summary>
 	/// 強化ダイアログ view
 	/// </summary>
-	public class ExpanderStrongAnimationView : View
+	public class ExpanderStrongAnimationView : Brirezo.Core.View
 	{
 		public LWFPlayer charaPlayer;
 	}
 	/// <summary>
 	/// 強化確認ダイアログ view
 	/// </summary>
-	public class ExpanderStrongConfirmView : View
+	public class ExpanderStrongConfirmView : Brirezo.Core.View
 	{
 	    public ExpanderDetailPanel beforExpander;
 		public ExpanderStrongDetailPanel afterExpander;
@@ -201,7 +201,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// 強化確認ダイアログ view
 	/// </summary>
-	public class ExpanderStrongResultView : View {
+	public class ExpanderStrongResultView : Brirezo.Core.View {
 
 		public GameObject UI;
 		public LWFPlayer player;
@@ -223,7 +223,7 @@ namespace Brirezo.Views
 	// 建築物事務所
 	//-------------------------------------------
 	[RequireComponent (typeof(CanvasGroup))]
-	public class OfficeBuildingView : View
+	public class OfficeBuildingView : Brirezo.Core.View
 	{
 		public OfficeInfo officeInfo;
 		public PartyUp partyUp;
@@ -271,7 +271,7 @@ namespace Brirezo.Views
 	//-------------------------------------------
 	// 建築物 : 工房
 	//-------------------------------------------
-	public class ProductBuildingView : View
+	public class ProductBuildingView : Brirezo.Core.View
 	{
 		public ProductInfo info;
 		public LevelUp levelUp;
@@ -293,7 +293,7 @@ namespace Brirezo.Views
 	}
 
 	//工房 → 装備作成 ボタンでの確認画面
-	public class ProductConFirmationView : View{
+	public class ProductConFirmationView : Brirezo.Core.View{
 		public ImageLazyLoader equipIcon;
 		public JobIcon jobIcon;
 		public Text equipName;
@@ -318,7 +318,7 @@ namespace Brirezo.Views
 	//-------------------------------------------
 	// 建築物 : 宣伝部
 	//-------------------------------------------
-	public class PublicityBuildingView : View
+	public class PublicityBuildingView : Brirezo.Core.View
 	{
 		public PublicityInfo info;
 		public LevelUp levelup;
@@ -340,9 +340,9 @@ namespace Brirezo.Views
 	}
 
 	//宣伝ポップアップでの確認画面
-	public class PublicityMakeComfirmationView : View{
+	public class PublicityMakeComfirmationView : Brirezo.Core.View{
 
-		public Image charaImg;
+		public UnityEngine.UI.Image charaImg;
 		public PublicityWordSprite wordSprite;
 		public PublicityWordSprite wordSuffixSprite;
 		public Text companyName;
@@ -352,9 +352,9 @@ namespace Brirezo.Views
 	
 	}
 	//宣伝ポップアップでのプレビュー画面
-	public class PublicityPreviewView : View{
+	public class PublicityPreviewView : Brirezo.Core.View{
 
-		public Image charaImg;
+		public UnityEngine.UI.Image charaImg;
 		public PublicityWordSprite wordSprite;
 		public PublicityWordSprite wordSuffixSprite;
 		public Text companyName;
@@ -364,7 +364,7 @@ namespace Brirezo.Views
 	//-------------------------------------------
 	// 建築物 : リソース (畑)
 	//-------------------------------------------
-	public class ResourceBuildingView : View
+	public class ResourceBuildingView : Brirezo.Core.View
 	{
 		public ResourceInfo info;
 		public LevelUp levelUp;
@@ -389,7 +389,7 @@ namespace Brirezo.Views
 	//-------------------------------------------
 	// 土地拡張の確認ダイアログ view
 	//-------------------------------------------
-	public class TerritoryAssignLimitReleaseView : View {
+	public class TerritoryAssignLimitReleaseView : Brirezo.Core.View {
 		
 		public Text nowAssignCount;
 		public Text addAssignCount;
@@ -410,7 +410,7 @@ namespace Brirezo.Views
 	//-------------------------------------------
 	// 土地拡張の購入画面view
 	//-------------------------------------------
-	public class TerritoryBuyResourceView : View
+	public class TerritoryBuyResourceView : Brirezo.Core.View
 	{
 		public Button closeButton;
 		public Button recoverButton;
@@ -442,7 +442,7 @@ namespace Brirezo.Views
 
 	}
 
-	public class TerritoryCardBoxListView : View
+	public class TerritoryCardBoxListView : Brirezo.Core.View
 	{
 	}
 
@@ -450,7 +450,7 @@ namespace Brirezo.Views
 	//-------------------------------------------
 	// 工房フィルタポップアップ
 	//-------------------------------------------
-	public class TerritoryEquipFilterPopupView : View {
+	public class TerritoryEquipFilterPopupView : Brirezo.Core.View {
         public EquipFilterKindButton filterButtons;
         public EquipJobFilterButton jobButtons;
 		public Button entryButton;
@@ -460,7 +460,7 @@ namespace Brirezo.Views
 	//-------------------------------------------
 	// エラーポップアップ
 	//-------------------------------------------
-	public class TerritoryEquipMakeErrorPopupView : View {
+	public class TerritoryEquipMakeErrorPopupView : Brirezo.Core.View {
 		public Text errorMessage;
 		public PopupHeader header;
 	}
@@ -468,7 +468,7 @@ namespace Brirezo.Views
 	//-------------------------------------------
 	// 施設の強化ポップアップファイル
 	//-------------------------------------------
-	public class TerritoryNowLevelUpView : View
+	public class TerritoryNowLevelUpView : Brirezo.Core.View
 	{
 		public LWFPlayer arrow;
 		public GameObject nowBuilding;
@@ -494,7 +494,7 @@ namespace Brirezo.Views
 	/// <summary>
 	/// 装備製造の演出アニメ
 	/// </summary>
-	public class TerritoryProduceAnimationView : View
+	public class TerritoryProduceAnimationView : Brirezo.Core.View
 	{
 		public LWFPlayer charaPlayer;
 		public LWFPlayer shinePlayer;
@@ -505,11 +505,11 @@ namespace Brirezo.Views
 	/// 装備製造の結果表示
 	/// </summary>
 
-	public class TerritoryProductResultView : View
+	public class TerritoryProductResultView : Brirezo.Core.View
 	{
 		
 		public GameObject UI;
-		public Image equipImg;
+		public UnityEngine.UI.Image equipImg;
 		public JobIcon jobIcon;
 		public EquipStatus normalStatus;
 		public GameObject effectTitle;

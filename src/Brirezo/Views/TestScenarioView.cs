@@ -9,7 +9,7 @@ namespace Brirezo.Views
     /// <summary>
     /// View counterpart of the test screen; all of the behaviour lives in TestScenarioAction.
     /// </summary>
-    public class TestScenarioView : View
+    public class TestScenarioView : Brirezo.Core.View
     {
         public TestScenarioView()
         {

@@ -7,7 +7,7 @@ namespace Brirezo.Views
   /// <summary>
   /// Rows are instantiated from effectItem under content.
   /// </summary>
-  public class TimeLimitItemEffectView : View
+  public class TimeLimitItemEffectView : Brirezo.Core.View
   {
     public RectTransform content;
 

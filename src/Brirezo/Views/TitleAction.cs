@@ -10,7 +10,7 @@ using UniRx;
 
 namespace Brirezo.Views
 {
-    public partial class TitleAction : Action<TitleView>
+    public partial class TitleAction : Brirezo.Core.Action<TitleView>
     {
         private string m_loading_banner_path = string.Empty;
 	                                  

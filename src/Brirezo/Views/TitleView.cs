@@ -9,7 +9,7 @@ namespace Brirezo.Views
     /// Serialized scene references used by TitleAction; all must be assigned, as the action
     /// dereferences them without null checks.
     /// </summary>
-    public class TitleView : View
+    public class TitleView : Brirezo.Core.View
     {
         public GameObject download;
         public GameObject start;

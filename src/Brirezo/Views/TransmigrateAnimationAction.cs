@@ -45,7 +45,7 @@ namespace Brirezo.Views
 			}
 		}
 
-		private Unit m_unit;
+		private Brirezo.Components.Unit m_unit;
 
 		private Vector3 m_ToPosition;
 		private string m_message;

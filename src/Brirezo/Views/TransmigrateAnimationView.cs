@@ -11,7 +11,7 @@ namespace Brirezo.Views
 	/// Scene references that the promotion animation drives; the action reads all of them, so each
 	/// must be assigned.
 	/// </summary>
-	public class TransmigrateAnimationView : View
+	public class TransmigrateAnimationView : Brirezo.Core.View
 	{
 		public GameObject battleCanvas;
 		public BackgroundImage background;

@@ -10,11 +10,11 @@ namespace Brirezo.Views
 	/// Widgets that the confirm popup fills from the card JSON; decideButton and header are wired
 	/// in OnViewLoad.
 	/// </summary>
-	public class TransmigrationConfirmView : View
+	public class TransmigrationConfirmView : Brirezo.Core.View
 	{
 		public PopupHeader header;
 		public Button decideButton;
-		public Image cardIcon;
+		public UnityEngine.UI.Image cardIcon;
 		public UnitBasicStatus unitBasicStatus;
 		public global::Brirezo.Views.Transmigration.UnitParams unitParams;
 		public Text needItemNameText;

@@ -9,7 +9,7 @@ namespace Brirezo.Views
     /// Screen for choosing a card to rebirth. It holds the card list, the status panel and the
     /// enabled or disabled overlay.
     /// </summary>
-    public class TransmigrationView : View
+    public class TransmigrationView : Brirezo.Core.View
     {
         public PopupHeader header = null;
 

@@ -6,7 +6,7 @@ namespace Brirezo.Views
     /// <summary>
     /// Layout references for the treasure-full popup.
     /// </summary>
-    public class TreasureLimitErrorPopupView : View
+    public class TreasureLimitErrorPopupView : Brirezo.Core.View
     {
         public Text treasureCount = null;
         public Button okButton= null;

@@ -14,7 +14,7 @@ namespace Brirezo.Views
     /// Popup shown when the unit limit is full, with the count and routes to compose or dismiss
     /// units.
     /// </summary>
-    public class UnitLimitErrorPopupView : View
+    public class UnitLimitErrorPopupView : Brirezo.Core.View
     {
         public PopupHeader header;
         public Text unitCount;

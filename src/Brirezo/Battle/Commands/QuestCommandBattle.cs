@@ -15,7 +15,7 @@ namespace Brirezo.Battle.Commands
 	/// Runs one scripted battle against the server, round by round, driven by m_stateFunc, which is
 	/// swapped between idle and run states.
 	/// </summary>
-	public class QuestCommandBattle : Command
+	public class QuestCommandBattle : Brirezo.Battle.Core.Command
 	{
 		private readonly int m_index;
 

@@ -15,9 +15,9 @@ namespace Brirezo.Battle.InnerCommands
 	{
 		private readonly int m_playerSkillId;
 		private readonly int m_invokeTurnIndex;
-		private readonly Action< JsonObject > m_onComplete;
+		private readonly System.Action< JsonObject > m_onComplete;
 
-		public CommandLargeBossPlayerSkill(int playerSkillId, int invokeTurnIndex, Action< JsonObject > onComplete) : base()
+		public CommandLargeBossPlayerSkill(int playerSkillId, int invokeTurnIndex, System.Action< JsonObject > onComplete) : base()
 		{
 			m_playerSkillId = playerSkillId;
 			m_invokeTurnIndex = invokeTurnIndex;

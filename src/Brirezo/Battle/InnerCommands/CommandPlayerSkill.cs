@@ -15,10 +15,10 @@ namespace Brirezo.Battle.InnerCommands
 	{
 		private readonly int m_playerSkillId;
 		private readonly int m_invokeTurnIndex;
-		private readonly Action m_onComplete;
+		private readonly System.Action m_onComplete;
 		private readonly bool m_isDungeon;
 
-		public CommandPlayerSkill(int playerSkillId, int invokeTurnIndex, Action onComplete, bool _isDungeon = false) : base()
+		public CommandPlayerSkill(int playerSkillId, int invokeTurnIndex, System.Action onComplete, bool _isDungeon = false) : base()
 		{
 			m_playerSkillId = playerSkillId;
 			m_invokeTurnIndex = invokeTurnIndex;

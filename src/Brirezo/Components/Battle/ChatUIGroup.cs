@@ -33,8 +33,8 @@ namespace Brirezo.Components.Battle
 
 		[SerializeField]private ClickableArea m_clickableArea;
 		[SerializeField]private FastforwardButton m_fastforwardButton;
-		[SerializeField]private Image m_characterImage;
-		[SerializeField]private Image m_characterIcon;
+		[SerializeField]private UnityEngine.UI.Image m_characterImage;
+		[SerializeField]private UnityEngine.UI.Image m_characterIcon;
 		[SerializeField]private Text m_characterName;
 		[SerializeField]private Text m_honorName;
 		[SerializeField]private TextAnimator m_textAnimator;

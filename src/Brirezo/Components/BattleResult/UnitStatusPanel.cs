@@ -18,8 +18,8 @@ namespace Brirezo.Components.BattleResult
     public class UnitStatusPanel : MonoBehaviour
     {
         public GameObject    content;
-        public Image         baseImage;
-        public Image         leaderIcon;
+        public UnityEngine.UI.Image         baseImage;
+        public UnityEngine.UI.Image         leaderIcon;
         public Text          unitHonorCode;
         public Text          unitName;
         public NumericText   level;

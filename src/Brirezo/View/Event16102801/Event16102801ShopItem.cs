@@ -26,7 +26,7 @@ namespace Brirezo.View.Event16102801
 
     public NumericText price;
 
-    public Image background;
+    public UnityEngine.UI.Image background;
 
     public Button minusButton;
 

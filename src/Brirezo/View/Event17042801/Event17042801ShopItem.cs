@@ -32,7 +32,7 @@ namespace Brirezo.View.Event17042801 {
         /// <summary>
         /// Handlers are stored in cbb, and OnClickOrder does nothing while no handler is attached.
         /// </summary>
-        public event Action<JsonDictionary, int> OrderEvent {
+        public event System.Action<JsonDictionary, int> OrderEvent {
             add { this.cbb += value; }
             remove { this.cbb -= value; }
         }

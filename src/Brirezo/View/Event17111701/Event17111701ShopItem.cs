@@ -19,7 +19,7 @@ namespace Brirezo.View.Event17111701
         public NumericText quantity;
         public NumericText price;
 
-        public Image background;
+        public UnityEngine.UI.Image background;
         public Button minusButton;
         public Button plusButton;
         public Button orderButton;

@@ -17,7 +17,7 @@ namespace Brirezo.View.Event17113001
     public ImageLazyLoader goodsIconLoader;
     public NumericText quantity;
     public NumericText price;
-    public Image background;
+    public UnityEngine.UI.Image background;
     public Button minusButton;
     public Button plusButton;
     public Button orderButton;

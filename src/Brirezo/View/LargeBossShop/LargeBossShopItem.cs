@@ -20,7 +20,7 @@ namespace Brirezo.View.LargeBossShop {
     public NumericText quantity;
     public NumericText price;
     public ImageSelector priceTypeSelector;
-    public Image background;
+    public UnityEngine.UI.Image background;
     public Button minusButton;
     public Button plusButton;
     public Button orderButton;

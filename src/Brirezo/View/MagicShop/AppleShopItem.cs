@@ -16,7 +16,7 @@ namespace Brirezo.View.MagicShop {
   /// </summary>
   public class AppleShopItem : MonoBehaviour {
     #region Events
-    public event Action<JsonDictionary, int> OrderEvent;
+    public event System.Action<JsonDictionary, int> OrderEvent;
     #endregion
 
     #region UIElements

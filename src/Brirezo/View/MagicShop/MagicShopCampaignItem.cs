@@ -16,7 +16,7 @@ namespace Brirezo.View.MagicShop
 		public Text period;
 		public NumericText normalPrice;
 		public Text originalPrice;
-		public Image background;
+		public UnityEngine.UI.Image background;
 		public Button orderButton;
 		private JsonDictionary _item;
 		public event Action<JsonDictionary> OrderEvent;

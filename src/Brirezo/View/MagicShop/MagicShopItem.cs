@@ -13,7 +13,7 @@ namespace Brirezo.View.MagicShop
 	{
 		public Text goodsName;
 		public NumericText price;
-		public Image background;
+		public UnityEngine.UI.Image background;
 		public Button orderButton;
 		private JsonDictionary _item;
 		public event Action<JsonDictionary> OrderEvent;

@@ -24,7 +24,7 @@ namespace Brirezo.View.Shop
 		public ImageLazyLoader goodsIconLoader;
 		public NumericText quantity;
 		public NumericText price;
-		public Image background;
+		public UnityEngine.UI.Image background;
 		public Button minusButton;
 		public Button plusButton;
 		public Button orderButton;

@@ -25,7 +25,7 @@ namespace Brirezo.Views.AllUnit
 		}
 
         private bool m_isPlay = false;
-		private Battle.Helpers.FrameController m_frameController;
+		private Brirezo.Battle.Helpers.FrameController m_frameController;
 
         private Dictionary<string, PaletteImageTexture> m_textures = null;
 

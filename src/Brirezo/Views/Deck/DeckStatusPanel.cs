@@ -27,7 +27,7 @@ public CardNameIndicator cardNameUI;
 public Text cardLvUI;
 public Text policyUI;
 public Text policyUI_largeBoss;
-public Image policyUI_largeBossTitle;
+public UnityEngine.UI.Image policyUI_largeBossTitle;
 public GameObject policyUI_paramB;
 
 public Text frontSkillUI;

@@ -13,7 +13,7 @@ namespace Brirezo.Views.Event16102801
 	/// </summary>
 	public class Event16102801UnitBasicStatus : MonoBehaviour
 	{
-		public Image leaderIconUI;
+		public UnityEngine.UI.Image leaderIconUI;
         public Text unitHonorCodeNameUI;
         public Text unitHonorNameUI;
         public Text unitNameUI;

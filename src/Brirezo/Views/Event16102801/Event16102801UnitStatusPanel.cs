@@ -18,8 +18,8 @@ namespace Brirezo.Views.Event16102801
     public class Event16102801UnitStatusPanel : MonoBehaviour
     {
         public GameObject    content;
-        public Image    baseImage;
-        public Image    leaderIcon;
+        public UnityEngine.UI.Image    baseImage;
+        public UnityEngine.UI.Image    leaderIcon;
         public Text     unitHonorCode;
         public Text     unitName;
         public NumericText	level;

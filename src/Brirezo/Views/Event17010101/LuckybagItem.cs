@@ -21,9 +21,9 @@ namespace Brirezo.Views.Event17010101 {
 
 		private bool m_soldOuted = false;
 
-		public Image		itemIcon;
-		public Image        luckybagBg;
-		public Image        luckybagName;
+		public UnityEngine.UI.Image		itemIcon;
+		public UnityEngine.UI.Image        luckybagBg;
+		public UnityEngine.UI.Image        luckybagName;
 		public GameObject	onlyOne;
 		public GameObject	soldOut;
 		public GameObject	StoneIcon;

@@ -11,7 +11,7 @@ namespace Brirezo.Views.Event2015Halloween
 	public class NumberEditor : MonoBehaviour
 	{
 		[SerializeField]
-		Image m_icon;
+		UnityEngine.UI.Image m_icon;
 
 		[SerializeField]
 		NumericText m_hasQuantityIndicator;

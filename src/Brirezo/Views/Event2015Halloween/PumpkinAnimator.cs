@@ -144,7 +144,7 @@ namespace Brirezo.Views.Event2015Halloween
 		/// <summary>
 		/// 表示済み前提
 		/// </summary>
-		public void Animate(JsonDictionary raw, Action callback)
+		public void Animate(JsonDictionary raw, System.Action callback)
 		{
 			// Expects Initialize to have run and the meters to be looked up. The callback is
 			// called once, from Complete.
@@ -210,12 +210,12 @@ namespace Brirezo.Views.Event2015Halloween
 			});
 		}
 
-		void AnimatePercentMovie(float percent, Action callback)
+		void AnimatePercentMovie(float percent, System.Action callback)
 		{
 			StartCoroutine(InnerAnimatePercentMovie(percent, callback));
 		}
 
-		IEnumerator InnerAnimatePercentMovie(float percent, Action callback)
+		IEnumerator InnerAnimatePercentMovie(float percent, System.Action callback)
 		{
 			bool needPlayPumpkin = false;            // かぼちゃメーターをフレーム再生する必要あるか
 			var pumpkinMeterFrame = Percent2Frame(m_pumpkinMeter, percent);

@@ -26,7 +26,7 @@ namespace Brirezo.Views.Event2016NewYear
 
 		public ImageSelector priceTypeSelector;
 
-		public Image background;
+		public UnityEngine.UI.Image background;
 
 		public Button minusButton;
 

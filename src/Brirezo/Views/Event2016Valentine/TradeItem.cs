@@ -17,7 +17,7 @@ namespace Brirezo.Views.Event2016Valentine
         public ImageSelector categorySelector;
         public ImageLazyLoader goodsIconLoader;
         public Text price;
-        public Image background;
+        public UnityEngine.UI.Image background;
         public Button orderButton;
         public event Action<JsonDictionary, int> OrderEvent;
         public GameObject soldOut;

@@ -20,8 +20,8 @@ namespace Brirezo.Views.Item
 	/// </summary>
 	public class LargeBossListItem : ListItem
 	{
-		public event Action<JsonDictionary> SelectEvent;
-		public event Action<JsonDictionary> SelectedEvent;
+		public event System.Action<JsonDictionary> SelectEvent;
+		public event System.Action<JsonDictionary> SelectedEvent;
 
 		public JobIcon jobIcon;
 		public Text text_LV;

@@ -15,7 +15,7 @@ namespace Brirezo.Views.Item
 		public event Action SelectedEvent;
 
 		[SerializeField]
-		private Image _caption;
+		private UnityEngine.UI.Image _caption;
 
 		private bool _selected = false;
 		public  bool  selected

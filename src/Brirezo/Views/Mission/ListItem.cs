@@ -23,13 +23,13 @@ namespace Brirezo.Views.Mission
 		public Text missionNameText;
 
 		public Text achievementText;
-		public Image prizeIcon;
+		public UnityEngine.UI.Image prizeIcon;
 		public ImageLazyLoader prizeIconLoader;
 		public Text prizeNameText;
 
 		public Button getButton;
-		public Image confirmedButton;
-		public Image confirmedImage;
+		public UnityEngine.UI.Image confirmedButton;
+		public UnityEngine.UI.Image confirmedImage;
 
 		public GameObject newIcon;
 		public GameObject achievement;

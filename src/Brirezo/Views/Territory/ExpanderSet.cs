@@ -387,7 +387,7 @@ namespace Brirezo.Views.Territory
 			}
 		}
 
-		void OnSortFilterPopup(Action action)
+		void OnSortFilterPopup(Brirezo.Core.Action action)
 		{
 			(action as ItemSortFilterAction).ChangedEvent += OnSortFilterChanged;
 		}

@@ -364,7 +364,7 @@ namespace Brirezo.Views.Territory
 			return null;
 		}
 
-		void OnSortFilterPopup(Action action)
+		void OnSortFilterPopup(Brirezo.Core.Action action)
 		{
 			(action as ItemSortFilterAction).ChangedEvent += OnSortFilterChanged;
 		}

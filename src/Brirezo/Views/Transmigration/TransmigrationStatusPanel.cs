@@ -34,7 +34,7 @@ namespace Brirezo.Views.Transmigration
             }
         }
 
-        public Image faceIcon = null;
+        public UnityEngine.UI.Image faceIcon = null;
         public Text honorNameText = null;
         public Text cardNameText = null;
         public Text assignNameText = null;
@@ -42,7 +42,7 @@ namespace Brirezo.Views.Transmigration
         public JobIcon jobIcon = null;
         public JobRankStars jobRankStars = null;
         public NumericText needMoneyText = null;
-        public Image needItemIcon = null;
+        public UnityEngine.UI.Image needItemIcon = null;
         public Text needItemText = null;
 
         public PaletteImage unitImage = null;
@@ -51,8 +51,8 @@ namespace Brirezo.Views.Transmigration
         public Button decideButton = null;
 
         public Sprite[] CareerImages = null;
-        public Image PrevCareerImage = null;
-        public Image NextCareerImage = null;
+        public UnityEngine.UI.Image PrevCareerImage = null;
+        public UnityEngine.UI.Image NextCareerImage = null;
 
         public event Action ClickDecideButtonEvent;
 
