@@ -4,6 +4,7 @@ using Brirezo.Services;
 using Brirezo.Core;
 using UnityEngine.UI;
 using UniRx;
+using DI = Or.DI;
 
 public class TitleSoundController : MonoBehaviour {
 

@@ -182,6 +182,7 @@ namespace UnityEngine.UI
         {
             if (overrideSprite != null) rectTransform.sizeDelta = overrideSprite.rect.size;
         }
+        public virtual bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera) { return raycastTarget; }
     }
 
     public class RawImage : MaskableGraphic

@@ -31,11 +31,11 @@ namespace Brirezo.Battle
 		{
 			// The empty JSON gives the outer chain no command type of its own; it only holds the
 			// entries added below.
-			CommandChain commands = new CommandChain(Json.Deserialize("{}") as JsonDictionary);
+			CommandChain commands = new CommandChain((JsonDictionary)Json.Deserialize("{}"));
 			for (int i = commandStartIndex; i < raws.Count; i++)
 			{
 				JsonObject raw = raws[i];
-				string commandType = raw["command_type"] as string;
+				string commandType = (string)raw["command_type"];
 				// When skipping, presentation-only commands are dropped, but their index i is
 				// still what CreateCommand receives, so battle indices keep matching the server
 				// list.
@@ -44,7 +44,7 @@ namespace Brirezo.Battle
 					continue;
 				}
 
-				Command command = this.CreateCommand(raw as JsonDictionary, i);
+				Command command = this.CreateCommand((JsonDictionary)raw, i);
 				commands.Entry(command);
 				// A "next" command ends this build; commands after it are not built by this call.
 				if (commandType == "next")
@@ -63,11 +63,11 @@ namespace Brirezo.Battle
 		/// <returns>CommandChain</returns>
 		public Command RestoreCommands(JsonDictionary restoreJson)
 		{
-			CommandChain commands = new CommandChain(Json.Deserialize("{}") as JsonDictionary);
+			CommandChain commands = new CommandChain((JsonDictionary)Json.Deserialize("{}"));
 
 			int commandStartIndex = 0;
-			JsonDictionary baseJson = restoreJson["base"] as JsonDictionary;
-			JsonCollection commandsJson = baseJson["commands"] as JsonCollection;
+			JsonDictionary baseJson = (JsonDictionary)restoreJson["base"];
+			JsonCollection commandsJson = (JsonCollection)baseJson["commands"];
 			bool isBattle = restoreJson.ContainsKey("is_battle") && (bool)restoreJson["is_battle"];
 			bool lose = restoreJson.ContainsKey("lose") && (bool)restoreJson["lose"];
 
@@ -110,7 +110,7 @@ namespace Brirezo.Battle
 			// The fallbacks below try QuestCommand, then the base Command, and finally a
 			// CommandWait, so an unknown command type never yields null.
 			Command command = null;
-			string commandType = raw["command_type"] as string;
+			string commandType = (string)raw["command_type"];
 			switch (commandType)
 			{
 				case "commands":
@@ -122,12 +122,12 @@ namespace Brirezo.Battle
 					//子供を作成して積む
 					if (raw.ContainsKey("children"))
 					{
-						JsonCollection children = raw["children"] as JsonCollection;
+						JsonCollection children = (JsonCollection)raw["children"];
 						children.ForEach(child =>
 						{
 							// Children go through Build, which calls CreateCommand with index 0,
 							// so a battle nested in a chain always gets index 0.
-							chains.Entry(this.Build(child as JsonDictionary));
+							chains.Entry(this.Build((JsonDictionary)child));
 						});
 					}
 
@@ -139,28 +139,28 @@ namespace Brirezo.Battle
 					//子供を作成して積む
 					if (raw.ContainsKey("before_command") && raw["before_command"] != null)
 					{
-						turn.Entry(this.Build(raw["before_command"] as JsonDictionary));
+						turn.Entry(this.Build((JsonDictionary)raw["before_command"]));
 					}
 					if (raw.ContainsKey("command") && raw["command"] != null)
 					{
-						turn.Entry(this.Build(raw["command"] as JsonDictionary));
+						turn.Entry(this.Build((JsonDictionary)raw["command"]));
 					}
 					if (raw.ContainsKey("after_command") && raw["after_command"] != null)
 					{
 						// The after-command is entered separately, so CommandTurn can run it apart
 						// from the main commands.
-						turn.EntryAfterCommand(this.Build(raw["after_command"] as JsonDictionary));
+						turn.EntryAfterCommand(this.Build((JsonDictionary)raw["after_command"]));
 					}
 
 					command = turn;
 					break;
 				case "turns":
 					CommandTurns turns = new CommandTurns(raw, null);
-					JsonCollection children1 = raw["children"] as JsonCollection;
+					JsonCollection children1 = (JsonCollection)raw["children"];
 					children1.ForEach(child =>
 						{
 							// A child that does not build to a CommandTurn is entered as null.
-							turns.Entry(this.Build(child as JsonDictionary) as CommandTurn);
+							turns.Entry(this.Build((JsonDictionary)child) as CommandTurn);
 						});
 					command = turns;
 					break;
@@ -221,7 +221,7 @@ namespace Brirezo.Battle
 			{
 				if ((string)commandJson["command_type"] == "bgm")
 				{
-					targetCommands.Entry(this.CreateCommand(commandJson as JsonDictionary));
+					targetCommands.Entry(this.CreateCommand((JsonDictionary)commandJson));
 					break;
 				}
 			}
@@ -239,7 +239,7 @@ namespace Brirezo.Battle
 			{
 				if (targetTypes.Contains((string)commandJson["command_type"]))
 				{
-					targetCommands.Entry(this.CreateCommand(commandJson as JsonDictionary));
+					targetCommands.Entry(this.CreateCommand((JsonDictionary)commandJson));
 				}
 			}
 
@@ -252,14 +252,14 @@ namespace Brirezo.Battle
 			{
 				if ((string)commandsJson[i]["command_type"] == "bgm")
 				{
-					targetCommands.Entry(this.CreateCommand(commandsJson[i] as JsonDictionary));
+					targetCommands.Entry(this.CreateCommand((JsonDictionary)commandsJson[i]));
 					break;
 				}
 			}
 
 			//配置
-			targetCommands.Entry(this.CreateCommand(Json.Deserialize("{\"command_type\": \"enter\", \"slots\": [0,1,2,3,4,5]}") as JsonDictionary));
-			targetCommands.Entry(this.CreateCommand(Json.Deserialize("{\"command_type\": \"start\", \"fade_type\": \"fade\"}") as JsonDictionary));
+			targetCommands.Entry(this.CreateCommand((JsonDictionary)Json.Deserialize("{\"command_type\": \"enter\", \"slots\": [0,1,2,3,4,5]}")));
+			targetCommands.Entry(this.CreateCommand((JsonDictionary)Json.Deserialize("{\"command_type\": \"start\", \"fade_type\": \"fade\"}")));
 		}
 
 		private Command CreateCommandStart(JsonDictionary raw)

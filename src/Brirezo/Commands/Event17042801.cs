@@ -6,6 +6,7 @@ using Brirezo.Queries;
 using Brirezo.Services;
 using Or;
 using Or.Serialization;
+using DI = Or.DI;
 
 namespace Brirezo.Commands {
     /// <summary>

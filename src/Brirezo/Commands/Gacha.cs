@@ -6,6 +6,7 @@ using Brirezo.Core;
 using Brirezo.Net;
 using Brirezo.Queries;
 using Brirezo.Services;
+using DI = Or.DI;
 
 namespace Brirezo.Commands {
 	/// <summary>

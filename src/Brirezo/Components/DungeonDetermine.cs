@@ -12,6 +12,7 @@ using Brirezo.Helpers;
 using Brirezo.Types;
 
 using Brirezo.Components.UI;
+using DI = Or.DI;
 
 
 namespace Brirezo.Components

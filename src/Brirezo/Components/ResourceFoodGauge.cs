@@ -9,6 +9,7 @@ using Brirezo.Models;
 using Brirezo.Views;
 using Brirezo.Helpers;
 using Brirezo.Types;
+using DI = Or.DI;
 
 namespace Brirezo.Components
 {

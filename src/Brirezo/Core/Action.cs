@@ -84,7 +84,9 @@ namespace Brirezo.Core
         /// A null result keeps any result set earlier, so callers can set it first and remove
         /// later.
         /// </summary>
-        public void RemoveSelf(ActionResult result = null)
+        public void RemoveSelf() { RemoveSelf(null); }
+
+        public void RemoveSelf(ActionResult result)
         {
             if (result != null)
             {

@@ -14,6 +14,7 @@ using Brirezo.Net;
 using Brirezo.Security;
 using Brirezo.Helpers;
 using Brirezo.Components;
+using DI = Or.DI;
 
 namespace Brirezo.Services
 {

@@ -73,7 +73,7 @@ namespace Brirezo.Services
       Stop();
     }
 
-    public ParallelRequest LoadIndex(OnLoadedIndexDelegate onLoadedIndex)
+    public ParallelRequest LoadIndex(OnLoadedIndexDelegate onLoadedIndex = null)
     {
       m_index = asset.LoadIndex(onLoadedIndex) as LoadRequest;
       return this;
@@ -118,7 +118,7 @@ namespace Brirezo.Services
       return this;
     }
 
-    public ParallelRequest LoadBundleAsync(string bundlePath, OnLoadedBundleDelegate onLoadedBundle, bool error = false) {
+    public ParallelRequest LoadBundleAsync(string bundlePath, OnLoadedBundleDelegate onLoadedBundle = null, bool error = false) {
       m_bundles.Add(asset.LoadBundleAsync(bundlePath, onLoadedBundle, false, error) as LoadRequest);
       return this;
     }

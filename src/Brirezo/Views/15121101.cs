@@ -1,3 +1,4 @@
+using DI = Or.DI;
 namespace Brirezo.Views
 {
     using Brirezo.Commands;
@@ -621,6 +622,6 @@ namespace Brirezo.Views
         public PopupHeader header;
         public Text message;
         public ImageSelector effect;
-        public Button button;
+        public UnityEngine.UI.Button button;
     }
 }

@@ -17,6 +17,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Or.Serialization;
 using Brirezo.Net;
+using DI = Or.DI;
 
 namespace Brirezo.Views {
     public class AllUnitAction : Action<AllUnitView> {

@@ -14,6 +14,7 @@ using Brirezo.Helpers;
 using Brirezo.Models;
 using Brirezo.Components;
 using Brirezo.Services;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

@@ -82,7 +82,7 @@ public class BattlefieldBattleAction : Brirezo.Core.Action<BattlefieldBattleView
     // effect bundle is ready.
     yield return StartCoroutine(loadVisualEffectAsset());
 
-    JsonCollection units = arg.battleJson["units"] as JsonCollection;
+    JsonCollection units = (JsonCollection)arg.battleJson["units"];
     foreach (JsonDictionary unitJson in units)
     {
       var unit = new Models.Unit(unitJson);
@@ -95,10 +95,10 @@ public class BattlefieldBattleAction : Brirezo.Core.Action<BattlefieldBattleView
     var response = engine.rpc.ObtainResponse();
     yield return engine.rpc.CallWait(Commands.Deck.Get(m_battlefield.deckIndex), response);
 
-    var cards = response.result["cards"] as JsonCollection;
+    var cards = (JsonCollection)response.result["cards"];
     // Assumes exactly one card is flagged as leader; with none, Find returns null and the tactics
     // text gets no leader.
-    var leaderJson = cards.Find(i => (bool)i["leader"]) as JsonDictionary;
+    var leaderJson = (JsonDictionary)cards.Find(i => (bool)i["leader"]);
     view.tacticsText.text = CardHelper.GetPolicy(leaderJson);
 
     battleEngine.Initialize(arg.battleJson, arg.battlefield, arg.sharedData);
@@ -264,7 +264,7 @@ public class BattlefieldBattleAction : Brirezo.Core.Action<BattlefieldBattleView
 
       view.escapeEffect.PlayModal(() => {
         dispatcher.MoveAction<BattlefieldResultAction>(
-          new BattlefieldResultAction.Args(result as JsonDictionary)
+          new BattlefieldResultAction.Args((JsonDictionary)result)
         );
       });
     });
@@ -279,7 +279,7 @@ public class BattlefieldBattleAction : Brirezo.Core.Action<BattlefieldBattleView
       resources.LoadAndPlaySound("_30890100");
       view.finishEffect.PlayModal(() => {
         dispatcher.MoveAction<BattlefieldResultAction>(
-          new BattlefieldResultAction.Args(result as JsonDictionary)
+          new BattlefieldResultAction.Args((JsonDictionary)result)
         );
       });
     });
@@ -335,7 +335,7 @@ public class BattlefieldBattleAction : Brirezo.Core.Action<BattlefieldBattleView
       view.changeDeckButton.interactable = false;
       battleEngine.PauseRound(() => {
         engine.rpc.Call(Commands.Battlefield.GetDecks(), result => {
-          ShowDeckSelector(result as JsonCollection);
+          ShowDeckSelector((JsonCollection)result);
         });
       });
     }

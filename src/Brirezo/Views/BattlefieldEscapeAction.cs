@@ -23,7 +23,7 @@ public class BattlefieldEscapeAction : Action<BattlefieldEscapeView>
     yield return engine.rpc.CallWait(Commands.Battlefield.GiveUp(), response);
 
     // 逃亡結果
-    m_result = response.result as Or.Serialization.JsonDictionary;
+    m_result = (Or.Serialization.JsonDictionary)response.result;
 
     var req = new ParallelRequest();
     // The background bundle must finish loading before Change, which reads the sprite from that

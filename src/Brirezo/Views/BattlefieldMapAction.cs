@@ -18,6 +18,7 @@ using Brirezo.Battle;
 using Brirezo.Helpers;
 using Brirezo.Views.BattlefieldMap;
 using Brirezo.Battlefield;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

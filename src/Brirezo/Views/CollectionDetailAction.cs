@@ -8,6 +8,7 @@ using Brirezo.Components.UI;
 using Or;
 using Or.UI;
 using Or.Serialization;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

@@ -14,6 +14,7 @@ using Or.UI;
 using Or.Serialization;
 using UnityEngine;
 using UnityEngine.UI;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

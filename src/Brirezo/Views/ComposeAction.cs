@@ -17,6 +17,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using JobId = Brirezo.Types.JobId;
 using SortType = Brirezo.Types.SortType;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

@@ -1153,10 +1153,10 @@ namespace Brirezo.Views.Event16052701
 		public GameObject character = null;
 
 		/// <summary>選出キャラ削除ボタン</summary>
-		public Button removeButton = null;
+		public UnityEngine.UI.Button removeButton = null;
 
 		/// <summary>ロックボタン</summary>
-		public Button lockButton = null;
+		public UnityEngine.UI.Button lockButton = null;
 
 		/// <summary>キャラアイコン画像</summary>
 		public Image charaIcon = null;

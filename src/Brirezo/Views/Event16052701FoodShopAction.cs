@@ -47,7 +47,7 @@ namespace Brirezo.Views
 			// Lineup is requested for shop 1000 only, and the result is read under the key "1000".
 			int[] shopId = new[] { 1000 };
 			yield return engine.rpc.CallWait(Resource.GetShopLineup(shopId), response);
-			m_foodShops = response.result as JsonDictionary;
+			m_foodShops = (JsonDictionary)response.result;
 			Initialize();
 
 			// Holds the load until GetFoodShops has filled the texts and buttons.
@@ -72,7 +72,7 @@ namespace Brirezo.Views
 
 		void GetFoodShops()
 		{
-			JsonCollection data = m_foodShops["1000"] as JsonCollection;
+			JsonCollection data = (JsonCollection)m_foodShops["1000"];
 			int restFoodCount = (int)m_userResource.maxFood - (int)m_userResource.food;
 			// Free storage is rounded up to the next multiple of 500, so a package may overfill
 			// slightly; e.g. max 3000, held 2300 gives 700, rounded to 1000.
@@ -89,7 +89,7 @@ namespace Brirezo.Views
 				m_selectIndex = Math.Max(0, m_foodShop.Count - 1);
 			}
 			// Indexing assumes at least one package passed the filter; an empty list throws here.
-			m_selectFoodShop = m_foodShop[m_selectIndex] as JsonDictionary;
+			m_selectFoodShop = (JsonDictionary)m_foodShop[m_selectIndex];
 			view.buyCount.text = m_selectFoodShop["food"].ToString();
 			view.magicNeedCount.text = m_selectFoodShop["consume_magic"].ToString();
 			ActiveButtons();
@@ -143,7 +143,7 @@ namespace Brirezo.Views
 				return;
 			}
 			m_selectIndex -= 1;
-			m_selectFoodShop = m_foodShop[m_selectIndex] as JsonDictionary;
+			m_selectFoodShop = (JsonDictionary)m_foodShop[m_selectIndex];
 			view.buyCount.text = m_selectFoodShop["food"].ToString();
 			view.magicNeedCount.text = m_selectFoodShop["consume_magic"].ToString();
 			ActiveButtons();
@@ -157,7 +157,7 @@ namespace Brirezo.Views
 				return;
 			}
 			m_selectIndex += 1;
-			m_selectFoodShop = m_foodShop[m_selectIndex] as JsonDictionary;
+			m_selectFoodShop = (JsonDictionary)m_foodShop[m_selectIndex];
 			view.buyCount.text = m_selectFoodShop["food"].ToString();
 			view.magicNeedCount.text = m_selectFoodShop["consume_magic"].ToString();
 			ActiveButtons();

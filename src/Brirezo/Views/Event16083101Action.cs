@@ -13,6 +13,7 @@ using Brirezo.Core;
 using Brirezo.Helpers;
 using Brirezo.Services;
 using Brirezo.Models;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

@@ -43,7 +43,7 @@ namespace Brirezo.Views
         {
             RpcService.Response response = engine.rpc.ObtainResponse();
             yield return engine.rpc.CallWait(Brirezo.Commands.Event16122801.Get(), response);
-            m_event_16122801 = response.result as JsonDictionary;
+            m_event_16122801 = (JsonDictionary)response.result;
 
             // All-remove stays disabled until AssignInit sees at least one assignment.
             view.AllRemoveButton.interactable = false;
@@ -61,7 +61,7 @@ namespace Brirezo.Views
         {
             if (m_event_16122801.ContainsKey("cards"))
             {
-                m_cardsInfo = m_event_16122801["cards"] as JsonCollection;
+                m_cardsInfo = (JsonCollection)m_event_16122801["cards"];
                 Card[] cards = ModelHelper.GetArray<Card>(m_cardsInfo);
                 // This runs only on the first filter pass. It seeds m_assigns from the server
                 // list, so a second call with isFirst would append duplicates.
@@ -143,7 +143,7 @@ namespace Brirezo.Views
 		// RPC Response
         void OnRpcCardBoxGetCardsAll(JsonObject result)
         {
-            JsonCollection A = result as JsonCollection;
+            JsonCollection A = (JsonCollection)result;
             m_cardsInfo = A;
             SetAssignInitilize();
         }
@@ -317,7 +317,7 @@ namespace Brirezo.Views
             if ((bool)resAssign.result) {
                 RpcService.Response response = engine.rpc.ObtainResponse();
                 yield return engine.rpc.CallWait(Brirezo.Commands.Event16122801.Get(), response);
-                m_event_16122801 = response.result as JsonDictionary;
+                m_event_16122801 = (JsonDictionary)response.result;
 
                 // The old list is kept in m_AllremoveSeqID so that setIconStatus can unmark every
                 // one of those cards in m_cards.

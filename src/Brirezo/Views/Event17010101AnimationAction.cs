@@ -9,6 +9,7 @@ using Brirezo.Commands;
 using Brirezo.Helpers;
 using Brirezo.Services;
 using Brirezo.Types;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

@@ -8,6 +8,7 @@ using Brirezo.Commands;
 using Brirezo.Core;
 using Brirezo.Net;
 using Brirezo.Services;
+using DI = Or.DI;
 
 
 namespace Brirezo.Views

@@ -8,6 +8,7 @@ using Brirezo.Core;
 using Brirezo.Types;
 using Brirezo.Helpers;
 using Brirezo.Services;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

@@ -7,6 +7,7 @@ using Brirezo.Commands;
 using UniRx;
 using Brirezo.Services;
 using Brirezo.Types;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

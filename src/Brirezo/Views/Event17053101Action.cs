@@ -9,6 +9,7 @@ using Brirezo.Services;
 using Brirezo.Commands;
 using Brirezo.Helpers;
 using Brirezo.Views;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

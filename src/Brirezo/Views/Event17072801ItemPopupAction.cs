@@ -202,7 +202,7 @@ namespace Brirezo.Views
 			{
 				// Entries that are not JsonDictionary become null here and would fail when the
 				// list item is built.
-				_items = newItems.Select(a => a as JsonDictionary).ToList();
+				_items = newItems.Select(a => (JsonDictionary)a).ToList();
 			}
 			
 			SetListItems(_items);

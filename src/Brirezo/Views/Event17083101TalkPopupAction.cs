@@ -9,6 +9,7 @@ using Or;
 using Or.Serialization;
 using Brirezo.Helpers;
 using UnityEngine.Events;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

@@ -111,7 +111,7 @@ namespace Brirezo.Views
             RpcService.Response response = engine.rpc.ObtainResponse();
             yield return engine.rpc.CallWait(Commands.Event17111701.Get(), response);
 
-            var event_17111701 = response.result as JsonDictionary;
+            var event_17111701 = (JsonDictionary)response.result;
 
             if(event_17111701.ContainsKey("event_item_data")) m_event_item_quantity = (int)event_17111701["event_item_data"]["quantity"];
             if (event_17111701.ContainsKey("is_first_access")) m_isFirstAccess = (bool)event_17111701["is_first_access"];
@@ -120,7 +120,7 @@ namespace Brirezo.Views
 
             if (event_17111701.ContainsKey("first_add_item"))
             {
-                m_FirstAddItem = event_17111701["first_add_item"] as JsonDictionary;
+                m_FirstAddItem = (JsonDictionary)event_17111701["first_add_item"];
             }
 
             // The shop marker refreshes only when asked; the mission marker always does.

@@ -12,6 +12,7 @@ using Brirezo.Net;
 using Brirezo.Services;
 using LWF;
 using UniRx;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

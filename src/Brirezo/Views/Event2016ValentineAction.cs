@@ -12,6 +12,7 @@ using Brirezo.Components.UI;
 using LWF;
 using Brirezo.Views.Event2016Valentine;
 using UniRx;
+using DI = Or.DI;
 
 
 namespace Brirezo.Views

@@ -11,6 +11,7 @@ using Brirezo.Helpers;
 using Brirezo.Net;
 using Brirezo.Services;
 using Brirezo.Types;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

@@ -11,6 +11,7 @@ using Brirezo.Commands;
 using Brirezo.Helpers;
 using Brirezo.Net;
 using Brirezo.Services;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

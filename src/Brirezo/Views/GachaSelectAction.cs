@@ -17,6 +17,7 @@ using Brirezo.Queries;
 using Brirezo.Types;
 using Brirezo.Views.Gacha;
 using Brirezo.Helpers;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

@@ -15,6 +15,7 @@ using DG.Tweening;
 using Brirezo.Helpers;
 using Brirezo.Views.Mypage;
 using Or.DI;
+using DI = Or.DI;
 
 namespace Brirezo.Views {
 	/// <summary>

@@ -12,6 +12,7 @@ using Brirezo.Queries;
 using Brirezo.Helpers;
 using Brirezo.Services;
 using Or.DI;
+using DI = Or.DI;
 
 namespace Brirezo.Views {
 	/// <summary>

@@ -191,7 +191,7 @@ namespace Brirezo.Views
 			modal.OpenLoading();
 			engine.rpc.Call(EquipmentBox.GetEquipmentsAtPart(part, true, true), result =>
 			{
-				OnLoadEquipments(part, result as JsonCollection);
+				OnLoadEquipments(part, (JsonCollection)result);
 			});
 		}
 		
@@ -216,7 +216,7 @@ namespace Brirezo.Views
 			modal.OpenLoading();
 			engine.rpc.Call(ItemBox.GetMaterialItemsAll(true), result =>
 			{
-				OnLoadMaterials(result as JsonCollection);
+				OnLoadMaterials((JsonCollection)result);
 			});
 		}
 		
@@ -238,7 +238,7 @@ namespace Brirezo.Views
 			modal.OpenLoading();
 			engine.rpc.Call(ItemBox.GetSupplyItemsAll(true), result =>
 			{
-				OnLoadSupplies(result as JsonCollection);
+				OnLoadSupplies((JsonCollection)result);
 			});
 		}
 		
@@ -262,7 +262,7 @@ namespace Brirezo.Views
 			modal.OpenLoading();
 			engine.rpc.Call(EquipmentExpanderBox.GetExpandersAll(true), result =>
 			{
-				OnLoadExpanders(result as JsonCollection);
+				OnLoadExpanders((JsonCollection)result);
 			});
 		}
 		
@@ -271,7 +271,7 @@ namespace Brirezo.Views
 			modal.OpenLoading();
 			engine.rpc.Call(EquipmentExpanderBox.GetRunesAll(true), result =>
 			{
-				OnLoadRunes(result as JsonCollection);
+				OnLoadRunes((JsonCollection)result);
 			});
 		}
 		
@@ -858,7 +858,7 @@ namespace Brirezo.Views
 		{
 			if (newItems != null)
 			{
-				_items = newItems.Select(a => a as JsonDictionary).ToList();
+				_items = newItems.Select(a => (JsonDictionary)a).ToList();
 			}
 			
 			var sortedItems = new List<JsonDictionary>();

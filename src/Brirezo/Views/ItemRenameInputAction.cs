@@ -1,3 +1,4 @@
+using DI = Or.DI;
 namespace Brirezo.Views
 {
   using System;

@@ -12,6 +12,7 @@ using Brirezo.Services;
 using Brirezo.Commands;
 using Brirezo.Types;
 using Brirezo.Views.Item;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

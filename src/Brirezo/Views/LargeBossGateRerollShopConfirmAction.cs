@@ -14,6 +14,7 @@ using UnityEngine;
 using Brirezo.Views.ResourceFoodShop;
 using System.Collections.Generic;
 using UniLinq;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

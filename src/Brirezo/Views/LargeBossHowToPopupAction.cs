@@ -13,6 +13,7 @@ using Brirezo.Components;
 using Or.Events;
 using Brirezo.Services;
 using Or.DI;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

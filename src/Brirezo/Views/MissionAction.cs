@@ -11,6 +11,7 @@ using Brirezo.Services;
 using Brirezo.Components;
 using Brirezo.Views.Mission;
 using Brirezo.Helpers;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {
@@ -65,7 +66,7 @@ namespace Brirezo.Views
 			var response = engine.rpc.ObtainResponse();
 			yield return engine.rpc.CallWait(GrowthMission.GetSheetsAll(), response);
 
-			m_missionsJson = response.result as JsonCollection;
+			m_missionsJson = (JsonCollection)response.result;
 		}
 
 		/// <summary>
@@ -227,7 +228,7 @@ namespace Brirezo.Views
 				// Each sheet overwrites the limit text, so the last sheet's deadline is the one
 				// shown.
 				SetLimitText((String)missionJson ["expire_date"]);
-				MergeMission(missionJson["missions"] as JsonCollection, (String)missionJson ["category"]);
+				MergeMission((JsonCollection)missionJson["missions"], (String)missionJson ["category"]);
 			});
 
 			_missionObjects.ForEach (Destroy);

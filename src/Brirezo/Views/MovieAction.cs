@@ -4,6 +4,7 @@ using System.Collections;
 using Brirezo.Core;
 using Brirezo.Services;
 using Brirezo.Views;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

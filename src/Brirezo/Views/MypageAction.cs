@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using Brirezo.Helpers;
 using Brirezo.Views.Mypage;
 using UniRx;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

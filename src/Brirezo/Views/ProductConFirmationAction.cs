@@ -191,7 +191,7 @@ namespace Brirezo.Views
 		{
 			
 			//エラーハンドリング
-			JsonDictionary error = (result as JsonDictionary);
+			JsonDictionary error = ((JsonDictionary)result);
 			// A non-dictionary negative integer result is an error code; anything else is treated
 			// as a successful result dictionary.
 			if(error == null && (int)result < 0){ //エラー時の処理

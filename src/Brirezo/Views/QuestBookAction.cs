@@ -104,7 +104,7 @@ namespace Brirezo.Views {
 			var response = engine.rpc.ObtainResponse();
 			yield return engine.rpc.CallWait(QuestBook.GetMainChapters(), response);
 			var parts = new Dictionary<int, int>();
-			var chapters = response.result as JsonCollection;
+			var chapters = (JsonCollection)response.result;
 			foreach (var chapter in chapters) {
 				if (!parts.ContainsKey(chapter["part_id"])) {
 					parts.Add(chapter["part_id"], chapter["part_id"]);
@@ -120,7 +120,7 @@ namespace Brirezo.Views {
 		IEnumerator GetMainChapters() {
 			var response = engine.rpc.ObtainResponse();
 			yield return engine.rpc.CallWait(QuestBook.GetMainChapters(), response);
-			List<JsonObject> chapters = response.result as JsonCollection;
+			List<JsonObject> chapters = (JsonCollection)response.result;
 			// The server returns every main chapter, so only the selected part's chapters are
 			// kept.
 			chapters = chapters.Where(i => i["part_id"] == m_selectPartId).ToList();
@@ -132,7 +132,7 @@ namespace Brirezo.Views {
 		IEnumerator GetMainStages() {
 			var response = engine.rpc.ObtainResponse();
 			yield return engine.rpc.CallWait(QuestBook.GetMainStages(m_selectChapterId), response);
-			m_stages = response.result as JsonCollection;
+			m_stages = (JsonCollection)response.result;
 			yield break;
 		}
 
@@ -143,7 +143,7 @@ namespace Brirezo.Views {
 			if (m_characters == null || m_characters.Count == 0) {
 				var response = engine.rpc.ObtainResponse();
 				yield return engine.rpc.CallWait(QuestBook.GetCharacters(), response);
-				m_characters = response.result as JsonCollection;
+				m_characters = (JsonCollection)response.result;
 			}
 
 			// On this tab m_selectPartId holds a job id taken from m_jobs, not a story part
@@ -164,15 +164,15 @@ namespace Brirezo.Views {
 		IEnumerator GetCharacterStages() {
 			var response = engine.rpc.ObtainResponse();
 			yield return engine.rpc.CallWait(QuestBook.GetCharacterStages(m_selectChapterId), response);
-			m_stages = response.result as JsonCollection;
+			m_stages = (JsonCollection)response.result;
 			yield break;
 		}
 
 		IEnumerator GetEventYears() {
 			var response = engine.rpc.ObtainResponse();
 			yield return engine.rpc.CallWait(QuestBook.EventYears(), response);
-			m_unlockItem = response.result["QuestBook.get_event_unlock_item"] as JsonDictionary;
-			var years = response.result["QuestBook.get_event_years"] as JsonCollection;
+			m_unlockItem = (JsonDictionary)response.result["QuestBook.get_event_unlock_item"];
+			var years = (JsonCollection)response.result["QuestBook.get_event_years"];
 			var y = new JsonCollection(years);
 			m_eventYears = y;
 			yield break;
@@ -181,14 +181,14 @@ namespace Brirezo.Views {
 		IEnumerator GetEventChapters() {
 			var response = engine.rpc.ObtainResponse();
 			yield return engine.rpc.CallWait(QuestBook.GetEventChapters(m_selectPartId), response);
-			m_chapters = response.result as JsonCollection;
+			m_chapters = (JsonCollection)response.result;
 			yield break;
 		}
 
 		IEnumerator GetEventStages() {
 			var response = engine.rpc.ObtainResponse();
 			yield return engine.rpc.CallWait(QuestBook.GetEventStages(m_selectChapterId), response);
-			m_stages = response.result as JsonCollection;
+			m_stages = (JsonCollection)response.result;
 			yield break;
 		}
 
@@ -684,7 +684,7 @@ namespace Brirezo.Views {
 		IEnumerator UpdateEventUnlockItem() {
 			var response = engine.rpc.ObtainResponse();
 			yield return engine.rpc.CallWait(QuestBook.GetEventUnlockItem(), response);
-			m_unlockItem = response.result as JsonDictionary;
+			m_unlockItem = (JsonDictionary)response.result;
 			yield break;
 		}
 

@@ -10,6 +10,7 @@ using UnityEngine.UI;
 using UniRx;
 using UniLinq;
 using UnityEngine;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

@@ -108,7 +108,7 @@ namespace Brirezo.Views
             // A null quest result leaves dispatch to the next check.
             if (quest.result != null)
             {
-                var args = new QuestReopenPopupAction.Args(quest.result as JsonDictionary);
+                var args = new QuestReopenPopupAction.Args((JsonDictionary)quest.result);
                 dispatcher.MoveAction<QuestReopenPopupAction>(args);
             }
         }

@@ -348,7 +348,7 @@ namespace Brirezo.Views
         /// <param name="result">サーバーからのレスポンス</param>
         private void OnPlay(JsonObject result)
         {
-            var resultJson = result as JsonDictionary;
+            var resultJson = (JsonDictionary)result;
 
             // エラー処理
             if(EventErrorChecker.CheckErrorIfOpenAlert(resultJson, OnErrorHandler)) {
@@ -375,7 +375,7 @@ namespace Brirezo.Views
             // second time.
             Container.Get<ModalService>().CloseLoading(false);
 
-            var resultJson = result as JsonDictionary;
+            var resultJson = (JsonDictionary)result;
 
             // エラー処理
             if(EventErrorChecker.CheckErrorIfOpenAlert(resultJson, OnErrorHandler)) {

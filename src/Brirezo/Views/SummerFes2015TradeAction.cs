@@ -83,7 +83,7 @@ namespace Brirezo.Views
             // Old rows are destroyed even on error, but the list is never cleared, so destroyed
             // objects pile up in it across refreshes.
             _shopItems.ForEach(Destroy);
-            var resultJson = result as JsonDictionary;
+            var resultJson = (JsonDictionary)result;
 
             if(EventErrorChecker.CheckErrorIfOpenAlert(resultJson, OnErrorHandler)) {
                 return;
@@ -124,7 +124,7 @@ namespace Brirezo.Views
 
         private void OnBought(JsonDictionary item, int quantity, JsonObject result) {
 
-            var resultJson = result as JsonDictionary;
+            var resultJson = (JsonDictionary)result;
 
             // エラー処理
             if(EventErrorChecker.CheckErrorIfOpenAlert(resultJson, OnErrorHandler)) {

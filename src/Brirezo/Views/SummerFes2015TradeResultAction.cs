@@ -8,6 +8,7 @@ using Brirezo.Views;
 using Brirezo.Services;
 using Brirezo.Helpers;
 using Brirezo.Types;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

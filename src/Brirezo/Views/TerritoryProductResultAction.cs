@@ -273,7 +273,7 @@ namespace Brirezo.Views
 				isDisableProduce = true;
 			}
 
-			foreach (JsonDictionary items in m_args.selectProductInfo ["need_materials"] as JsonCollection) {
+			foreach (JsonDictionary items in (JsonCollection)m_args.selectProductInfo ["need_materials"]) {
 				// Inventory ids are compared as strings, so both sides must give the same text
 				// form of the id.
 				JsonDictionary item = (JsonDictionary)m_items.Where(i=>i["item_id"].ToString()==(string)items["item_id"]).FirstOrDefault();
@@ -397,7 +397,7 @@ namespace Brirezo.Views
 		/// </summary>
 		/// <param name="result">Result.</param>
 		private void OnRpcTerritoryProduce(JsonObject result){
-			var json = result as JsonDictionary;
+			var json = (JsonDictionary)result;
 			// A negative result that is not a dictionary is an error code. Failure shows the error
 			// popup, and this view is removed only once that popup returns.
 			if (json == null && (int)result < 0) {
@@ -411,7 +411,7 @@ namespace Brirezo.Views
 					});
 				return;
 			}
-			var animArgs = new TerritoryProduceAnimationAction.Args(result as JsonDictionary, m_args.selectProductInfo);
+			var animArgs = new TerritoryProduceAnimationAction.Args((JsonDictionary)result, m_args.selectProductInfo);
 			this.dispatcher.AddPopupAction<TerritoryProduceAnimationAction>(animArgs);
 			// On success the production animation popup replaces this view.
 			this.RemoveSelf ();

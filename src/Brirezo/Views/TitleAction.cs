@@ -7,6 +7,7 @@ using Brirezo.Core;
 using Brirezo.Services;
 using Brirezo.Types;
 using UniRx;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {

@@ -24,7 +24,7 @@ namespace Brirezo.Battle.Commands {
             var hasDamage = damage > 0;
 
             // Everything entered into this set runs at the same time.
-            CommandSet commands = new CommandSet(Or.Serialization.Json.Deserialize("{}") as Or.Serialization.JsonDictionary);
+            CommandSet commands = new CommandSet((Or.Serialization.JsonDictionary)Or.Serialization.Json.Deserialize("{}"));
 
             // ダメージ表示
             commands.Entry(CommandHelper.CreateDamageEffectCommand(raw));

@@ -32,8 +32,8 @@ namespace Brirezo.Battle.InnerCommands
 			// rebuilds turns before giving control back.
 			rpcService.Call (LargeBoss.PlayerSkill (m_playerSkillId, m_invokeTurnIndex), (result) =>
 			{
-				engine.unitManager.Reload((result["units"] as JsonCollection));
-				engine.battleCommandManager.Build(result["turns"] as JsonDictionary);
+				engine.unitManager.Reload(((JsonCollection)result["units"]));
+				engine.battleCommandManager.Build((JsonDictionary)result["turns"]);
 				var engineView = Container.Get<Engine>();
 				engineView.interactable = true;
 				// The callback receives the full server result.

@@ -39,8 +39,8 @@ namespace Brirezo.Battle.InnerCommands
 				{
 					// Units are reloaded before the turns are built, so the new turns use the
 					// server's updated units.
-					engine.unitManager.Reload((result["units"] as JsonCollection));
-					engine.battleCommandManager.Build(result["turns"] as JsonDictionary);
+					engine.unitManager.Reload(((JsonCollection)result["units"]));
+					engine.battleCommandManager.Build((JsonDictionary)result["turns"]);
 					var engineView = Container.Get<Engine>();
 					// Input is turned back on before the callback runs and the command finishes.
 					engineView.interactable = true;
@@ -51,8 +51,8 @@ namespace Brirezo.Battle.InnerCommands
 			{
 				rpcService.Call(Dungeon.PlayerSkill(m_playerSkillId, m_invokeTurnIndex), (result) =>
 				{
-					engine.unitManager.Reload((result["units"] as JsonCollection));
-					engine.battleCommandManager.Build(result["turns"] as JsonDictionary);
+					engine.unitManager.Reload(((JsonCollection)result["units"]));
+					engine.battleCommandManager.Build((JsonDictionary)result["turns"]);
 					var engineView = Container.Get<Engine>();
 					engineView.interactable = true;
 					m_onComplete();

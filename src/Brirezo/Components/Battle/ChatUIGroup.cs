@@ -8,6 +8,7 @@ using Brirezo.Types;
 using Brirezo.Helpers;
 using Brirezo.Services;
 using Or;
+using DI = Or.DI;
 
 namespace Brirezo.Components.Battle
 {

@@ -58,7 +58,7 @@ namespace Brirezo.Scenario.Commands
                 if (raw.ContainsKey("to"))
                 {
                     var index = -1;
-                    var jsonDic = raw["to"] as JsonDictionary;
+                    var jsonDic = (JsonDictionary)raw["to"];
                     if (jsonDic == null)
                         int.TryParse(raw["to"].ToString(), out index);
 
@@ -195,7 +195,7 @@ namespace Brirezo.Scenario.Commands
             int index = -1;
             if (raw.ContainsKey("to"))
             {
-                var jsonDic = raw["to"] as JsonDictionary;
+                var jsonDic = (JsonDictionary)raw["to"];
                 if(jsonDic == null)
                     int.TryParse(raw["to"].ToString(), out index);
                 else

@@ -33,7 +33,7 @@ namespace Brirezo.Views.AllUnit
 		/// Default clip info; Play(string) uses only its frame count, 12, and always loops whatever
 		/// the clip.
 		/// </summary>
-		private AnimationInfo m_animationInfo = new AnimationInfo(Or.Serialization.Json.Deserialize(@"{""key"":""idle"", ""frames"":12, ""loop"":1}}") as Or.Serialization.JsonDictionary);
+		private AnimationInfo m_animationInfo = new AnimationInfo((Or.Serialization.JsonDictionary)Or.Serialization.Json.Deserialize(@"{""key"":""idle"", ""frames"":12, ""loop"":1}}"));
         public Card model { get; private set; }
 		public long slot { get { return model.slot; } }
 		public AllUnit3DChara chara { get; private set; }

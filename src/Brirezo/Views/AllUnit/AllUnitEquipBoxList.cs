@@ -4,6 +4,7 @@ using UniRx;
 using UnityEngine.UI;
 using Or;
 using Or.Serialization;
+using DI = Or.DI;
 
 namespace Brirezo.Views.AllUnit
 {

@@ -8,6 +8,7 @@ using Brirezo.Commands;
 using Brirezo.Components;
 using Brirezo.Components.UI;
 using Brirezo.Components.BattleResult;
+using DI = Or.DI;
 
 namespace Brirezo.Views.Event16102801
 {
@@ -29,7 +30,7 @@ namespace Brirezo.Views.Event16102801
         private Event16102801UnitStatusPanel[] m_panels;
         public void Initialize (JsonDictionary deckJson, JsonCollection growthCardsJson) {
             setPanels();
-            var cards = deckJson["cards"] as JsonCollection;
+            var cards = (JsonCollection)deckJson["cards"];
             cards.ForEach(
                 (cardJson)=>{
                     var card = cardJson.dictionary;

@@ -9,6 +9,7 @@ using Brirezo.Helpers;
 using Or.DI;
 using Brirezo.Services;
 using Brirezo.Commands;
+using DI = Or.DI;
 
 namespace Brirezo.Views.Event16102801
 {	

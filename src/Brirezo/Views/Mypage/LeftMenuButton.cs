@@ -127,7 +127,7 @@ namespace Brirezo.Views.Mypage
 			return isTutorial;
 		}
 
-		private void setDeactive(UserStatus status, Button target, string _name = "")
+		private void setDeactive(UserStatus status, UnityEngine.UI.Button target, string _name = "")
 		{
 			switch(_name)
 			{
@@ -172,7 +172,7 @@ namespace Brirezo.Views.Mypage
 		/// Darkens the whole animation to 40 percent colour and stops the press scaling, besides
 		/// blocking clicks.
 		/// </summary>
-		private void DeactiveLWFButton(Button target)
+		private void DeactiveLWFButton(UnityEngine.UI.Button target)
 		{
 			target.interactable = false;
 			target.GetComponent<Brirezo.Components.UI.LWFButtonScaler>().enabled = false;

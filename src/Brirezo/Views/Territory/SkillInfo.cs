@@ -1,3 +1,4 @@
+using DI = Or.DI;
 namespace Brirezo.Views.Territory {
   using System.Collections;
   using System.Linq;

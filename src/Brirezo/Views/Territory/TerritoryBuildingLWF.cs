@@ -9,6 +9,7 @@ using Brirezo.Services;
 using Brirezo.Types;
 using UnityEngine.UI;
 using LWF;
+using DI = Or.DI;
 
 namespace Brirezo.Views.Territory {
   public class TerritoryBuildingLWF : MonoBehaviour {

@@ -1,0 +1,6 @@
+namespace Brirezo.Scenario
+{
+    public class ScenarioEngine : UnityEngine.MonoBehaviour
+    {
+    }
+}
