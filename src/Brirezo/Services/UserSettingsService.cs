@@ -566,9 +566,9 @@ namespace Brirezo.Services
         }
 
         /// <summary> 特殊ボイスを再生したかのフラグを立てる </summary>
-        public void setIsPlaySpecialVoice(string _cardid, bool _value)
+        public void setIsPlaySpecialVoice(string _cardid, bool isPlay)
         {
-            SetValue("is_play_special_voice_" + _cardid, _value);
+            SetValue("is_play_special_voice_" + _cardid, isPlay);
         }
 
         /// <summary>ダンジョンオートモード設定</summary>
