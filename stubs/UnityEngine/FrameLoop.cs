@@ -50,6 +50,8 @@ namespace UnityEngine
             RunInvokes();
             RunCoroutines(false);
             Scene.RunMessage("LateUpdate");
+            Scene.RunMessage("OnGUI");
+            GUI.EndFrame();
             RunCoroutines(true);
             RunDestroys();
         }

@@ -679,6 +679,7 @@ namespace UnityEngine.UI
         public float matchWidthOrHeight { get; set; }
         public float scaleFactor { get; set; } = 1f;
         public float referencePixelsPerUnit { get; set; } = 100f;
+        public float dynamicPixelsPerUnit { get; set; } = 1f;
     }
 
     public class GraphicRaycaster : BaseRaycaster

@@ -886,7 +886,7 @@ namespace Brirezo.Services
 
 		protected void Awake()
 		{
-            Engine engine = DI.Container.Get<Engine>();
+            Brirezo.Core.Engine engine = DI.Container.Get<Brirezo.Core.Engine>();
             
 			// Bundles are off only in the editor, unless FORCE_ASSET_BUNDLES is set.
 			if(m_isEditor && !engine.config.general.FORCE_ASSET_BUNDLES)
@@ -897,7 +897,7 @@ namespace Brirezo.Services
 
 		public BundleInfo[] GetBundleInfo(string bundlePath)
 		{
-            Engine engine = DI.Container.Get<Engine>();
+            Brirezo.Core.Engine engine = DI.Container.Get<Brirezo.Core.Engine>();
 
 			string platformDirectory = GetPlatformDirectory();
 
@@ -953,7 +953,7 @@ namespace Brirezo.Services
 
 		protected string GetIndexUrl()
 		{
-            Engine engine = DI.Container.Get<Engine>();
+            Brirezo.Core.Engine engine = DI.Container.Get<Brirezo.Core.Engine>();
 
 			string platformDirectory = GetPlatformDirectory();
 
@@ -1306,7 +1306,7 @@ namespace Brirezo.Services
         	return request;
 	    }
 
-		protected AssetBundleRequest BeginLoadBundleAssetAsync<T>(string assetPath)
+		protected AssetBundleRequest BeginLoadBundleAssetAsync<T>(string assetPath) where T : UnityEngine.Object
 		{
 			// The asset name inside the bundle is prefixed with BUNDLE_ROOT_PATH, but the bundle
 			// lookup uses the unprefixed path.

@@ -93,15 +93,15 @@ namespace Brirezo.Services
 			switch(e.config.general.SERVICE_PLATFORM)
 			{
 				case Brirezo.Types.ServicePlatform.TORVATRA:
-					e.dispatcher.AddPopupAction<MagicShopAction>(callback: callback);
+					e.dispatcher.AddPopupAction<MagicShopAction>(onRemovedAction: callback);
 					break;
 				
 				case Brirezo.Types.ServicePlatform.APPSTORE:
-					e.dispatcher.AddPopupAction<AppleShopAction>(callback: callback);
+					e.dispatcher.AddPopupAction<AppleShopAction>(onRemovedAction: callback);
 					break;
 
 				case Brirezo.Types.ServicePlatform.GOOGLEPLAY:
-					e.dispatcher.AddPopupAction<MagicShopAction_Google>(callback: callback);
+					e.dispatcher.AddPopupAction<MagicShopAction_Google>(onRemovedAction: callback);
 					break;
 			}
 		}

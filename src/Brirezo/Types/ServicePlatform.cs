@@ -7,6 +7,7 @@ namespace Brirezo.Types
 	{
 		TORVATRA,
 		APPSTORE,
-		GOOGLEPLAY
+		GOOGLEPLAY,
+		NONE
 	}
 }

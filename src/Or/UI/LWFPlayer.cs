@@ -43,18 +43,18 @@ namespace Or.UI
 		}
 		
 		//ロード
-		public void Load(string path, LWF.LWFRendererType useRendererType, string shaderName="")
+		public void Load(string path, LWFRendererType useRendererType, string shaderName="")
 		{
 			//レンダラーの設定
 			switch(useRendererType)
 			{
-				case LWF.LWFRendererType.CombinedMeshRenderer:
+				case LWFRendererType.CombinedMeshRenderer:
 					UseCombinedMeshRenderer();
 					break;
-				case LWF.LWFRendererType.DrawMeshRenderer:
+				case LWFRendererType.DrawMeshRenderer:
 					UseDrawMeshRenderer();
 					break;
-				case LWF.LWFRendererType.UIVertexRenderer:
+				case LWFRendererType.UIVertexRenderer:
 					UseUIVertexRenderer();
 					break;
 			}
