@@ -32,10 +32,13 @@ namespace UnityEngine
         public static bool QuitRequested { get; set; }
 
         /// <summary>Places into the scene, under parent, an object carrying the behaviour with its
-        /// serialized fields filled with blank objects, as a scene in the editor would hold it.</summary>
+        /// serialized fields filled with blank objects, as a scene in the editor would hold it; the
+        /// values the project ships in Resources/Scene/&lt;class&gt;.json are written over them.</summary>
         public static GameObject Place(Type behaviour, Transform parent)
         {
-            var prefab = ((Component)Blank.Make(behaviour, behaviour.Name)).gameObject;
+            var component = (Component)Blank.Make(behaviour, behaviour.Name);
+            Resources.PopulateFrom("Scene/" + behaviour.Name, component);
+            var prefab = component.gameObject;
             var go = (GameObject)Object.Instantiate(prefab, parent);
             go.name = behaviour.Name;
             return go;
@@ -64,6 +67,13 @@ namespace UnityEngine
         public static Object[] LoadAll(string path) { return new[] { Load(path) }; }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
         public static void UnloadAsset(Object asset) { }
+
+        internal static void PopulateFrom(string path, object target)
+        {
+            var file = Path.Combine(Player.ResourcesPath, path + ".json");
+            if (!File.Exists(file)) return;
+            using (var doc = JsonDocument.Parse(File.ReadAllText(file))) Populate(target, doc.RootElement);
+        }
 
         static Object FromFile(string path, Type type)
         {

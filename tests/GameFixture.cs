@@ -1,0 +1,62 @@
+// Test helpers: the server stand-in on its port, a fresh player data folder per test, and the
+// game booted the way the start program boots it.
+using System;
+using System.IO;
+using System.Linq;
+using Brirezo.ServerStandIn;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Brirezo.Tests
+{
+    public sealed class ServerFixture : IDisposable
+    {
+        public readonly Server Server = new Server();
+        public ServerFixture() { Server.Start(); }
+        public void Dispose() { Server.Stop(); }
+    }
+
+    [CollectionDefinition("game")]
+    public sealed class GameCollection : ICollectionFixture<ServerFixture> { }
+
+    [Collection("game")]
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly Server Server;
+        readonly string m_data;
+
+        protected GameTest(ServerFixture fixture)
+        {
+            Server = fixture.Server;
+            Server.LoadData(Server.DefaultDataFile);
+            Server.ClearRequests();
+            m_data = Path.Combine(Path.GetTempPath(), "brirezo-test-" + Guid.NewGuid().ToString("N"));
+            Player.DataPath = m_data;
+            FrameLoop.Speed = 4f;
+        }
+
+        public void Dispose()
+        {
+            FrameLoop.Reset();
+            try { Directory.Delete(m_data, true); } catch (IOException) { }
+        }
+
+        /// <summary>Boots the game and runs it until the screen of this action is open.</summary>
+        protected T BootTo<T>(float seconds = 60f) where T : Core.Action
+        {
+            Headless.Game.Boot();
+            return WaitFor<T>(seconds);
+        }
+
+        protected static T WaitFor<T>(float seconds = 60f) where T : Core.Action
+        {
+            T found = null;
+            FrameLoop.RunUntil(() => (found = Headless.Game.OpenActions().OfType<T>().LastOrDefault()) != null, seconds);
+            Assert.True(found != null, typeof(T).Name + " did not open; screen:\n" + Headless.Game.Screen());
+            Headless.Game.Settle();
+            return found;
+        }
+    }
+}
