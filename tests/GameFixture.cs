@@ -43,9 +43,12 @@ namespace Brirezo.Tests
             try { Directory.Delete(m_data, true); } catch (IOException) { }
         }
 
-        /// <summary>Boots the game and runs it until the screen of this action is open.</summary>
+        /// <summary>Boots the game as a fresh start of the player and runs it until the screen of
+        /// this action is open.</summary>
         protected T BootTo<T>(float seconds = 60f) where T : Core.Action
         {
+            // The one-time start-up setup is kept in a static for the life of the process.
+            typeof(Views.BootstrapAction).GetField("s_initialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
             Headless.Game.Boot();
             return WaitFor<T>(seconds);
         }

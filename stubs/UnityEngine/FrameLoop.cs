@@ -84,7 +84,8 @@ namespace UnityEngine
             if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
         }
 
-        /// <summary>Destroys the whole scene and every pending coroutine, invoke and destroy.</summary>
+        /// <summary>Destroys the whole scene and every pending coroutine, invoke and destroy, and
+        /// forgets the loaded resources: the player as it is when it starts.</summary>
         public static void Reset()
         {
             foreach (var root in Scene.Roots()) Scene.DestroyNow(root);
@@ -93,6 +94,7 @@ namespace UnityEngine
             s_destroy.Clear();
             s_invokes.Clear();
             lock (s_posted) s_posted.Clear();
+            Resources.Forget();
             Time.timeScale = 1f;
         }
 

@@ -49,6 +49,8 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Object> s_loaded = new Dictionary<string, Object>();
 
+        internal static void Forget() { s_loaded.Clear(); }
+
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static Object Load(string path, Type type)
