@@ -27,7 +27,7 @@ namespace Brirezo.Scenario
 
         public BattleUnit CreateUnit(JsonDictionary raw)
         {
-            Unit unit = new Unit(raw);
+            Brirezo.Models.Unit unit = new Brirezo.Models.Unit(raw);
 
             var battleUnit = UnityEngine.Object.Instantiate(engine.resources.unitPrefab);
             battleUnit.Initialize(unit);
@@ -55,7 +55,7 @@ namespace Brirezo.Scenario
         /// </summary>
         public BattleUnit CreatePresident()
         {
-            Unit unit = new Unit(HashtableExtension.ToJson(new Hashtable{
+            Brirezo.Models.Unit unit = new Brirezo.Models.Unit(HashtableExtension.ToJson(new Hashtable{
                 {"card_id", -1},
                 {"job_id", -1},
                 {"slot", -1},

@@ -26,7 +26,7 @@ namespace Brirezo.Talk
         /// </summary>
         public Core.Command BuildCommands(JsonCollection raws, int commandStartIndex = 0)
         {
-            var commands = new CommandChain("{}".Deserialize<JsonDictionary>());
+            var commands = new CommandChain((JsonDictionary)Json.Deserialize("{}"));
 
             for (var i = commandStartIndex; i < raws.Count; ++i)
             {

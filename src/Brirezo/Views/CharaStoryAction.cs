@@ -109,7 +109,7 @@ namespace Brirezo.Views
         private IEnumerator GetCharacters()
         {
             var response = engine.rpc.ObtainResponse();
-            yield return engine.rpc.CallWait(Quest.Characters(), response);
+            yield return engine.rpc.CallWait(Commands.Quest.Characters(), response);
 
             m_quests = response.result.collection;
 
@@ -132,7 +132,7 @@ namespace Brirezo.Views
         private IEnumerator GetDecks()
         {
             var response = engine.rpc.ObtainResponse();
-            yield return engine.rpc.CallWait(Deck.GetAll(), response);
+            yield return engine.rpc.CallWait(Commands.Deck.GetAll(), response);
 
             m_decks = response.result.collection;
         }
@@ -202,7 +202,7 @@ namespace Brirezo.Views
             Container.Get<ModalService>().OpenLoading();
             m_selectCharaQuest = chara.charaInfo;
             var response = engine.rpc.ObtainResponse();
-            yield return engine.rpc.CallWait(Quest.CharacterStages((int)chara.charaInfo["card_id"]), response);
+            yield return engine.rpc.CallWait(Commands.Quest.CharacterStages((int)chara.charaInfo["card_id"]), response);
             m_stages = response.result.collection;
             yield return view.boxes.AddStages(m_stages);
             // Selecting a character always resets the chosen stage to the first one returned.

@@ -36,7 +36,7 @@ namespace Brirezo.Views
         /// </summary>
         void OnViewAdd()
         {
-            engine.rpc.Call(Quest.HasQuest(), (result)=>{
+            engine.rpc.Call(Commands.Quest.HasQuest(), (result)=>{
                 if ((bool)result)
                 {
                     // コンテニューボタンを表示する
@@ -48,7 +48,7 @@ namespace Brirezo.Views
                 else
                 {
                     // ステージ確認してない様だから、ステージを表示する
-                    engine.rpc.Call(Quest.MainChapters(10, 0), (chapters)=>{
+                    engine.rpc.Call(Commands.Quest.MainChapters(10, 0), (chapters)=>{
                         m_chapters = (JsonCollection)chapters;
                         // m_chapters is assigned before the flag is raised, because OnGUI reads
                         // m_chapters.Count without a null check once drawing is enabled.
@@ -193,7 +193,7 @@ namespace Brirezo.Views
         {
             // Rebuilds the start request from the server's saved quest. restart marks it as a
             // resume, and quest_kind is sent empty with no skip flag, unlike a fresh start.
-            engine.rpc.Call(Quest.GetQuest(), (dataInfo)=>
+            engine.rpc.Call(Commands.Quest.GetQuest(), (dataInfo)=>
             {
                 var questInfo = (JsonDictionary)dataInfo["quest"];
                 var deckInfo = (JsonDictionary)dataInfo["deck"];
@@ -217,7 +217,7 @@ namespace Brirezo.Views
         void OnClickChapterButton(int chapterId)
         {
             m_chapterId = chapterId;
-            engine.rpc.Call(Quest.MainStages(chapterId), (stages) =>{
+            engine.rpc.Call(Commands.Quest.MainStages(chapterId), (stages) =>{
                 m_stages = (JsonCollection)stages;
             });
         }

@@ -1,6 +1,7 @@
 using Brirezo.Battle;
 using Or.Serialization;
 using UnityEngine;
+using Cubic = TweenLWF.Tween.Easing.Cubic;
 
 namespace Brirezo.Scenario.Commands
 {

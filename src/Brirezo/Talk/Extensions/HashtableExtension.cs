@@ -10,7 +10,7 @@ namespace Brirezo.Talk.Extensions
         /// </summary>
         public static JsonDictionary ToJson(this Hashtable self)
         {
-            var json = "{}".Deserialize<JsonDictionary>();
+            var json = (JsonDictionary)Json.Deserialize("{}");
             foreach (string key in self.Keys)
             {
                 json.AddObject(key, self[key]);

@@ -65,7 +65,7 @@ namespace Brirezo.Talk.Extensions
 
         public static JsonCollection ToJson(this List<object> self)
         {
-            var json = "[]".Deserialize<JsonCollection>();
+            var json = (JsonCollection)Json.Deserialize("[]");
             self.ForEach(item =>
             {
                 json.AddObject(item);
@@ -76,7 +76,7 @@ namespace Brirezo.Talk.Extensions
 
         public static JsonCollection ToJson(this List<JsonObject> self)
         {
-            var json = "[]".Deserialize<JsonCollection>();
+            var json = (JsonCollection)Json.Deserialize("[]");
             self.ForEach(item =>
             {
                 json.AddObject(item);
