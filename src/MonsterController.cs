@@ -136,7 +136,7 @@ public class MonsterController : MonoBehaviour
                     monsterMove.SlimeDestroyInit(true);
                     break;
                 case MonsterTypes.SLIME:
-                    monsterMove.SlimeDestroyInit();
+                    monsterMove.SlimeDestroyInit(false);
                     break;
             }
         }

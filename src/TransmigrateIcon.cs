@@ -45,7 +45,7 @@ public class TransmigrateIcon : MonoBehaviour {
 	/// </summary>
 	/// <param name="_migrateCount">Migrate count.</param>
 	/// <param name="_isMini">If set to <c>true</c> is mini.</param>
-	public void setImage( int _migrateCount, bool _isMini ){
+	public void setImage( int _migrateCount, bool _isMini = false ){
 
 		// 前と違うIDのみ変更
 		if( setIconId != _migrateCount ){

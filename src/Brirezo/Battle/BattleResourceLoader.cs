@@ -114,7 +114,7 @@ namespace Brirezo.Battle
         /// JobAnimations row with a key for every motion; otherwise the lookups return null and
         /// dereferencing them throws.
         /// </summary>
-        public virtual void AddLoadUri(Brirezo.Models.Unit unit, string side, string[] motionNames)
+        public virtual void AddLoadUri(Brirezo.Models.Unit unit, string side, params string[] motionNames)
         {
             var jobAnimations = DI.Container.Get<MasterService>().Get<Queries.JobAnimations>();
             var animation = jobAnimations.rows.Find(i => i.jobId == (int)unit.jobId);
@@ -192,7 +192,7 @@ namespace Brirezo.Battle
         /// Queues an asset bundle entry once per URI. Repeat calls are ignored even when their
         /// unloadable flag differs.
         /// </summary>
-        public void AddLoadUri(string uri, bool unloadable)
+        public void AddLoadUri(string uri, bool unloadable = false)
         {
             if (m_loadedInfos.ContainsKey(uri))
                 return;

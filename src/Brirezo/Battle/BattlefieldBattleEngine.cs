@@ -201,7 +201,7 @@ namespace Brirezo.Battle
 
                 shared.unitsJson.ForEach(unitJson =>
                 {
-                    var unitModel = new Unit((JsonDictionary)unitJson);
+                    var unitModel = new Brirezo.Models.Unit((JsonDictionary)unitJson);
                     // Only the idle motion is queued here; other motions are presumably loaded
                     // later.
                     resources.AddLoadUri(unitModel, unitModel.side, "idle");

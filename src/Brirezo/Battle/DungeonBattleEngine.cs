@@ -277,7 +277,7 @@ namespace Brirezo.Battle
 
                 shared.unitsJson.ForEach(unitJson =>
                 {
-                    var unitModel = new Unit((JsonDictionary)unitJson);
+                    var unitModel = new Brirezo.Models.Unit((JsonDictionary)unitJson);
                     resources.AddLoadUri(unitModel, unitModel.side, "idle");
                 });
 

@@ -180,7 +180,7 @@ namespace Brirezo.Battle
 					command = this.CreateCommandLeave(raw);
 					break;
 				case "battle":
-					CommandQuestBattle battle = new CommandQuestBattle(raw, index);
+					QuestCommandBattle battle = new QuestCommandBattle(raw, index);
 					command = battle;
 					break;
 				default:

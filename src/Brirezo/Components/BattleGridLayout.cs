@@ -30,12 +30,12 @@ namespace Brirezo.Components
       }
     }
 
-    public static Vector3 Layout(Unit unit)
+    public static Vector3 Layout(Models.Unit unit)
     {
       return Layout(unit.side, (int)unit.slot, Vector3.zero);
     }
 
-    public static Vector3 Layout(Unit unit, Vector3 offset)
+    public static Vector3 Layout(Models.Unit unit, Vector3 offset)
     {
       return Layout(unit.side, (int)unit.slot, offset);
     }

@@ -28,7 +28,7 @@ namespace Brirezo.Components
 
 		public override void Initialize(JsonObject raw)
 		{
-			Unit unit = new Unit((JsonDictionary)raw);
+			Models.Unit unit = new Models.Unit((JsonDictionary)raw);
 			m_content.SetActive(true);
 			m_image.Load(ImageHelper.GetCharaResultPath((int)unit.cardId));
 			m_leaderIcon.enabled = unit.leader;

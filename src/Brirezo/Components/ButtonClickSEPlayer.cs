@@ -29,7 +29,7 @@ namespace Brirezo.Components
 
 			var key = !string.IsNullOrEmpty(seName) ? seName : SystemSoundType.GetKey(seCode);
 
-			Or.DI.Container.Get<SoundService>().Se.Play(key, isBypass : true);
+			Or.DI.Container.Get<SoundService>().Se.Play(key, once : true);
 		}
 
 		#endregion IPointerClickHandler

@@ -1186,7 +1186,7 @@ namespace Brirezo.Components
             RpcService.Response response = engine.rpc.ObtainResponse();
             // The server returns the path as "cells" entries, each with cell_id and index and an
             // optional event or fairy. The first walk starts only after the start effect ends.
-            yield return engine.rpc.CallWait(Dungeon.Enter(m_dungeonID, m_floorInder, myUnitCellID, _endCellID, m_DeckIndex, m_IsWonder), response);
+            yield return engine.rpc.CallWait(Commands.Dungeon.Enter(m_dungeonID, m_floorInder, myUnitCellID, _endCellID, m_DeckIndex, m_IsWonder), response);
             JsonDictionary m_DungeonEnter = (JsonDictionary)response.result;
 
             // もどす I/Fあり
@@ -1201,7 +1201,7 @@ namespace Brirezo.Components
                     foreach (JsonDictionary unit in DungeonEnter_units)
                     {
                         // Each unit entry is wrapped in a Unit and then discarded.
-                        Unit _unit = new Unit(unit);
+                        Models.Unit _unit = new Models.Unit(unit);
                     }
                 }
             }
@@ -1558,7 +1558,7 @@ namespace Brirezo.Components
             Engine engine = Container.Get<Brirezo.Core.Engine>();
 
             RpcService.Response response = engine.rpc.ObtainResponse();
-            yield return engine.rpc.CallWait(Dungeon.Move(m_EnterIndex), response);
+            yield return engine.rpc.CallWait(Commands.Dungeon.Move(m_EnterIndex), response);
             m_dungeonMove = (JsonDictionary)response.result;
 
             // save
@@ -1668,7 +1668,7 @@ namespace Brirezo.Components
             Engine engine = Container.Get<Brirezo.Core.Engine>();
 
             RpcService.Response response = engine.rpc.ObtainResponse();
-            yield return engine.rpc.CallWait(Dungeon.Finish(), response);
+            yield return engine.rpc.CallWait(Commands.Dungeon.Finish(), response);
 
             JsonDictionary m_DungeonFinish = (JsonDictionary)response.result;
             if (m_DungeonFinish.ContainsKey("new_completed"))
@@ -1909,7 +1909,7 @@ namespace Brirezo.Components
                 {
                     foreach (JsonDictionary unit in DungeonEnter_units)
                     {
-                        Unit _unit = new Unit(unit);
+                        Models.Unit _unit = new Models.Unit(unit);
                     }
                 }
             }

@@ -406,6 +406,15 @@ namespace Brirezo.Components
 		}
 
 		/// <summary>
+		/// Index into a walk-mode button's images: the plain image and the selected (THRUE) one.
+		/// </summary>
+		public enum NORMAL_THRUE
+		{
+			NORMAL = 0,
+			THRUE
+		}
+
+		/// <summary>
 		/// Reads the saved walk mode once and shows it before any click.
 		/// </summary>
 		public void WalkModeButtonSetUp()

@@ -6,6 +6,7 @@ using Brirezo.Types;
 using Brirezo.Views;
 using UnityEngine;
 using UnityEngine.UI;
+using Resolver = Or.DI.Container;
 
 namespace Brirezo.Components
 {

@@ -92,11 +92,11 @@ namespace Brirezo.Components
                 //MVP以上
                 if(m_gaugeValue >= 1f && m_textLvValue != 99 && m_textLvValue != 90)
                 {
-                    gaugeValueUI.gameObject.GetComponent<Image>().sprite = gaugeMaxSprite;
+                    gaugeValueUI.gameObject.GetComponent<UnityEngine.UI.Image>().sprite = gaugeMaxSprite;
                 }
                 else
                 {
-                    gaugeValueUI.gameObject.GetComponent<Image>().sprite = gaugeSprite;
+                    gaugeValueUI.gameObject.GetComponent<UnityEngine.UI.Image>().sprite = gaugeSprite;
                 }
 
 			}

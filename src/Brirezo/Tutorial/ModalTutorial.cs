@@ -170,7 +170,7 @@ namespace Brirezo.Tutorial
 
         void ExecuteCommand (JsonObject command)
         {
-            var ExecuteCommands = new Dictionary<string, Action<JsonObject>> () {
+            var ExecuteCommands = new Dictionary<string, System.Action<JsonObject>> () {
                 { "focus", ExecuteCommandFocus },
                 { "click", ExecuteCommandClick },
                 { "image", ExecuteCommandImage },

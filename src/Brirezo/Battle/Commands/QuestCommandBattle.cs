@@ -2,6 +2,7 @@ using System;
 using Brirezo;
 using Brirezo.Battle;
 using Brirezo.Battle.Core;
+using Command = Brirezo.Battle.Core.Command;
 using Brirezo.Battle.Helpers;
 using Brirezo.Core;
 using Brirezo.Helpers;

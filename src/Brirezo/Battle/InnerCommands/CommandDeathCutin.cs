@@ -27,7 +27,7 @@ namespace Brirezo.Battle.InnerCommands
 
 			// Queues the character's KO image for loading, so OnInitialize can fetch it from the
 			// bundle.
-			engine.resources.AddLoadUri(ImageHelper.GetCharaKoPath(cardId), canGroup: true);
+			engine.resources.AddLoadUri(ImageHelper.GetCharaKoPath(cardId), unloadable: true);
 		}
 
 		protected override void OnInitialize()

@@ -49,7 +49,7 @@ namespace Brirezo.Battle.InnerCommands
 				});
 			}else
 			{
-				rpcService.Call(Dungeon.PlayerSkill(m_playerSkillId, m_invokeTurnIndex), (result) =>
+				rpcService.Call(Brirezo.Commands.Dungeon.PlayerSkill(m_playerSkillId, m_invokeTurnIndex), (result) =>
 				{
 					engine.unitManager.Reload(((JsonCollection)result["units"]));
 					engine.battleCommandManager.Build((JsonDictionary)result["turns"]);

@@ -68,7 +68,7 @@ namespace Brirezo.Components.Battle
         }
         if (onComplete != null) onComplete();
       };
-      return PlayOnce(onCompleteCallback: finalize);
+      return PlayOnce(onComplete: finalize);
     }
   }
 

@@ -37,7 +37,7 @@ namespace Brirezo.Components.Battle
             Array.ForEach(m_parts, i => i.Reset());
         }
 
-        public void Add(Unit model, JsonCollection slots)
+        public void Add(Models.Unit model, JsonCollection slots)
         {
             // The leader goes into the unit indicator. Each other part takes the first free part
             // indicator, and there must still be a free one.

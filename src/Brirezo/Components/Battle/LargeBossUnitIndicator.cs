@@ -28,7 +28,7 @@ namespace Brirezo.Components.Battle
 
         [SerializeField] Sprite m_emptyFaceImage;
 
-        public Unit model { get; private set; }
+        public Models.Unit model { get; private set; }
 
         public void Start()
         {
@@ -39,7 +39,7 @@ namespace Brirezo.Components.Battle
         /// Subscribes to the model's NotifyEvent, so Reset must run before binding another unit or
         /// the old one keeps calling Refresh on this indicator.
         /// </summary>
-        public void Initialize(Unit model, JsonCollection slots)
+        public void Initialize(Models.Unit model, JsonCollection slots)
         {
             this.model = model;
             this.model.NotifyEvent += OnNotify;
@@ -68,12 +68,12 @@ namespace Brirezo.Components.Battle
             }
         }
 
-        void OnNotify(Unit model)
+        void OnNotify(Models.Unit model)
         {
             Refresh(model);
         }
 
-        public void Refresh(Unit model)
+        public void Refresh(Models.Unit model)
         {
             // Health fraction for the gauge, e.g. 250 of 1000 life gives 0.25; a maxLife of zero
             // gives NaN or infinity instead of an error.

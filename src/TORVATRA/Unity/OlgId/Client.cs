@@ -14,7 +14,7 @@ namespace TORVATRA.Unity.OlgId
 	/// </summary>
 	public static class Client
 	{
-		static Config config = null;
+		static Config config;
 
 		public static Config Config
 		{
@@ -116,11 +116,11 @@ namespace TORVATRA.Unity.OlgId
 			// Each attempt times out after 30 seconds. Retry resubscribes up to 3 times in total,
 			// and results come back on the main thread.
 			return CoreApi.PostMakeRequestAsObservable(
-					apiPath: string.Empty,
-					sendTo: callbackUrl,
+					name: string.Empty,
+					callbackUrl: callbackUrl,
 					postData: postData,
-					header: null,
-					oauthKind: OAuthKind.Auto,
+					queryParams: null,
+					oauthKind: OAuthKind.TwoLegged,
 					oauthParams: new OAuthParams()
 					{
 						consumerKey = Config.ConsumerKey,

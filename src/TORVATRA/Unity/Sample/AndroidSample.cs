@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
+using UniRx.Diagnostics;
 using UnityEngine;
 using UnityEngine.UI;
 
