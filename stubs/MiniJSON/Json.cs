@@ -12,12 +12,14 @@ namespace MiniJSON
 {
     public static class Json
     {
-        /// <summary>Parses JSON text. Objects become Dictionary&lt;string,object&gt;, arrays List&lt;object&gt;,
-        /// integers long, other numbers double. Throws JsonException on malformed text.</summary>
+        /// <summary>Parses the first JSON value of the text (what follows it is ignored). Objects become
+        /// Dictionary&lt;string,object&gt;, arrays List&lt;object&gt;, integers long, other numbers double.
+        /// Throws JsonException on malformed text.</summary>
         public static object Deserialize(string json)
         {
             if (json == null) return null;
-            using (var doc = JsonDocument.Parse(json))
+            var reader = new Utf8JsonReader(Encoding.UTF8.GetBytes(json));
+            using (var doc = JsonDocument.ParseValue(ref reader))
                 return Convert(doc.RootElement);
         }
 

@@ -97,6 +97,13 @@ namespace UnityEngine
         }
     }
 
+    public class UnityException : Exception
+    {
+        public UnityException() { }
+        public UnityException(string message) : base(message) { }
+        public UnityException(string message, Exception innerException) : base(message, innerException) { }
+    }
+
     public static class Gizmos
     {
         public static Color color { get; set; }

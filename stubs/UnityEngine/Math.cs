@@ -255,6 +255,10 @@ namespace UnityEngine
             }
         }
         public override string ToString() { return string.Format("{0}\n{1}\n{2}\n{3}", GetRow(0), GetRow(1), GetRow(2), GetRow(3)); }
+        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { for (int i = 0; i < 16; i++) if (a[i] != b[i]) return false; return true; }
+        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !(a == b); }
+        public override bool Equals(object o) { return o is Matrix4x4 m && m == this; }
+        public override int GetHashCode() { return GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1); }
     }
 
     [Serializable]
