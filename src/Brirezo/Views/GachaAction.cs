@@ -17,7 +17,7 @@ namespace Brirezo.Views
 			// before the next call overwrites it.
 			RpcService.Response response = engine.rpc.ObtainResponse();
 
-			yield return engine.rpc.CallWait(Gacha.Exists(), response);
+			yield return engine.rpc.CallWait(Commands.Gacha.Exists(), response);
 
 			//レッドロ
 			if ((bool)response.result)
@@ -34,7 +34,7 @@ namespace Brirezo.Views
 			yield return view.background.LoadWait ();
 
 
-			yield return engine.rpc.CallWait(Gacha.CanDrawFree(), response);
+			yield return engine.rpc.CallWait(Commands.Gacha.CanDrawFree(), response);
 
 			// Defaults to the paid top screen and switches to the free one only when the server
 			// says a free draw is possible.

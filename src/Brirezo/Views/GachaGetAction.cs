@@ -69,7 +69,7 @@ namespace Brirezo.Views
 
 			// Selecting the envelope on the server comes first; the "bonus" key in its result is
 			// kept for the result screen.
-			yield return engine.rpc.CallWait(Gacha.Select(_args.selectedIndex), response);
+			yield return engine.rpc.CallWait(Commands.Gacha.Select(_args.selectedIndex), response);
 
 			//特別ガチャボーナス受取フラグがあれば格納しておく
 			//フラグがあれば、ガチャゲット画面でガチャボーナス画像を1枚表示したのち、ガチャ結果へ遷移する

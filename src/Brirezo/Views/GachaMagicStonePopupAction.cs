@@ -80,7 +80,7 @@ namespace Brirezo.Views
 			{
 				// Shop choice depends on the platform. Either way the windows are rechecked after
 				// the shop closes.
-				dispatcher.AddPopupAction<AppleShopAction>(onRemoved: (result) =>
+				dispatcher.AddPopupAction<AppleShopAction>(onRemovedAction: (result) =>
 					{
 						// The zero-second timer moves OnPurchased to a later frame, after the shop
 						// popup has been removed.
@@ -92,7 +92,7 @@ namespace Brirezo.Views
 			}
 			else
 			{
-				dispatcher.AddPopupAction<MagicShopAction>(onRemoved: (result) => 
+				dispatcher.AddPopupAction<MagicShopAction>(onRemovedAction: (result) => 
 					{
 						Observable.Timer(TimeSpan.FromSeconds(0.0)).Subscribe(_ =>
 							{

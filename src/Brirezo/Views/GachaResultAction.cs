@@ -61,8 +61,7 @@ namespace Brirezo.Views
 			// The bundle name follows the quantity, e.g. 3 gives "GachaImages/silverfeather_3". It
 			// waits for Request below, which starts it together with the index load.
 			req.LoadBundleAsync( "GachaImages/"+"silverfeather"+"_"+_quantity,
-				requestCompleteHandler: null,
-				startImmediately: false );
+				onLoadedBundle: null );
 			
 			req.Request();
 
@@ -166,7 +165,7 @@ namespace Brirezo.Views
 				dispatcher.AddPopupAction<GachaErrorFullEmployeeAction>();
 			}
 			else {
-				dispatcher.AddPopupAction<GachaMagicStonePopupAction>( onAdded: _ => {
+				dispatcher.AddPopupAction<GachaMagicStonePopupAction>( onAddedAction: _ => {
 					dispatcher.GetAction<GachaMagicStonePopupAction>().AcceptEvent += OnAdopt;
 				} );
 			}

@@ -77,7 +77,7 @@ namespace Brirezo.Views {
 				// 特殊ガチャ判定
 				Brirezo.Services.RpcService.Response response = engine.rpc.ObtainResponse();
 				engine.rpc.setReleaseWaitList("Gacha.get_looks");
-				yield return engine.rpc.CallWait(Gacha.GetLooks(), response);
+				yield return engine.rpc.CallWait(Commands.Gacha.GetLooks(), response);
 				if ((response != null) && (response.result != null)) {
 					// setLooks leaves m_LooksArgs null unless all three keys are present, so the
 					// bundle load below only runs for complete data.
@@ -266,7 +266,7 @@ namespace Brirezo.Views {
 				DI.Container.Get<TutorialService>().OnClick();
 				DeactivateButtons();
 				engine.rpc.Call(
-					Gacha.DrawFree(0),
+					Commands.Gacha.DrawFree(0),
 					OnCompleteDraw
 				);
 			}
@@ -284,7 +284,7 @@ namespace Brirezo.Views {
 		private void OnAdopt() {
 			DeactivateButtons();
 			engine.rpc.Call(
-				Gacha.Draw(0),
+				Commands.Gacha.Draw(0),
                 OnCompleteDraw
             );
 		}

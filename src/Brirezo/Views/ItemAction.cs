@@ -102,6 +102,7 @@ namespace Brirezo.Views
 		
 		private Args m_args;
 		private string m_selected_suplly_tag_name = "all";
+		private ModalService modal { get { return Container.Get<ModalService>(); } }
 		
 		protected override IEnumerator OnViewLoad(ViewLoadEvent eventData)
 		{
@@ -144,7 +145,7 @@ namespace Brirezo.Views
 		private void SetListener()
 		{
 			// taber
-			view.selector.ChangedEvent += OnViewChanged;
+			view.selector.ChangedEvent += type => OnViewChanged(type);
 			
 			// detail panel
 			view.equipmentDetailPanel.SellEvent += OnEquipmentsSell;
@@ -332,7 +333,7 @@ namespace Brirezo.Views
 		{
 			// Equipment sums price once per entry, with no quantity. For example, prices 100, 0
 			// and 50 total 150 across 3 items, and the zero-price flag is set.
-			var price = _selectedItems.Select(a => (int)a["price"]).Sum();
+			var price = _selectedItems.Select(i => (int)i["price"]).Sum();
 			var count = _selectedItems.Count;
 			bool isIncluded10RSEquip = false;
 			if (_selectedItems.Where(i => (int)i["price"] == 0).ToList().Count > 0)
@@ -411,7 +412,7 @@ namespace Brirezo.Views
 			{
 				view.equipmentDetailPanel.sellButton.interactable = true;
 			}
-			engine.services.GetService<SoundService>().Se.Play(SystemSoundType.Codes.LOCK, true);
+			engine.sound.Se.Play(SystemSoundType.Codes.LOCK, true);
 			dispatcher.BroadcastEvent("OnGlobalEquipmentLock");
 			modal.CloseLoading(false);
 		}
@@ -435,7 +436,7 @@ namespace Brirezo.Views
 			{
 				view.equipmentDetailPanel.sellButton.interactable = true;
 			}
-			engine.services.GetService<SoundService>().Se.Play(SystemSoundType.Codes.LOCK, true);
+			engine.sound.Se.Play(SystemSoundType.Codes.LOCK, true);
 			dispatcher.BroadcastEvent("OnGlobalEquipmentUnlock");
 			modal.CloseLoading(false);
 		}
@@ -488,7 +489,7 @@ namespace Brirezo.Views
 		{
 			// Materials sold together are priced as price × quantity for each entry. For example,
 			// (10 × 3) + (5 × 2) = 40.
-			var price = _selectedItems.Select(a => (int)a["price"] * (int)a["quantity"]).Sum();
+			var price = _selectedItems.Select(i => (int)i["price"] * (int)i["quantity"]).Sum();
 			var count = _selectedItems.Count;
 
 			var a = new ItemSellConfirmAction.Args(price, count, false);
@@ -685,7 +686,7 @@ namespace Brirezo.Views
 		
 		private void OnExpandersSellAlert()
 		{
-			var price = _selectedItems.Select(a => (int)a["sale_price"]).Sum();
+			var price = _selectedItems.Select(i => (int)i["sale_price"]).Sum();
 			var count = _selectedItems.Count;
 			bool isIncluded10RSEquip = false;
 			if (_selectedItems.Where(i => (int)i["sale_price"] == 0).ToList().Count > 0)
@@ -742,7 +743,7 @@ namespace Brirezo.Views
 		
 		private void OnRunesSellAlert()
 		{
-			var price = _selectedItems.Select(a => (int)a["sale_price"]).Sum();
+			var price = _selectedItems.Select(i => (int)i["sale_price"]).Sum();
 			var count = _selectedItems.Count;
 			bool isIncluded10RSEquip = false;
 			if (_selectedItems.Where(i => (int)i["sale_price"] == 0).ToList().Count > 0)
@@ -823,7 +824,7 @@ namespace Brirezo.Views
 			view.itemSortButton.sortType = "new";
 			view.itemSortButton.supllySortType = _supplySortTag;
 			
-			engine.services.GetService<SoundService>().Se.Play(SystemSoundType.Codes.TABCHANGE, true);
+			engine.sound.Se.Play(SystemSoundType.Codes.TABCHANGE, true);
 			
 			m_selected_suplly_tag_name = _supplySortTag;
 			
@@ -848,7 +849,7 @@ namespace Brirezo.Views
 			view.itemSortButton.jobId = jobId;
 			view.itemSortButton.sortType = sortType;
 			
-			engine.services.GetService<SoundService>().Se.Play(SystemSoundType.Codes.TABCHANGE, true);
+			engine.sound.Se.Play(SystemSoundType.Codes.TABCHANGE, true);
 			
 			// Re-sorts the cached _items with the new setting. No server call is made.
 			UpdateListItems();

@@ -81,13 +81,13 @@ namespace Brirezo.Views
 			// battle rather than starting fresh.
 			if (args.isRestore)
 			{
-				yield return engine.rpc.CallWait(LargeBoss.Restore(), response);
+				yield return engine.rpc.CallWait(Commands.LargeBoss.Restore(), response);
 				m_restoreJson = (JsonDictionary)response.result;
 			}
 			else
 			{
 				// 開始
-				yield return engine.rpc.CallWait(LargeBoss.Enter(args.largeBossId, args.deckIndex, args.itemIds), response);
+				yield return engine.rpc.CallWait(Commands.LargeBoss.Enter(args.largeBossId, args.deckIndex, args.itemIds), response);
 			}
 
 			// Both the Restore and Enter responses land in the same response object, so the battle
@@ -163,12 +163,12 @@ namespace Brirezo.Views
 			var sao = battleEngine.screenOverlay.image.color;
 			battleEngine.screenOverlay.image.color = new Color(sao.r, sao.g, sao.b, 1f);
 
-			resources.AddLoadUri("Shared/Skills/");
+			resources.AddLoadUri("Shared/Skills/", false);
 
 			//カードスキルの演出リソースを事前読み込み
-			resources.AddSkillDomain("skill_all_50");
-			resources.AddSkillDomain("skill_all_other");
-			resources.AddSkillDomain("406010");
+			resources.AddSkillDomain("skill_all_50", false);
+			resources.AddSkillDomain("skill_all_other", false);
+			resources.AddSkillDomain("406010", false);
 
 			// All URIs queued above, including the unit idle motions and skill domains, are
 			// fetched in this single wait.
@@ -288,7 +288,7 @@ namespace Brirezo.Views
 
 			battleEngine.PauseRound(() =>
 				{
-					engine.rpc.Call(LargeBoss.GetDecks(), (result) =>
+					engine.rpc.Call(Commands.LargeBoss.GetDecks(), (result) =>
 						{
 							ShowDeckSelector((JsonCollection)result, battleEngine.currentDeckNumber);
 						});
@@ -325,7 +325,7 @@ namespace Brirezo.Views
 		/// </summary>
 		void OnBattleGiveup()
 		{
-			engine.rpc.Call(LargeBoss.GiveUp(), (result) =>
+			engine.rpc.Call(Commands.LargeBoss.GiveUp(), (result) =>
 			{
 				engine.sound.Bgm.Stop();
 				resources.LoadAndPlaySound("_30730200");
@@ -386,7 +386,7 @@ namespace Brirezo.Views
 		// バトル終了
 		void Finish()
 		{
-			engine.rpc.Call(LargeBoss.Finish(), (result) =>
+			engine.rpc.Call(Commands.LargeBoss.Finish(), (result) =>
 			{
 				dispatcher.MoveAction<LargeBossResultAction>(new LargeBossResultAction.Args((JsonDictionary)result));
 			});
@@ -413,7 +413,7 @@ namespace Brirezo.Views
 					action.RecoveryEvent  += () =>
 					{
 						dispatcher.RemoveAction<BattlePlayerPowerPopupAction>();
-						engine.rpc.Call(LargeBoss.RecoverVitality(), (result) =>
+						engine.rpc.Call(Commands.LargeBoss.RecoverVitality(), (result) =>
 							{
 								battleEngine.UpdatePlayerPower(result);
 							});

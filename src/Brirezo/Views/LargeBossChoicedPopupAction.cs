@@ -100,7 +100,7 @@ namespace Brirezo.Views
       // it.
       if(m_equipment != null) {
 				view.GrowthEqParam.setStatusParam(m_equipment);
-				view.GrowthEqParam.upArrowLWF(m_equipment);
+				view.GrowthEqParam.upArrowLWF(m_equipment, false);
       }
 
       // Confirm is subscribed up front while still hidden, so it only fires after Decide has made

@@ -47,12 +47,12 @@ namespace Brirezo.Views
       // Either side may be null; its display is then left untouched.
       if(m_current_equipment != null) {
 				view.GrowthEqParam.setStatusParam(m_current_equipment);
-        view.GrowthEqParam.upArrowLWF(m_current_equipment);
+        view.GrowthEqParam.upArrowLWF(m_current_equipment, false);
       }
 
       if(m_temporarily_equipment != null) {
 				view.SavedEqParam.setStatusParam(m_temporarily_equipment);
-        view.SavedEqParam.upArrowLWF(m_temporarily_equipment);
+        view.SavedEqParam.upArrowLWF(m_temporarily_equipment, false);
       }
 
       view.growthEqButton.OnClickAsObservable().Subscribe(_ => {

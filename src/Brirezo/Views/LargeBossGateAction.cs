@@ -10,6 +10,7 @@ using UnityEngine.Events;
 using Or;
 using Or.Serialization;
 using Or.Net;
+using Or.DI;
 using Brirezo.Core;
 using Brirezo.Types;
 using Brirezo.Models;

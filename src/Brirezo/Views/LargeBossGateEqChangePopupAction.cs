@@ -197,7 +197,7 @@ namespace Brirezo.Views
         private IEnumerator Waiting()
         {
             var response = engine.rpc.ObtainResponse();
-            yield return engine.rpc.CallWait(LargeBoss.SetEquipment(m_args.equipment_id, m_selectedType, m_args.large_boss_level), response);
+            yield return engine.rpc.CallWait(Commands.LargeBoss.SetEquipment(m_args.equipment_id, m_selectedType, m_args.large_boss_level), response);
             yield return new WaitForSeconds(0.5f);
 
             RemoveSelf();

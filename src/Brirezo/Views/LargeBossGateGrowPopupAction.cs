@@ -96,7 +96,7 @@ namespace Brirezo.Views
             DI.Container.Get<ModalService>().OpenLoading(null);
 
             var resNotice = engine.rpc.ObtainResponse();
-            yield return engine.rpc.CallWait(LargeBoss.GetEquipmentNotice(), resNotice);
+            yield return engine.rpc.CallWait(Commands.LargeBoss.GetEquipmentNotice(), resNotice);
             var JdictNotice = (JsonDictionary)resNotice.result;
             m_equipment = (JsonDictionary)(JdictNotice["equipment"]);
 
@@ -129,7 +129,7 @@ namespace Brirezo.Views
             if (m_result_type == "reroll" || m_result_type == "level_up" || m_result_type == "level_max")
             {
                 var response = engine.rpc.ObtainResponse();
-                yield return engine.rpc.CallWait(LargeBoss.DeleteEquipmentNotice(), response);
+                yield return engine.rpc.CallWait(Commands.LargeBoss.DeleteEquipmentNotice(), response);
                 var jdict = response.result;
                 if (jdict != null && jdict.IsDictionary)
                 {
@@ -155,7 +155,7 @@ namespace Brirezo.Views
                         else
                         {
                             // With no alternative to choose, the new equipment is saved directly.
-                            yield return engine.rpc.CallWait(LargeBoss.ChoiceEquipmentSave(true));
+                            yield return engine.rpc.CallWait(Commands.LargeBoss.ChoiceEquipmentSave(true));
                             isRemove = true;
                             isFix = true;
                         }
@@ -169,7 +169,7 @@ namespace Brirezo.Views
 
                 if (m_temporarily_equipment == null)
                 {
-                    yield return engine.rpc.CallWait(LargeBoss.ChoiceEquipmentSave(_isFixEquipmentSave));
+                    yield return engine.rpc.CallWait(Commands.LargeBoss.ChoiceEquipmentSave(_isFixEquipmentSave));
                     isFix = true;
                     isRemove = true;
                 }
@@ -205,7 +205,7 @@ namespace Brirezo.Views
 
         private IEnumerator SaveWaiting(bool _isSave)
         {
-            yield return engine.rpc.CallWait(LargeBoss.ChoiceEquipmentSave(_isSave));
+            yield return engine.rpc.CallWait(Commands.LargeBoss.ChoiceEquipmentSave(_isSave));
 
             bool isFix = false;
             isFix = true;

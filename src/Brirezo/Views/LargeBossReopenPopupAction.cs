@@ -38,7 +38,7 @@ namespace Brirezo.Views
             // コールバックの時に移動する
             // ゲートに戻るのでMoveActionで<LargeBossGateAction>にすると空押しポップが出るのでnullを入れる
             view.noButton.interactable = false; // 押したらボタン選択を消す
-            engine.rpc.Call(LargeBoss.GiveUp(), OnRpcLargeBossGiveUp);
+            engine.rpc.Call(Commands.LargeBoss.GiveUp(), OnRpcLargeBossGiveUp);
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace Brirezo.Views {
       foreach (JsonObject item in items) {
         var dic = (JsonDictionary)item;
         // Entries whose item_shop_id fails CheckEveryoneId are left out of the list.
-        if (!Item.CheckEveryoneId((int)dic["item_shop_id"])) {continue;}
+        if (!Brirezo.Exclusion.Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"])) {continue;}
 
         var itemSelectObject = GameObject.Instantiate(view.ShopItem);
         itemSelectObject.GetComponent<LargeBossShopItem>().SetItem((JsonDictionary)item);
@@ -80,7 +80,7 @@ namespace Brirezo.Views {
       var items = (JsonCollection)result;
       foreach (JsonObject item in items) {
         var dic = (JsonDictionary)item;
-        if (!Item.CheckEveryoneId((int)dic["item_shop_id"])) {continue;}
+        if (!Brirezo.Exclusion.Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"])) {continue;}
 
         var itemSelectObject = GameObject.Instantiate(view.ShopItem);
         itemSelectObject.GetComponent<LargeBossShopItem>().SetItem((JsonDictionary)item);

@@ -128,13 +128,12 @@ namespace Brirezo.Views
 		{
 			Container.Get<ModalService>().OpenLoading();
 			yield return StartCoroutine(LoadMagicShopList());
-			Container.Get<ModalService>().CloseLoading(dispatchEvent: false);
+			Container.Get<ModalService>().CloseLoading();
 		}
 
 		void OnClickDetail()
 		{
 			dispatcher.AddPopupAction<MagicShopAboutAction>(
-				dispatchEvent: true
 			);
 		}
 

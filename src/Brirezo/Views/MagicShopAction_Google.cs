@@ -122,13 +122,12 @@ namespace Brirezo.Views
 		{
 			Container.Get<ModalService>().OpenLoading();
 			yield return StartCoroutine(LoadMagicShopList());
-			Container.Get<ModalService>().CloseLoading(dispatchEvent: false);
+			Container.Get<ModalService>().CloseLoading();
 		}
 
 		void OnClickDetail()
 		{
 			dispatcher.AddPopupAction<MagicShopAboutAction>(
-				dispatchEvent: true
 			);
 		}
 
@@ -173,7 +172,7 @@ namespace Brirezo.Views
 		void OnComplete(JsonObject result)
 		{
 
-			Container.Get<ModalService>().CloseLoading(dispatchEvent: false);
+			Container.Get<ModalService>().CloseLoading();
 
 			// Closing the result popup also closes this shop.
 			dispatcher.AddPopupAction<MagicShopResultAction_Google>(
@@ -190,13 +189,13 @@ namespace Brirezo.Views
 
 		void OnCancel()
 		{
-			Container.Get<ModalService>().CloseLoading(dispatchEvent: false);
+			Container.Get<ModalService>().CloseLoading();
 			_orderedItem = null;
 		}
 
 		void OnError()
 		{
-			Container.Get<ModalService>().CloseLoading(dispatchEvent: false);
+			Container.Get<ModalService>().CloseLoading();
 			_orderedItem = null;
 			engine.error.PaymentFailed();
 

@@ -150,7 +150,7 @@ namespace Brirezo.Views
 			SelectMailItemsView();
 
 			// Also closes the modal when the initial load had none open.
-			Container.Get<ModalService>().CloseLoading(dispatchEvent: false);
+			Container.Get<ModalService>().CloseLoading();
 		}
 
 		//-----------------------------------------------------------------------------------------------

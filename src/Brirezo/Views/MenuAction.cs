@@ -34,9 +34,9 @@ namespace Brirezo.Views
 	        this.m_status = this.engine.user.status;
 
 	        // ヒント
-	        if(engine.master.Get<HintSite>().enable)
+	        if(engine.master.Get<Queries.HintSite>().enable)
 	        {
-	        	m_hintsSiteURL = engine.master.Get<HintSite>().url;
+	        	m_hintsSiteURL = engine.master.Get<Queries.HintSite>().url;
 	        }
 	        else
 	        {

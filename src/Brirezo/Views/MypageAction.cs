@@ -165,7 +165,7 @@ namespace Brirezo.Views
             // false means Setup is not run from here.
             if (m_status.isLARGE_BOSS_RELEASE()) {
                 var response = engine.rpc.ObtainResponse();
-                yield return engine.rpc.CallWait(LargeBoss.CloseSeason(), response);
+                yield return engine.rpc.CallWait(Commands.LargeBoss.CloseSeason(), response);
                 if (response != null) {
                     JsonObject resJson = response.result;
                     if (resJson.IsDictionary) {
@@ -270,7 +270,7 @@ namespace Brirezo.Views
             // 大魔王装備のFMT-ダンジョン装備データを更新
             if(m_largeboss_equipment_id != 0){
                 var choice = engine.rpc.ObtainResponse();
-                yield return engine.rpc.CallWait(LargeBoss.ChoiceFinishEquipmentSave(m_largeboss_equipment_id,isSave), choice);
+                yield return engine.rpc.CallWait(Commands.LargeBoss.ChoiceFinishEquipmentSave(m_largeboss_equipment_id,isSave), choice);
                 var finish_equip = (JsonDictionary)choice.result;
                 
                 // ポップアップ 大魔王討伐報酬入手
@@ -554,6 +554,7 @@ namespace Brirezo.Views
 				}
 				DI.Container.Get<ModalService>().CloseLoading (false);
 			}
+			yield break;
         }
 
 		// 表示するポスターがまだ残っている時はそちらを優先する処理
@@ -650,7 +651,7 @@ namespace Brirezo.Views
         private IEnumerator CheckGacha(GachaCheckResult result)
         {
             var res = engine.rpc.ObtainResponse();
-            yield return engine.rpc.CallWait(Gacha.Exists(), res);
+            yield return engine.rpc.CallWait(Commands.Gacha.Exists(), res);
             result.exists = (bool)res.result;
 
             if (m_status.isFirstLogin)
@@ -945,7 +946,7 @@ namespace Brirezo.Views
             // "Quest" becomes QuestView and QuestAction.
             var nextView = _Name+"View";
             var nextAction = _Name+"Action";
-            dispatcher.MoveView(nextView,nextAction);
+            dispatcher.MoveView(nextView,nextAction,null);
         }
 
         private void OnClickEventButton(int _id) 

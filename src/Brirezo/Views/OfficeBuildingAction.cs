@@ -172,7 +172,7 @@ namespace Brirezo.Views
             var response = engine.rpc.ObtainResponse();
             // The same response object is reused for the second call; the slot result is read out
             // before it is overwritten.
-            yield return engine.rpc.CallWait(PlayerSkill.GetQuestSlots(), response);
+            yield return engine.rpc.CallWait(Commands.PlayerSkill.GetQuestSlots(), response);
             skillSlots = (JsonCollection)response.result;
             yield return view.skill.SetSkillSlot(skillSlots);
 
@@ -180,11 +180,11 @@ namespace Brirezo.Views
             // to SetSkills the same way.
             if(m_status.isLARGE_BOSS_RELEASE() == true)
             {
-                yield return engine.rpc.CallWait(PlayerSkill.GetQuest(), response);
+                yield return engine.rpc.CallWait(Commands.PlayerSkill.GetQuest(), response);
             }
             else
             {
-                yield return engine.rpc.CallWait(PlayerSkill.GetAll(), response);
+                yield return engine.rpc.CallWait(Commands.PlayerSkill.GetAll(), response);
             }
             
             allSkils = (JsonCollection)response.result;

@@ -368,7 +368,7 @@ namespace Brirezo.Views
         {
             var response = this.engine.rpc.ObtainResponse();
 
-            yield return engine.rpc.CallWait(Quest.GetMainChaptersCount(), response);
+            yield return engine.rpc.CallWait(Commands.Quest.GetMainChaptersCount(), response);
             m_mainChaptersCount = (int)response.result;
         }
 
@@ -376,7 +376,7 @@ namespace Brirezo.Views
         {
             var response = this.engine.rpc.ObtainResponse();
 
-            yield return engine.rpc.CallWait(Quest.MainChapters(m_mainChaptersCount, 0), response);
+            yield return engine.rpc.CallWait(Commands.Quest.MainChapters(m_mainChaptersCount, 0), response);
             m_mainChapters = response.result.collection;
         }
 
@@ -384,7 +384,7 @@ namespace Brirezo.Views
         {
             var response = this.engine.rpc.ObtainResponse();
 
-            yield return engine.rpc.CallWait(Quest.SpecialChapters(), response);
+            yield return engine.rpc.CallWait(Commands.Quest.SpecialChapters(), response);
             m_specialChapters = response.result.collection;
         }
 
@@ -393,7 +393,7 @@ namespace Brirezo.Views
             var response = this.engine.rpc.ObtainResponse();
 
 
-            yield return engine.rpc.CallWait(Quest.Labyrinths(), response);
+            yield return engine.rpc.CallWait(Commands.Quest.Labyrinths(), response);
 
             //闇市の結晶未入手の場合
             if(response.result.collection.Count == 0)
@@ -409,7 +409,7 @@ namespace Brirezo.Views
         {
             var response = this.engine.rpc.ObtainResponse();
 
-            yield return engine.rpc.CallWait(Quest.HasCharacters(), response);
+            yield return engine.rpc.CallWait(Commands.Quest.HasCharacters(), response);
 
             // The same response object is reused for the second call, so the flag is copied before
             // it is overwritten.
@@ -425,7 +425,7 @@ namespace Brirezo.Views
 
             // Called only when the player has characters. Otherwise m_characterStorys stays null,
             // and SetCharacterStory returns before reading it.
-            yield return engine.rpc.CallWait(Quest.Characters(), response);
+            yield return engine.rpc.CallWait(Commands.Quest.Characters(), response);
             m_characterStorys = response.result.collection;
 
 
@@ -435,7 +435,7 @@ namespace Brirezo.Views
         {
             var repsonse = this.engine.rpc.ObtainResponse();
 
-            yield return engine.rpc.CallWait(Deck.GetAll(), repsonse);
+            yield return engine.rpc.CallWait(Commands.Deck.GetAll(), repsonse);
 
             m_decks = repsonse.result.collection;
         }
@@ -581,7 +581,7 @@ namespace Brirezo.Views
 
             var response = this.engine.rpc.ObtainResponse();
 
-            yield return engine.rpc.CallWait(Quest.MainStages((int)m_selectMainChapter["chapter_id"]), response);
+            yield return engine.rpc.CallWait(Commands.Quest.MainStages((int)m_selectMainChapter["chapter_id"]), response);
 
             m_mainStages = response.result.collection;
 
@@ -638,7 +638,7 @@ namespace Brirezo.Views
 
             var response = this.engine.rpc.ObtainResponse();
 
-            yield return engine.rpc.CallWait(Quest.SpecialStages((int)m_selectSpecialChapter["special_quest_id"]), response);
+            yield return engine.rpc.CallWait(Commands.Quest.SpecialStages((int)m_selectSpecialChapter["special_quest_id"]), response);
 
             // A null stage list means the time-limited quest has ended. The saved mode and tab are
             // reset to main so the next visit does not reopen it, and the player is sent back to

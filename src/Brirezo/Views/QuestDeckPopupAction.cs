@@ -712,7 +712,7 @@ namespace Brirezo.Views
 			// callback.
 			modalService.OpenLoading(null);
 			var response = engine.rpc.ObtainResponse();
-			yield return engine.rpc.CallWait (Territory.GetBuilding("office"), response);
+			yield return engine.rpc.CallWait (Commands.Territory.GetBuilding("office"), response);
 			var skillFlg = true;
 			dispatcher.AddPopupAction<OfficeBuildingAction>(new OfficeBuildingAction.Args(response.result.dictionary, "skill", skillFlg), a => { modalService.CloseLoading(false); });
 		}

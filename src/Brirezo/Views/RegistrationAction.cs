@@ -48,7 +48,7 @@ namespace Brirezo.Views
 
                 view.torvatraLinkageButton.OnClickAsObservable().Subscribe(_ => OnTorvatraLinkage());
 
-                System.Func<JsonObject, System.Action<Unit>> createCallback = json => x => OnSelect(json);
+                System.Func<JsonObject, System.Action<UniRx.Unit>> createCallback = json => x => OnSelect(json);
 
                 foreach (JsonObject json in collection)
                 {

@@ -64,7 +64,7 @@ namespace Brirezo.Views
             Container.Get<ModalService>().OpenLoading();
             UserService.Response response = engine.user.ObtainResponse();
             yield return engine.user.SetSavedata(m_savedataType, response);
-            Container.Get<ModalService>().CloseLoading(disableDuration: false);
+            Container.Get<ModalService>().CloseLoading();
             engine.user.Logout();
             dispatcher.MoveAction<TitleAction>();
         }

@@ -59,7 +59,7 @@ namespace Brirezo.Views
 
             UserService.Response response = engine.user.ObtainResponse();
             yield return engine.user.SetGuestLinkage(response);
-            Container.Get<ModalService>().CloseLoading(disableDuration: false);
+            Container.Get<ModalService>().CloseLoading();
             //連携成功時
             JsonDictionary result = (JsonDictionary)response.result;
             // An "OK" result means the link succeeded and the game returns to the title.

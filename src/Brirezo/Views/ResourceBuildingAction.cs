@@ -60,7 +60,7 @@ namespace Brirezo.Views
 
 			// API
 			var response = engine.rpc.ObtainResponse();
-			yield return engine.rpc.CallWait(Territory.GetBuilding((string)m_args.resourceInfo["current"]["building_id"]), response);
+			yield return engine.rpc.CallWait(Commands.Territory.GetBuilding((string)m_args.resourceInfo["current"]["building_id"]), response);
 			m_resourceInfo = (JsonDictionary)response.result;
 
 			Initialized();
@@ -120,7 +120,7 @@ namespace Brirezo.Views
 
 		private void TerritoryGetResourceStatus()
 		{
-			engine.rpc.Call(Territory.GetResourceStatus(), OnRpcTerritoryGetResourceStatus);
+			engine.rpc.Call(Commands.Territory.GetResourceStatus(), OnRpcTerritoryGetResourceStatus);
 		}
 
 		private void OnRpcTerritoryGetResourceStatus(JsonObject result)
@@ -154,7 +154,7 @@ namespace Brirezo.Views
 		{
 			// Upgrades to the level the server reported under "next"; the screen closes once the
 			// call returns.
-			engine.rpc.Call(Territory.UpgradeBuilding((string)m_resourceInfo["current"]["building_id"], (int)m_resourceInfo["next"]["level"]), OnRpcTerritoryUpgradeBuilding);
+			engine.rpc.Call(Commands.Territory.UpgradeBuilding((string)m_resourceInfo["current"]["building_id"], (int)m_resourceInfo["next"]["level"]), OnRpcTerritoryUpgradeBuilding);
 		}
 
 		private void OnRpcTerritoryUpgradeBuilding(JsonObject result)
@@ -263,7 +263,7 @@ namespace Brirezo.Views
 
 		private void SetAssignInitilize()
 		{
-			m_cards = m_cardsInfo.GetArray<Brirezo.Models.Card>();
+			m_cards = ModelHelper.GetArray<Brirezo.Models.Card>(m_cardsInfo);
 			m_setting = Container.Get<UserSettingsService>();
 			m_sortType = (SortType)m_setting.cardSortTypeTerritoryAssign;
 			m_jobId = m_setting.cardFilterJobIdTerritoryAssign;
@@ -294,7 +294,7 @@ namespace Brirezo.Views
 		{
 			var cardsInfo = (JsonCollection)result;
 			m_cardsInfo = cardsInfo;
-			m_cards = m_cardsInfo.GetArray<Brirezo.Models.Card>();
+			m_cards = ModelHelper.GetArray<Brirezo.Models.Card>(m_cardsInfo);
 			view.assign.SetAssignCharaList(m_cards, m_resourceInfo, m_sortType, m_jobId, true);
 		}
 
@@ -344,7 +344,7 @@ namespace Brirezo.Views
 			var response = engine.rpc.ObtainResponse();
 			// The voice line plays only after the server call returns; the refresh that follows
 			// clears m_clicked through the assign completion delegate.
-			yield return engine.rpc.CallWait(Territory.assign((string)m_resourceInfo["current"]["building_id"], cardSeqId, false, assignIndex), response);
+			yield return engine.rpc.CallWait(Commands.Territory.assign((string)m_resourceInfo["current"]["building_id"], cardSeqId, false, assignIndex), response);
 			yield return Container.Get<SoundService>().Voice.LoadVoiceWait(new int[] { (int)cardId }, new string[] { "v019" });
 			Container.Get<SoundService>().Voice.Play((int)cardId, "v019");
 			TerritoryGetBuilding();
@@ -363,7 +363,7 @@ namespace Brirezo.Views
 
 		private void TerritoryUnassign(long cardSeqId)
 		{
-			engine.rpc.Call(Territory.Unassign((string)m_resourceInfo["current"]["building_id"], cardSeqId), OnRpcTerritoryUnassign);
+			engine.rpc.Call(Commands.Territory.Unassign((string)m_resourceInfo["current"]["building_id"], cardSeqId), OnRpcTerritoryUnassign);
 		}
 
 		private void OnRpcTerritoryUnassign(JsonObject result)
@@ -395,7 +395,7 @@ namespace Brirezo.Views
 
 		private void TerritoryAssignAll()
 		{
-			engine.rpc.Call(Territory.AssignAll((string)m_resourceInfo["current"]["building_id"]), OnRpcTerritoryAssignAll);
+			engine.rpc.Call(Commands.Territory.AssignAll((string)m_resourceInfo["current"]["building_id"], null), OnRpcTerritoryAssignAll);
 		}
 
 		private void OnRpcTerritoryAssignAll(JsonObject result)
@@ -445,7 +445,7 @@ namespace Brirezo.Views
 		/// </summary>
 		public void TerritoryGetBuilding()
 		{
-			engine.rpc.Call(Territory.GetBuilding((string)m_args.resourceInfo["current"]["building_id"]), OnRpcTerritoryGetBuilding);
+			engine.rpc.Call(Commands.Territory.GetBuilding((string)m_args.resourceInfo["current"]["building_id"]), OnRpcTerritoryGetBuilding);
 		}
 
 		private void OnRpcTerritoryGetBuilding(JsonObject result)

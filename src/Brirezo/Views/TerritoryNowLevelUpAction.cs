@@ -50,7 +50,7 @@ namespace Brirezo.Views
             var response = engine.rpc.ObtainResponse ();
             // Fetches fresh building data before drawing, so the remaining time and skip cost are
             // current rather than taken from the caller's copy.
-            yield return(engine.rpc.CallWait(Territory.GetBuilding((string)m_args.selectBuildingInfo["current"]["building_id"]), response));
+            yield return(engine.rpc.CallWait(Commands.Territory.GetBuilding((string)m_args.selectBuildingInfo["current"]["building_id"]), response));
             m_selectBuildingInfo  = (JsonDictionary)response.result;
 
 
@@ -162,7 +162,7 @@ namespace Brirezo.Views
             var building = m_selectBuildingInfo["current"];
             // The skip cost sent to the server is the one from the freshly fetched data that was
             // shown on screen.
-            engine.rpc.Call (Territory.SkipWait((string)building["building_id"], (int)building["skip_magic"]), OnRpcTerritorySkipWait);
+            engine.rpc.Call (Commands.Territory.SkipWait((string)building["building_id"], (int)building["skip_magic"]), OnRpcTerritorySkipWait);
 		}
 
         /// <summary>

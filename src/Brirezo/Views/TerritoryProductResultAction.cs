@@ -58,7 +58,7 @@ namespace Brirezo.Views
 
 			// One response object is reused for every call in this method, so each result must be
 			// read before the next CallWait overwrites it.
-			yield return this.engine.rpc.CallWait (Deck.GetSecretary (), response);
+			yield return this.engine.rpc.CallWait (Commands.Deck.GetSecretary (), response);
 
 			this.m_secretary = (JsonDictionary)response.result;
 
@@ -388,7 +388,7 @@ namespace Brirezo.Views
 		/// </summary>
 		/// <param name="dic">Dic.</param>
 		private void TerritoryProduce(JsonDictionary dic){
-			this.engine.rpc.Call (Territory.Produce ((int)m_args.selectProductInfo ["product_id"], dic),
+			this.engine.rpc.Call (Commands.Territory.Produce ((int)m_args.selectProductInfo ["product_id"], dic),
 				OnRpcTerritoryProduce);
 		}
 

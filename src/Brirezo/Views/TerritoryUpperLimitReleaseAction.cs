@@ -145,7 +145,7 @@ namespace Brirezo.Views
 		/// </summary>
 		/// <param name="needMagic">Need magic.</param>
 		private void TerritoryResearch(int needMagic){
-			this.engine.rpc.Call (Territory.Research (
+			this.engine.rpc.Call (Commands.Territory.Research (
 				(int)m_args.researchInfo ["next"] ["research_id"],
 				(int)m_args.researchInfo ["next"] ["level"],
 				needMagic),

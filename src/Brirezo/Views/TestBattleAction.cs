@@ -38,13 +38,13 @@ namespace Brirezo.Views
 		void OnViewAdd() {
 			// When a quest is already in progress only the comeback button is offered, so the
 			// chapter list is never fetched.
-			engine.rpc.Call(Quest.HasQuest(), (result) => {
+			engine.rpc.Call(Commands.Quest.HasQuest(), (result) => {
 				if((bool)result) {
 					// チャプターとステージの表示はやめる
 					m_isComeback = true;
 					m_showDebug = true;
 				} else {
-					engine.rpc.Call(Quest.MainChapters(10, 0), (chapters) => {
+					engine.rpc.Call(Commands.Quest.MainChapters(10, 0), (chapters) => {
 						m_chapters = (JsonCollection)chapters;
 						m_showDebug = true;
 					});
@@ -125,7 +125,7 @@ namespace Brirezo.Views
 		}
 
 		void OnClickComebackButton() {
-			engine.rpc.Call(Quest.GetQuest(), (dataInfo) => {
+			engine.rpc.Call(Commands.Quest.GetQuest(), (dataInfo) => {
 				JsonDictionary questData = (JsonDictionary)dataInfo["quest"];
 				JsonDictionary deckData = (JsonDictionary)dataInfo["deck"];
 				// Rebuilds the boot arguments from the server's current quest and deck, with
@@ -146,7 +146,7 @@ namespace Brirezo.Views
 		/** チャプター選択をした時 */
 		void OnClickChapterButton(int chapterId) {
 			m_chapterId = chapterId;
-			engine.rpc.Call(Quest.MainStages(chapterId), (stages) => {
+			engine.rpc.Call(Commands.Quest.MainStages(chapterId), (stages) => {
 				m_stages = (JsonCollection)stages;
 			});
 		}

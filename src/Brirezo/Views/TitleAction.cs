@@ -73,7 +73,7 @@ namespace Brirezo.Views
             if(engine.config.general.SERVICE_PLATFORM == ServicePlatform.APPSTORE)
             {
                 dispatcher.AddPopupAction<RegistrationGetSavedataAction>(
-                    onRemoved: (r) => { Setup(); }
+                    onRemovedAction: (r) => { Setup(); }
                 );
             }
             else
@@ -184,7 +184,7 @@ namespace Brirezo.Views
 			if (PlayerPrefs.GetString("PresentBackupChecked") != "checked") 
 			{
 				this.dispatcher.AddPopupAction<PresentBackupPopupAction>(
-					onRemoved: (r) => { }
+					onRemovedAction: (r) => { }
 					);
 			}
 			
@@ -211,7 +211,7 @@ namespace Brirezo.Views
         void Registration()
         {
             this.dispatcher.AddPopupAction<RegistrationGuestAccountAction>(
-                onRemoved: (r) => GetSavedata()
+                onRemovedAction: (r) => GetSavedata()
             );
         }
 
@@ -221,7 +221,7 @@ namespace Brirezo.Views
             {
 				// AppStoreではここでセーブデータを取得しておく
                 this.dispatcher.AddPopupAction<RegistrationGetSavedataAction>(
-                    onRemoved: (r) => WorldSelect()
+                    onRemovedAction: (r) => WorldSelect()
                 );
             }
             else
@@ -236,7 +236,7 @@ namespace Brirezo.Views
             if (this.engine.user.world == null && !this.engine.config.general.IS_DEBUG_LOGIN)
             {
                 this.dispatcher.AddPopupAction<RegistrationWorldSelectAction>(
-                    onRemoved: (r) => this.Login()
+                    onRemovedAction: (r) => this.Login()
                 );
             }
             else
@@ -291,7 +291,7 @@ namespace Brirezo.Views
             if (this.engine.config.general.IS_GUEST_PLATFORM && string.IsNullOrEmpty(this.engine.user.status.commonName))
             {
                 this.dispatcher.AddPopupAction<RegistrationNameAction>(
-                    onRemoved: (r) =>
+                    onRemovedAction: (r) =>
                     {
                         // Download starts only if a name was actually set; a cancelled popup
                         // leaves the title clickable for a retry.

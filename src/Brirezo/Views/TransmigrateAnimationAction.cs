@@ -76,7 +76,7 @@ namespace Brirezo.Views
 			);
 
 			// キャラチャット
-			req.LoadBundleAssetAsync<Sprite> (ImageHelper.GetCharaChatFullPath ((int)cardJson ["card_id"]), 
+			req.LoadBundleAssetAsync<Sprite> (ImageHelper.GetCharaChatFullPath ((int)cardJson ["card_id"], "normal"), 
 				(string _, Sprite asset) => {
 				}
 			);
@@ -137,7 +137,7 @@ namespace Brirezo.Views
 			var card = new Card (cardJson);
 
 			// NOTE それっぽく見せるため移動した感
-			m_unit = GameObject.Instantiate<Unit> (view.unitPrefab);
+			m_unit = GameObject.Instantiate<Brirezo.Components.Unit> (view.unitPrefab);
 			m_unit.Initialize (card, new Dictionary<string, PaletteImageTexture>(){
 				{ "idle", m_unitTextureIdle },
 				{ "run", m_unitTextureRun },

@@ -20,7 +20,7 @@ namespace Brirezo.Views.Mypage
 
 		public void setButton(UserStatus status, string _name = "")
 		{
-			Button _button = GetComponent<Button>();
+			UnityEngine.UI.Button _button = GetComponent<UnityEngine.UI.Button>();
 			_button.OnClickAsObservable().Subscribe(_ =>
 			{
 				// Throws if nothing has subscribed to StandardButtonEvent before the click.

@@ -27,7 +27,7 @@ namespace Brirezo.Views.Mypage
 
 		public void setButton(int _id = 0, EventButtonBadge badgeType = EventButtonBadge.NONE)
 		{
-			Button _button = GetComponent<Button>();
+			UnityEngine.UI.Button _button = GetComponent<UnityEngine.UI.Button>();
 			_button.OnClickAsObservable().Subscribe(_ =>
 			{
 				// Throws if nothing has subscribed to ButtonEvent before the click.

@@ -78,7 +78,7 @@ namespace Brirezo.Views.Quest
 			// Cached so getInteractableStatus reports the state set here.
 			interactableStatus = button.interactable;
 			
-			titleImg.GetComponent<ImageLazyLoader>().Load(ImageHelper.GetMainQuestTitleImagesPath((int)chapterInfo["chapter_id"],comingSoonFlag), auto: false);
+			titleImg.GetComponent<ImageLazyLoader>().Load(ImageHelper.GetMainQuestTitleImagesPath((int)chapterInfo["chapter_id"],comingSoonFlag));
 			
 			GameObject obj = null;
 			

@@ -49,7 +49,7 @@ namespace Brirezo.Views.Territory {
 			// The badge appears only for a positive transmigration count. Zero hides it.
 			if(this.card.transmigrationCount > 0){
 				Badge.Visible(true);
-				Badge.setImage((int)this.card.transmigrationCount);
+				Badge.setImage((int)this.card.transmigrationCount, true);
 			}else{
 				Badge.Visible(false);
 			}

@@ -321,7 +321,7 @@ namespace Brirezo.Views.Territory
       selectEquipStatus.gameObject.SetActive(false);
       selectExpanderStatus.gameObject.SetActive(false);
 
-      Container.Get<Services.SoundService>().Se.Play(SystemSoundType.Codes.TABCHANGE, interruption: true);
+      Container.Get<Services.SoundService>().Se.Play(SystemSoundType.Codes.TABCHANGE, true);
 
       // An empty cached list is treated as not loaded, so a part whose last load returned nothing
       // is fetched again on every filter change.

@@ -255,7 +255,7 @@ namespace Brirezo.Views.Territory {
       DI.Container.Get<SoundService>().Se.Play(SystemSoundType.Codes.CANCEL);
       var response = engine.rpc.ObtainResponse();
       // The slot number is read before ViewReset clears the selection.
-      yield return engine.rpc.CallWait(PlayerSkill.UnsetQuestSlot(m_selectSkillSlotButton.slotNumber), response);
+      yield return engine.rpc.CallWait(Commands.PlayerSkill.UnsetQuestSlot(m_selectSkillSlotButton.slotNumber), response);
       yield return StartCoroutine(ViewReset());
       DI.Container.Get<ModalService>().CloseLoading(false);
       yield break;
@@ -274,7 +274,7 @@ namespace Brirezo.Views.Territory {
     IEnumerator SetQuestSlots() {
       DI.Container.Get<ModalService>().OpenLoading();
       var response = engine.rpc.ObtainResponse();
-      yield return engine.rpc.CallWait(PlayerSkill.SetQuestSlot(m_selectSkillSlotButton.slotNumber, (int)m_selectSkillButton.skillInfo["player_skill_id"]), response);
+      yield return engine.rpc.CallWait(Commands.PlayerSkill.SetQuestSlot(m_selectSkillSlotButton.slotNumber, (int)m_selectSkillButton.skillInfo["player_skill_id"]), response);
       DI.Container.Get<SoundService>().Se.Play(SystemSoundType.Codes.EQUIPMENT_CHANGE);
       yield return StartCoroutine(ViewReset());
       DI.Container.Get<ModalService>().CloseLoading(false);
@@ -289,13 +289,13 @@ namespace Brirezo.Views.Territory {
       m_selectSkillButton = null;
       m_selectSkillSlotButton = null;
       var response = engine.rpc.ObtainResponse();
-      yield return engine.rpc.CallWait(PlayerSkill.GetQuestSlots(), response);
+      yield return engine.rpc.CallWait(Commands.PlayerSkill.GetQuestSlots(), response);
       yield return SetSkillSlot(response.result.collection);
       // Which skill list is fetched depends on the user's large boss release status.
       if (engine.user.status.isLARGE_BOSS_RELEASE()) {
-        yield return engine.rpc.CallWait(PlayerSkill.GetQuest(), response);
+        yield return engine.rpc.CallWait(Commands.PlayerSkill.GetQuest(), response);
       } else {
-        yield return engine.rpc.CallWait(PlayerSkill.GetAll(), response);
+        yield return engine.rpc.CallWait(Commands.PlayerSkill.GetAll(), response);
       }
       yield return SetSkills(response.result.collection);
       yield break;
