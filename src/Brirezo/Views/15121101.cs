@@ -15,6 +15,7 @@ namespace Brirezo.Views
     using System.Collections;
     using System.Runtime.CompilerServices;
     using UniRx;
+    using Unit = UniRx.Unit;
     using UnityEngine;
     using UnityEngine.UI;
 
@@ -54,7 +55,7 @@ namespace Brirezo.Views
             view.questButton.OnClickAsObservable().Subscribe<Unit>(delegate (Unit _) {
                 this.OnClickQuestButton();
             });
-            view.treePresents.present.GetComponent<Button>().OnClickAsObservable().Subscribe<Unit>(delegate (Unit _) {
+            view.treePresents.present.GetComponent<UnityEngine.UI.Button>().OnClickAsObservable().Subscribe<Unit>(delegate (Unit _) {
                 this.OnClickTreePresentButton();
             });
             view.howToButton.OnClickAsObservable().Subscribe<Unit>(delegate (Unit _) {
@@ -332,7 +333,7 @@ namespace Brirezo.Views
         private IEnumerator GachaEffectTypeAnimation(string linkageName)
         {
             view.effectTreePlayer.gameObject.SetActive(true);
-            LWF.Movie target = view.effectTreePlayer.AttachMovie(linkageName, null);
+            Movie target = view.effectTreePlayer.AttachMovie(linkageName, null);
             target.Play();
             SoundService soundService = DI.Container.Get<SoundService>(null);
             bool isEnd = false;

@@ -600,7 +600,7 @@ namespace Brirezo.Views {
 
         void OnGlobalItemUsed(int eventType) {
             // Only gacha items change the card list, so other item types skip the reload.
-            if(eventType != (int)ShopGiftType.GACHA) {
+            if(eventType != (int)ItemEffectType.GACHA) {
                 return;
             }
             DI.Container.Get<ModalService>().OpenLoading();

@@ -244,7 +244,7 @@ namespace Brirezo.Views
             {
                 if (this.isSkipMode) yield break;
             
-                engine.sound.Se.Play(SystemSoundType.Codes.PAPER_SLIDE, isOneShot: true);
+                engine.sound.Se.Play(SystemSoundType.Codes.PAPER_SLIDE, once: true);
 
                 var curr = panels[i];
                 var next = ((i + 1) >= panels.Count) ? null : panels[(i + 1)];

@@ -8,6 +8,7 @@ using UniRx;
 using UnityEngine;
 using System;
 using Or.Serialization;
+using Or.DI;
 using Brirezo.Net;
 using System.Collections.Generic;
 

@@ -83,9 +83,9 @@ namespace Brirezo.Views
 			resources.AddLoadUriPresidentImages();
 
 			// スキル
-			resources.AddLoadUri("Shared/Skills/");
-			resources.AddSkillDomain("skill_all_43");
-			resources.AddSkillDomain("skill_all_other");
+			resources.AddLoadUri("Shared/Skills/", false);
+			resources.AddSkillDomain("skill_all_43", false);
+			resources.AddSkillDomain("skill_all_other", false);
 
 			// プレイヤースキル
 			var rpcRes = engine.rpc.ObtainResponse();

@@ -71,11 +71,11 @@ namespace Brirezo.Views
         Container.Get<SoundService>().Bgm.Play("quest_result", true, 0, 100);
 
         var response1 = engine.rpc.ObtainResponse();
-        yield return engine.rpc.CallWait(Deck.Get(m_args.questInfo.deckIndex), response1);
+        yield return engine.rpc.CallWait(Commands.Deck.Get(m_args.questInfo.deckIndex), response1);
         m_deckJson = (JsonDictionary)response1.result;
       } else {
         var response1 = engine.rpc.ObtainResponse();
-        yield return engine.rpc.CallWait(Deck.Get(m_args.deck_index), response1);
+        yield return engine.rpc.CallWait(Commands.Deck.Get(m_args.deck_index), response1);
         m_deckJson = (JsonDictionary)response1.result;
       }
     }

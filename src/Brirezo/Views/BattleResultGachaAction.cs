@@ -50,15 +50,12 @@ namespace Brirezo.Views
 
             // ロード
             var request = new ParallelRequest();
-            // withCache is false, so the full portrait is loaded afresh for this screen rather
-            // than taken from the cache.
             request.LoadBundleAssetAsync<Sprite>(
-                path: ImageHelper.GetCharaFullPath((int)card.cardId),
-                handler: (string path, Sprite sprite) =>
+                assetPath: ImageHelper.GetCharaFullPath((int)card.cardId),
+                onLoadedAsset: (string path, Sprite sprite) =>
                 {
                     view.charaImage.sprite = sprite;
-                },
-                withCache: false
+                }
             );
             // Waits for the portrait before going on, so the voice load and the text fields only
             // start once the sprite is set.

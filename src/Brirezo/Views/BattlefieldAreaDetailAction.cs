@@ -61,7 +61,7 @@ namespace Brirezo.Views
             SetupLeaderUnit();
 
             RpcService.Response response = engine.rpc.ObtainResponse();
-            yield return engine.rpc.CallWait(Battlefield.GetLevels((int)_args.area["chapter_id"]), response);
+            yield return engine.rpc.CallWait(Commands.Battlefield.GetLevels((int)_args.area["chapter_id"]), response);
             _levels = (JsonCollection)response.result;
 
             SetupView();

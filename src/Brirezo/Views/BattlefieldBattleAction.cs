@@ -291,9 +291,9 @@ public class BattlefieldBattleAction : Brirezo.Core.Action<BattlefieldBattleView
     // is stopped while it is shown.
     battleEngine.battleCommandManager.LazyPause(() => {
       dispatcher.AddPopupAction<BattlefieldEscapePopupAction>(new BattlefieldEscapePopupAction.Args(battleEngine.prizeBoxes),
-      onAdd: (action) =>
+      onAddedAction: (action) =>
       {
-        // Handlers are attached in onAdd because the popup action only exists once it has been
+        // Handlers are attached in onAddedAction because the popup action only exists once it has been
         // added.
         var escapePopupAction = dispatcher.GetAction<BattlefieldEscapePopupAction>();
         escapePopupAction.GiveUpEvent += () => {
@@ -307,7 +307,7 @@ public class BattlefieldBattleAction : Brirezo.Core.Action<BattlefieldBattleView
           view.escapeButton.Reset();
           battleEngine.battleCommandManager.Resume();
         };
-      }, onRemove: null, isModal: true);
+      }, onRemovedAction: null, showLoading: true);
     });
   }
 
@@ -353,7 +353,7 @@ public class BattlefieldBattleAction : Brirezo.Core.Action<BattlefieldBattleView
   private void ShowDeckSelector(JsonCollection decks)
   {
     view.deckSelectorGroup.gameObject.SetActive(true);
-    view.deckSelector.SetData(decks);
+    view.deckSelector.SetData(decks, false);
     view.deckSelector.Select(m_battlefield.deckIndex);
   }
 

@@ -36,7 +36,7 @@ namespace Brirezo.Views
 
             // The deck response is not read here; the popup waits for the call to finish before
             // wiring its buttons.
-            yield return engine.rpc.CallWait(Deck.Get(DeckMode.DECK_BATTLE_FIELD), response);
+            yield return engine.rpc.CallWait(Commands.Deck.Get(DeckMode.DECK_BATTLE_FIELD), response);
 
             view.player.Load("lwf/sp_button_eft.lwfdata/sp_button_eft");
             view.player.AttachMovie("button5_eft_mc");

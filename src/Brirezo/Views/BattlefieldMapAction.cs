@@ -191,8 +191,8 @@ namespace Brirezo.Views
 
 			// Both facings are loaded because the unit turns left or right with each step and
 			// after a deck change.
-			resources.AddLoadUri( m_battlefield.mainUnit, "right", "idle", "run", "damage" );
-			resources.AddLoadUri( m_battlefield.mainUnit, "left", "idle", "run", "damage" );
+			resources.AddLoadUri( m_battlefield.mainUnit, "right", new[] { "idle", "run", "damage" } );
+			resources.AddLoadUri( m_battlefield.mainUnit, "left", new[] { "idle", "run", "damage" } );
 
 			m_battlefield.enemys.Values.ToList().ForEach( enemy => {
 				resources.AddLoadUri( enemy, "left", "idle" );
@@ -220,7 +220,7 @@ namespace Brirezo.Views
 			mainUnit = factory.CreateMainUnit( m_battlefield.mainUnit );
 			mainUnit.transform.position = m_cellUIs[m_battlefield.currentCellId].transform.position;
 
-			if( engine.user.status.HasEffect( UserStatusEffect.VisualizeRoad ) ) {
+			if( engine.user.status.HasEffect( (int)ItemEffectType.ROUTE_VISUALIZER ) ) {
 				view.routeVisualizeButton.on = m_sharedData.visualizeRoute;
 				view.routeVisualizeButton.ChangeValueEvent += OnChangeRouteVisualize;
 			} else {
@@ -532,7 +532,7 @@ namespace Brirezo.Views
 			// Called without a callback; the animation does not wait for the server.
 			DI.Container.Get<RpcService>().Call( Commands.Battlefield.Move( cell.model.cellId ) );
 
-			UILWFObject targetEffect = null;
+			Brirezo.Components.UI.UILWFObject targetEffect = null;
 			switch( cell.model.rarity ) {
 				case "1":
 					targetEffect = view.dropBronzeEffect;
@@ -684,8 +684,8 @@ namespace Brirezo.Views
 				// The sprites for the new party must be loaded before RefreshMainUnit draws it.
 				engine.rpc.Call( Commands.Battlefield.ChangeDeck( deckNumber ), result => {
 					m_battlefield.SetMainUnit( (JsonDictionary)result );
-					resources.AddLoadUri( m_battlefield.mainUnit, "right", "idle", "run", "damage" );
-					resources.AddLoadUri( m_battlefield.mainUnit, "left", "idle", "run", "damage" );
+					resources.AddLoadUri( m_battlefield.mainUnit, "right", new[] { "idle", "run", "damage" } );
+					resources.AddLoadUri( m_battlefield.mainUnit, "left", new[] { "idle", "run", "damage" } );
 					resources.Load( ()=>{
 						RefreshMainUnit();
 						view.battlefieldCamera.enabled = true;

@@ -32,17 +32,17 @@ namespace Brirezo.Views
         protected override IEnumerator OnViewLoad(ViewLoadEvent eventData) {
             RpcService.Response response = engine.rpc.ObtainResponse();
             
-            yield return engine.rpc.CallWait(Battlefield.CanEnter(), response);
+            yield return engine.rpc.CallWait(Commands.Battlefield.CanEnter(), response);
             _canEnter = (Boolean)response.result;
-            yield return engine.rpc.CallWait(Battlefield.GetRoundLimit(), response);
+            yield return engine.rpc.CallWait(Commands.Battlefield.GetRoundLimit(), response);
             _roundCount = (Int32)response.result;
-            yield return engine.rpc.CallWait(Deck.Get(), response);
+            yield return engine.rpc.CallWait(Commands.Deck.Get(DeckMode.DECK_BATTLE_FIELD), response);
 
             // First throws unless the deck has exactly one or more cards flagged as leader.
             _leader = ModelHelper.GetList<Card>((JsonCollection)response.result["cards"]).First(a => a.leader);
 
 			yield return this.engine.rpc.CallWait(CardBook.GetCardsVoices(new int[] {
-				_leader.cardId
+				(int)_leader.cardId
 			}), response);
 			var voices = response.result.dictionary[_leader.cardId.ToString()].collection;
 			var special = Enumerable.FirstOrDefault<JsonObject>(Enumerable.Where<JsonObject>(voices, i => (string)i == "v032"));
@@ -53,13 +53,13 @@ namespace Brirezo.Views
 				this.m_voiceKey = "v032";
 			}
 			yield return Container.Get<SoundService> ().Voice.LoadVoiceWait(new int[] {
-				_leader.cardId
+				(int)_leader.cardId
 			}, new string[] {
 				this.m_voiceKey
 			}, null);
 			// The areas result must stay in the response until SetupView, so no RPC may run in
 			// between.
-			yield return engine.rpc.CallWait(Battlefield.GetAreas(), response);
+			yield return engine.rpc.CallWait(Commands.Battlefield.GetAreas(), response);
 
             SoundService sound = Container.Get<SoundService>();
             yield return StartCoroutine(sound.InitializeBGM(SoundService.BGM_Iitialize_params.BATTLE_FIELD));
@@ -112,7 +112,7 @@ namespace Brirezo.Views
         /// Each area_id from the server needs a matching key in the view map, or the lookup throws.
         /// </summary>
         private void SetupAreaButton(JsonDictionary area) {
-            BattlefieldAreaButton button = view.areaButtonsMap[(String)area["area_id"]];
+            BattlefieldTop.BattlefieldAreaButton button = view.areaButtonsMap[(String)area["area_id"]];
             button.interactable = !(Boolean)area["locked"];
             // Locked areas never show the new mark.
             button.isNew = button.interactable && (Boolean)area["new"];
@@ -136,11 +136,11 @@ namespace Brirezo.Views
             view.unit.Play("run");
 			Brirezo.Sound.Voice voice = Container.Get<SoundService>().Voice;
 			voice.LoadVoice(new int[] {
-				_leader.cardId
+				(int)_leader.cardId
 			}, new string[] {
 				this.m_voiceKey
 			}, delegate {
-				voice.Play(_leader.cardId, this.m_voiceKey, true);
+				voice.Play((int)_leader.cardId, this.m_voiceKey, true);
 			});
 			InitializeSpecialVoice();
 			dispatcher.MoveAction<BattlefieldMapAction>(new BattlefieldMapAction.Args((Int32)level["chapter_id"],

@@ -94,7 +94,7 @@ namespace Brirezo.Views
 			Brirezo.Services.ModalService modalService = Or.DI.Container.Get<Brirezo.Services.ModalService>(null);
 			modalService.OpenLoading(null);
 			
-			Or.Serialization.JsonDictionary command = Brirezo.Commands.Classup.GetCost(card.cardSeqId);
+			Brirezo.Net.RpcCommand command = Brirezo.Commands.Classup.GetCost(card.cardSeqId);
 			
 			// The loading modal is closed only inside the reply, so it stays up until the cost is
 			// known and the panel is filled.

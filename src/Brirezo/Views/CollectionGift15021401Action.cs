@@ -111,8 +111,8 @@ namespace Brirezo.Views
 		{
 			var path = ImageHelper.GetCharaFullPath(m_cardId);
 			
-			// The damaged image is chosen from the user's DAMAGE effect, not from the card.
-			if(engine.user.status.HasEffect(UserTriggerType.DAMAGE))
+			// The damaged image is chosen from the user's SPECTACLES effect, not from the card.
+			if(engine.user.status.HasEffect((int)ItemEffectType.SPECTACLES))
 			{
 				path = ImageHelper.GetCharaDamagedFullPath(m_cardId);
 			}

@@ -77,7 +77,7 @@ namespace Brirezo.Views
 		{
 			var path = ImageHelper.GetCharaFullPath(_card["card_id"]);
 			
-			if(engine.user.status.HasEffect(UserTriggerType.DAMAGE))
+			if(engine.user.status.HasEffect((int)ItemEffectType.SPECTACLES))
 			{
 				path = ImageHelper.GetCharaDamagedFullPath(_card["card_id"]);
 			}

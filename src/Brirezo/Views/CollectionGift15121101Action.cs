@@ -110,9 +110,9 @@ namespace Brirezo.Views
         {
             string path = ImageHelper.GetCharaFullPath((int)_card["card_id"]);
             // ダメージエフェクト中ならダメージ立ち絵を表示する
-            if (engine.user.status.HasEffect(StatusEffect.Damaged))
+            if (engine.user.status.HasEffect((int)Brirezo.Types.ItemEffectType.SPECTACLES))
             {
-                // While the user has the Damaged effect, the damaged full-body image is used
+                // While the user has the SPECTACLES effect, the damaged full-body image is used
                 // instead of the normal one.
                 path = ImageHelper.GetCharaDamagedFullPath((int)_card["card_id"]);
             }

@@ -90,7 +90,7 @@ namespace Brirezo.Views
         {
             string path = ImageHelper.GetCharaFullPath((int)_card["card_id"]);
             // ダメージエフェクト中ならダメージ立ち絵を表示する
-            if (engine.user.status.HasEffect(StatusEffect.Damaged))
+            if (engine.user.status.HasEffect((int)Brirezo.Types.ItemEffectType.SPECTACLES))
             {
                 path = ImageHelper.GetCharaDamagedFullPath((int)_card["card_id"]);
             }

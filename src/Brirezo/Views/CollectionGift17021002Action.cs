@@ -137,7 +137,7 @@ namespace Brirezo.Views
         {
             string path = ImageHelper.GetCharaFullPath(m_cardId);
             // ダメージエフェクト中ならダメージ立ち絵を表示する
-            if (engine.user.status.HasEffect(StatusEffect.Damaged))
+            if (engine.user.status.HasEffect((int)Brirezo.Types.ItemEffectType.SPECTACLES))
             {
                 path = ImageHelper.GetCharaDamagedFullPath(m_cardId);
             }

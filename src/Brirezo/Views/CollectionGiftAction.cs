@@ -149,7 +149,7 @@ namespace Brirezo.Views
 
             // Every active View, this menu included, is captured before the talk opens. They are
             // hidden when it starts and shown again when it ends.
-            var views = Object.FindObjectsOfType<View>();
+            var views = Object.FindObjectsOfType<Brirezo.Core.View>();
 
             // The loading modal is closed only after the scenario reply has arrived.
             Container.Get<ModalService>().CloseLoading();

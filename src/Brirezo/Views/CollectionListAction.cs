@@ -361,4 +361,15 @@ namespace Brirezo.Views
             yield break;
         }
     }
+
+    /// <summary>
+    /// 図鑑の棚の種類（棚の "extra" と同じ値）。特殊スタッフ以上はカード番号を出さない。
+    /// </summary>
+    public enum STAFF_TYPE
+    {
+        STAFF = 0,
+        EX_STAFF = 1,
+        SPECIAL_STAFF = 2,
+        COLLABO_STAFF = 3,
+    }
 }

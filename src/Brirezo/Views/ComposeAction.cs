@@ -302,7 +302,7 @@ namespace Brirezo.Views
 			// Unlike ValidateCardBox, this list does not apply the job filter or exclude main and
 			// locked cards.
 			var cards = CardFilter.Create(m_cards)
-				.Out(Brirezo.Helpers.CardFilterType.InDeck | Brirezo.Helpers.CardFilterType.Assigned, JobId.NONE, m_selectedCardSeqId)
+				.Out(Brirezo.Helpers.CardFilterType.InDeck | Brirezo.Helpers.CardFilterType.Assigned, JobId.NONE, new long[] { m_selectedCardSeqId })
 				.Sort(engine.userSettings.cardSortTypeCompose, false)
 				.ToArray();
 
@@ -361,7 +361,7 @@ namespace Brirezo.Views
 			if (view.rightMenu.composeChara.card != null) {
 				filter = filter.Out(
 					Brirezo.Helpers.CardFilterType.InDeck | Brirezo.Helpers.CardFilterType.Assigned | Brirezo.Helpers.CardFilterType.IsMainCard | Brirezo.Helpers.CardFilterType.Locked,
-					JobId.NONE, m_selectedCardSeqId
+					JobId.NONE, new long[] { m_selectedCardSeqId }
 				);
 			}
 			Card[] cards = filter.Sort(engine.userSettings.cardSortTypeCompose, false).ToArray();

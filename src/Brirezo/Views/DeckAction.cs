@@ -278,7 +278,7 @@ namespace Brirezo.Views {
           action.OnCancel += () => {
             dispatcher.RemoveAction(action);
           };
-      }, ignoreResult: true);
+      }, showLoading: true);
     }
 
 
@@ -527,7 +527,7 @@ namespace Brirezo.Views {
           return;
         }
 
-      }, ignoreResult: true);
+      }, showLoading: true);
     }
 
     IEnumerator Save(int number) {
@@ -543,7 +543,7 @@ namespace Brirezo.Views {
         .CloseLoading(false);
 
       dispatcher.AddPopupAction<DeckSaveResultAction>(
-        new DeckSaveResultAction.Args(number), ignoreResult: true);
+        new DeckSaveResultAction.Args(number), showLoading: true);
 
       ValidateCardBox();
       ValidateCells();
@@ -597,7 +597,7 @@ namespace Brirezo.Views {
 
           dispatcher.AddPopupAction<DeckLoadFailureResultAction>(
             new DeckLoadFailureResultAction.Args(number, loadDatas),
-            ignoreResult: true);
+            showLoading: true);
 
           yield break ;
         }
@@ -607,7 +607,7 @@ namespace Brirezo.Views {
         .CloseLoading(false);
 
       dispatcher.AddPopupAction<DeckLoadSuccessResultAction>(
-        new DeckLoadSuccessResultAction.Args(number), ignoreResult: true);
+        new DeckLoadSuccessResultAction.Args(number), showLoading: true);
 
     }
 

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
+using UnityEngine.UI;
 using Brirezo.Core;
 using Brirezo.Views;
 using Or.Serialization;

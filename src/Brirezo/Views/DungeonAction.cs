@@ -431,7 +431,7 @@ namespace Brirezo.Views
 					m_Exists = false;
 
 					OnUImodeChange_forEnter((JsonDictionary)restore["base"]);
-					view.DungeonMap_Controller.RestoreEnter(restore);
+					view.DungeonMap_Controller.RestoreEnter(restore, false);
 
 					PlayFieldBGM();
 				}
@@ -998,7 +998,7 @@ namespace Brirezo.Views
 		{
 			view.DungeonMap_Controller.BattleStartEvent += OnBattle;
 			view.DungeonMap_Controller.DungeonEnterEvent += OnDungeonEnter;
-			view.DungeonMap_Controller.DungeonFinishEvent += OnDungeonFinish;
+			view.DungeonMap_Controller.DungeonFinishEvent += (r, p) => OnDungeonFinish(r, p);
 			view.DungeonMap_Controller.GlobalItemUesdSetDefconEvent += OnGlobalItemUsed;
 			view.DungeonMap_Controller.EnterItemOverEvent += OnItemOver;
 			view.DungeonMap_Controller.EnterUnitOverEvent += OnUnitOver;
@@ -1260,7 +1260,7 @@ namespace Brirezo.Views
 			}
 			if(isDefcon && defcon.ContainsKey("confirmed") && !(bool)defcon["confirmed"])
 			{
-				view.Dungeon_MapSelect.OpenDefconPopup();
+				view.Dungeon_MapSelect.OpenDefconPopup(true);
 				isDefconTimeOut = false;
 				Or.DI.Container.Get<Brirezo.Services.ModalService>().CloseLoading();
 				yield break;

@@ -158,7 +158,7 @@ namespace Brirezo.Views
 			var temp_color = battleEngine.screenOverlay.image.color;
 			battleEngine.screenOverlay.image.color = new Color( temp_color.r, temp_color.g, temp_color.b, 0f );
 			var res2 = engine.rpc.ObtainResponse();
-			yield return engine.rpc.CallWait( Deck.Get( m_DeckIndex ), res2 );
+			yield return engine.rpc.CallWait( Commands.Deck.Get( m_DeckIndex ), res2 );
 
 			var cards = (JsonCollection) res2.result[ "cards" ];
 			// Find returns null when no card has leader set, and GetPolicy then gets null; the
@@ -491,7 +491,7 @@ namespace Brirezo.Views
 				{
 					dispatcher.RemoveAction<BattlePlayerPowerPopupAction>();
 					// Calls recovery with a fixed argument of 5 and ignores the response.
-					engine.rpc.Call(Quest.RecoverVitality(5), null);
+					engine.rpc.Call(Commands.Quest.RecoverVitality(5), null);
 				};
 			});
 		}

@@ -372,11 +372,11 @@ namespace Brirezo.Views {
             // freshly opened shop never shows both marks.
             if(m_is_open_shop){
                 if(m_is_open_shop_new){
-                    m_mapShopItem.Init(m_isactive:true,m_isNew:true);
+                    m_mapShopItem.Init(isEnable:true,IsNew:true);
                     m_mapShopItem.setShopMC(true);
                     m_mapShopItem.setNewItemIcon(false);
                 }else{
-                    m_mapShopItem.Init(m_isactive:true,m_isNew:false);
+                    m_mapShopItem.Init(isEnable:true,IsNew:false);
                     m_mapShopItem.setShopMC(true);
                     if(m_is_shop_add_item){
                         m_mapShopItem.setNewItemIcon(true);
@@ -385,7 +385,7 @@ namespace Brirezo.Views {
                     }
                 }
             }else{
-                m_mapShopItem.Init(m_isactive:false,m_isNew:false);
+                m_mapShopItem.Init(isEnable:false,IsNew:false);
             }
         }
 
@@ -644,9 +644,9 @@ namespace Brirezo.Views {
             });
         }
         private void LWFef_release(){
-            // Plays the quest-added unlock effect for 0.8 s with its sound. Nothing is done when
-            // it closes.
-            Event16042201_EF1_PopupAction.Args args = new Event16042201_EF1_PopupAction.Args(BundleName:"sp_magicschool2016_release",commandName:"release_MC",SE_flag:true,time:0.8f);
+            // Plays the quest-added unlock effect after 0.8 s; it closes itself at its last frame.
+            // Nothing is done when it closes.
+            Event16042201_EF1_PopupAction.Args args = new Event16042201_EF1_PopupAction.Args(LWFfileName:"sp_magicschool2016_release",MCName:"release_MC",isAutoDelete:true,waitTime:0.8f);
             dispatcher.AddPopupAction<Event16042201_EF1_PopupAction>(args,null,_=>
             {
                 return;

@@ -70,7 +70,7 @@ namespace Brirezo.Views
 
                 
                 // Entries whose shop id fails this check are skipped and get no row.
-                if(Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"]) == false){
+                if(Exclusion.Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"]) == false){
                     continue;
                 }
 
@@ -119,7 +119,7 @@ namespace Brirezo.Views
                 JsonDictionary dic = (JsonDictionary)item;
 
                 
-                if(Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"]) == false){
+                if(Exclusion.Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"]) == false){
                     continue;
                 }
 

@@ -622,7 +622,7 @@ namespace Brirezo.Views
 					CardIcons[Index] = Instantiate(view.CardIcon);
 					CardIcons[Index].transform.SetParent(view.deckUIRootObj.transform);
 					// Deck icons are display-only here, so their buttons are turned off.
-					CardIcons[Index].GetComponent<Button>().enabled = false;
+					CardIcons[Index].GetComponent<UnityEngine.UI.Button>().enabled = false;
 					CardBoxIcon box = CardIcons[Index].GetComponent<CardBoxIcon>();
 					box.Initialize(card);
 					Index++;
@@ -983,7 +983,7 @@ namespace Brirezo.Views
 			}
 
 			Event16052701EnterPopupAction.Args _args = new Event16052701EnterPopupAction.Args(m_food, m_need_food);
-			dispatcher.AddPopupAction<Event16052701EnterPopupAction>(_args, onActionRemoved: r => {
+			dispatcher.AddPopupAction<Event16052701EnterPopupAction>(_args, onRemovedAction: r => {
 
 				// A non-null result means the player confirmed. The view and food gauge are
 				// refreshed in both cases, since food may have been bought in the popup.
@@ -1017,7 +1017,7 @@ namespace Brirezo.Views
 			if (m_isButtonClick == true) return;
 			setIsButtonClick();
 
-			dispatcher.AddPopupAction<Event16052701SuspendPopupAction>(onActionRemoved: r =>
+			dispatcher.AddPopupAction<Event16052701SuspendPopupAction>(onRemovedAction: r =>
 				{
 					if (r != null)
 					{

@@ -48,12 +48,12 @@ namespace Brirezo.Views
                 var args = new Event16052701FoodShopAction.Args(m_args.need_resource);
                 dispatcher.AddPopupAction<Event16052701FoodShopAction>(
                     args,
-                    removed: result =>
+                    onRemovedAction: result =>
                     {
                         RemoveSelf(new Result());
 
                     },
-                    isAddBack: true
+                    showLoading: true
                 );
             }
             else

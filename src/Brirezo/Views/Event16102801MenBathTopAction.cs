@@ -131,7 +131,7 @@ namespace Brirezo.Views
 			var response = engine.rpc.ObtainResponse();
 			// Each key is read only if present, so a missing flag leaves the default false and the
 			// matching character is never created.
-			yield return engine.rpc.CallWait(Event16102801.GetMenBathTop(), response);
+			yield return engine.rpc.CallWait(Commands.Event16102801.GetMenBathTop(), response);
 			var MenBathTop = (JsonDictionary)response.result;
 			if (MenBathTop.ContainsKey("is_rival"))
 			{
@@ -213,7 +213,7 @@ namespace Brirezo.Views
 
 			//取得
 			var response = engine.rpc.ObtainResponse();
-			yield return engine.rpc.CallWait(Event16102801.RivalTalk(), response);
+			yield return engine.rpc.CallWait(Commands.Event16102801.RivalTalk(), response);
 			m_rival_talk = (JsonDictionary)response.result;
 			if (m_rival_talk != null)
 			{
@@ -286,7 +286,7 @@ namespace Brirezo.Views
 
 			//スタッフ会話取得
 			var response = engine.rpc.ObtainResponse();
-			yield return engine.rpc.CallWait(Event16102801.ListenStaffTalk(m_ListenStaffTalkID), response);
+			yield return engine.rpc.CallWait(Commands.Event16102801.ListenStaffTalk(m_ListenStaffTalkID), response);
 			m_staff_talk = (JsonDictionary)response.result;
 			if (m_staff_talk != null)
 			{
@@ -459,7 +459,7 @@ namespace Brirezo.Views
 					if (!isGetItem_rival)
 					{
 						var response = engine.rpc.ObtainResponse();
-						yield return engine.rpc.CallWait(Event16102801.RivalTalkFinish(), response);
+						yield return engine.rpc.CallWait(Commands.Event16102801.RivalTalkFinish(), response);
 						var finish_result = (JsonDictionary)response.result;
 						if (finish_result != null)
 						{
@@ -489,7 +489,7 @@ namespace Brirezo.Views
 					if (!isGetItem_monster)
 					{
 						var response = engine.rpc.ObtainResponse();
-						yield return engine.rpc.CallWait(Event16102801.MonsterPresent(), response);
+						yield return engine.rpc.CallWait(Commands.Event16102801.MonsterPresent(), response);
 						var finish_result = (JsonDictionary)response.result;
 						if (finish_result != null)
 						{
@@ -517,7 +517,7 @@ namespace Brirezo.Views
 					var response3 = engine.rpc.ObtainResponse();
 					// Unlike rival and monster, staff has no once-only flag, so the finish call is
 					// sent on every staff talk.
-					yield return engine.rpc.CallWait(Event16102801.ListenStaffTalkFinish(m_ListenStaffTalkID), response3);
+					yield return engine.rpc.CallWait(Commands.Event16102801.ListenStaffTalkFinish(m_ListenStaffTalkID), response3);
 					{
 						var finish_result = (JsonDictionary)response3.result;
 						if (finish_result != null)

@@ -46,7 +46,7 @@ namespace Brirezo.Views
         {
             Brirezo.Services.RpcService.Response response = engine.rpc.ObtainResponse();
 
-            yield return engine.rpc.CallWait(Event16102801.GetLineup(), response);
+            yield return engine.rpc.CallWait(Commands.Event16102801.GetLineup(), response);
 
             eventPointSet((int)response.result.dictionary["quantity"]);
 
@@ -79,7 +79,7 @@ namespace Brirezo.Views
         private void StartItemShopGetLineup()
         {
             Or.DI.Container.Get<ModalService>().OpenLoading();
-            engine.rpc.Call(Event16102801.GetLineup(), OnGetLineup);
+            engine.rpc.Call(Commands.Event16102801.GetLineup(), OnGetLineup);
         }
 
         private void OnGetLineup(JsonObject result)
@@ -144,7 +144,7 @@ namespace Brirezo.Views
             // Total cost is unit price times quantity, e.g. 150 × 3 sends 450.
             priceUsed.AddObject(priceType, ((int)item["price"][priceType] * quantity));
 
-            engine.rpc.Call(Event16102801.Buy((int)item["item_shop_id"], quantity, priceUsed), delegate (JsonObject result) {
+            engine.rpc.Call(Commands.Event16102801.Buy((int)item["item_shop_id"], quantity, priceUsed), delegate (JsonObject result) {
                 OnBought(item, quantity, result);
             });
         }

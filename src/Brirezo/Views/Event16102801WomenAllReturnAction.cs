@@ -92,7 +92,7 @@ namespace Brirezo.Views
                     view.ssAndItemCarry.SetActive(true);
                 }
                 // The stone name and icon depend on the platform.
-                if((int)engine.config.general.SERVICE_PLATFORM == (int)ServicePlatform.Android){
+                if((int)engine.config.general.SERVICE_PLATFORM == (int)Brirezo.Types.ServicePlatform.TORVATRA){
                     view.ssAndItemSSName.text = "シャインストーン";
                     view.ssAndSsAndroidIcon.SetActive(true);
                     view.ssAndSsIosIcon.SetActive(false);

@@ -93,7 +93,7 @@ namespace Brirezo.Views
         view.stoneCarryCount.text = engine.user.resource.magic.ToString();
         view.stoneNeedCount.text = m_info["need_magic_stone"].ToString();
 
-        if (engine.config.general.SERVICE_PLATFORM == GeneralConfig.ServicePlatform.ANDROID)
+        if (engine.config.general.SERVICE_PLATFORM == Brirezo.Types.ServicePlatform.TORVATRA)
         {
           view.androidIcon.SetActive(true);
           view.iosIcon.SetActive(false);

@@ -46,7 +46,7 @@ namespace Brirezo.Views
       // Labels are built first and hidden below when their count is zero, so a cost paid only in
       // items shows only the item line.
       view.itemName.text = "・" + (string)m_args.skipItemData["item_name"] + m_args.itemCount.ToString() + "個";
-      if (engine.config.general.SERVICE_PLATFORM == GeneralConfig.ServicePlatform.ANDROID)
+      if (engine.config.general.SERVICE_PLATFORM == Brirezo.Types.ServicePlatform.TORVATRA)
       {
         view.stoneName.text = "・  シャインストーン" + m_args.stoneCount.ToString() + "個";
       }

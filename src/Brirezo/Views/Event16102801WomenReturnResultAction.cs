@@ -57,7 +57,7 @@ namespace Brirezo.Views
         // The used quantities are read as strings for the text and as ints for the zero checks
         // below, so the server value must convert both ways.
         view.itemName.text = "・" + (string)response.result.dictionary["skip_item_data"].dictionary["item_name"] + (string)response.result.dictionary["use_item_quantity"] + "個";
-        if (engine.config.general.SERVICE_PLATFORM == GeneralConfig.ServicePlatform.ANDROID)
+        if (engine.config.general.SERVICE_PLATFORM == Brirezo.Types.ServicePlatform.TORVATRA)
         {
           view.stoneName.text = "・  シャインストーン" + (string)response.result.dictionary["use_stone_quantity"] + "個";
         }

@@ -709,10 +709,10 @@ namespace Brirezo.Views
 		private IEnumerator loadSounds()
 		{
 			var sound = Container.Get<SoundService>();
-			yield return StartCoroutine(sound.loadBGMs(
+			yield return StartCoroutine(sound.loadBGMs(new[] {
 				"candle",
 				"conversation"
-			));
+			}));
 		}
     }
 

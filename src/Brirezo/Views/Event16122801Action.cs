@@ -324,7 +324,7 @@ namespace Brirezo.Views {
         IEnumerator refreshGet()
         {
             var response = engine.rpc.ObtainResponse();
-            yield return engine.rpc.CallWait(Event16122801.Get (), response);
+            yield return engine.rpc.CallWait(Commands.Event16122801.Get (), response);
             m_event_16122801 = (JsonDictionary)response.result;
             
             if(m_event_16122801.ContainsKey("is_first_access"))
@@ -606,12 +606,12 @@ namespace Brirezo.Views {
         private IEnumerator DeckAllRemove()
         {
             var resAssign = engine.rpc.ObtainResponse();
-            yield return engine.rpc.CallWait(Event16122801.Assign(null), resAssign);
+            yield return engine.rpc.CallWait(Commands.Event16122801.Assign(null), resAssign);
 
             if ((bool)resAssign.result)
             {
                 var response = engine.rpc.ObtainResponse();
-                yield return engine.rpc.CallWait(Event16122801.Get (), response);
+                yield return engine.rpc.CallWait(Commands.Event16122801.Get (), response);
                 m_event_16122801 = (JsonDictionary)response.result;
 
                 OnRefreshAssignAllClear();
@@ -779,7 +779,7 @@ namespace Brirezo.Views {
             
             var response = engine.rpc.ObtainResponse();
             
-            yield return engine.rpc.CallWait(Event16122801.EnterConquest (m_CardSeqIds), response);
+            yield return engine.rpc.CallWait(Commands.Event16122801.EnterConquest (m_CardSeqIds), response);
             
             ChangeAllRemoveButtonState (false);
 
@@ -794,7 +794,7 @@ namespace Brirezo.Views {
         private IEnumerator RuinsSearchStop()
         {
             var response = engine.rpc.ObtainResponse();
-            yield return engine.rpc.CallWait(Event16122801.SuspendConquest (), response);
+            yield return engine.rpc.CallWait(Commands.Event16122801.SuspendConquest (), response);
             yield return StartCoroutine(refreshGet());
 
             ChangeAllRemoveButtonState (true);
@@ -816,7 +816,7 @@ namespace Brirezo.Views {
         private IEnumerator RuinsSearchFinish()
         {
             var response = engine.rpc.ObtainResponse();
-            yield return engine.rpc.CallWait(Event16122801.FinishConquest (), response);
+            yield return engine.rpc.CallWait(Commands.Event16122801.FinishConquest (), response);
             yield return StartCoroutine(refreshGet());
 
             m_cardsInfo = (JsonCollection)m_event_16122801["cards"];

@@ -118,18 +118,18 @@ namespace Brirezo.Views
 
 		private void OnViewAdd()
 		{
-			view.valueExpUI.Play( 0, m_exp, 1.0f, after: () => 
+			view.valueExpUI.Play( 0, m_exp, 1.0f, callback: () => 
 			{
-				view.valueMoneyUI.Play( 0, m_money, 1.0f, after: () => 
+				view.valueMoneyUI.Play( 0, m_money, 1.0f, callback: () => 
 				{
 					// Each of the four callbacks decrements the shared counter, so the count
 					// reaches 0 only after all four finish.
 					int remain = 4;
 
-					view.valueFoodUI.Play( 0, m_food, 1.0f, after: () => OnCountUp(--remain));
-					view.valueWoodUI.Play( 0, m_wood, 1.0f, after: () => OnCountUp(--remain));
-					view.valueStoneUI.Play( 0, m_stone, 1.0f, after: () => OnCountUp(--remain));
-					view.valueIronUI.Play( 0, m_iron, 1.0f, after: () => OnCountUp(--remain));
+					view.valueFoodUI.Play( 0, m_food, 1.0f, callback: () => OnCountUp(--remain));
+					view.valueWoodUI.Play( 0, m_wood, 1.0f, callback: () => OnCountUp(--remain));
+					view.valueStoneUI.Play( 0, m_stone, 1.0f, callback: () => OnCountUp(--remain));
+					view.valueIronUI.Play( 0, m_iron, 1.0f, callback: () => OnCountUp(--remain));
 				});
 			});
 		}

@@ -7,6 +7,7 @@ using Brirezo.Types;
 using Brirezo.Views;
 using Brirezo.Views.Event17010101;
 using Or.Serialization;
+using Resolver = Or.DI.Container;
 using System.Collections;
 using UniLinq;
 using UniRx;
@@ -136,7 +137,7 @@ namespace Brirezo.Views
 		private void HowToInit(bool _isFirst = false)
 		{
 			Event17010101HowToAction.Args args = new Event17010101HowToAction.Args(_isFirst);
-			dispatcher.AddPopupAction<Event17010101HowToAction>(args, removed: r =>
+			dispatcher.AddPopupAction<Event17010101HowToAction>(args, onRemovedAction: r =>
 			{
 			});
 		}
@@ -279,7 +280,7 @@ namespace Brirezo.Views
 				// The black overlay stays on until the draw animation finishes or the popup closes
 				// without a dedication.
 				view.black.SetActive(true);
-				dispatcher.AddPopupAction<Event17010101DedicationAction>(args, removed: r =>
+				dispatcher.AddPopupAction<Event17010101DedicationAction>(args, null, r =>
 				{
 					if (r != null)
 					{
@@ -305,7 +306,7 @@ namespace Brirezo.Views
 		private IEnumerator PopupAnimation(Event17010101DedicationAction.Result result)
 		{
 			bool closed = false;
-			dispatcher.AddPopupAction<Event17010101AnimationAction>(new Event17010101AnimationAction.Args(result.buyTemple), removed: r =>
+			dispatcher.AddPopupAction<Event17010101AnimationAction>(new Event17010101AnimationAction.Args(result.buyTemple), null, r =>
 			{
 				closed = true;
 			}, true, new NullableColor(1f, 1f, 1f, 0f));
@@ -319,7 +320,7 @@ namespace Brirezo.Views
 			closed = false;
 			view.black.SetActive(false);
 
-			dispatcher.AddPopupAction<Event17010101DedicationResultAction>(new Event17010101DedicationResultAction.Args(result.buyTemple), removed: r =>
+			dispatcher.AddPopupAction<Event17010101DedicationResultAction>(new Event17010101DedicationResultAction.Args(result.buyTemple), onRemovedAction: r =>
 			{
 				closed = true;
 			});

@@ -94,7 +94,7 @@ namespace Brirezo.Views
 		{
 			DI.Container.Get<ModalService>().OpenLoading();
 			var response = engine.rpc.ObtainResponse();
-			yield return engine.rpc.CallWait(Event17010101.BuyTemple(), response);
+			yield return engine.rpc.CallWait(Commands.Event17010101.BuyTemple(), response);
 
 			// Any error_code of 1 or more counts as a failure, even when no error text is present.
 			if (response.result.dictionary.ContainsKey("error_code") && (int)response.result.dictionary["error_code"] >= 1)

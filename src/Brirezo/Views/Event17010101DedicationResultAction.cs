@@ -69,7 +69,7 @@ namespace Brirezo.Views
 
 		private void OnClickConfirmButton() {
 			DI.Container.Get<ModalService>().OpenLoading();
-			engine.rpc.Call(Event17010101.SetEffect(), OnRpcSetEffect);
+			engine.rpc.Call(Commands.Event17010101.SetEffect(), OnRpcSetEffect);
 		}
 
 		void OnRpcSetEffect(JsonObject result) 

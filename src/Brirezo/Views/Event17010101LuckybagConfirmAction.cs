@@ -138,7 +138,7 @@ namespace Brirezo.Views
 			var response = engine.rpc.ObtainResponse();
 			// Buys quantity 1 and passes the price dictionary unchanged. Server errors are not
 			// checked here; the result popup reports them.
-			yield return engine.rpc.CallWait(Event17010101.Buy((int)m_args.item["item_shop_id"], 1, (JsonDictionary)m_args.item["price"]), response);
+			yield return engine.rpc.CallWait(Commands.Event17010101.Buy((int)m_args.item["item_shop_id"], 1, (JsonDictionary)m_args.item["price"]), response);
 
 			dispatcher.AddPopupAction<Event17010101LuckybagResultAction>(
 				new Event17010101LuckybagResultAction.Args(m_args.item, response.result.dictionary),

@@ -33,7 +33,7 @@ namespace Brirezo.Views
 			m_args   = eventData.args as Args;
 
 			var response = engine.rpc.ObtainResponse();
-			yield return engine.rpc.CallWait(Event17010101.GetLineupGoodsNameList((int)m_args.item["item_shop_id"]), response);
+			yield return engine.rpc.CallWait(Commands.Event17010101.GetLineupGoodsNameList((int)m_args.item["item_shop_id"]), response);
 
 			view.arrow.SetActive(false);
 			view.itemIcon.selectedKey = m_args.item["item_shop_id"].ToString();

@@ -244,7 +244,7 @@ namespace Brirezo.Views
                 view.QuestUIController.enterProloguebuttonEvent += OnQuestPrologueEnter;
                 view.QuestUIController.enterEpiloguebuttonEvent += OnQuestEpilogueEnter;
                 view.QuestUIController.FadeFinalizeEvent += OnQuestUIFade;
-                view.QuestUIController.ResetAlpha();
+                view.QuestUIController.ResetAlpha(0f);
 
                 isQuestInitialize = true;
             }
@@ -775,7 +775,7 @@ namespace Brirezo.Views
         private IEnumerator GetDecks()
         {
             var repsonse = engine.rpc.ObtainResponse();
-            yield return engine.rpc.CallWait(Deck.GetAll(), repsonse);
+            yield return engine.rpc.CallWait(Commands.Deck.GetAll(), repsonse);
             m_decks = repsonse.result.collection;
         }
 
@@ -869,7 +869,7 @@ namespace Brirezo.Views
 
                 //シナリオ再生用データ作成
                 dispatcher.setIsPrologueViewed(true);
-                TalkAction.Args args = new TalkAction.Args(Prologue);
+                TalkAction.Args args = new TalkAction.Args(Prologue, true);
                 dispatcher.AddPopupAction<TalkAction>(args, null, (r) =>
                 {
                     view.effectUI.SetActive(false);
@@ -941,7 +941,7 @@ namespace Brirezo.Views
                 view.mainUI.alpha = 0;
 
                 //シナリオ再生用データ作成
-                TalkAction.Args args = new TalkAction.Args(Epilogue);
+                TalkAction.Args args = new TalkAction.Args(Epilogue, true);
                 dispatcher.AddPopupAction<TalkAction>(args, null, (r) =>
                 {
                     view.effectUI.SetActive(false);

@@ -20,7 +20,7 @@ namespace Brirezo.Views
             this.view.itemName.text = (string)this._args.item["name"];
             this.view.caution.SetActive(false);
             // The caution element is shown only for the Power category.
-            if ((int)this._args.item["type"] == (int)ItemCategory.Power)
+            if ((int)this._args.item["type"] == 4)
             {
                 this.view.caution.SetActive(true);
             }

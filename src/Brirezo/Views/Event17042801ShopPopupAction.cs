@@ -51,7 +51,7 @@ namespace Brirezo.Views
             {
                 var dic = (JsonDictionary)item;
                 // Entries that fail CheckEveryoneId are not listed.
-                if (!Item.CheckEveryoneId((int)dic["item_shop_id"]))
+                if (!Brirezo.Exclusion.Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"]))
                 {
                     continue;      
                 }
@@ -87,7 +87,7 @@ namespace Brirezo.Views
             foreach (JsonObject item in items)
             {
                 var dic = (JsonDictionary)item;
-                if (!Item.CheckEveryoneId((int)dic["item_shop_id"]))
+                if (!Brirezo.Exclusion.Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"]))
                 {
                     continue;
                 }

@@ -831,7 +831,7 @@ namespace Brirezo.Views
 		{
 			
 			var repsonse = this.engine.rpc.ObtainResponse();
-			yield return this.engine.rpc.CallWait(Deck.GetAll(), repsonse);
+			yield return this.engine.rpc.CallWait(Commands.Deck.GetAll(), repsonse);
 
 			m_decks = repsonse.result.collection;
 

@@ -26,7 +26,7 @@ namespace Brirezo.Views
         /// </summary>
         protected override IEnumerator OnViewLoad(ViewLoadEvent eventData)
         {
-            this.container.Get<ModalService>().OpenLoading(null);
+            Container.Get<ModalService>().OpenLoading(null);
 
             yield return new WaitForSeconds(1f);
 
@@ -67,7 +67,7 @@ namespace Brirezo.Views
             }
 
             view.confirmButton.onClick.AddListener(this.OnClickConfirm);
-            container.Get<ModalService>().CloseLoading(false);
+            Container.Get<ModalService>().CloseLoading(false);
         }
 
         private void OnClickConfirm()

@@ -96,11 +96,11 @@ namespace Brirezo.Views
 	    		case 0 : 
 	    			// quantity is read as a string here, while the ids below are read as ints.
 	    			view.text_ItemName.text = (string)checkResDict["item_name"] + " x" + (string)checkResDict["quantity"];
-					view.ItemIconLazyLoader.Load(ImageHelper.GetItemIconPath((int)checkResDict["image_id"]), optimize:false);
+					view.ItemIconLazyLoader.Load(ImageHelper.GetItemIconPath((int)checkResDict["image_id"]), isImageFade:false);
 	    		break;
 	    		case 1 :
 	                view.text_ItemName.text = (string)checkResDict["equipment_name"];
-					view.ItemIconLazyLoader.Load(ImageHelper.GetEquipmentIconPath((int)checkResDict["icon_id"]), optimize:false);
+					view.ItemIconLazyLoader.Load(ImageHelper.GetEquipmentIconPath((int)checkResDict["icon_id"]), isImageFade:false);
 				break;
 				case 2 :
 					view.text_ItemName.text = "ストーン";

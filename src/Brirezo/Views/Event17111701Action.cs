@@ -338,7 +338,7 @@ namespace Brirezo.Views
             }
             SetIsButtonClick();
 
-            var args = new MissionAction.Args((int)MissionAction.Types.EVENT_17111701);
+            var args = new MissionAction.Args(4);
             dispatcher.AddPopupAction<MissionAction>(args, null, r =>
             {
                 // Mission rewards can change the item count and mission marker, so state is

@@ -73,7 +73,7 @@ namespace Brirezo.Views
         var dic = (JsonDictionary)item;
 
         // Rows that fail this check are skipped and never instantiated.
-        if(Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"]) == false){
+        if(Exclusion.Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"]) == false){
           continue;
         }
 
@@ -114,7 +114,7 @@ namespace Brirezo.Views
       foreach (JsonObject item in items) {
         var dic = (JsonDictionary)item;
 
-        if(Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"]) == false){
+        if(Exclusion.Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"]) == false){
           continue;
         }
 
@@ -146,9 +146,9 @@ namespace Brirezo.Views
     }
     void OnOrderEventPoint(JsonDictionary item, int quantity){
       var args = new Event17111701ShopOrderEventPointConfirmAction.Args(item, quantity, m_EventPoint, m_magic);
-      // The ConfirmedEvent handler is attached in prepareAction so it is in place before the
+      // The ConfirmedEvent handler is attached in onAddedAction so it is in place before the
       // confirm popup can fire it.
-      dispatcher.AddPopupAction<Event17111701ShopOrderEventPointConfirmAction>(args, prepareAction: (Action _) => {
+      dispatcher.AddPopupAction<Event17111701ShopOrderEventPointConfirmAction>(args, onAddedAction: (Action _) => {
         dispatcher.GetAction<Event17111701ShopOrderEventPointConfirmAction>().ConfirmedEvent += OnOrderConfirmed;
       });
     }

@@ -142,7 +142,7 @@ namespace Brirezo.Views
       if(m_FirstAddItem != null){
         Container.Get<SoundService>().Se.Play(SystemSoundType.Codes.PRIZE);
         var args = new EventItemGetPopupAction.Args(m_FirstAddItem);
-        dispatcher.AddPopupAction<EventItemGetPopupAction>(args, removed: (ActionResult r) => {
+        dispatcher.AddPopupAction<EventItemGetPopupAction>(args, onRemovedAction: (ActionResult r) => {
           m_FirstAddItem = null;
           FirstAccess();
           return;
@@ -151,7 +151,7 @@ namespace Brirezo.Views
       else if(m_XmasAddItem != null){
         Container.Get<SoundService>().Se.Play(SystemSoundType.Codes.PRIZE);
         var args = new EventItemGetPopupAction.Args(m_XmasAddItem);
-        dispatcher.AddPopupAction<EventItemGetPopupAction>(args, removed: (ActionResult r) => {
+        dispatcher.AddPopupAction<EventItemGetPopupAction>(args, onRemovedAction: (ActionResult r) => {
           m_XmasAddItem = null;
           FirstAccess();
           return;
@@ -239,8 +239,8 @@ namespace Brirezo.Views
     }
     void SetBgm()
     {
-      // Keeps any playing BGM instead of stopping it first.
-      engine.sound.Bgm.Play (m_bgmName, stopCurrentBgm: false);
+      // Loops the event BGM; Play keeps it running when it is already the current track.
+      engine.sound.Bgm.Play (m_bgmName, once: false);
     }
 
     void SetListener(){
@@ -269,8 +269,8 @@ namespace Brirezo.Views
     void HowToInit(bool _isFirst = false)
     {
       var args = new HowToPopupAction.Args(
-        isFirst: _isFirst,
-        event_id : m_event_id
+        isFirstAccess: _isFirst,
+        _dir : m_event_id
         );
       dispatcher.AddPopupAction<HowToPopupAction>(args);
     }
@@ -283,11 +283,11 @@ namespace Brirezo.Views
       }
       SetIsButtonClick();
       var args = new MissionAction.Args(
-        eventCheckFlag: (int) dbms.flags.InloopEventCheck.EVENT
+        missionTab: 4
       );
       dispatcher.AddPopupAction<MissionAction>(
         args,
-        removed: (ActionResult r) => {
+        onRemovedAction: (ActionResult r) => {
           StartCoroutine (SetParams());
           SetExclamation();
         }
@@ -330,7 +330,7 @@ namespace Brirezo.Views
 
       engine.userSettings.lastQuestMode = "quest";
       engine.userSettings.currentQuestTab = "special";
-      dispatcher.MoveAction<QuestAction>(new QuestAction.Args(returnToMypage: true));
+      dispatcher.MoveAction<QuestAction>(new QuestAction.Args(isEventMove: true));
     }
     public void OnClickShopButton()
     {
@@ -340,7 +340,7 @@ namespace Brirezo.Views
       }
       SetIsButtonClick();
       dispatcher.AddPopupAction<Event17113001ShopPopupAction>(
-        removed: (ActionResult r) => {
+        onRemovedAction: (ActionResult r) => {
           // Reloads the state on close so the point count and shop badge are updated.
           StartCoroutine (SetParams(true));
         }

@@ -70,7 +70,7 @@ namespace Brirezo.Views {
                 JsonDictionary dic = (JsonDictionary)item;
 
                 // 特定IDであれば、ショップ一覧への追加をしない
-                if (!Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"])) continue;
+                if (!Exclusion.Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"])) continue;
                 tradeView = UnityEngine.Object.Instantiate(view.ShopItem);
                 // Each row gets the balances as they stood at build time; a refresh rebuilds rows
                 // with new values.
@@ -111,7 +111,7 @@ namespace Brirezo.Views {
                 JsonDictionary dic = (JsonDictionary)item;
 
                 // 特定IDであれば、ショップ一覧への追加をしない
-                if (!Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"])) continue;
+                if (!Exclusion.Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"])) continue;
                 tradeView = UnityEngine.Object.Instantiate(view.ShopItem);
                 tradeView.GetComponent<Event17113001ShopItem>().SetItem((JsonDictionary)item,m_EventPoint,m_magic, PRICE_ITEM_ID);
                 tradeView.GetComponent<Event17113001ShopItem>().OrderEvent += OnOrder;

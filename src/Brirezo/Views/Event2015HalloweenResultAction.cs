@@ -40,7 +40,7 @@ namespace Brirezo.Views
 		protected override IEnumerator OnViewLoad(ViewLoadEvent eventData)
 		{
 			ServicePlatform platform = Container.Get<Engine>().config.general.SERVICE_PLATFORM;
-			view.backgroundImageA.GetComponent<ImageSelector>().selectedKey = platform == ServicePlatform.APPSTORE ? "everyone" : "default";
+			view.backgroundImageA.GetComponent<Brirezo.Components.UI.ImageSelector>().selectedKey = platform == ServicePlatform.APPSTORE ? "everyone" : "default";
 			// The sound effect and both voices are loaded before the view is shown, so OnViewAdd
 			// and the click handlers can play them at once.
 			yield return engine.sound.Se.LoadWait(SE_ID_OPEN);

@@ -111,7 +111,7 @@ namespace Brirezo.Views
         /// </summary>
         IEnumerator RefreshCardBoxList(JsonCollection cards)
         {
-            view.cardBoxList.Refresh (cards);
+            view.cardBoxList.Refresh (cards, null);
             // After every refresh the selection resets to the first card, so the previous choice
             // is not kept.
             m_selectCard = (JsonDictionary)cards [0];

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using Or.Serialization;
+using Or.DI;
 using Brirezo.Core;
 using Brirezo.Net;
 using Brirezo.Views;

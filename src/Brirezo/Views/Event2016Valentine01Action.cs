@@ -66,13 +66,13 @@ namespace Brirezo.Views
 		}
 
 		/// <summary>
-		/// Shows the damaged full image in place of the normal one while the user has the fatigue
+		/// Shows the damaged full image in place of the normal one while the user has the spectacles
 		/// effect.
 		/// </summary>
 		private void PushLoadFull(ParallelRequest request)
 		{
 			var path = ImageHelper.GetCharaFullPath((int)m_args.obj.dictionary["card_id"]);
-			if(engine.user.status.HasEffect(CharacterState.Effect.FATIGUE))
+			if(engine.user.status.HasEffect((int)Brirezo.Types.ItemEffectType.SPECTACLES))
 			{
 				path = ImageHelper.GetCharaDamagedFullPath((int)m_args.obj.dictionary["card_id"]);
 			}

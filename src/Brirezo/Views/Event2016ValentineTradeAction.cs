@@ -37,7 +37,7 @@ namespace Brirezo.Views
                 foreach (var item in items){
                     var dic = (JsonDictionary)item;
                     // Entries that fail Item.CheckEveryoneId are skipped and never get a row.
-                    if (! Item.CheckEveryoneId((int)dic["item_shop_id"])){
+                    if (! Brirezo.Exclusion.Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"])){
                         continue;
                     }
                     var tradeItem = Object.Instantiate(view.tradeItem);
@@ -89,7 +89,7 @@ namespace Brirezo.Views
                 var items = (JsonCollection)result.dictionary ["lineup"];
                 foreach (JsonObject item in items) {
                     var dic = (JsonDictionary)item;
-                    if (! Item.CheckEveryoneId((int)dic["item_shop_id"])){
+                    if (! Brirezo.Exclusion.Everyone.Item.CheckEveryoneId((int)dic["item_shop_id"])){
                         continue;
                     }
                     var tradeItem = Object.Instantiate (view.tradeItem);

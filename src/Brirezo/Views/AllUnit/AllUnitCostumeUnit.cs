@@ -86,7 +86,7 @@ namespace Brirezo.Views.AllUnit
 		{
 			// Created in Start, so Update must not run before it; the m_isPlay check keeps it idle
 			// until Play.
-			m_frameController = new Battle.Helpers.FrameController (FRAME_COUNT);
+			m_frameController = new Brirezo.Battle.Helpers.FrameController (FRAME_COUNT);
 		}
 
 		void Update()

@@ -84,7 +84,7 @@ namespace Brirezo.Views.Battle
         {
             if (m_iconButtons == null)
             {
-                var skills = playerSkills.GetArray<PlayerSkill>();
+                var skills = ModelHelper.GetArray<PlayerSkill>(playerSkills);
                 m_iconButtons = new List<PlayerSkillIconButton>();
                 for (var i = 0; i < skills.Length; i++)
                 {

@@ -54,7 +54,7 @@ namespace Brirezo.Views.Event16102801
 			if ((int)card["transmigration_count"] > 0)
 			{
 				Badge.Visible(true);
-				Badge.setImage((int)card["transmigration_count"]);
+				Badge.setImage((int)card["transmigration_count"], true);
 			}
 			// Class-up wins over career-up; career-up needs both level and rank at max and
 			// transmigrations left.

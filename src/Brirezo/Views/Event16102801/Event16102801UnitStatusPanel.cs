@@ -77,7 +77,7 @@ namespace Brirezo.Views.Event16102801
 			badge.Visible (false);
 			if(card["transmigration_count"] > 0){
 				badge.Visible( true );
-				badge.setImage(card["transmigration_count"]);
+				badge.setImage(card["transmigration_count"], false);
 			}
 
 

@@ -82,7 +82,7 @@ namespace Brirezo.Views.Event2015Halloween
 
 		private IEnumerator InnerLoadWait()
 		{
-			yield return Or.DI.Container.Get<SoundService>().Se.LoadWait(SE_ID_SHOWPUMPKIN, SE_ID_BOUND, SE_ID_BOMB);
+			yield return Or.DI.Container.Get<SoundService>().Se.LoadWait(new[] { SE_ID_SHOWPUMPKIN, SE_ID_BOUND, SE_ID_BOMB });
 		}
 
 		public void Initialize(JsonDictionary raw)

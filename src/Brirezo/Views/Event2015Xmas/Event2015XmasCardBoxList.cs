@@ -4,6 +4,7 @@ namespace Brirezo.Views.Event2015Xmas
     using Or.Serialization;
     using System;
     using UniRx;
+    using Unit = UniRx.Unit;
     using UnityEngine;
 
     /// <summary>
