@@ -28,6 +28,7 @@ public class DungeonMapQuest : MonoBehaviour
 	[SerializeField] DungeonAreaListItem currentArea = null;
 
 	public event Action<bool> GiveupEnterEvent = null;
+	public event Func<System.Collections.IEnumerator> SetDeconActiveEvent = null;
 	[SerializeField] DungeonGiveUpPopup GiveupPopup = null;
 	private bool isGiveUpPopupSetup = false;
 

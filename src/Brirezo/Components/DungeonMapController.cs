@@ -29,6 +29,7 @@ namespace Brirezo.Components
         public event System.Action<string> FairyStartEvent;
         public event System.Action<int> FairyClickEvent;
         public event System.Action FairyCancelEvent;
+        public event System.Action<int> GlobalItemUesdSetDefconEvent;
 
         //---------------
         [SerializeField] private MapImageController MapImage_Controller;

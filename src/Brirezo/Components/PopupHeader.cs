@@ -18,6 +18,7 @@ namespace Brirezo.Components
 		{
 			HOME,
 			BACK,
+			NONE,
 		}
 		
 		public enum RightButton
@@ -59,6 +60,10 @@ namespace Brirezo.Components
 				case LeftButton.BACK:
 					homeButton.gameObject.SetActive(false);
 					backButton.gameObject.SetActive(true);
+					break;
+				case LeftButton.NONE:
+					homeButton.gameObject.SetActive(false);
+					backButton.gameObject.SetActive(false);
 					break;
 			}
 		}

@@ -57,7 +57,7 @@ namespace Brirezo.Components {
 
 			UserStatus userStatus = Container.Get<UserService>().status;
 	        // The item icon shows only while a proficiency-gauge-up effect is active.
-	        JsonDictionary effect = (JsonDictionary)userStatus.effects.Where(i => (int)i["effect_type"] == EffectType.PROFICIENCY_GAUGE_UP).FirstOrDefault();
+	        JsonDictionary effect = (JsonDictionary)userStatus.effects.Where(i => (int)i["effect_type"] == (int)ItemEffectType.PROFICIENCY_GAUGE_UP).FirstOrDefault();
 
 			this.itemIcon.gameObject.SetActive (effect != null && effect.Count > 0);
 	        target.sprite = !isMax ? normalSprite : maxSprite;
@@ -97,7 +97,7 @@ namespace Brirezo.Components {
 	        m_needExpText.text = afterNeedEXP.ToString();
 
 			UserStatus userStatus = Container.Get<UserService>().status;
-			JsonDictionary effect = (JsonDictionary)userStatus.effects.Where(i => (int)i["effect_type"] == EffectType.PROFICIENCY_GAUGE_UP).FirstOrDefault();
+			JsonDictionary effect = (JsonDictionary)userStatus.effects.Where(i => (int)i["effect_type"] == (int)ItemEffectType.PROFICIENCY_GAUGE_UP).FirstOrDefault();
 			this.itemIcon.gameObject.SetActive (effect != null && effect.Count > 0);
 	        target.sprite = !isMax ? normalSprite : maxSprite;
 	        // After a level-up the earlier progress belongs to the previous level, so the first

@@ -5,6 +5,7 @@ using Brirezo.Helpers;
 using Brirezo.Services;
 using Brirezo.Types;
 using Or.Serialization;
+using DI = Or.DI;
 
 namespace Brirezo.Views
 {
