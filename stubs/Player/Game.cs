@@ -37,34 +37,45 @@ namespace Headless
             foreach (var t in SceneObjects)
             {
                 var go = Player.Place(t, scene.transform);
-                if (t == typeof(MimeTia.UICamera)) go.AddComponent<Camera>();
+                // The cameras these render with sit on their own objects in the scene.
+                if (t == typeof(MimeTia.UICamera) || t == typeof(Brirezo.Services.RenderService)) go.AddComponent<Camera>();
             }
             scene.SetActive(true);
         }
 
-        /// <summary>Runs frames until the screen has not changed for half a second and no request
-        /// is in flight, or until the time runs out.</summary>
-        public static void Settle(float seconds = 20f)
+        /// <summary>Runs frames until the screen has stayed the same for a second and a half of
+        /// game time with no request in flight and no screen change under way, or until the time
+        /// runs out.</summary>
+        public static void Settle(float seconds = 30f)
         {
             string last = null;
-            float since = Time.realtimeSinceStartup;
+            float since = Time.time;
             FrameLoop.RunUntil(() =>
             {
                 var now = Screen();
-                if (now != last || Busy) { last = now; since = Time.realtimeSinceStartup; }
-                return Time.realtimeSinceStartup - since > 0.5f;
+                if (now != last || Busy) { last = now; since = Time.time; }
+                return Time.time - since > 1.5f;
             }, seconds);
         }
 
         static bool Busy
         {
-            get { var http = Or.Net.HttpRequester.instance; return http != null && http.requestCount > 0; }
+            get
+            {
+                var http = Or.Net.HttpRequester.instance;
+                var dispatcher = Or.DI.Container.Get<Brirezo.Core.Dispatcher>();
+                return (http != null && http.requestCount > 0) || (dispatcher != null && dispatcher.reserved);
+            }
         }
+
+        // Looks at an object's components without asking for one (a blank object would take on
+        // any component it is asked for).
+        static T Part<T>(GameObject go) where T : class { return go.GetComponents<Component>().OfType<T>().FirstOrDefault(); }
 
         /// <summary>The action of every open view, the newest last.</summary>
         public static List<Brirezo.Core.Action> OpenActions()
         {
-            return Views().Select(v => v.GetComponent<Brirezo.Core.Action>()).Where(a => a != null).ToList();
+            return Views().Select(v => Part<Brirezo.Core.Action>(v.gameObject)).Where(a => a != null).ToList();
         }
 
         static IEnumerable<Component> Sections()
@@ -73,8 +84,8 @@ namespace Headless
             var container = GameObject.Find("Views");
             if (container != null)
                 foreach (Transform t in container.transform)
-                    if (t.gameObject.activeInHierarchy && t.gameObject.layer != hidden && t.GetComponent<Brirezo.Core.View>() != null)
-                        yield return t.GetComponent<Brirezo.Core.View>();
+                    if (t.gameObject.activeInHierarchy && t.gameObject.layer != hidden && Part<Brirezo.Core.View>(t.gameObject) != null)
+                        yield return Part<Brirezo.Core.View>(t.gameObject);
             var modal = UnityEngine.Object.FindObjectOfType<Brirezo.Services.ModalService>();
             if (modal != null)
                 foreach (Transform t in modal.transform)
@@ -83,19 +94,34 @@ namespace Headless
 
         static IEnumerable<Brirezo.Core.View> Views() { return Sections().OfType<Brirezo.Core.View>(); }
 
-        /// <summary>The buttons, toggles and fields on the screen, in the order printed.</summary>
+        /// <summary>The buttons, toggles and fields that can be touched, in the order printed: those
+        /// of views behind a popup's overlay are covered.</summary>
         public static List<GameObject> Controls()
         {
             var list = new List<GameObject>();
             foreach (var s in Sections())
-                foreach (var go in Walk(s.gameObject))
-                    if (IsControl(go)) list.Add(go);
+                if (!Covered(s))
+                    foreach (var go in Walk(s.gameObject))
+                        if (IsControl(go)) list.Add(go);
             return list;
+        }
+
+        // A view lying below the overlay that ModalService puts under the top popup.
+        static bool Covered(Component section)
+        {
+            var parent = section.transform.parent;
+            if (parent == null || parent.name != "Views") return false;
+            for (int i = section.transform.GetSiblingIndex() + 1; i < parent.childCount; i++)
+            {
+                var t = parent.GetChild(i);
+                if (t.gameObject.activeInHierarchy && Part<Brirezo.Core.View>(t.gameObject) == null && t.name.Contains("Overlayer")) return true;
+            }
+            return false;
         }
 
         static bool IsControl(GameObject go)
         {
-            return go.GetComponent<InputField>() != null || go.GetComponents<Component>().Any(c => c is IPointerClickHandler || c is IPointerDownHandler);
+            return go.GetComponents<Component>().Any(c => c is InputField || c is IPointerClickHandler);
         }
 
         static IEnumerable<GameObject> Walk(GameObject root)
@@ -113,17 +139,18 @@ namespace Headless
             int n = 0;
             foreach (var s in Sections())
             {
-                var action = s.GetComponent<Brirezo.Core.Action>();
-                sb.Append("== ").Append(s.name).Append(action != null ? " (" + action.GetType().Name + ")" : "").Append('\n');
+                var action = Part<Brirezo.Core.Action>(s.gameObject);
+                bool covered = Covered(s);
+                sb.Append("== ").Append(s.name).Append(action != null ? " (" + action.GetType().Name + ")" : "").Append(covered ? " (behind a popup)" : "").Append('\n');
                 foreach (var go in Walk(s.gameObject))
                 {
-                    var text = go.GetComponent<Text>();
-                    if (IsControl(go))
+                    var text = Part<Text>(go);
+                    if (!covered && IsControl(go))
                     {
                         n++;
-                        var field = go.GetComponent<InputField>();
-                        var toggle = go.GetComponent<Toggle>();
-                        var sel = go.GetComponent<Selectable>();
+                        var field = Part<InputField>(go);
+                        var toggle = Part<Toggle>(go);
+                        var sel = Part<Selectable>(go);
                         string label = field != null ? "field \"" + field.text + "\""
                             : toggle != null ? "toggle " + (toggle.isOn ? "[x]" : "[ ]")
                             : "button";
@@ -163,7 +190,7 @@ namespace Headless
         {
             var controls = Controls();
             if (number < 1 || number > controls.Count || EventSystem.current == null) return false;
-            var field = controls[number - 1].GetComponent<InputField>();
+            var field = Part<InputField>(controls[number - 1]);
             if (field == null) return false;
             field.Type(text);
             return true;

@@ -11,6 +11,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Cloner.InitSerialized(so);
             so.name = string.Empty;
             Messages.CallPlain(so, "Awake");
             Messages.CallPlain(so, "OnEnable");

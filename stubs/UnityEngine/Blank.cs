@@ -2,13 +2,18 @@
 // this project. A prefab or view asked for by name is a new GameObject carrying the MonoBehaviour
 // whose class has that name (if one exists), with its serialized fields of Unity object types
 // filled with blank objects of those types (arrays left empty). A sprite, texture, clip, font or
-// material is a blank one. A blank GameObject made for a plain GameObject field has no known
-// shape, so it takes on whatever component the code asks it for.
+// material is a blank one. A blank child object has no known shape, so it takes on whatever
+// component the code asks it for. Where the project ships the serialized values of a class (a
+// view's or prefab's parts, as Resources/Prefabs/<class>.json), they are written over the blanks:
+// a JSON object for a component or GameObject field describes that part, a JSON array for an
+// array of them gives one blank part per element.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.IO;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -99,7 +104,44 @@ namespace UnityEngine
                 var value = BlankValue(f.FieldType, f.Name, c, depth, chain);
                 if (value != null) f.SetValue(c, value);
             }
+            var file = Path.Combine(Player.ResourcesPath, "Prefabs", c.GetType().Name + ".json");
+            if (File.Exists(file))
+                using (var doc = JsonDocument.Parse(File.ReadAllText(file))) Apply(c, doc.RootElement, depth, chain);
         }
+
+        // Writes shipped values over a component's blank fields.
+        static void Apply(Component c, JsonElement json, int depth, HashSet<Type> chain)
+        {
+            var fields = Cloner.SerializedFields(c.GetType()).ToDictionary(f => f.Name);
+            foreach (var p in json.EnumerateObject())
+            {
+                FieldInfo f;
+                if (!fields.TryGetValue(p.Name, out f)) continue;
+                var t = f.FieldType;
+                var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+                if (elem != null && IsPart(elem) && p.Value.ValueKind == JsonValueKind.Array)
+                {
+                    var parts = new List<object>();
+                    int i = 0;
+                    foreach (var e in p.Value.EnumerateArray())
+                    {
+                        var part = BlankValue(elem, f.Name + i++, c, depth, chain);
+                        if (part is Component pc && e.ValueKind == JsonValueKind.Object) Apply(pc, e, depth + 1, chain);
+                        parts.Add(part);
+                    }
+                    var list = (IList)(t.IsArray ? Array.CreateInstance(elem, parts.Count) : Activator.CreateInstance(t));
+                    for (i = 0; i < parts.Count; i++) { if (t.IsArray) list[i] = parts[i]; else list.Add(parts[i]); }
+                    f.SetValue(c, list);
+                }
+                else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
+                {
+                    if (f.GetValue(c) is Component pc) Apply(pc, p.Value, depth + 1, chain);
+                }
+                else f.SetValue(c, Resources.Convert(p.Value, t));
+            }
+        }
+
+        static bool IsPart(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
 
         static object BlankValue(Type t, string name, Component owner, int depth, HashSet<Type> chain)
         {
@@ -127,6 +169,7 @@ namespace UnityEngine
                 var ct = Concrete(t);
                 if (ct == null || depth >= MaxDepth || chain.Contains(ct)) return null;
                 var g = Child(owner, name);
+                s_shapeless.Add(g);
                 if (ct == typeof(Transform)) return g.transform;
                 var comp = g.AddComponent(ct);
                 if (comp == null) return null;

@@ -103,6 +103,27 @@ namespace UnityEngine
             return t.IsSerializable && !t.IsGenericTypeDefinition && t.Namespace != "System" && !(t.Namespace ?? "").StartsWith("System.");
         }
 
+        /// <summary>Unity's serializer never leaves a serialized string, array, list or serializable
+        /// class null: a new component or asset starts with them empty.</summary>
+        internal static void InitSerialized(object o, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (var f in SerializedFields(o.GetType()))
+            {
+                if (f.GetValue(o) != null) continue;
+                var t = f.FieldType;
+                if (t == typeof(string)) f.SetValue(o, string.Empty);
+                else if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(t));
+                else if (!t.IsValueType && !typeof(Object).IsAssignableFrom(t))
+                {
+                    var inner = New(t);
+                    InitSerialized(inner, depth + 1);
+                    f.SetValue(o, inner);
+                }
+            }
+        }
+
         static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
         {
             foreach (var f in SerializedFields(src.GetType()))

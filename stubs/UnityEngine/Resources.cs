@@ -32,13 +32,10 @@ namespace UnityEngine
         public static bool QuitRequested { get; set; }
 
         /// <summary>Places into the scene, under parent, an object carrying the behaviour with its
-        /// serialized fields filled with blank objects, as a scene in the editor would hold it; the
-        /// values the project ships in Resources/Scene/&lt;class&gt;.json are written over them.</summary>
+        /// serialized fields filled as a blank prefab's are (see Blank).</summary>
         public static GameObject Place(Type behaviour, Transform parent)
         {
-            var component = (Component)Blank.Make(behaviour, behaviour.Name);
-            Resources.PopulateFrom("Scene/" + behaviour.Name, component);
-            var prefab = component.gameObject;
+            var prefab = ((Component)Blank.Make(behaviour, behaviour.Name)).gameObject;
             var go = (GameObject)Object.Instantiate(prefab, parent);
             go.name = behaviour.Name;
             return go;
@@ -69,13 +66,6 @@ namespace UnityEngine
         public static Object[] LoadAll(string path) { return new[] { Load(path) }; }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
         public static void UnloadAsset(Object asset) { }
-
-        internal static void PopulateFrom(string path, object target)
-        {
-            var file = Path.Combine(Player.ResourcesPath, path + ".json");
-            if (!File.Exists(file)) return;
-            using (var doc = JsonDocument.Parse(File.ReadAllText(file))) Populate(target, doc.RootElement);
-        }
 
         static Object FromFile(string path, Type type)
         {
@@ -120,7 +110,7 @@ namespace UnityEngine
             return null;
         }
 
-        static object Convert(JsonElement v, Type t)
+        internal static object Convert(JsonElement v, Type t)
         {
             if (v.ValueKind == JsonValueKind.Null) return null;
             if (t == typeof(string)) return v.GetString();

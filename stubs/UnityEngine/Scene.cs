@@ -66,6 +66,7 @@ namespace UnityEngine
                 return type == typeof(RectTransform) ? MakeRectTransform(go) : go.m_transform;
 
             var c = (Component)Activator.CreateInstance(type, true);
+            Cloner.InitSerialized(c);
             c.m_gameObject = go;
             c.m_isAsset = go.m_isAsset;
             go.m_components.Add(c);

@@ -107,7 +107,7 @@ namespace Brirezo.Services
       }
 
       // The asset request is queued now but started only after all bundles are done, in OnRequest.
-      m_assets.Add(asset.LoadView(viewName, onLoadedAsset) as LoadRequest);
+      m_assets.Add(asset.LoadView(viewName, onLoadedAsset, false) as LoadRequest);
       return this;
     }
 
@@ -132,7 +132,7 @@ namespace Brirezo.Services
         m_bundlePaths.Add(bundlePath);
         LoadBundleAsync(bundlePath, null);
       }
-      m_assets.Add(asset.LoadBundleAssetAsync<T>(assetPath, onLoadedAsset, nullable: nullable) as LoadRequest);
+      m_assets.Add(asset.LoadBundleAssetAsync<T>(assetPath, onLoadedAsset, false, nullable) as LoadRequest);
       return this;
     }
 
