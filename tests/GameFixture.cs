@@ -30,7 +30,7 @@ namespace Brirezo.Tests
         protected GameTest(ServerFixture fixture)
         {
             Server = fixture.Server;
-            Server.LoadData(Server.DefaultDataFile);
+            Server.LoadData(Brirezo.ServerStandIn.Server.DefaultDataFile);
             Server.ClearRequests();
             m_data = Path.Combine(Path.GetTempPath(), "brirezo-test-" + Guid.NewGuid().ToString("N"));
             Player.DataPath = m_data;

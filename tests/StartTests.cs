@@ -1,4 +1,7 @@
+using System.Linq;
 using Brirezo.Views;
+using Headless;
+using UnityEngine;
 using Xunit;
 
 namespace Brirezo.Tests
@@ -13,6 +16,71 @@ namespace Brirezo.Tests
             BootTo<TitleAction>();
             Assert.True(Server.WasCalled("/world/get_version_sp"));
             Assert.True(Server.WasCalled("/world/maintenance_sp"));
+        }
+
+        [Fact]
+        public void NewPlayerRegistersANameAndReachesMyPage()
+        {
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            WaitFor<RegistrationWorldSelectAction>();
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<RegistrationNameAction>();
+            Assert.True(Server.WasCalled("/guestaccount/create"));
+            Assert.True(Server.WasCalled("/guestaccount/login"));
+            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
+            Tap("confirmButton");
+            Tap("requestButton");
+            WaitFor<MypageAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "User.set_guest_name" && r.Args[0].ToString() == "たろう");
+        }
+
+        [Fact]
+        public void ReturningPlayerGoesStraightToMyPage()
+        {
+            // The account the device keeps from an earlier start is the data file's user.
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            WaitFor<RegistrationWorldSelectAction>();
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<RegistrationNameAction>();
+            Server.LoadData(Brirezo.ServerStandIn.Server.DefaultDataFile);
+            Server.ClearRequests();
+
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<MypageAction>();
+            Assert.False(Server.WasCalled("/guestaccount/create"));
+            Assert.False(Server.WasCalled("User.set_guest_name"));
+        }
+
+        [Fact]
+        public void AWrongAnswerShowsTheGamesAlertAndGoesBackToTheTitle()
+        {
+            Server.Edit(d => d["rpc_status"]["General.app_init"] = 1001);
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            WaitFor<RegistrationWorldSelectAction>();
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            Assert.Contains("ModalAlert", Game.Screen());
+            Server.ClearRequests();
+            Tap("button");
+            WaitFor<TitleAction>();
+            Assert.DoesNotContain("ModalAlert", Game.Screen());
+            Assert.True(Server.WasCalled("/world/maintenance_sp"));
+        }
+
+        static void Tap(string name)
+        {
+            int n = Game.Find(name);
+            Assert.True(n > 0, name + " is not on the screen:\n" + Game.Screen());
+            Assert.True(Game.Click(n));
+            Game.Settle();
         }
     }
 }
