@@ -34,7 +34,7 @@ namespace Brirezo.Tests
             Server.ClearRequests();
             m_data = Path.Combine(Path.GetTempPath(), "brirezo-test-" + Guid.NewGuid().ToString("N"));
             Player.DataPath = m_data;
-            FrameLoop.Speed = 4f;
+            FrameLoop.Speed = 8f;
         }
 
         public void Dispose()
@@ -51,6 +51,29 @@ namespace Brirezo.Tests
             typeof(Views.BootstrapAction).GetField("s_initialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
             Headless.Game.Boot();
             return WaitFor<T>(seconds);
+        }
+
+        /// <summary>Taps the control with this name (or caption) on the screen and lets the game settle.</summary>
+        protected static void Tap(string name)
+        {
+            int n = Headless.Game.Find(name);
+            Assert.True(n > 0, name + " is not on the screen:\n" + Headless.Game.Screen());
+            Assert.True(Headless.Game.Click(n));
+            Headless.Game.Settle();
+        }
+
+        /// <summary>Starts as a new player, registers a name and waits for my page.</summary>
+        protected Views.MypageAction LoginToMypage()
+        {
+            BootTo<Views.TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<Views.RegistrationNameAction>();
+            Assert.True(Headless.Game.Type(Headless.Game.Find("nameField"), "たろう"));
+            Tap("confirmButton");
+            Tap("requestButton");
+            return WaitFor<Views.MypageAction>();
         }
 
         protected static T WaitFor<T>(float seconds = 60f) where T : Core.Action

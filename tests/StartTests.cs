@@ -74,13 +74,5 @@ namespace Brirezo.Tests
             Assert.DoesNotContain("ModalAlert", Game.Screen());
             Assert.True(Server.WasCalled("/world/maintenance_sp"));
         }
-
-        static void Tap(string name)
-        {
-            int n = Game.Find(name);
-            Assert.True(n > 0, name + " is not on the screen:\n" + Game.Screen());
-            Assert.True(Game.Click(n));
-            Game.Settle();
-        }
     }
 }

@@ -1,5 +1,5 @@
 // Runs the stand-in for the game's servers from the command line:
-//   Server [--port <port>] [--data <file>]   (defaults: 18080 and data.json beside the program)
+//   Server [--port <port>] [--data <file or folder>]   (defaults: 18080 and the data folder beside the program)
 using System;
 using System.Threading;
 
@@ -17,7 +17,7 @@ namespace Brirezo.ServerStandIn
                 else if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
                 else
                 {
-                    Console.Error.WriteLine("usage: Server [--port <port>] [--data <file>]");
+                    Console.Error.WriteLine("usage: Server [--port <port>] [--data <file or folder>]");
                     return 2;
                 }
             }

@@ -55,7 +55,9 @@ namespace Brirezo.ServerStandIn
     public sealed class Server : IDisposable
     {
         public const int DefaultPort = 18080;
-        public static string DefaultDataFile { get { return System.IO.Path.Combine(AppContext.BaseDirectory, "data.json"); } }
+        /// <summary>The data kept with the stand-in: a folder of JSON files, one per part of the game,
+        /// merged in name order.</summary>
+        public static string DefaultDataFile { get { return System.IO.Path.Combine(AppContext.BaseDirectory, "data"); } }
 
         // The client's path that makes a new guest account (General.GUEST_ACCOUNT_CREATE_PATH).
         const string GuestAccountCreatePath = "/guestaccount/create";
@@ -93,8 +95,32 @@ namespace Brirezo.ServerStandIn
 
         public void Dispose() { Stop(); }
 
-        /// <summary>Replaces the data with the JSON object in this file.</summary>
-        public void LoadData(string file) { SetData(File.ReadAllText(file)); }
+        /// <summary>Replaces the data with the JSON object in this file, or with the JSON objects of the
+        /// files in this folder merged (objects member by member, "asset_bundles" lists joined).</summary>
+        public void LoadData(string file)
+        {
+            if (!Directory.Exists(file)) { SetData(File.ReadAllText(file)); return; }
+            var merged = new JsonObject();
+            foreach (var f in Directory.GetFiles(file, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+            {
+                var part = JsonNode.Parse(File.ReadAllText(f), null, s_read) as JsonObject;
+                if (part == null) throw new InvalidDataException(f + ": the server data must be a JSON object.");
+                MergePart(merged, part);
+            }
+            lock (m_lock) m_data = merged;
+        }
+
+        static void MergePart(JsonObject into, JsonObject part)
+        {
+            var bundles = into["asset_bundles"] as JsonArray;
+            var more = part["asset_bundles"] as JsonArray;
+            Merge(into, part);
+            if (bundles != null && more != null)
+            {
+                foreach (var e in more) bundles.Add(e?.DeepClone());
+                into["asset_bundles"] = bundles;
+            }
+        }
 
         /// <summary>Replaces the data with this JSON object.</summary>
         public void SetData(string json)
