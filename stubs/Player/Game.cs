@@ -30,6 +30,15 @@ namespace Headless
         public static void Boot()
         {
             FrameLoop.Reset();
+            // BRIREZO_PORT moves the server stand-in (see stubs/Server) and, here, the settings that point at it.
+            var port = Environment.GetEnvironmentVariable("BRIREZO_PORT");
+            if (!string.IsNullOrEmpty(port))
+            {
+                var g = Brirezo.Services.ConfigService.instance.general;
+                foreach (var f in typeof(Brirezo.Configs.General).GetFields())
+                    if (f.FieldType == typeof(string) && !f.IsInitOnly && ((string)f.GetValue(g)).Contains("127.0.0.1:18080"))
+                        f.SetValue(g, ((string)f.GetValue(g)).Replace("127.0.0.1:18080", "127.0.0.1:" + port));
+            }
             var scene = new GameObject("Scene");
             scene.SetActive(false);
             var engine = Player.Place(typeof(Brirezo.Core.Engine), scene.transform);

@@ -54,7 +54,9 @@ namespace Brirezo.ServerStandIn
     /// </summary>
     public sealed class Server : IDisposable
     {
-        public const int DefaultPort = 18080;
+        /// <summary>18080, the port in the client's shipped settings, unless BRIREZO_PORT names another
+        /// (so that several runs can share a machine; the start program follows the same variable).</summary>
+        public static int DefaultPort { get { int p; return int.TryParse(Environment.GetEnvironmentVariable("BRIREZO_PORT"), out p) ? p : 18080; } }
         /// <summary>The data kept with the stand-in: a folder of JSON files, one per part of the game,
         /// merged in name order.</summary>
         public static string DefaultDataFile { get { return System.IO.Path.Combine(AppContext.BaseDirectory, "data"); } }
@@ -74,9 +76,10 @@ namespace Brirezo.ServerStandIn
         public string BaseUrl { get { return "http://127.0.0.1:" + Port; } }
         public bool IsRunning { get { return m_listener != null; } }
 
-        public void Start(int port = DefaultPort, string dataFile = null)
+        public void Start(int port = 0, string dataFile = null)
         {
             if (m_listener != null) throw new InvalidOperationException("The server stand-in is already running.");
+            if (port == 0) port = DefaultPort;
             LoadData(dataFile ?? DefaultDataFile);
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
