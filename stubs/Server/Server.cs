@@ -41,7 +41,8 @@ namespace Brirezo.ServerStandIn
 
     /// <summary>
     /// The data file is a JSON object:
-    ///   "http": login-server path (or a prefix ending in "/") -> the body answered as is;
+    ///   "http": login-server path (or a prefix ending in "/") -> the body answered as is (a string
+    ///           "base64:<bytes>" is answered as those bytes, e.g. a picture);
     ///   "user": {"status", "resources"} sent with every RPC answer as "user";
     ///   "new_user": merged into "user" when /guestaccount/create makes a new account;
     ///   "rpc": command -> the "body" of a 200 answer;
@@ -206,6 +207,12 @@ namespace Brirezo.ServerStandIn
                 }
                 else request.StatusCode = 404;
                 m_requests.Add(request);
+            }
+            // A picture (e.g. a character sheet) is held in the data as "base64:<bytes>" and sent as those bytes.
+            if (text != null && text.StartsWith("\"base64:"))
+            {
+                Send(context, 200, Convert.FromBase64String(JsonNode.Parse(text).GetValue<string>().Substring(7)), "image/png");
+                return;
             }
             if (text == null)
             {

@@ -6,7 +6,10 @@
 // component the code asks it for. Where the project ships the serialized values of a class (a
 // view's or prefab's parts, as Resources/Prefabs/<class>.json), they are written over the blanks:
 // a JSON object for a component or GameObject field describes that part, a JSON array for an
-// array of them gives one blank part per element.
+// array of them gives one blank part per element, a string names a prefab (an asset, not a child),
+// "#children": N gives N plain child objects, "#components" names the other components the part's
+// object carries, "#row": true puts a part in a row object of its own, and parts given the same
+// "#id" in one file are one object.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -106,39 +109,105 @@ namespace UnityEngine
             }
             var file = Path.Combine(Player.ResourcesPath, "Prefabs", c.GetType().Name + ".json");
             if (File.Exists(file))
-                using (var doc = JsonDocument.Parse(File.ReadAllText(file))) Apply(c, doc.RootElement, depth, chain);
+                using (var doc = JsonDocument.Parse(File.ReadAllText(file))) Apply(c, doc.RootElement, depth, chain, new Dictionary<string, object>());
         }
 
-        // Writes shipped values over a component's blank fields.
-        static void Apply(Component c, JsonElement json, int depth, HashSet<Type> chain)
+        // Writes shipped values over a component's blank fields (or over those of a plain serializable
+        // object the component holds; parts named in an element of an array of such objects are built
+        // under a row object of their own, as a list's rows are).
+        // A part given "#id" is one object wherever the same file names that id (e.g. the group of a tab row).
+        static void Apply(Component c, JsonElement json, int depth, HashSet<Type> chain, Dictionary<string, object> ids)
         {
-            var fields = Cloner.SerializedFields(c.GetType()).ToDictionary(f => f.Name);
+            Apply(c, c, json, depth, chain, ids);
+        }
+
+        static void Apply(object target, Component c, JsonElement json, int depth, HashSet<Type> chain, Dictionary<string, object> ids)
+        {
+            var fields = Cloner.SerializedFields(target.GetType()).ToDictionary(f => f.Name);
             foreach (var p in json.EnumerateObject())
             {
+                // "#children": N gives the part N plain child objects that no field names (e.g. a layout's items).
+                if (p.Name == "#children") { for (int i = 0; i < p.Value.GetInt32(); i++) s_shapeless.Add(Child(c, "child" + i)); continue; }
+                // "#components": the other components the part's object carries beside this one (e.g. an icon's Image).
+                if (p.Name == "#components")
+                {
+                    foreach (var n in p.Value.EnumerateArray())
+                    {
+                        var ct = BehaviourNamed(n.GetString());
+                        if (ct == null || c.gameObject.GetComponents<Component>().Any(x => ct.IsInstanceOfType(x))) continue;
+                        var added = c.gameObject.AddComponent(ct);
+                        if (added != null && ct.Assembly != typeof(Object).Assembly) Fill(added, depth + 1, new HashSet<Type>(chain) { ct });
+                    }
+                    continue;
+                }
                 FieldInfo f;
                 if (!fields.TryGetValue(p.Name, out f)) continue;
                 var t = f.FieldType;
                 var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
-                if (elem != null && IsPart(elem) && p.Value.ValueKind == JsonValueKind.Array)
+                if (elem != null && (IsPart(elem) || IsHolder(elem)) && p.Value.ValueKind == JsonValueKind.Array)
                 {
                     var parts = new List<object>();
                     int i = 0;
                     foreach (var e in p.Value.EnumerateArray())
                     {
-                        var part = BlankValue(elem, f.Name + i++, c, depth, chain);
-                        if (part is Component pc && e.ValueKind == JsonValueKind.Object) Apply(pc, e, depth + 1, chain);
+                        object part;
+                        if (IsPart(elem))
+                        {
+                            part = BlankValue(elem, f.Name + i, c, 0, chain);
+                            if (part is Component pc && e.ValueKind == JsonValueKind.Object) Apply(pc, e, depth + 1, chain, ids);
+                        }
+                        else
+                        {
+                            part = Cloner.New(elem);
+                            Cloner.InitSerialized(part);
+                            var row = Child(c, f.Name + i);
+                            s_shapeless.Add(row);
+                            if (e.ValueKind == JsonValueKind.Object) Apply(part, row.transform, e, depth + 1, chain, ids);
+                        }
+                        i++;
                         parts.Add(part);
                     }
                     var list = (IList)(t.IsArray ? Array.CreateInstance(elem, parts.Count) : Activator.CreateInstance(t));
                     for (i = 0; i < parts.Count; i++) { if (t.IsArray) list[i] = parts[i]; else list.Add(parts[i]); }
-                    f.SetValue(c, list);
+                    f.SetValue(target, list);
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
                 {
-                    if (f.GetValue(c) is Component pc) Apply(pc, p.Value, depth + 1, chain);
+                    JsonElement id;
+                    object same;
+                    bool named = p.Value.TryGetProperty("#id", out id);
+                    if (named && ids.TryGetValue(id.GetString(), out same)) { f.SetValue(target, same); continue; }
+                    // A part deeper than the blanks reach is built when the shipped values name it.
+                    // "#row": true builds it inside a row object of its own (code that shows or hides its parent).
+                    JsonElement row;
+                    Component under = c;
+                    if (p.Value.TryGetProperty("#row", out row) && row.GetBoolean())
+                    {
+                        var r = Child(c, f.Name + "Row");
+                        s_shapeless.Add(r);
+                        under = r.transform;
+                        var made = f.GetValue(target) as Object;
+                        if (!Object.IsNull(made)) (made is GameObject g ? g.transform : ((Component)made).transform).SetParent(r.transform, false);
+                    }
+                    if (Object.IsNull(f.GetValue(target) as Object)) f.SetValue(target, BlankValue(t, f.Name, under, 0, chain));
+                    if (named) ids[id.GetString()] = f.GetValue(target);
+                    if (f.GetValue(target) is Component pc) Apply(pc, p.Value, depth + 1, chain, ids);
                 }
-                else f.SetValue(c, Resources.Convert(p.Value, t));
+                else if (IsHolder(t) && p.Value.ValueKind == JsonValueKind.Object)
+                {
+                    var inner = f.GetValue(target);
+                    if (inner == null) { inner = Cloner.New(t); Cloner.InitSerialized(inner); f.SetValue(target, inner); }
+                    Apply(inner, c, p.Value, depth + 1, chain, ids);
+                }
+                else f.SetValue(target, Resources.Convert(p.Value, t));
             }
+        }
+
+        // A plain serializable class whose fields may hold parts.
+        static bool IsHolder(Type t)
+        {
+            return (t.IsClass || t.IsValueType && !t.IsPrimitive && !t.IsEnum) && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && !t.IsGenericType
+                && Cloner.SerializedFields(t).Any(f => IsPart(f.FieldType) || f.FieldType.IsArray && IsPart(f.FieldType.GetElementType()));
         }
 
         static bool IsPart(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }

@@ -123,7 +123,7 @@ namespace Brirezo.Views
         /// </summary>
         private void setMovieEvent()
         {
-            var eventEnable = new bool[(int)EventParams.EVENT_END];
+            var eventEnable = new bool[(int)EventParams.EVENT_END + 1];
 
             for (int i = 0; i < (int)EventParams.EVENT_3; i++)
             {

@@ -93,7 +93,7 @@ namespace Brirezo.Views.AllUnit
 
 			UIsetActive(true);
 			lwfpx_stamp.gameObject.transform.SetParent(stampLwfRoot);
-			lwfpx_stamp.gameObject.GetComponentInChildren<RectTransform>().anchoredPosition3D = Vector3.zero;
+			lwfpx_stamp.gameObject.GetComponentInChildren<RectTransform>(true).anchoredPosition3D = Vector3.zero;
 			lwfpx_stamp.GoToAndPlay(3);
 			lwfpx_stamp.gameObject.SetActive(true);
 			Movie mc = lwfpx_stamp.getLWFMovie();
