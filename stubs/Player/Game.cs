@@ -130,7 +130,8 @@ namespace Headless
 
         static bool IsControl(GameObject go)
         {
-            return go.GetComponents<Component>().Any(c => c is InputField || c is IPointerClickHandler);
+            // A part that reacts to a finger lifted on it (e.g. a cell of the deck grid) is touchable too.
+            return go.GetComponents<Component>().Any(c => c is InputField || c is IPointerClickHandler || c is IPointerUpHandler);
         }
 
         static IEnumerable<GameObject> Walk(GameObject root)

@@ -7,9 +7,11 @@
 // view's or prefab's parts, as Resources/Prefabs/<class>.json), they are written over the blanks:
 // a JSON object for a component or GameObject field describes that part, a JSON array for an
 // array of them gives one blank part per element, a string names a prefab (an asset, not a child),
-// "#children": N gives N plain child objects, "#components" names the other components the part's
-// object carries, "#row": true puts a part in a row object of its own, and parts given the same
-// "#id" in one file are one object.
+// "#children": N (or a list of parts with their "m_Script" and "m_Name") gives child objects that no
+// field names,
+// "#components" names the other components the part's
+// object carries, "#row": true puts a part in a row object of its own, "m_Script" names a part's
+// class (a subclass of its field's type), and parts given the same "#id" in one file are one object.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -127,7 +129,26 @@ namespace UnityEngine
             foreach (var p in json.EnumerateObject())
             {
                 // "#children": N gives the part N plain child objects that no field names (e.g. a layout's items).
-                if (p.Name == "#children") { for (int i = 0; i < p.Value.GetInt32(); i++) s_shapeless.Add(Child(c, "child" + i)); continue; }
+                // An array of them gives each child the component its "m_Script" names, with those values.
+                if (p.Name == "#children")
+                {
+                    int n = p.Value.ValueKind == JsonValueKind.Array ? p.Value.GetArrayLength() : p.Value.GetInt32();
+                    for (int i = 0; i < n; i++)
+                    {
+                        var g = Child(c, "child" + i);
+                        s_shapeless.Add(g);
+                        JsonElement e, script, name;
+                        if (p.Value.ValueKind != JsonValueKind.Array || (e = p.Value[i]).ValueKind != JsonValueKind.Object) continue;
+                        if (e.TryGetProperty("m_Name", out name)) g.name = name.GetString();
+                        if (!e.TryGetProperty("m_Script", out script)) continue;
+                        var ct = BehaviourNamed(script.GetString());
+                        var part = ct == null ? null : g.AddComponent(ct);
+                        if (part == null) continue;
+                        if (ct.Assembly != typeof(Object).Assembly) Fill(part, depth + 1, new HashSet<Type>(chain) { ct });
+                        Apply(part, e, depth + 1, chain, ids);
+                    }
+                    continue;
+                }
                 // "#components": the other components the part's object carries beside this one (e.g. an icon's Image).
                 if (p.Name == "#components")
                 {
@@ -189,7 +210,11 @@ namespace UnityEngine
                         var made = f.GetValue(target) as Object;
                         if (!Object.IsNull(made)) (made is GameObject g ? g.transform : ((Component)made).transform).SetParent(r.transform, false);
                     }
-                    if (Object.IsNull(f.GetValue(target) as Object)) f.SetValue(target, BlankValue(t, f.Name, under, 0, chain));
+                    // "m_Script" names the part's class where it is a subclass of the field's type.
+                    JsonElement script;
+                    var pt = p.Value.TryGetProperty("m_Script", out script) ? BehaviourNamed(script.GetString()) ?? t : t;
+                    if (f.GetValue(target) is Component old && !pt.IsInstanceOfType(old)) { Object.DestroyImmediate(old.gameObject, true); f.SetValue(target, null); }
+                    if (Object.IsNull(f.GetValue(target) as Object)) f.SetValue(target, BlankValue(pt, f.Name, under, 0, chain));
                     if (named) ids[id.GetString()] = f.GetValue(target);
                     if (f.GetValue(target) is Component pc) Apply(pc, p.Value, depth + 1, chain, ids);
                 }
