@@ -130,8 +130,9 @@ namespace Headless
 
         static bool IsControl(GameObject go)
         {
-            // A part that reacts to a finger lifted on it (e.g. a cell of the deck grid) is touchable too.
-            return go.GetComponents<Component>().Any(c => c is InputField || c is IPointerClickHandler || c is IPointerUpHandler);
+            // A part that reacts to a finger lifted on it (e.g. a cell of the deck grid) is touchable too,
+            // but not an animation's player, which takes every touch that lands on it.
+            return go.GetComponents<Component>().Any(c => c is InputField || c is IPointerClickHandler || c is IPointerUpHandler && !(c is LWFObject));
         }
 
         static IEnumerable<GameObject> Walk(GameObject root)
