@@ -11,7 +11,8 @@
 // field names,
 // "#components" names the other components the part's
 // object carries, "#row": true puts a part in a row object of its own, "m_Script" names a part's
-// class (a subclass of its field's type), and parts given the same "#id" in one file are one object.
+// class (a subclass of its field's type), "m_Name" its object's name, and parts given the same "#id"
+// in one file are one object.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -149,15 +150,18 @@ namespace UnityEngine
                     }
                     continue;
                 }
+                if (p.Name == "m_Name" && target is Component self) { self.gameObject.name = p.Value.GetString(); continue; }
                 // "#components": the other components the part's object carries beside this one (e.g. an icon's Image).
                 if (p.Name == "#components")
                 {
+                    // (a name, or a part with its "m_Script" and values)
                     foreach (var n in p.Value.EnumerateArray())
                     {
-                        var ct = BehaviourNamed(n.GetString());
+                        var ct = BehaviourNamed(n.ValueKind == JsonValueKind.String ? n.GetString() : n.GetProperty("m_Script").GetString());
                         if (ct == null || c.gameObject.GetComponents<Component>().Any(x => ct.IsInstanceOfType(x))) continue;
                         var added = c.gameObject.AddComponent(ct);
                         if (added != null && ct.Assembly != typeof(Object).Assembly) Fill(added, depth + 1, new HashSet<Type>(chain) { ct });
+                        if (added != null && n.ValueKind == JsonValueKind.Object) Apply(added, n, depth + 1, chain, ids);
                     }
                     continue;
                 }
@@ -197,7 +201,14 @@ namespace UnityEngine
                     JsonElement id;
                     object same;
                     bool named = p.Value.TryGetProperty("#id", out id);
-                    if (named && ids.TryGetValue(id.GetString(), out same)) { f.SetValue(target, same); continue; }
+                    if (named && ids.TryGetValue(id.GetString(), out same))
+                    {
+                        // One object shared by a GameObject field and a component field.
+                        if (t == typeof(GameObject) && same is Component sc) same = sc.gameObject;
+                        else if (t != typeof(GameObject) && same is GameObject sg) same = sg.GetComponent(t);
+                        f.SetValue(target, same);
+                        continue;
+                    }
                     // A part deeper than the blanks reach is built when the shipped values name it.
                     // "#row": true builds it inside a row object of its own (code that shows or hides its parent).
                     JsonElement row;
