@@ -1,0 +1,686 @@
+// Units and items: all units (info, equipment, class-up tabs, costume, layoff), deck, compose,
+// class-up, transmigration, the item box and its popups, and the equipment expanders.
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Brirezo.Components;
+using Brirezo.Views;
+using Brirezo.Views.Item;
+using Brirezo.Views.Mypage;
+using Headless;
+using UnityEngine;
+using Xunit;
+
+namespace Brirezo.Tests
+{
+    public class UnitsTests : GameTest
+    {
+        public UnitsTests(ServerFixture f) : base(f) { }
+
+        // ---- helpers ---------------------------------------------------------------------
+
+        /// <summary>Taps this touchable object of the screen and lets the game settle.</summary>
+        static void TapObject(GameObject go)
+        {
+            int n = Game.Controls().IndexOf(go) + 1;
+            Assert.True(n > 0, go.name + " is not touchable:\n" + Game.Screen());
+            Assert.True(Game.Click(n));
+            Game.Settle();
+        }
+
+        /// <summary>Taps the my page side menu button that opens this screen ("Deck", "AllUnit"...).</summary>
+        static void OpenFromMenu(string name)
+        {
+            int i = Array.IndexOf(UnityEngine.Object.FindObjectOfType<LeftMenu>().getLeftButtonList(), name);
+            TapObject(Game.Controls().Where(g => g.name == "StandardButtonPlayer(Clone)").ElementAt(i));
+        }
+
+        /// <summary>Taps the icon of this card in the card list on the screen.</summary>
+        static void TapCard(string cardName)
+        {
+            var controls = Game.Controls();
+            var icon = UnityEngine.Object.FindObjectsOfType<CardBoxIcon>()
+                .FirstOrDefault(i => i.card != null && i.card.cardName == cardName && controls.Contains(i.button.gameObject));
+            Assert.True(icon != null, cardName + " is not in a card list:\n" + Game.Screen());
+            TapObject(icon.button.gameObject);
+        }
+
+        /// <summary>Taps the item box entry with this name (item_name, equipment_name, ...).</summary>
+        static void TapItem(string name)
+        {
+            var item = UnityEngine.Object.FindObjectsOfType<ListItem>()
+                .FirstOrDefault(i => i.getItemJson() != null && i.getItemJson().Values.Any(v => v != null && v.IsPrimitive && v.ToString() == name));
+            Assert.True(item != null, name + " is not listed:\n" + Game.Screen());
+            TapObject(item.button.gameObject);
+        }
+
+        /// <summary>Taps the n-th (from 0) touchable object with this name.</summary>
+        static void TapNth(string name, int n)
+        {
+            TapObject(Game.Controls().Where(g => g.name == name).ElementAt(n));
+        }
+
+        static bool Disabled(string name)
+        {
+            var go = Game.Controls().First(g => g.name == name);
+            return !go.GetComponent<UnityEngine.UI.Selectable>().IsInteractable();
+        }
+
+        static void RunUntil(Func<bool> done, string what)
+        {
+            FrameLoop.RunUntil(done, 60f);
+            Assert.True(done(), what + "; screen:\n" + Game.Screen());
+            Game.Settle();
+        }
+
+        JsonNode Args(string command) { return Server.Requests.Last(r => r.Command == command).Args; }
+
+        T OpenPopup<T>(Core.ActionArgs args = null) where T : Core.Action
+        {
+            Or.DI.Container.Get<Core.Dispatcher>().AddPopupAction<T>(args);
+            return WaitFor<T>();
+        }
+
+        // ---- 13. All units ---------------------------------------------------------------
+
+        [Fact]
+        public void AllUnitsListsTheCardsAndShowsTheChosenCardsStatus()
+        {
+            LoginToMypage();
+            OpenFromMenu("AllUnit");
+            WaitFor<AllUnitAction>();
+            Assert.True(Server.WasCalled("CardBox.get_cards_all"));
+
+            TapCard("Cecil");
+            var screen = Game.Screen();
+            Assert.Contains("nameText: Cecil", screen);
+            Assert.Contains("className: Archer", screen);
+            Assert.Contains("atkText: 53", screen);
+            Assert.Contains("frontSkillText: Shot", screen);
+
+            Tap("lockButton");
+            Assert.Equal("[[3]]", Args("CardBox.lock").ToJsonString());
+        }
+
+        [Fact]
+        public void TheInfoTabTakesTheCardToCompose()
+        {
+            LoginToMypage();
+            OpenFromMenu("AllUnit");
+            WaitFor<AllUnitAction>();
+            TapCard("Bianca");
+            Tap("synthesisButton");
+            WaitFor<ComposeAction>();
+            Assert.Contains("nameText: Bianca", Game.Screen());
+        }
+
+        [Fact]
+        public void LayoffSellsTheCardAndTakesItOffTheList()
+        {
+            LoginToMypage();
+            OpenFromMenu("AllUnit");
+            WaitFor<AllUnitAction>();
+            TapCard("Cecil");
+            Tap("layoffButton");
+            WaitFor<AllUnitLayoffAction>();
+            Assert.Contains("itemName: Archer Emblem", Game.Screen());
+
+            Tap("layoffButton");
+            RunUntil(() => Game.OpenActions().OfType<AllUnitLayoffAction>().Count() == 0, "the layoff popup closes");
+            Assert.Equal("[[3]]", Args("CardBox.sale").ToJsonString());
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<CardBoxIcon>(), i => i.card != null && i.card.cardName == "Cecil");
+        }
+
+        [Fact]
+        public void BulkLayoffPicksOnlyUntouchedLowCards()
+        {
+            LoginToMypage();
+            OpenFromMenu("AllUnit");
+            WaitFor<AllUnitAction>();
+            Tap("bulkLayoffButton");
+            WaitFor<AllUnitBulkLayoffAction>();
+            // Alice (main card, deck) and Bianca (deck, level 40) cannot be picked.
+            Tap("AutoSelectButton");
+            Tap("confirmButton");
+            WaitFor<AllUnitBulkLayoffConfirmAction>();
+            Assert.Contains("featherItemText: x4", Game.Screen());
+
+            Tap("layoffButton");
+            RunUntil(() => Game.OpenActions().OfType<AllUnitBulkLayoffConfirmAction>().Count() == 0, "the bulk layoff ends");
+            var sold = Args("CardBox.sale")[0].AsArray().Select(n => (int)n).OrderBy(n => n);
+            Assert.Equal(new[] { 3, 4 }, sold);
+        }
+
+        [Fact]
+        public void EquipTabChangesTheWeapon()
+        {
+            LoginToMypage();
+            OpenFromMenu("AllUnit");
+            WaitFor<AllUnitAction>();
+            TapCard("Bianca");
+            Tap("tabButtons1");
+            WaitFor<AllUnitEquipTabActoin>();
+            Assert.Equal("[2]", Args("EquipmentBox.get_available_equipments").ToJsonString());
+
+            var slots = UnityEngine.Object.FindObjectsOfType<EquipBoxIcon>().Where(i => i.transform.parent.name == "EquipBoxIconRoot").ToList();
+            TapObject(slots[0].button.gameObject);
+            Assert.Contains("equipName: Oak Staff", Game.Screen());
+            var spare = UnityEngine.Object.FindObjectsOfType<EquipBoxIcon>().First(i => i.equipmentInfo != null && (string)i.equipmentInfo["equipment_name"] == "Iron Sword");
+            TapObject(spare.button.gameObject);
+            Assert.Contains("equipName: Iron Sword", Game.Screen());
+
+            Tap("changeButton");
+            Assert.Equal("[2,[201]]", Args("CardBox.equip").ToJsonString());
+        }
+
+        [Fact]
+        public void CostumeChangeEquipsTheCostumeForTheChosenClass()
+        {
+            LoginToMypage();
+            OpenFromMenu("AllUnit");
+            WaitFor<AllUnitAction>();
+            TapCard("Bianca");
+            Tap("tabButtons1");
+            WaitFor<AllUnitEquipTabActoin>();
+            var slots = UnityEngine.Object.FindObjectsOfType<EquipBoxIcon>().Where(i => i.transform.parent.name == "EquipBoxIconRoot").ToList();
+            TapObject(slots[3].button.gameObject);
+            var costume = UnityEngine.Object.FindObjectsOfType<EquipBoxIcon>().First(i => i.equipmentInfo != null && (string)i.equipmentInfo["equipment_name"] == "Maid Dress");
+            TapObject(costume.button.gameObject);
+            Tap("changeButton");
+            WaitFor<AllUnitCostumeChangeAction>();
+            Assert.Contains("equipName: Maid Dress", Game.Screen());
+            Assert.True(Disabled("ChangeBUtton"));
+
+            Tap("characterList0");
+            Tap("ChangeBUtton");
+            RunUntil(() => Game.OpenActions().OfType<AllUnitCostumeChangeAction>().Count() == 0, "the costume popup closes");
+            Assert.Equal("[2,[204]]", Args("CardBox.equip").ToJsonString());
+            Assert.Equal("[2,1]", Args("CardBox.change_costume").ToJsonString());
+        }
+
+        [Fact]
+        public void AWrongAnswerForTheCardBoxShowsTheGamesAlert()
+        {
+            Server.Edit(d => d["rpc_status"]["CardBox.get_cards_all"] = 500);
+            LoginToMypage();
+            OpenFromMenu("AllUnit");
+            RunUntil(() => Game.Screen().Contains("ModalAlert"), "the alert shows");
+            Assert.Contains("通信に失敗しました", Game.Screen());
+        }
+
+        // ---- 16. Class-up ----------------------------------------------------------------
+
+        [Fact]
+        public void ClassupSpendsTheEmblemAndPlaysTheEffect()
+        {
+            LoginToMypage();
+            OpenFromMenu("AllUnit");
+            WaitFor<AllUnitAction>();
+            TapCard("Bianca");
+            Tap("tabButtons2");
+            var screen = Game.Screen();
+            Assert.Contains("nextClassName: Mage II", screen);
+            Assert.Contains("needGold: <color=white>1,200</color>", screen);
+            Assert.Contains("itemQuantity: <color=white>3</color>/1", screen);
+            // The Hero Medal is not held: its button stays off.
+            var buttons = UnityEngine.Object.FindObjectOfType<AllUnitClassupTabView>().buttons;
+            Assert.True(buttons[0].button.interactable);
+            Assert.False(buttons[1].button.interactable);
+
+            TapObject(buttons[0].button.gameObject);
+            WaitFor<AllUnitClassupConfirmAction>();
+            Assert.Contains("needGoldValue: 1200", Game.Screen());
+            Tap("classupButton");
+            var effect = WaitFor<AllUnitClassupEffectAction>();
+            Assert.Equal("[2,90002]", Args("Classup.classup").ToJsonString());
+            RunUntil(() => Game.Screen().Contains("nextName: Mage II"), "the class names show");
+            RunUntil(() => effect.view.classup.lwf.rootMovie.GetAttachedMovie("root").currentFrame >= 100, "the effect ends");
+
+            Tap("button");
+            WaitFor<AllUnitAction>();
+        }
+
+        [Fact]
+        public void ACardAtTopClassCannotOpenTheClassupTab()
+        {
+            Server.Edit(d => d["rpc"]["CardBox.get_cards_all"][1]["job_rank"] = 3);
+            LoginToMypage();
+            OpenFromMenu("AllUnit");
+            WaitFor<AllUnitAction>();
+            TapCard("Bianca");
+            Assert.True(Disabled("tabButtons2"));
+            TapCard("Cecil");
+            Assert.False(Disabled("tabButtons2"));
+            Assert.False(Server.WasCalled("Classup.get_cost"));
+        }
+
+        // ---- 14. Deck --------------------------------------------------------------------
+
+        [Fact]
+        public void DeckShowsTheDeckAndPlacesACardInAnEmptyCell()
+        {
+            LoginToMypage();
+            OpenFromMenu("Deck");
+            WaitFor<DeckAction>();
+            Assert.Equal("[0]", Args("Deck.get").ToJsonString());
+            Assert.Contains("deckIndexText: 第１部隊", Game.Screen());
+
+            Tap("cell1");
+            TapCard("Cecil");
+            Assert.Equal("[0,1,3]", Args("Deck.set_slot").ToJsonString());
+        }
+
+        [Fact]
+        public void DeckShowsTheChosenMembersStatusAndMakesItLeader()
+        {
+            LoginToMypage();
+            OpenFromMenu("Deck");
+            WaitFor<DeckAction>();
+            Tap("cell3");
+            var screen = Game.Screen();
+            Assert.Contains("nameText: Bianca", screen);
+            Assert.Contains("cardLvUI: 40", screen);
+            Assert.Contains("backSkillUI: Heal", screen);
+
+            Tap("changeLeaderButton");
+            Assert.Equal("[0,3]", Args("Deck.set_leader").ToJsonString());
+        }
+
+        [Fact]
+        public void TheLastLeaderOfTheFirstDeckCannotBeRemoved()
+        {
+            Server.Edit(d => d["rpc"]["Deck.get"]["cards"].AsArray().RemoveAt(1));
+            LoginToMypage();
+            OpenFromMenu("Deck");
+            WaitFor<DeckAction>();
+            Tap("cell0");
+            Assert.Contains("nameText: Alice", Game.Screen());
+            Assert.True(Disabled("removeButton"));
+            Assert.True(Disabled("changeLeaderButton"));
+        }
+
+        [Fact]
+        public void DeckSnapshotsSaveAndLoad()
+        {
+            LoginToMypage();
+            OpenFromMenu("Deck");
+            WaitFor<DeckAction>();
+            Tap("deckSaveLoadButton");
+            WaitFor<DeckSnapsShotAction>();
+            Tap("saveButton");
+            WaitFor<DeckSaveConfirmAction>();
+            Tap("saveButton");
+            WaitFor<DeckSaveResultAction>();
+            Assert.Equal("[0]", Args("DecksSnapshot.save").ToJsonString());
+            Tap("confirmButton");
+
+            Tap("deckSaveLoadButton");
+            Tap("loadButton");
+            WaitFor<DeckLoadConfirmAction>();
+            Tap("loadButton");
+            WaitFor<DeckLoadSuccessResultAction>();
+            Assert.True(Server.WasCalled("DecksSnapshot.load"));
+        }
+
+        [Fact]
+        public void ASnapshotMissingCardsEndsInTheFailurePopup()
+        {
+            Server.Edit(d => d["rpc"]["DecksSnapshot.load"][1]["incomplete_cards"] = true);
+            LoginToMypage();
+            OpenFromMenu("Deck");
+            WaitFor<DeckAction>();
+            Tap("deckSaveLoadButton");
+            Tap("loadButton");
+            Tap("loadButton");
+            WaitFor<DeckLoadFailureResultAction>();
+        }
+
+        // ---- 15. Compose -----------------------------------------------------------------
+
+        [Fact]
+        public void ComposeFeedsAMaterialAndShowsTheResult()
+        {
+            LoginToMypage();
+            OpenFromMenu("Compose");
+            WaitFor<ComposeAction>();
+            TapCard("Alice");
+            TapCard("Dana");
+            Assert.Equal("[1,[4]]", Args("Synthesis.simulate").ToJsonString());
+            var screen = Game.Screen();
+            Assert.Contains("coinCount: 300", screen);
+            Assert.Contains("expText: 240", screen);
+
+            Tap("composeButton");
+            WaitFor<ComposeConfirmationAction>();
+            Assert.Contains("cost: 300", Game.Screen());
+            Tap("composeButton");
+            WaitFor<ComposeAnimationAction>();
+            Assert.Equal("[1,[4]]", Args("Synthesis.synthesize").ToJsonString());
+            Assert.Contains("message: Alice grew stronger!", Game.Screen());
+            var animation = UnityEngine.Object.FindObjectOfType<ComposeAnimationView>();
+            RunUntil(() => !animation.materialPlayer.gameObject.activeSelf, "the materials are taken in");
+            FrameLoop.Run(300);
+
+            Tap("button");
+            WaitFor<ComposeResultAction>();
+            screen = Game.Screen();
+            Assert.Contains("m_lvText: 22", screen);
+            Assert.Contains("bonusStatus: +6", screen);
+            Tap("nextButton");
+            WaitFor<ComposeAction>();
+        }
+
+        [Fact]
+        public void ComposeIsRefusedWithoutTheGold()
+        {
+            Server.Edit(d => d["rpc"]["Synthesis.simulate"]["cost"] = 999999);
+            LoginToMypage();
+            OpenFromMenu("Compose");
+            WaitFor<ComposeAction>();
+            TapCard("Alice");
+            TapCard("Dana");
+            Tap("composeButton");
+            WaitFor<ComposeConfirmationAction>();
+            Assert.True(Disabled("composeButton"));
+        }
+
+        // ---- 17. Transmigration ----------------------------------------------------------
+
+        [Fact]
+        public void TransmigrationRebornsTheCardAndReturns()
+        {
+            LoginToMypage();
+            Tap("transmigrationButton");
+            WaitFor<TransmigrationAction>();
+            TapCard("Bianca");
+            var screen = Game.Screen();
+            Assert.Contains("jobNameText: Mage III", screen);
+            Assert.Contains("needMoneyText: 5,000", screen);
+            Assert.Contains("needItemText: 1/2", screen);
+
+            Tap("decideButton");
+            WaitFor<TransmigrationConfirmAction>();
+            Assert.Contains("needItemNameText: Rebirth Stone×1", Game.Screen());
+            Tap("decideButton");
+            WaitFor<TransmigrateAnimationAction>();
+            Assert.Equal("[2]", Args("Transmigration.transmigrate").ToJsonString());
+            Assert.Contains("transmigrationText: 本日付けをもって、主任に命ずる。", Game.Screen());
+            RunUntil(() => Game.Find("m_clickableArea") > 0, "the message shows");
+            Assert.Contains("m_target: Bianca was reborn!", Game.Screen());
+
+            Tap("m_clickableArea");
+            WaitFor<TransmigrationAction>();
+        }
+
+        [Fact]
+        public void TransmigrationWantsTheStone()
+        {
+            Server.Edit(d => d["rpc"]["Transmigration.get_cards"][0]["transmigration_need_items"][0]["has_quantity"] = 0);
+            LoginToMypage();
+            Tap("transmigrationButton");
+            WaitFor<TransmigrationAction>();
+            TapCard("Bianca");
+            Assert.True(Disabled("decideButton"));
+        }
+
+        [Fact]
+        public void TheTransmigrationButtonIsHiddenUntilItOpens()
+        {
+            Server.Edit(d => d["user"]["status"]["is_transmigration_opened"] = false);
+            LoginToMypage();
+            Assert.Equal(0, Game.Find("transmigrationButton"));
+        }
+
+        // ---- 18. Items -------------------------------------------------------------------
+
+        [Fact]
+        public void ItemBoxShowsEachKindAndSellsAWeapon()
+        {
+            LoginToMypage();
+            Tap("itemButton");
+            WaitFor<ItemAction>();
+            Tap("weaponTab");
+            Assert.Equal("[0,true,true]", Args("EquipmentBox.get_equipments_at_part").ToJsonString());
+            TapItem("Iron Sword");
+            var screen = Game.Screen();
+            Assert.Contains("equipmentName: Iron Sword", screen);
+            Assert.Contains("_attack: 45", screen);
+            Assert.Contains("frontSkill: Cleave", screen);
+
+            Tap("sellButton");
+            WaitFor<ItemSellConfirmAction>();
+            Assert.Contains("price: 50", Game.Screen());
+            Tap("sellButton");
+            Assert.Equal("[[201]]", Args("EquipmentBox.sale").ToJsonString());
+
+            Tap("materialTab");
+            TapItem("Mage Emblem");
+            Assert.Contains("uniPrice: 50", Game.Screen());
+            Tap("expanderTab");
+            TapItem("Guard Gem");
+            Assert.Contains("usedCost: 1", Game.Screen());
+            Tap("runeTab");
+            TapItem("Flame Rune");
+            Assert.Contains("costText: 1 〜 2", Game.Screen());
+        }
+
+        [Fact]
+        public void ALockedOrWornWeaponCannotBeSoldAndTheLockTurnsOff()
+        {
+            LoginToMypage();
+            Tap("itemButton");
+            Tap("weaponTab");
+            TapItem("Steel Sword");
+            Assert.True(Disabled("sellButton"));
+            Tap("lockButton");
+            Assert.Equal("[205]", Args("EquipmentBox.unlock")[0].ToJsonString());
+            Assert.False(Disabled("sellButton"));
+        }
+
+        [Fact]
+        public void SuppliesAreUsedAndFilteredByTag()
+        {
+            LoginToMypage();
+            Tap("itemButton");
+            Tap("supplyTab");
+            TapItem("Food Crate");
+            Assert.Contains("description: Food Crate.", Game.Screen());
+            Tap("useButton");
+            WaitFor<ItemUseConfirmAction>();
+            Assert.Contains("description: Fills the food store.", Game.Screen());
+            Tap("useButton");
+            Assert.Equal("[80010,\"\"]", Args("ItemBox.use").ToJsonString());
+            var crate = UnityEngine.Object.FindObjectsOfType<ListItem>().First(i => (string)i.getItemJson()["item_name"] == "Food Crate");
+            Assert.Equal(1, (int)crate.getItemJson()["quantity"]);
+
+            // The sort button opens the supply tag filter.
+            Tap("_button");
+            WaitFor<ItemSortFilterPopupAction>();
+            Tap("boostFilter");
+            Tap("acceptButton");
+            var names = UnityEngine.Object.FindObjectsOfType<ListItem>().Select(i => (string)i.getItemJson()["item_name"]).ToList();
+            Assert.Equal(new[] { "EXP Incense" }, names);
+        }
+
+        [Fact]
+        public void TheWeaponFilterCanShowTheWornWeapons()
+        {
+            LoginToMypage();
+            Tap("itemButton");
+            Tap("weaponTab");
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ListItem>(), i => (string)i.getItemJson()["equipment_name"] == "Long Sword");
+            Tap("_button");
+            WaitFor<ItemWeaponSortFilterAction>();
+            Tap("equipedFilter");
+            Tap("acceptButton");
+            var names = UnityEngine.Object.FindObjectsOfType<ListItem>().Select(i => (string)i.getItemJson()["equipment_name"]).ToList();
+            Assert.Equal(new[] { "Long Sword" }, names);
+        }
+
+        [Fact]
+        public void MaterialsAreSoldByQuantityAndTheRenameTicketRenamesTheCompany()
+        {
+            LoginToMypage();
+            Tap("itemButton");
+            Tap("materialTab");
+            TapItem("Mage Emblem");
+            Tap("sellButton");
+            WaitFor<ItemSellQuantitySelectAction>();
+            // All three are offered; one fewer is sold.
+            Assert.Contains("_numericText: 3", Game.Screen());
+            Tap("_downButton");
+            Assert.Contains("price: 100", Game.Screen());
+            Tap("sellButton");
+            WaitFor<ItemSellQuantityConfirmAction>();
+            Tap("sellButton");
+            Assert.Equal("[[90002],2]", Args("ItemBox.sale").ToJsonString());
+
+            Tap("supplyTab");
+            TapItem("Rename Ticket");
+            Tap("useButton");
+            WaitFor<ItemRenameInputAction>();
+            Assert.True(Game.Type(Game.Find("newName"), "ねこ"));
+            Tap("confirmButton");
+            WaitFor<ItemRenameConfirmAction>();
+            Tap("confirmButton");
+            Assert.Equal("[80006,\"t100001\"]", Args("ItemBox.use").ToJsonString());
+        }
+
+        [Fact]
+        public void ABoostCannotBeUsedWhileTheSameBoostRuns()
+        {
+            LoginToMypage();
+            Tap("itemButton");
+            Tap("supplyTab");
+            TapItem("EXP Incense");
+            Assert.True(Disabled("useButton"));
+        }
+
+        [Fact]
+        public void TheStatusButtonListsTheRunningTimeLimitedEffects()
+        {
+            LoginToMypage();
+            Tap("statusButton");
+            WaitFor<TimeLimitItemEffectAction>();
+            var screen = Game.Screen();
+            Assert.Contains("detail: Experience x2", screen);
+            Assert.Contains("timer: 2017/12/01 10:00:00", screen);
+            Tap("closeButton");
+            Assert.Empty(Game.OpenActions().OfType<TimeLimitItemEffectAction>());
+        }
+
+        [Fact]
+        public void TheItemPopupsOtherScreensOpenShowWhatTheyAreGiven()
+        {
+            // Quests, missions and events open these; here they are opened the same way from my page.
+            Server.Edit(d => { d["user"]["status"]["is_over_weapon_box"] = true; d["new_user"]["status"]["weapon_count"] = 120; });
+            LoginToMypage();
+            OpenPopup<ItemBoxLimitErrorPopupAction>();
+            Assert.Contains("weaponCount: <color=red>120</color>/100", Game.Screen());
+            Tap("button");
+
+            var reward = (Or.Serialization.JsonDictionary)Or.Serialization.Json.Deserialize("{\"items\": [{\"item_name\": \"Hero Medal\", \"image_id\": 90100}]}");
+            var popup = OpenPopup<RewardPopupAction>(new RewardPopupAction.Args("Win three battles", reward));
+            bool closed = false;
+            popup.CloseEvent += () => closed = true;
+            var screen = Game.Screen();
+            Assert.Contains("missionName: Win three battles", screen);
+            Assert.Contains("rewardItemName: Hero Medal", screen);
+            Tap("confirmButton");
+            Assert.True(closed);
+            popup.RemoveSelf();
+            Game.Settle();
+
+            var item = (Or.Serialization.JsonDictionary)Or.Serialization.Json.Deserialize("{\"item_name\": \"Food Crate\", \"image_id\": 80010, \"usable_type\": 1, \"quantity\": 3}");
+            OpenPopup<EventItemGetPopupAction>(new EventItemGetPopupAction.Args(item));
+            screen = Game.Screen();
+            Assert.Contains("itemName: Food Crate", screen);
+            Assert.Contains("itemCount: 3個", screen);
+            Tap("button");
+            Assert.Empty(Game.OpenActions().OfType<EventItemGetPopupAction>());
+        }
+
+        // ---- 19. Equipment expanders -----------------------------------------------------
+
+        AtelierBuildingAction OpenAtelier(string type)
+        {
+            // The territory's atelier buttons open the workshop popup this way.
+            LoginToMypage();
+            return OpenPopup<AtelierBuildingAction>(new AtelierBuildingAction.Args(null, type, false));
+        }
+
+        [Fact]
+        public void ExpanderSetPutsAGemInTheFreeSlot()
+        {
+            OpenAtelier("attach");
+            TapItem("Steel Sword");
+            Tap("changeEquipButton");
+            Assert.Contains("expanderLimitText: 1", Game.Screen());
+            TapItem("Guard Gem");
+            Tap("changeExpanderButton");
+            Assert.Contains("selectExpanderCountText: 1", Game.Screen());
+            Tap("setExpanderButton");
+            WaitFor<ExpanderSetConfirmAction>();
+            // The confirmation adds the gem's attack 5 and critical 1 to the sword.
+            Assert.Contains("_attack: 65", Game.Screen());
+
+            Tap("confirmButton");
+            Assert.Equal("[205,[302]]", Args("EquipmentExpanderBox.attach_expander_to_equipment").ToJsonString());
+            WaitFor<ExpanderSetResultAction>();
+            Assert.Contains("name: Guard Gem", Game.Screen());
+            Tap("confirmButton");
+            Assert.Empty(Game.OpenActions().OfType<ExpanderSetResultAction>());
+        }
+
+        [Fact]
+        public void ExpanderStrongFusesARuneIntoAGem()
+        {
+            OpenAtelier("strong");
+            TapItem("Guard Gem");
+            Tap("changeExpanderButton");
+            TapItem("Flame Rune");
+            Tap("changeRuneButton");
+            Assert.Contains("totalMaxCostText: 2", Game.Screen());
+            Tap("confirmButton");
+            WaitFor<ExpanderStrongConfirmAction>();
+            Assert.Contains("lowItemCurrentText: 1", Game.Screen());
+            Tap("confirmButton");
+            Assert.Equal("[302,[401],0]", Args("EquipmentExpanderBox.attach_runes").ToJsonString());
+            WaitFor<ExpanderStrongResultAction>();
+            Assert.Contains("_valueText: +9", Game.Screen());
+            Tap("confirmButton");
+        }
+
+        [Fact]
+        public void ExpanderDetachTakesTheGemOffWithTongs()
+        {
+            OpenAtelier("detach");
+            Assert.Contains("currentItemQuantity: 2", Game.Screen());
+            TapItem("Steel Sword");
+            Tap("changeEquipButton");
+            var gem = UnityEngine.Object.FindObjectsOfType<ExpanderBoxIcon>().First(i => i.expanderInfo != null && (string)i.expanderInfo["expander_name"] == "Power Gem");
+            TapObject(gem.button.gameObject);
+            Tap("changeExpanderButton");
+            Assert.Contains("needItemQuantity: 1", Game.Screen());
+            Tap("confirmButton");
+            WaitFor<ExpanderDetachConfirmAction>();
+            Tap("confirmButton");
+            Assert.Equal("[205,[303]]", Args("EquipmentExpanderBox.detach_expanders").ToJsonString());
+            WaitFor<ExpanderDetachResultAction>();
+            Tap("confirmButton");
+        }
+
+        [Fact]
+        public void DetachWithoutTongsIsRefused()
+        {
+            Server.Edit(d => d["rpc"]["EquipmentExpanderBox.get_detach_expander_item"]["quantity"] = 0);
+            OpenAtelier("detach");
+            TapItem("Steel Sword");
+            Tap("changeEquipButton");
+            var gem = UnityEngine.Object.FindObjectsOfType<ExpanderBoxIcon>().First(i => i.expanderInfo != null && (string)i.expanderInfo["expander_name"] == "Power Gem");
+            TapObject(gem.button.gameObject);
+            Tap("changeExpanderButton");
+            Assert.True(Disabled("confirmButton"));
+        }
+    }
+}
