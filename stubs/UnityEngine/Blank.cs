@@ -135,7 +135,9 @@ namespace UnityEngine
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
                 {
-                    if (f.GetValue(c) is Component pc) Apply(pc, p.Value, depth + 1, chain);
+                    var cur = f.GetValue(c);
+                    if (cur == null || (cur is Object co && Object.IsNull(co))) f.SetValue(c, cur = BlankValue(t, f.Name, c, depth, chain));
+                    if (cur is Component pc) Apply(pc, p.Value, depth + 1, chain);
                 }
                 else f.SetValue(c, Resources.Convert(p.Value, t));
             }

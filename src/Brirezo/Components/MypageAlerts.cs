@@ -265,7 +265,7 @@ namespace Brirezo.Components
 								start_move_id += 1;
 							}
 
-							MoveRectTs[_id] = alertMessageList[AlertsCount - i].GetComponentInChildren<RectTransform>();
+							MoveRectTs[_id] = alertMessageList[AlertsCount - i].GetComponentInChildren<RectTransform>(true);
 							MoveRectTs[_id].anchoredPosition3D = new Vector3(DefaultXs[j] + MoveXs[_id], MoveRectTs[_id].anchoredPosition3D.y, MoveRectTs[_id].anchoredPosition3D.z);			//動かす共通関数
 
 						}
