@@ -416,10 +416,16 @@ namespace Brirezo.Core
             m_moveContext.actionName = actionName;
             m_moveContext.actionArgs = actionArgs;
         }
+        private static readonly Dictionary<int, string> NAMED_EVENT_SCREENS = new Dictionary<int, string> {
+            { 15073101, "SummerFes2015" }, { 15090101, "FirstAnniversary" }, { 15102301, "Event2015Halloween" },
+            { 15121101, "Event2015Xmas" }, { 16010101, "Event2016NewYear" }, { 16012901, "Event2016Valentine" } };
         public void MoveEventView(int _EventID)
         {
             string viewName = "Event" + _EventID + "View";
             string actionName = "Event" + _EventID + "Action";
+            // 2015年〜2016年2月のイベントは画面クラスがイベント名で付いている
+            string screen;
+            if (NAMED_EVENT_SCREENS.TryGetValue(_EventID, out screen)) { viewName = screen + "View"; actionName = screen + "Action"; }
 
             if (m_isMoving && null != m_moveContext)
             {
