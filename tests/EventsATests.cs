@@ -1,0 +1,216 @@
+// Event jobs of 2015 to mid 2016: each event runs only in its own test (the user status's events and
+// event_swf), opens from my page's event button and is played through its main screen and buttons.
+using System.Linq;
+using System.Text.Json.Nodes;
+using Brirezo.Views;
+using Headless;
+using UnityEngine;
+using Xunit;
+
+namespace Brirezo.Tests
+{
+    public class EventsATests : GameTest
+    {
+        public EventsATests(ServerFixture f) : base(f) { }
+
+        /// <summary>Runs this event for the player, logs in and taps its button on my page.</summary>
+        T OpenEvent<T>(string id, int magic = 0) where T : Core.Action
+        {
+            Server.Edit(d =>
+            {
+                var status = (JsonObject)d["user"]["status"];
+                status["events"] = new JsonArray(id);
+                status["event_swf"] = new JsonObject { [id] = "sp_event_" + id };
+            });
+            LoginToMypage();
+            // The new account's resources are set on creation; the next answer carries these.
+            Server.Edit(d => d["user"]["resources"]["magic"] = magic);
+            Tap("EventButtonPlayer(Clone)");
+            return WaitFor<T>();
+        }
+
+        static void See(params string[] lines)
+        {
+            var screen = Game.Screen();
+            foreach (var line in lines) Assert.True(screen.Contains(line), line + " is not on the screen:\n" + screen);
+        }
+
+        static void TapIn<TAction>(string name) where TAction : Core.Action
+        {
+            var root = Game.OpenActions().OfType<TAction>().Last().gameObject;
+            var controls = Game.Controls();
+            int n = controls.FindIndex(c => c.name == name && c.transform.IsChildOf(root.transform)) + 1;
+            Assert.True(n > 0, name + " is not in " + typeof(TAction).Name + ":\n" + Game.Screen());
+            Assert.True(Game.Click(n));
+            Game.Settle();
+        }
+
+        void Wait(System.Func<bool> done, string what)
+        {
+            FrameLoop.RunUntil(done, 30f);
+            Assert.True(done(), what + "; screen:\n" + Game.Screen());
+            Game.Settle();
+        }
+
+        [Fact]
+        public void SummerFes2015TradesAnItemForMarbles()
+        {
+            OpenEvent<SummerFes2015Action>("15073101");
+            Assert.True(Server.WasCalled("Event15073101.get"));
+            Tap("tradeButton");
+            WaitFor<SummerFes2015TradeAction>();
+            See("goodsName: Summer Ticket", "price: 30", "mableQuantity: 120");
+            TapIn<SummerFes2015TradeAction>("orderButton");
+            WaitFor<SummerFes2015TradeConfirmAction>();
+            See("itemName: Summer Ticket", "description: A ticket for the summer quest.");
+            TapIn<SummerFes2015TradeConfirmAction>("orderButton");
+            WaitFor<SummerFes2015TradeResultAction>();
+            var buy = Server.Requests.Single(r => r.Command == "Event15073101.buy");
+            Assert.Equal("7301", buy.Args[0].ToString());
+            Assert.Equal("30", buy.Args[2]["marble"].ToString());
+        }
+
+        [Fact]
+        public void SummerFes2015ShootingSendsTheChosenBowAndTarget()
+        {
+            OpenEvent<SummerFes2015Action>("15073101");
+            Tap("shootingButton");
+            WaitFor<SummerFes2015ShootingActioin>();
+            See("glassQuantity: 45");
+            Tap("shortBowButton");
+            Tap("centerImage");
+            Wait(() => Server.WasCalled("Event15073101.play"), "no shot was sent");
+            Assert.Equal("[1,0]", Server.Requests.Single(r => r.Command == "Event15073101.play").Args.ToJsonString());
+        }
+
+        [Fact]
+        public void HalloweenMakesTheRecommendedMix()
+        {
+            OpenEvent<Event2015HalloweenAction>("15102301");
+            See("m_hasQuantityIndicator: 12", "m_hasQuantityIndicator: 7", "m_hasQuantityIndicator: 3", "needPointIndicator: 60", "totalPointIndicator: 240");
+            Tap("setButton");
+            Tap("makeButton");
+            var make = Server.Requests.Single(r => r.Command == "Event15102301.make").Args[0];
+            Assert.Equal("2", make["40092001"].ToString());
+            Assert.Equal("1", make["40092002"].ToString());
+            Assert.Equal("1", make["40092003"].ToString());
+            Assert.Contains(Game.OpenActions(), a => a is Event2015HalloweenAnimationAction);
+        }
+
+        [Fact]
+        public void XmasDrawsFiveErudoraidoAndShowsTheGift()
+        {
+            OpenEvent<Event2015XmasAction>("15121101");
+            See("haveCount: 64");
+            Tap("fiveButton");
+            WaitFor<Event2015XmasErudoraidoUseAction>();
+            See("itemCount: 5個");
+            TapIn<Event2015XmasErudoraidoUseAction>("button");
+            WaitFor<Event2015XmasGiftOneAction>();
+            Assert.Equal("[0]", Server.Requests.Single(r => r.Command == "Event15121101.buy").Args.ToJsonString());
+            See("itemName: Candy Cane", "itemCount: 3個", "haveCount: 59");
+        }
+
+        [Fact]
+        public void NewYearBuysALuckyBagWithMagic()
+        {
+            OpenEvent<Event2016NewYearAction>("16010101", magic: 500);
+            Tap("buyButton");
+            WaitFor<Event2016NewYearLuckybackConfirmAction>();
+            See("itemName: Lucky Bag", "needCount: 300", "haveCount: 500");
+            TapIn<Event2016NewYearLuckybackConfirmAction>("itemOrderButton");
+            WaitFor<Event2016NewYearLuckybackResultAction>();
+            Assert.Equal("1601", Server.Requests.Single(r => r.Command == "Event16010101.buy").Args[0].ToString());
+            See("Omamori x2");
+        }
+
+        [Fact]
+        public void NewYearLuckyBagShortOfMagicOffersTheMagicShop()
+        {
+            OpenEvent<Event2016NewYearAction>("16010101", magic: 100);
+            Tap("buyButton");
+            WaitFor<Event2016NewYearLuckybackConfirmAction>();
+            See("haveCount: 100");
+            Assert.Equal(0, Game.Find("itemOrderButton"));
+            Assert.True(Game.Find("spOrderButton") > 0);
+        }
+
+        [Fact]
+        public void ValentineTradesChocolateForAnItem()
+        {
+            OpenEvent<Event2016ValentineAction>("16012901");
+            See("cacaoCount: 8");
+            Tap("tradeButton");
+            WaitFor<Event2016ValentineTradeAction>();
+            See("goodsName: Choco Cake", "price: 1,000", "price: 5,000", "chocoCount: 1250");
+            TapIn<Event2016ValentineTradeAction>("orderButton");
+            WaitFor<Event2016ValentineTradeOrderConfirmAction>();
+            TapIn<Event2016ValentineTradeOrderConfirmAction>("orderButton");
+            WaitFor<Event2016ValentineTradeOrderResultAction>();
+            Assert.Equal("[2901,1000]", Server.Requests.Single(r => r.Command == "Event16012901.buy").Args.ToJsonString());
+        }
+
+        [Fact]
+        public void FirstAnniversaryOrdersAnItemWithMagic()
+        {
+            OpenEvent<FirstAnniversaryAction>("15090101", magic: 500);
+            See("itemName: Anniversary Set", "magicCount: x50", "itemName: Anniversary Costume", "magicCount: x120");
+            TapIn<FirstAnniversaryAction>("orderButton");
+            WaitFor<FirstAnniversaryOrderMagicConfirmAction>();
+            See("purchaseNeedMagicCount: 50");
+            TapIn<FirstAnniversaryOrderMagicConfirmAction>("orderButton");
+            WaitFor<FirstAnniversaryOrderResultAction>();
+            var buy = Server.Requests.Single(r => r.Command == "Event15090101.buy");
+            Assert.Equal("9001", buy.Args[0].ToString());
+            Assert.Equal("50", buy.Args[2]["magic"].ToString());
+        }
+
+        [Fact]
+        public void Event16042201ShowsItsPointsAndOpensTheShop()
+        {
+            OpenEvent<Event16042201Action>("16042201");
+            Assert.True(Server.WasCalled("Event16042201.save_enter_log"));
+            See("eventPointCount: 330");
+            Tap("ShopButton");
+            WaitFor<Event16042201ShopPopupAction>();
+            Assert.True(Server.WasCalled("Event16042201.get_lineup"));
+        }
+
+        [Fact]
+        public void Event16052701ShowsTheFloorAndOpensTheAssignPopup()
+        {
+            OpenEvent<Event16052701Action>("16052701");
+            See("txt_Floor: 4", "txt_NeedFoods: 120");
+            Tap("AssignButton");
+            WaitFor<Event16052701AssignPopupAction>();
+        }
+
+        [Fact]
+        public void Event16083101OpensAnUpdatePopup()
+        {
+            OpenEvent<Event16083101Action>("16083101");
+            Tap("update2Button");
+            var popup = WaitFor<Event16083101UpdatePopupAction>();
+            Assert.True(popup.GetComponent<Event16083101UpdatePopupView>().TextObj[1].activeSelf);
+            Tap("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event16083101UpdatePopupAction);
+        }
+
+        [Fact]
+        public void AnEventAnsweredOutOfItsPeriodGoesBackToMyPage()
+        {
+            Server.Edit(d => d["rpc"]["Event15073101.get"] = new JsonObject { ["error"] = "event_id" });
+            OpenEvent<SummerFes2015Action>("15073101");
+            See("イベント期間外です。マイページに戻ります。");
+            Tap("button");
+            WaitFor<MypageAction>();
+        }
+
+        [Fact]
+        public void NoEventButtonWhileNoEventRuns()
+        {
+            LoginToMypage();
+            Assert.Equal(0, Game.Find("EventButtonPlayer(Clone)"));
+        }
+    }
+}
