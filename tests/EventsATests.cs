@@ -174,15 +174,19 @@ namespace Brirezo.Tests
             Tap("ShopButton");
             WaitFor<Event16042201ShopPopupAction>();
             Assert.True(Server.WasCalled("Event16042201.get_lineup"));
+            See("goodsName: Magic Chalk");
         }
 
         [Fact]
         public void Event16052701ShowsTheFloorAndOpensTheAssignPopup()
         {
+            // The assign popup lists the card box: the secretary card unless the data holds more.
+            Server.Edit(d => { if (d["rpc"]["CardBox.get_cards_all"] == null) d["rpc"]["CardBox.get_cards_all"] = new JsonArray(d["rpc"]["Deck.get_secretary"].DeepClone()); });
             OpenEvent<Event16052701Action>("16052701");
             See("txt_Floor: 4", "txt_NeedFoods: 120");
             Tap("AssignButton");
             WaitFor<Event16052701AssignPopupAction>();
+            Assert.True(Server.WasCalled("CardBox.get_cards_all"));
         }
 
         [Fact]
