@@ -11,8 +11,7 @@ namespace LWF
     /// A movie clip on a blank timeline of totalFrames frames (1 for the root). It starts playing at
     /// frame 1 and stops on its last frame (it is still playing on the tick that reaches it). Every
     /// label asked for marks frame 1; the current label is the one last gone to. An attached movie
-    /// raises the user events (those registered on its LWF or on it) one frame before its end, and so
-    /// does a timeline instance once the code has sent it to play (GotoAndPlay).
+    /// raises the user events (those registered on its LWF or on it) one frame before its end.
     /// Events: "load" on attach, "postLoad" on the first tick, "enterFrame" and "update" on every
     /// tick, "render" on every render, "unload" when detached or destroyed.
     /// </summary>
@@ -29,8 +28,6 @@ namespace LWF
         string m_label;
         bool m_started;
         bool m_destroyed;
-        // A timeline instance sent to play a run by the code raises the user events of that run too.
-        bool m_played;
 
         public readonly string name;
         public readonly string linkageName;
@@ -71,8 +68,8 @@ namespace LWF
         public Movie Play() { playing = true; return this; }
         public Movie Stop() { playing = false; return this; }
 
-        public Movie GotoAndPlay(int frame) { GotoFrame(frame, null); playing = true; m_played = true; return this; }
-        public Movie GotoAndPlay(string label) { GotoFrame(1, label); playing = true; m_played = true; return this; }
+        public Movie GotoAndPlay(int frame) { GotoFrame(frame, null); playing = true; return this; }
+        public Movie GotoAndPlay(string label) { GotoFrame(1, label); playing = true; return this; }
         public Movie GotoAndStop(int frame) { GotoFrame(frame, null); playing = false; return this; }
         public Movie GotoAndStop(string label) { GotoFrame(1, label); playing = false; return this; }
 
@@ -100,7 +97,7 @@ namespace LWF
                 if (currentFrame < totalFrames)
                 {
                     currentFrame++;
-                    if ((m_carriesEvents || m_played) && currentFrame == EventFrame(totalFrames)) RaiseUserEvents();
+                    if (m_carriesEvents && currentFrame == EventFrame(totalFrames)) RaiseUserEvents();
                 }
                 else playing = false;
             }
