@@ -19,7 +19,7 @@ namespace UnityEngine
 {
     internal static class Blank
     {
-        const int MaxDepth = 3;
+        const int MaxDepth = 4;
         static readonly HashSet<GameObject> s_shapeless = new HashSet<GameObject>();
         static Dictionary<string, Type> s_behaviours;
 
@@ -88,14 +88,14 @@ namespace UnityEngine
             if (type != null && type != typeof(Transform))
             {
                 var c = go.AddComponent(type);
-                if (c != null) Fill(c, 0, new HashSet<Type> { type });
+                if (c != null) Fill(c, 0, new List<object> { c });
             }
             else s_shapeless.Add(go);
             return go;
         }
 
         /// <summary>Fills the empty serialized fields of a component with blank objects.</summary>
-        internal static void Fill(Component c, int depth, HashSet<Type> chain)
+        internal static void Fill(Component c, int depth, List<object> chain)
         {
             foreach (var f in Cloner.SerializedFields(c.GetType()))
             {
@@ -110,7 +110,7 @@ namespace UnityEngine
         }
 
         // Writes shipped values over a component's blank fields.
-        static void Apply(Component c, JsonElement json, int depth, HashSet<Type> chain)
+        static void Apply(Component c, JsonElement json, int depth, List<object> chain)
         {
             var fields = Cloner.SerializedFields(c.GetType()).ToDictionary(f => f.Name);
             foreach (var p in json.EnumerateObject())
@@ -145,7 +145,7 @@ namespace UnityEngine
 
         static bool IsPart(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
 
-        static object BlankValue(Type t, string name, Component owner, int depth, HashSet<Type> chain)
+        static object BlankValue(Type t, string name, Component owner, int depth, List<object> chain)
         {
             if (t == typeof(string)) return string.Empty;
             if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
@@ -169,7 +169,12 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(t))
             {
                 var ct = Concrete(t);
-                if (ct == null || depth >= MaxDepth || chain.Contains(ct)) return null;
+                // A part of the type of an object above it on the path is that object (as a
+                // prefab's part pointing back at its owner).
+                if (ct == null) return null;
+                var ancestor = chain.OfType<Component>().LastOrDefault(a => ct.IsInstanceOfType(a));
+                if (ancestor != null) return ancestor;
+                if (depth >= MaxDepth) return null;
                 var g = Child(owner, name);
                 s_shapeless.Add(g);
                 if (ct == typeof(Transform)) return g.transform;
@@ -177,9 +182,9 @@ namespace UnityEngine
                 if (comp == null) return null;
                 if (ct.Assembly != typeof(Object).Assembly)
                 {
-                    chain.Add(ct);
+                    chain.Add(comp);
                     Fill(comp, depth + 1, chain);
-                    chain.Remove(ct);
+                    chain.Remove(comp);
                 }
                 return comp;
             }
@@ -211,7 +216,7 @@ namespace UnityEngine
             if (ct == null || !typeof(Component).IsAssignableFrom(ct) || typeof(Transform).IsAssignableFrom(ct)) return null;
             s_shapeless.Remove(go);
             var c = Scene.AddComponent(go, ct, false);
-            if (c != null && ct.Assembly != typeof(Object).Assembly) Fill(c, 1, new HashSet<Type> { ct });
+            if (c != null && ct.Assembly != typeof(Object).Assembly) Fill(c, 1, new List<object> { c });
             s_shapeless.Add(go);
             if (!go.m_isAsset) { Scene.SetAssetFlag(go, false); Scene.AwakeTree(go); }
             return c;
