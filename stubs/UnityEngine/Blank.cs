@@ -135,7 +135,10 @@ namespace UnityEngine
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
                 {
-                    if (f.GetValue(c) is Component pc) Apply(pc, p.Value, depth + 1, chain);
+                    // A GameObject part names in m_Script the behaviour its prefab carries.
+                    JsonElement script;
+                    var carried = f.GetValue(c) is GameObject g && p.Value.TryGetProperty("m_Script", out script) ? Shape(g, BehaviourNamed(script.GetString()) ?? typeof(Transform)) : null;
+                    if ((carried ?? f.GetValue(c)) is Component pc) Apply(pc, p.Value, depth + 1, chain);
                 }
                 else f.SetValue(c, Resources.Convert(p.Value, t));
             }
