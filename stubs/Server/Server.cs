@@ -41,7 +41,8 @@ namespace Brirezo.ServerStandIn
 
     /// <summary>
     /// The data file is a JSON object:
-    ///   "http": login-server path (or a prefix ending in "/") -> the body answered as is;
+    ///   "http": login-server path (or a prefix ending in "/") -> the body answered as is (a string
+    ///     "base64:..." is answered as those bytes, e.g. an image);
     ///   "user": {"status", "resources"} sent with every RPC answer as "user";
     ///   "new_user": merged into "user" when /guestaccount/create makes a new account;
     ///   "rpc": command -> the "body" of a 200 answer;
@@ -187,6 +188,7 @@ namespace Brirezo.ServerStandIn
         {
             var request = new ServerRequest { Kind = "http", Path = path, Form = ParseForm(body, context.Request.ContentType) };
             string text = null;
+            byte[] file = null;
             lock (m_lock)
             {
                 var http = m_data["http"] as JsonObject;
@@ -201,12 +203,15 @@ namespace Brirezo.ServerStandIn
                         Merge((JsonObject)m_data["user"], newUser);
                     }
                     var answer = http[key];
+                    // A file (an image the client fetches) is written as "base64:<its bytes>".
+                    if (answer is JsonValue f && f.TryGetValue(out string b64) && b64.StartsWith("base64:")) file = Convert.FromBase64String(b64.Substring(7));
                     request.StatusCode = answer is JsonObject o && o["status_code"] is JsonValue v && v.TryGetValue(out int code) ? code : 200;
                     text = answer == null ? "null" : answer.ToJsonString(s_write);
                 }
                 else request.StatusCode = 404;
                 m_requests.Add(request);
             }
+            if (file != null) { Send(context, 200, file, "application/octet-stream"); return; }
             if (text == null)
             {
                 Console.Error.WriteLine("[server] the data holds no answer for " + path);
