@@ -137,7 +137,10 @@ namespace UnityEngine
                 {
                     var cur = f.GetValue(c);
                     if (cur == null || (cur is Object co && Object.IsNull(co))) f.SetValue(c, cur = BlankValue(t, f.Name, c, depth, chain));
-                    if (cur is Component pc) Apply(pc, p.Value, depth + 1, chain);
+                    // A GameObject part names in m_Script the behaviour its prefab carries.
+                    JsonElement script;
+                    var carried = cur is GameObject g && p.Value.TryGetProperty("m_Script", out script) ? Shape(g, BehaviourNamed(script.GetString()) ?? typeof(Transform)) : null;
+                    if ((carried ?? cur) is Component pc) Apply(pc, p.Value, depth + 1, chain);
                 }
                 else f.SetValue(c, Resources.Convert(p.Value, t));
             }
