@@ -6,7 +6,9 @@
 // component the code asks it for. Where the project ships the serialized values of a class (a
 // view's or prefab's parts, as Resources/Prefabs/<class>.json), they are written over the blanks:
 // a JSON object for a component or GameObject field describes that part, a JSON array for an
-// array of them gives one blank part per element.
+// array of them gives one blank part per element, a name points the field at the part another field
+// holds, "+Class" adds a child part carrying that behaviour, and "activeSelf": false leaves a part
+// inactive.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -115,6 +117,8 @@ namespace UnityEngine
             var fields = Cloner.SerializedFields(c.GetType()).ToDictionary(f => f.Name);
             foreach (var p in json.EnumerateObject())
             {
+                if (p.Name.StartsWith("+")) { AddPart(c, p.Name.Substring(1), p.Value, depth, chain); continue; }
+                if (p.Name == "activeSelf") { c.gameObject.SetActive(p.Value.GetBoolean()); continue; }
                 FieldInfo f;
                 if (!fields.TryGetValue(p.Name, out f)) continue;
                 var t = f.FieldType;
@@ -135,10 +139,51 @@ namespace UnityEngine
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
                 {
-                    if (f.GetValue(c) is Component pc) Apply(pc, p.Value, depth + 1, chain);
+                    var part = f.GetValue(c);
+                    if (part is Component pc) Apply(pc, p.Value, depth + 1, chain);
+                    else if (part is GameObject pg) Apply(pg.transform, p.Value, depth + 1, chain);
+                }
+                else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.String)
+                {
+                    var held = Held(c, p.Value.GetString(), t);
+                    if (held == null) continue;
+                    // The blank part the field had is dropped from the tree.
+                    var was = f.GetValue(c) is Component wc ? wc.gameObject : f.GetValue(c) as GameObject;
+                    if (was != null && was.transform.m_parent == c.transform) { c.transform.m_children.Remove(was.transform); was.transform.m_parent = null; }
+                    f.SetValue(c, held);
                 }
                 else f.SetValue(c, Resources.Convert(p.Value, t));
             }
+        }
+
+        // "+Class" (or "+Namespace.Class"): a part of the prefab that no field holds (e.g. an engine
+        // the code finds by its type): a child object carrying that behaviour, filled as a field's part is.
+        static void AddPart(Component owner, string name, JsonElement json, int depth, HashSet<Type> chain)
+        {
+            var type = name.Contains('.') ? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(x => x != null) : BehaviourNamed(name);
+            if (type == null || chain.Contains(type)) return;
+            var g = Child(owner, type.Name);
+            s_shapeless.Add(g);
+            Scene.AddComponent(g, type, false);
+            chain.Add(type);
+            foreach (var part in g.m_components.ToArray())
+                if (part.GetType().Assembly != typeof(Object).Assembly) Fill(part, depth + 1, chain);
+            chain.Remove(type);
+            if (json.ValueKind == JsonValueKind.Object) Apply(g.GetComponent(type), json, depth + 1, chain);
+        }
+
+        // A field given as a name: the part that a field of that name holds, on this object or the
+        // nearest one above it (two fields of a prefab pointing at one part).
+        static Object Held(Component c, string name, Type t)
+        {
+            for (var tr = c.transform; tr != null; tr = tr.m_parent)
+                foreach (var other in tr.gameObject.m_components)
+                {
+                    var f = Cloner.SerializedFields(other.GetType()).FirstOrDefault(x => x.Name == name);
+                    var v = f == null ? null : f.GetValue(other) as Object;
+                    if (v != null && t.IsInstanceOfType(v)) return v;
+                }
+            return null;
         }
 
         static bool IsPart(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
