@@ -1,6 +1,6 @@
 // A plain stand-in for the game's servers, on 127.0.0.1 only: the version, maintenance, guest-account,
-// login and world calls, the RPC endpoint and the asset server (encrypted index, blank bundles), each
-// answered from a JSON data file holding the user's state; it computes none of the game's rules.
+// login and world calls, the RPC endpoint and the asset server (encrypted index, blank bundles, blank
+// images), each answered from a JSON data file holding the user's state; it computes none of the game's rules.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -173,6 +173,7 @@ namespace Brirezo.ServerStandIn
                 string path = context.Request.Url.AbsolutePath;
                 if (path.EndsWith("/json/raw")) AnswerRpc(context, path, body);
                 else if (path.Contains("/sp/bundles/")) AnswerAsset(context, path);
+                else if (path.EndsWith(".png") && context.Request.HttpMethod == "GET") AnswerImage(context, path);
                 else AnswerHttp(context, path, body);
             }
             catch (Exception e)
@@ -280,6 +281,49 @@ namespace Brirezo.ServerStandIn
             }
             lock (m_lock) m_requests.Add(request);
             Send(context, 200, new byte[0], "application/octet-stream");
+        }
+
+        // A blank 1024x1024 palette PNG (one transparent colour): wide enough for any frame of a sheet.
+        static readonly byte[] s_blankImage = BlankPng(1024);
+
+        static byte[] BlankPng(int size)
+        {
+            var png = new MemoryStream();
+            png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 });
+            var head = new byte[13];
+            head[2] = head[6] = (byte)(size >> 8); head[3] = head[7] = (byte)size; head[8] = 8; head[9] = 3;
+            var pixels = new MemoryStream();
+            using (var z = new System.IO.Compression.ZLibStream(pixels, System.IO.Compression.CompressionLevel.Optimal, true))
+                for (int y = 0; y < size; y++) z.Write(new byte[size + 1]);
+            Chunk(png, "IHDR", head);
+            Chunk(png, "PLTE", new byte[3]);
+            Chunk(png, "tRNS", new byte[1]);
+            Chunk(png, "IDAT", pixels.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void Chunk(Stream png, string type, byte[] data)
+        {
+            var body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+            uint crc = 0xffffffff;
+            foreach (var b in body)
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xedb88320 ^ (crc >> 1) : crc >> 1;
+            }
+            png.Write(new[] { (byte)(data.Length >> 24), (byte)(data.Length >> 16), (byte)(data.Length >> 8), (byte)data.Length });
+            png.Write(body);
+            crc = ~crc;
+            png.Write(new[] { (byte)(crc >> 24), (byte)(crc >> 16), (byte)(crc >> 8), (byte)crc });
+        }
+
+        // External images (unit motion sheets and the like under EXTERNAL_ASSET_URI): the art is not
+        // here, each is blank.
+        void AnswerImage(HttpListenerContext context, string path)
+        {
+            lock (m_lock) m_requests.Add(new ServerRequest { Kind = "asset", Path = path, StatusCode = 200 });
+            Send(context, 200, s_blankImage, "image/png");
         }
 
         JsonObject BuildIndex()
