@@ -173,6 +173,12 @@ namespace Headless
                         sb.Append("  ").Append(go.name).Append(": ").Append(Line(text.text)).Append('\n');
                 }
             }
+            // Buttons and toggles drawn by OnGUI (the test screens), clicked by their label.
+            if (GUI.drawn.Count > 0)
+            {
+                sb.Append("== GUI\n");
+                foreach (var label in GUI.drawn) sb.Append("  [gui] ").Append(label).Append('\n');
+            }
             var engine = Or.DI.Container.Get<Brirezo.Core.Engine>();
             if (engine != null && EventSystem.current == null) sb.Append("(input is off)\n");
             return sb.ToString();
@@ -202,6 +208,15 @@ namespace Headless
             var field = Part<InputField>(controls[number - 1]);
             if (field == null) return false;
             field.Type(text);
+            return true;
+        }
+
+        /// <summary>Clicks the OnGUI button or toggle with this label (on the next OnGUI). Returns
+        /// false when the last frame drew no such control.</summary>
+        public static bool ClickGui(string label)
+        {
+            if (!GUI.drawn.Contains(label)) return false;
+            GUI.Click(label);
             return true;
         }
 

@@ -1,6 +1,7 @@
 // The start program: boots the game headless and reads commands from the terminal.
 //   click N | N      tap the button or toggle numbered N on the screen
 //   type N text      type text into the field numbered N
+//   gui LABEL        click the OnGUI button or toggle with this label (listed under "== GUI")
 //   wait [F]         run F frames (default 60), then settle
 //   quit | q         leave
 // Options: --speed X (game seconds per real second), --data DIR (player data folder), --verbose.
@@ -40,11 +41,14 @@ namespace Headless
                         if (parts.Length < 2 || !int.TryParse(parts[1], out n) || !Game.Type(n, parts.Length > 2 ? parts[2] : ""))
                             Console.WriteLine("no such field");
                         break;
+                    case "gui":
+                        if (!Game.ClickGui(line.Trim().Substring(3).Trim())) Console.WriteLine("no such GUI control");
+                        break;
                     case "click":
                         if (parts.Length < 2 || !int.TryParse(parts[1], out n) || !Game.Click(n)) Console.WriteLine("no such button");
                         break;
                     default:
-                        if (!int.TryParse(parts[0], out n) || !Game.Click(n)) Console.WriteLine("commands: click N | N | type N text | wait [frames] | quit");
+                        if (!int.TryParse(parts[0], out n) || !Game.Click(n)) Console.WriteLine("commands: click N | N | type N text | gui LABEL | wait [frames] | quit");
                         break;
                 }
             }
