@@ -17,6 +17,11 @@ namespace Brirezo.Views {
 				dispatcher.MoveAction<TestLWFAction>();
 			});
 
+			this.view.testBattleButton.OnClickAsObservable().Subscribe(_ => dispatcher.MoveAction<TestBattleAction>());
+			this.view.testScenarioButton.OnClickAsObservable().Subscribe(_ => dispatcher.MoveAction<TestScenarioAction>());
+			this.view.testPaymentButton.OnClickAsObservable().Subscribe(_ => dispatcher.MoveAction<TestPaymentAction>());
+			this.view.testSkeletonButton.OnClickAsObservable().Subscribe(_ => dispatcher.MoveAction<TestSkeletonAction>());
+
 			this.view.sampleButton.OnClickAsObservable().Subscribe(_ => {
 				dispatcher.MoveAction<SampleTopAction>();
 			});

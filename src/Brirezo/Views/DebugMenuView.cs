@@ -17,5 +17,9 @@ namespace Brirezo.Views {
 		public Button debugGuestIdSettingButton;
 		public Button linkageButton;
 		public Button assetLoadButton;
+		public Button testBattleButton;
+		public Button testScenarioButton;
+		public Button testPaymentButton;
+		public Button testSkeletonButton;
 	}
 }

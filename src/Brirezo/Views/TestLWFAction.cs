@@ -28,6 +28,9 @@ namespace Brirezo.Views
         {
             var loader = Container.Get<AssetLoadService>();
 
+            // The background's bundle is fetched first: the asset is only read from a loaded bundle.
+            yield return new ParallelRequest().LoadIndex().LoadBundleAsync("BattleBg/forest_01").RequestWait();
+
             // The background loads asynchronously, and the coroutine ends without waiting for it.
             loader.LoadBundleAssetAsync<Sprite>(
                 string.Format("BattleBg/{0}/{0}.png", "forest_01"),
