@@ -141,13 +141,13 @@ namespace Brirezo.Views
 
 		private void OnShowChoices (JsonCollection choicesJson, System.Action<string> callback)
 		{
-			var args = new BattleChoicesAction.Args (choicesJson);
+			var args = new ScenarioChoicesAction.Args (choicesJson);
 
-			dispatcher.AddAction<BattleChoicesAction> (args, (_) => {
+			dispatcher.AddAction<ScenarioChoicesAction> (args, (_) => {
 				// The choices popup is removed before the callback runs, so the next scenario step
 				// starts with it gone.
-				dispatcher.GetAction<BattleChoicesAction> ().ChoiceEvent += ((string labelName) => {
-					dispatcher.RemoveAction<BattleChoicesAction> ();
+				dispatcher.GetAction<ScenarioChoicesAction> ().ChoiceEvent += ((string labelName) => {
+					dispatcher.RemoveAction<ScenarioChoicesAction> ();
 					callback.Invoke (labelName);
 				});
 			});

@@ -1,0 +1,255 @@
+// Scenario, character story and talk (jobs 26) and the test screens of the debug menu (job 51),
+// played from the start against the server stand-in's data (stubs/Server/data/40-scenario.json).
+using System.Linq;
+using Brirezo.Components.Scenario;
+using Brirezo.Components.UI;
+using Brirezo.Views;
+using Headless;
+using UnityEngine;
+using Xunit;
+
+namespace Brirezo.Tests
+{
+    public class ScenarioTests : GameTest
+    {
+        public ScenarioTests(ServerFixture f) : base(f) { }
+
+        // Taps this object (a blank list entry has no caption to find it by).
+        static void TapObject(GameObject go)
+        {
+            int n = Game.Controls().IndexOf(go) + 1;
+            Assert.True(n > 0, go.name + " is not on the screen:\n" + Game.Screen());
+            Assert.True(Game.Click(n));
+            Game.Settle();
+        }
+
+        static void TapGui(string label)
+        {
+            Assert.True(Game.ClickGui(label), label + " is not drawn:\n" + Game.Screen());
+            FrameLoop.Run(2);
+            Game.Settle();
+        }
+
+        // My page -> library -> quest book -> part 1 -> chapter 1 -> stage 1 -> read.
+        ScenarioAction OpenScenario()
+        {
+            LoginToMypage();
+            Tap("collectionListButton");
+            Tap("QuestBookButton");
+            WaitFor<QuestBookAction>();
+            Tap("button");
+            TapObject(Object.FindObjectsOfType<Components.QuestBookContent>().First(c => (string)c.stageInfo["quest_name"] == "第1章 旅立ち").button.gameObject);
+            TapObject(Object.FindObjectsOfType<Components.QuestBookContent>().First(c => (string)c.stageInfo["quest_name"] == "新しい仲間").button.gameObject);
+            Tap("readButton");
+            return WaitFor<ScenarioAction>();
+        }
+
+        [Fact]
+        public void AScenarioPlaysItsScriptThroughItsChoiceToItsEnd()
+        {
+            OpenScenario();
+            Assert.Contains(Server.Requests, r => r.Command == "QuestBook.enter" && r.Args[0].ToString() == "1010101");
+            Assert.Contains("m_characterName: 社長", Game.Screen());
+            Assert.Contains("今日から君もこの会社の一員だ。", Game.Screen());
+
+            Tap("m_clickableArea");
+            Assert.Contains("m_characterName: アリス", Game.Screen());
+            Assert.Contains("よろしくお願いします、社長！", Game.Screen());
+
+            // The "next" command asks the server for scene 2 and plays it.
+            Tap("m_clickableArea");
+            Assert.Contains(Server.Requests, r => r.Command == "QuestBook.next" && r.Args.ToJsonString() == "[1010101,2]");
+            Assert.Contains("最初の仕事は何にしますか？", Game.Screen());
+
+            Tap("m_clickableArea");
+            WaitFor<ScenarioChoicesAction>();
+            Assert.Contains("町で休む", Game.Screen());
+            Tap("森を調べる");
+            Assert.DoesNotContain("町で休む", Game.Screen());
+            Assert.Contains("森へ出発です！", Game.Screen());
+
+            // "finish" clears the quest and goes back to the quest book where the stage was chosen.
+            Tap("m_clickableArea");
+            WaitFor<QuestBookAction>();
+            Assert.DoesNotContain(Game.OpenActions(), a => a is ScenarioAction);
+            Assert.Contains("questDetail: 社長とアリスの出会い", Game.Screen());
+        }
+
+        [Fact]
+        public void ATapWhileALineIsTypedShowsItWholeTheLogListsItAndAutoPlaysOn()
+        {
+            OpenScenario();
+            var chat = Object.FindObjectOfType<ScenarioChatUIGroup>();
+            var typing = chat.GetComponentInChildren<TextAnimator>();
+            Game.Click(Game.Find("m_clickableArea"));
+            FrameLoop.RunUntil(() => typing.isPlay && typing.text == "よろしくお願いします、社長！", 10);
+            Assert.NotEqual(typing.text, typing.target.text);
+
+            Game.Click(Game.Find("m_clickableArea"));
+            Assert.Equal("よろしくお願いします、社長！", typing.target.text);
+            Game.Settle();
+            Assert.Contains("よろしくお願いします、社長！", Game.Screen());
+            Assert.False(Server.WasCalled("QuestBook.next"));
+
+            Tap("logButton");
+            WaitFor<LogPopupAction>();
+            Assert.Contains("chara: 社長", Game.Screen());
+            Assert.Contains("text: 今日から君もこの会社の一員だ。", Game.Screen());
+            Tap("closeButton");
+
+            // The auto button (its m_button) plays on without taps, into the next scene.
+            TapObject(Object.FindObjectOfType<ScenarioView>().autoButton.GetComponentsInChildren<UnityEngine.UI.Button>().Last().gameObject);
+            FrameLoop.RunUntil(() => Server.WasCalled("QuestBook.next"), 30);
+            Game.Settle();
+            Assert.Contains("最初の仕事は何にしますか？", Game.Screen());
+        }
+
+        [Fact]
+        public void TheEndButtonAsksFirstCancelPlaysOnAndCloseLeavesForTheQuestBook()
+        {
+            OpenScenario();
+            var endButton = Object.FindObjectOfType<ScenarioView>().endButton.GetComponentsInChildren<UnityEngine.UI.Button>().Last().gameObject;
+            TapObject(endButton);
+            WaitFor<ScenarioClosePopupAction>();
+            Tap("cancelButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is ScenarioClosePopupAction);
+            Tap("m_clickableArea");
+            Assert.Contains("よろしくお願いします、社長！", Game.Screen());
+
+            TapObject(endButton);
+            WaitFor<ScenarioClosePopupAction>();
+            TapObject(Object.FindObjectOfType<ScenarioClosePopupView>().closeButton.gameObject);
+            WaitFor<QuestBookAction>();
+            Assert.DoesNotContain(Game.OpenActions(), a => a is ScenarioAction);
+            Assert.False(Server.WasCalled("QuestBook.next"));
+        }
+
+        [Fact]
+        public void AScenarioTheServerRefusesShowsTheGamesAlert()
+        {
+            Server.Edit(d => d["rpc_status"]["QuestBook.enter"] = 500);
+            LoginToMypage();
+            Tap("collectionListButton");
+            Tap("QuestBookButton");
+            Tap("button");
+            TapObject(Object.FindObjectsOfType<Components.QuestBookContent>().First(c => (string)c.stageInfo["quest_name"] == "第1章 旅立ち").button.gameObject);
+            TapObject(Object.FindObjectsOfType<Components.QuestBookContent>().First(c => (string)c.stageInfo["quest_name"] == "新しい仲間").button.gameObject);
+            Tap("readButton");
+            Assert.Contains("ModalAlert", Game.Screen());
+            Assert.DoesNotContain("m_clickableArea", Game.Screen());
+        }
+
+        // My page -> quest -> back to the chapters, where the character story button shows.
+        CharaStoryAction OpenCharaStory()
+        {
+            LoginToMypage();
+            Tap("StandardButtonPlayer(Clone)");
+            WaitFor<QuestAction>();
+            Tap("backButton");
+            Tap("characterStoryButton");
+            return WaitFor<CharaStoryAction>();
+        }
+
+        [Fact]
+        public void TheCharacterStoryListsTheStaffTheirEpisodesAndTakesTheQuest()
+        {
+            OpenCharaStory();
+            Assert.Contains("charaNumber: 社員番号001", Game.Screen());
+            Assert.Contains("button charaNoButtonPrefab(Clone) \"？？？\" (disabled)", Game.Screen());
+
+            Tap("アリス");
+            Assert.Contains(Server.Requests, r => r.Command == "Quest.character_stages" && r.Args[0].ToString() == "10100101");
+            Assert.Contains("titleText: 剣士アリス 社員番号1", Game.Screen());
+            Assert.Contains("stageName: アリスの約束", Game.Screen());
+            Assert.Contains("recieveText: 5", Game.Screen());
+
+            Tap("recieveButton");
+            WaitFor<QuestDeckPopupAction>();
+            Assert.Contains("titletext: アリスの決意", Game.Screen());
+        }
+
+        [Fact]
+        public void AnEpisodeEatingMoreFoodThanTheStoreHoldsIsRefused()
+        {
+            Server.Edit(d => d["rpc"]["Quest.character_stages"][0]["need_resource"]["food"] = 99999);
+            OpenCharaStory();
+            Tap("アリス");
+            Tap("recieveButton");
+            Assert.Contains("クエスト受注不可", Game.Screen());
+            Assert.DoesNotContain(Game.OpenActions(), a => a is QuestDeckPopupAction);
+        }
+
+        [Fact]
+        public void TheDungeonPrologueTalkPlaysBothScenesAndReturns()
+        {
+            Server.Edit(d => d["user"]["status"]["is_dungeon_opened"] = true);
+            LoginToMypage();
+            TapObject(Object.FindObjectsOfType<Brirezo.Views.Mypage.LeftMenuButton>().Select(b => b.GetComponent<UnityEngine.UI.Button>().gameObject).ElementAt(4));
+            WaitFor<DungeonAction>();
+            Tap("prologueButton");
+            WaitFor<TalkAction>();
+            Assert.True(Server.WasCalled("Dungeon.get_scenario"));
+            Assert.Contains("m_characterName: ルカ", Game.Screen());
+            Assert.Contains("ここが地下迷宮の入り口です、社長。", Game.Screen());
+
+            Tap("m_clickableArea");
+            Assert.Contains("m_characterName: 社長", Game.Screen());
+            Assert.Contains("よし、進もう。", Game.Screen());
+
+            Tap("m_clickableArea");
+            FrameLoop.RunUntil(() => Server.WasCalled("Dungeon.finish_scenario"), 10);
+            Game.Settle();
+            Assert.DoesNotContain(Game.OpenActions(), a => a is TalkAction);
+            Assert.True(Server.WasCalled("Dungeon.finish_scenario"));
+        }
+
+        // Title -> the platform id (debug builds) -> debug menu.
+        void OpenDebugMenu()
+        {
+            BootTo<TitleAction>();
+            Tap("platformId");
+            WaitFor<DebugMenuAction>();
+        }
+
+        [Fact]
+        public void TheLwfTestScreenListsItsFilesAndPlaysThePickedOne()
+        {
+            OpenDebugMenu();
+            Tap("testLwfButton");
+            var action = WaitFor<TestLWFAction>();
+            Assert.Contains("[gui] sp_scenario", Game.Screen());
+            Assert.Contains("[gui] sp_fairy", Game.Screen());
+
+            // The picked file plays in the one player the screen keeps.
+            var cache = LWF.UnityRenderer.ResourceCache.SharedInstance();
+            TapGui("sp_emotion");
+            TapGui("sp_fairy");
+            var player = action.GetComponentsInChildren<Or.UI.LWFPlayer>().Single();
+            Assert.Same(cache.LoadLWFData("lwf/sp_fairy.lwfdata/sp_fairy", null), player.lwf.data);
+
+            // Hiding the UI leaves only the two toggles.
+            TapGui("UI表示");
+            Assert.Equal(new[] { "UI表示", "左上を基点にする" }, GUI.drawn);
+        }
+
+        [Fact]
+        public void ThePaymentTestScreenShowsThePressedItemAndBuysNothing()
+        {
+            OpenDebugMenu();
+            Tap("testPaymentButton");
+            WaitFor<TestPaymentAction>();
+            Tap("itemButtons1");
+            Assert.Contains("message: 1", Game.Screen());
+            Assert.DoesNotContain(Server.Requests, r => r.Path.Contains("payment") || r.Path.Contains("appstore"));
+        }
+
+        [Fact]
+        public void TheSkeletonTestScreenOpensFromTheDebugMenu()
+        {
+            OpenDebugMenu();
+            Tap("testSkeletonButton");
+            WaitFor<TestSkeletonAction>();
+            Assert.DoesNotContain(Game.OpenActions(), a => a is DebugMenuAction || a is TitleAction);
+        }
+    }
+}
