@@ -116,6 +116,9 @@ namespace UnityEngine
             foreach (var p in json.EnumerateObject())
             {
                 FieldInfo f;
+                // "children": names of blank children the prefab nests under this part.
+                if (p.Name == "children" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
+                    foreach (var n in p.Value.EnumerateArray()) s_shapeless.Add(Child(c, n.GetString()));
                 if (!fields.TryGetValue(p.Name, out f)) continue;
                 var t = f.FieldType;
                 var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
@@ -138,9 +141,32 @@ namespace UnityEngine
                     var cur = f.GetValue(c);
                     if (cur == null || (cur is Object co && Object.IsNull(co))) f.SetValue(c, cur = BlankValue(t, f.Name, c, depth, chain));
                     if (cur is Component pc) Apply(pc, p.Value, depth + 1, chain);
+                    Reparent(c, fields, cur, p.Value);
                 }
                 else f.SetValue(c, Resources.Convert(p.Value, t));
             }
+        }
+
+        // "parent": the owner's field whose part holds this part in the prefab (its nesting), or
+        // else the name of a blank child of the owner that holds it.
+        static void Reparent(Component owner, Dictionary<string, FieldInfo> fields, object part, JsonElement json)
+        {
+            JsonElement name;
+            FieldInfo f;
+            if (!json.TryGetProperty("parent", out name)) return;
+            object holder = null;
+            if (fields.TryGetValue(name.GetString(), out f)) holder = f.GetValue(owner);
+            else
+            {
+                holder = owner.transform.m_children.Select(ch => ch.gameObject).FirstOrDefault(g => g.name == name.GetString());
+                if (holder == null) { var g = Child(owner, name.GetString()); s_shapeless.Add(g); holder = g; }
+            }
+            var to = holder is Component hc ? hc.transform : holder is GameObject hg ? hg.transform : null;
+            var t = part is Component pc ? pc.transform : part is GameObject pg ? pg.transform : null;
+            if (to == null || t == null || t.m_parent == to) return;
+            if (t.m_parent != null) t.m_parent.m_children.Remove(t);
+            t.m_parent = to;
+            to.m_children.Add(t);
         }
 
         static bool IsPart(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }

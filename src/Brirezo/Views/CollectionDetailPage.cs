@@ -103,9 +103,8 @@ namespace Brirezo.Views
 
 		private void OnPhotoScaleButtonClick()
 		{
-			// currentIndex is 1-based, hence the -1.
 			if(PhotoScaleEvent != null)
-				PhotoScaleEvent(_photoAssetPathes[photoIndicator.currentIndex - 1]);
+				PhotoScaleEvent(_photoAssetPathes[photoIndicator.currentIndex]);
 		}
 		
 		private void OnPhotoChangeButtonClick()
