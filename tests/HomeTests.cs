@@ -1,6 +1,7 @@
 // Home and account jobs: registration, debug menus, my page, menu and options, mail, missions and
 // achievements, the BGM player, library and collection, movie/photo/sign scaling, the tutorial.
 using System.Linq;
+using Brirezo.Services;
 using Brirezo.Views;
 using Headless;
 using UnityEngine;
@@ -12,6 +13,36 @@ namespace Brirezo.Tests
     public class HomeTests : GameTest
     {
         public HomeTests(ServerFixture f) : base(f) { }
+
+        /// <summary>Taps the k-th control (1-based) of this name, for lists of like rows.</summary>
+        static void TapNth(string name, int k)
+        {
+            var controls = Game.Controls();
+            int seen = 0;
+            for (int i = 0; i < controls.Count; i++)
+                if (controls[i].name == name && ++seen == k) { Assert.True(Game.Click(i + 1)); Game.Settle(); return; }
+            Assert.Fail(name + " #" + k + " is not on the screen:\n" + Game.Screen());
+        }
+
+        [Fact]
+        public void RegistrationSwitchesToTheOtherSaveData()
+        {
+            BootTo<TitleAction>();
+            Tap("dataSelectButton");
+            WaitFor<RegistrationAction>();
+            Assert.Contains("nowFileName: ファイルB", Game.Screen());
+            Tap("unselect");
+            Tap("changeButton");
+            WaitFor<RegistrationDataSelectAction>();
+            var screen = Game.Screen();
+            Assert.Contains("savedataName: 「ファイルA」", screen);
+            Assert.Contains("userName: Hanako", screen);
+            Assert.Contains("userLv: 30", screen);
+            Tap("confirmButton");
+            WaitFor<TitleAction>();
+            Assert.Contains(Server.Requests, r => r.Path == "/guestaccount/set_savedata" && r.Form["savedata_type"] == "1");
+            Assert.DoesNotContain("RegistrationView", Game.Screen());
+        }
 
         [Fact]
         public void MyPageShowsTheNoticesHeaderAndSecretaryAndOpensTheMenu()
@@ -27,6 +58,133 @@ namespace Brirezo.Tests
             FrameLoop.Run(200);
             Tap("subMenuButton");
             WaitFor<MenuAction>();
+        }
+
+        [Fact]
+        public void OptionsShowTheVolumesAndSavePowerSaving()
+        {
+            LoginToMypage();
+            Tap("subMenuButton");
+            Tap("optionButton");
+            var option = WaitFor<OptionAction>();
+            Assert.Contains("bgmText: 40%", Game.Screen());
+            option.view.bgmSlider.value = 75;
+            Assert.Equal("75%", option.view.bgmText.text);
+            Tap("powerSaveOnToggle");
+            Tap("closeButton");
+            var settings = Or.DI.Container.Get<UserSettingsService>();
+            Assert.True(settings.powerSave);
+            Assert.Equal(75u, settings.bgmVolume);
+            Assert.DoesNotContain("OptionView", Game.Screen());
+        }
+
+        [Fact]
+        public void MailListOpensAMailAndDeletesIt()
+        {
+            LoginToMypage();
+            Tap("subMenuButton");
+            Tap("mailButton");
+            WaitFor<MailAction>();
+            var screen = Game.Screen();
+            Assert.Contains("title: Login bonus", screen);
+            Assert.Contains("period: 2018年01月15日 / 23:59:59", screen);
+            Assert.Contains("title: Welcome gift", screen);
+            TapNth("confirmButton", 1);
+            WaitFor<MailDetailAction>();
+            Assert.Contains("content: Thank you for playing. / Here is your gift.", Game.Screen());
+            Assert.Contains(Server.Requests, r => r.Command == "MailBox.open" && r.Args[0].ToString() == "501");
+            Assert.Contains(Server.Requests, r => r.Command == "MailBox.delete" && r.Args[0].ToString() == "501");
+            Server.ClearRequests();
+            Tap("closeButton");
+            Assert.True(Server.WasCalled("MailBox.get_subjects"));
+            Assert.DoesNotContain("MailDetailView", Game.Screen());
+        }
+
+        [Fact]
+        public void MissionRewardIsReceivedAndTheListRefreshed()
+        {
+            LoginToMypage();
+            Tap("missionButton");
+            WaitFor<MissionAction>();
+            var screen = Game.Screen();
+            Assert.Contains("missionNameText: Clear quest 1-1", screen);
+            Assert.Contains("achievementText: 1/10", screen);
+            Assert.Contains("button getButton (disabled)", screen);
+            Tap("getButton");
+            WaitFor<RewardPopupAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "GrowthMission.confirm" && r.Args.ToJsonString() == "[11,1]");
+            Assert.Contains("missionName: Clear quest 1-1", Game.Screen());
+            Tap("confirmButton");
+            screen = Game.Screen();
+            Assert.DoesNotContain("RewardPopupView", screen);
+            Assert.DoesNotContain("Log in today", screen);
+            Assert.Equal(0, Game.Find("getButton") > 0 && Game.Controls()[Game.Find("getButton") - 1].GetComponent<Button>().interactable ? 1 : 0);
+        }
+
+        [Fact]
+        public void AchievementsShowFramesListAndDetail()
+        {
+            LoginToMypage();
+            Tap("subMenuButton");
+            Tap("AchievementButton");
+            WaitFor<AchievementAction>();
+            Assert.True(Server.WasCalled("Achievement.get_all"));
+            Tap("framechanege_btn_on0");
+            Tap("SelectButton");
+            TapNth("SelectButton", 2);
+            var screen = Game.Screen();
+            Assert.Contains("Name_txt: First Steps", screen);
+            Assert.Contains("condition_txt: Do First Steps", screen);
+            Assert.Contains("attained_at_date_txt: 2017-11-30 10:00:00", screen);
+            Tap("closeButton");
+            Tap("ListModeButton");
+            Assert.Contains("Name_txt: Summer Memory", Game.Screen());
+        }
+
+        [Fact]
+        public void BgmPlayerSavesTheChosenTrack()
+        {
+            LoginToMypage();
+            Tap("subMenuButton");
+            Tap("optionButton");
+            Tap("BgmPlayerButton");
+            WaitFor<BgmPlayerPopupAction>();
+            Assert.True(Server.WasCalled("BgmPlayer.get_bgm_list"));
+            Assert.Equal(3, Game.Controls().Count(c => c.name == "ButtonUI"));
+            var xmas = Object.FindObjectsOfType<BgmPlayerItem>().First(i => i.getBgmFileName() == "xmas");
+            Assert.True(Game.Click(Game.Controls().IndexOf(xmas.GetComponentInChildren<Button>().gameObject) + 1));
+            Game.Settle();
+            Tap("closeButton");
+            Assert.Contains(Server.Requests, r => r.Command == "BgmPlayer.update" && r.Args[0].ToString() == "xmas");
+            Assert.Equal("xmas", Or.DI.Container.Get<Core.Engine>().user.status.bgm);
+            Assert.DoesNotContain("BgmPlayerPopupView", Game.Screen());
+        }
+
+        [Fact]
+        public void CollectionShowsCardsDetailPhotoAndSign()
+        {
+            LoginToMypage();
+            Tap("collectionListButton");
+            WaitFor<LibraryAction>();
+            Tap("CollectionButton");
+            WaitFor<CollectionListAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "CardBook.get_cards" && r.Args.ToJsonString() == "[1,12,0]");
+            Assert.Contains("cardName: Alice", Game.Screen());
+            TapNth("button", 1);
+            WaitFor<CollectionDetailAction>();
+            var screen = Game.Screen();
+            Assert.Contains("cardName: Alice the Swordswoman", screen);
+            Assert.Contains("voiceActor: Voice of Alice", screen);
+            TapNth("photoScaleButton", 2);
+            var photo = WaitFor<PhotoScalingAction>();
+            Assert.Equal("full", photo.view.image.sprite.name);
+            Tap("closeButton");
+            TapNth("signScaleButton", 2);
+            WaitFor<SignScalingAction>();
+            Assert.Contains("fullname: Alice the Swordswoman", Game.Screen());
+            Tap("closeButton");
+            Tap("closeButton");
+            Assert.Contains(Server.Requests, r => r.Command == "CardBook.reset_new" && r.Args.ToJsonString() == "[[10100101]]");
         }
     }
 }

@@ -122,7 +122,8 @@ namespace UnityEngine
                 if (!fields.TryGetValue(p.Name, out f)) continue;
                 var t = f.FieldType;
                 var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
-                if (elem != null && IsPart(elem) && p.Value.ValueKind == JsonValueKind.Array)
+                // Parts, or plain serializable classes holding parts (one blank element each).
+                if (elem != null && (IsPart(elem) || elem.IsClass && elem != typeof(string) && !typeof(Object).IsAssignableFrom(elem)) && p.Value.ValueKind == JsonValueKind.Array)
                 {
                     var parts = new List<object>();
                     int i = 0;
