@@ -186,5 +186,114 @@ namespace Brirezo.Tests
             Tap("closeButton");
             Assert.Contains(Server.Requests, r => r.Command == "CardBook.reset_new" && r.Args.ToJsonString() == "[[10100101]]");
         }
+            [Fact]
+        public void TutorialTalksWaitsForTapsPlaysTheMovieAndCompletes()
+        {
+            Server.Edit(d => d["user"]["status"]["tutorial_stage"] = 3);
+            Handheld.playedMovies.Clear();
+            LoginToMypage();
+            Assert.True(Server.WasCalled("Tutorial.enter_sp"));
+            Assert.Contains("_message: Welcome, president!", Game.Screen());
+            Tap("button");
+            var tutorial = Object.FindObjectOfType<Tutorial.ModalTutorial>();
+            Assert.True(tutorial.image.gameObject.activeSelf);
+            Assert.True(tutorial.arrow.activeSelf);
+            Assert.Equal("tutorial_01", tutorial.imageSelector.selectedKey);
+            // The highlighted button is tapped through the guard's hole.
+            Tap("missionButton");
+            WaitFor<MypageAction>();
+            FrameLoop.RunUntil(() => Server.WasCalled("Tutorial.complete"), 30);
+            Game.Settle();
+            Assert.Contains(Server.Requests, r => r.Command == "Tutorial.click" && r.Args.ToJsonString() == "[3,2]");
+            Assert.Contains(Server.Requests, r => r.Command == "Tutorial.complete" && r.Args.ToJsonString() == "[3]");
+            Assert.Contains(Handheld.playedMovies, m => m.EndsWith("sp/movie/op.mp4"));
+            Assert.Null(Object.FindObjectOfType<Tutorial.ModalTutorial>());
+            Assert.Equal(1, Server.Requests.Count(r => r.Command == "Tutorial.enter_sp"));
+        }
+
+        [Fact]
+        public void DebugMenuSetsTheGuestAccountAndShowsTheLinkage()
+        {
+            BootTo<TitleAction>();
+            Tap("platformId");
+            WaitFor<DebugMenuAction>();
+            Assert.Contains("フレームレート変更", Game.Screen());
+            Tap("linkageButton");
+            WaitFor<DebugLinkageAction>();
+            Assert.Contains("Guest Platform ID:", Game.Screen());
+            Tap("closeButton");
+            Tap("debugGuestIdSettingButton");
+            WaitFor<DebugGuestIdSettingAction>();
+            Assert.True(Game.Type(Game.Find("guestPlatformId"), "g200002"));
+            Assert.True(Game.Type(Game.Find("guestSecureToken"), "5ecfe7"));
+            Tap("okButton");
+            WaitFor<TitleAction>();
+            // The next start logs in with the account set here.
+            Tap("clickArea");
+            WaitFor<RegistrationWorldSelectAction>();
+            Assert.False(Server.WasCalled("/guestaccount/create"));
+            Assert.Contains(Server.Requests, r => r.Path == "/guestaccount/get_savedata" && r.Form["platform_id"] == "g200002" && r.Form["secure_token"] == "5ecfe7");
+        }
+
+        [Fact]
+        public void DebugLoginAsksForTheIdBeforeTheTitle()
+        {
+            // A debug build: the setting is read when the start-up runs, on the first frames.
+            typeof(BootstrapAction).GetField("s_initialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+            Game.Boot();
+            ConfigService.instance.general.IS_DEBUG_LOGIN = true;
+            WaitFor<DebugLoginAction>();
+            Assert.Contains("field \"1000\"", Game.Screen());
+            Assert.True(Game.Type(Game.Find("platformIdField"), "2345"));
+            Tap("loginButton");
+            WaitFor<TitleAction>();
+            Assert.Equal("2345", PlayerPrefs.GetString("DebugLoginAction.torvatraId"));
+            Assert.Equal("2345", Or.DI.Container.Get<UserService>().debugTorvatraPlatformId);
+        }
+
+        [Fact]
+        public void StorePlatformPopupsCacheClearAndPresentBackup()
+        {
+            // The store's own popups: the platform is fixed to Google Play, so the title never
+            // offers them; they are opened through the dispatcher as the title and menu would.
+            BootTo<TitleAction>();
+            var dispatcher = Or.DI.Container.Get<Core.Dispatcher>();
+            dispatcher.AddPopupAction<CacheClearPopupAction>();
+            WaitFor<CacheClearPopupAction>();
+            Tap("confirmButton");
+            WaitFor<CacheClearConfirmPopupAction>();
+            Assert.DoesNotContain("CacheClearPopupView", Game.Screen());
+            Tap("confirmButton");
+            Assert.DoesNotContain("CacheClearConfirmPopupView", Game.Screen());
+
+            dispatcher.AddPopupAction<PresentBackupPopupAction>();
+            WaitFor<PresentBackupPopupAction>();
+            Tap("checkBoxButton");
+            Tap("ConfirmButton");
+            Assert.Equal("checked", PlayerPrefs.GetString("PresentBackupChecked"));
+        }
+
+        [Fact]
+        public void RulesAndTheDialogueLogOpenOverMyPage()
+        {
+            // The rules popup is the menu's on the other stores; the log is the scenario's.
+            LoginToMypage();
+            var dispatcher = Or.DI.Container.Get<Core.Dispatcher>();
+            dispatcher.AddPopupAction<RuleAction>();
+            WaitFor<RuleAction>();
+            Tap("closeButton");
+            Assert.DoesNotContain("RuleView", Game.Screen());
+
+            var log = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>>
+            {
+                new System.Collections.Generic.Dictionary<string, string> { { "card_name", "Alice" }, { "text", "Good morning!" } },
+            };
+            dispatcher.AddPopupAction<LogPopupAction>(new LogPopupAction.Args(log));
+            WaitFor<LogPopupAction>();
+            Assert.Contains("chara: Alice", Game.Screen());
+            Assert.Contains("text: Good morning!", Game.Screen());
+            Tap("closeButton");
+            Assert.DoesNotContain("LogPopupView", Game.Screen());
+        }
     }
 }

@@ -46,7 +46,7 @@ namespace Brirezo.ServerStandIn
     ///   "new_user": merged into "user" when /guestaccount/create makes a new account;
     ///   "rpc": command -> the "body" of a 200 answer;
     ///   "rpc_status": command -> a status_code to answer instead (a wrong answer);
-    ///   "rpc_writes": command -> {"dotted.path.in.user": index of the arg written there};
+    ///   "rpc_writes": command -> {"dotted.path.in.user": index of the arg written there, or {"value": v}};
     ///   "asset_bundles": bundle paths (or whole index entries) listed in the asset index;
     ///   "index_password": the password the index is encrypted with.
     /// "{server}" in any answer becomes this server's base URL. A path or command the data does not
@@ -303,17 +303,24 @@ namespace Brirezo.ServerStandIn
             if (!(m_data["user"] is JsonObject)) m_data["user"] = new JsonObject();
             foreach (var target in targets)
             {
+                // {"value": v} writes v itself (e.g. a stage the command completes).
+                if (target.Value is JsonObject fixedValue) { WriteAt(target.Key, fixedValue["value"]?.DeepClone()); continue; }
                 int index = target.Value.GetValue<int>();
                 var value = args is JsonArray a && index >= 0 && index < a.Count ? a[index]?.DeepClone() : null;
-                var node = (JsonObject)m_data["user"];
-                var names = target.Key.Split('.');
-                for (int i = 0; i < names.Length - 1; i++)
-                {
-                    if (!(node[names[i]] is JsonObject next)) node[names[i]] = next = new JsonObject();
-                    node = next;
-                }
-                node[names[names.Length - 1]] = value;
+                WriteAt(target.Key, value);
             }
+        }
+
+        void WriteAt(string path, JsonNode value)
+        {
+            var node = (JsonObject)m_data["user"];
+            var names = path.Split('.');
+            for (int i = 0; i < names.Length - 1; i++)
+            {
+                if (!(node[names[i]] is JsonObject next)) node[names[i]] = next = new JsonObject();
+                node = next;
+            }
+            node[names[names.Length - 1]] = value;
         }
 
         static void Merge(JsonObject into, JsonObject from)

@@ -131,6 +131,12 @@ namespace UnityEngine
                     {
                         var part = BlankValue(elem, f.Name + i++, c, depth, chain);
                         if (part is Component pc && e.ValueKind == JsonValueKind.Object) Apply(pc, e, depth + 1, chain);
+                        else if (part != null && !(part is Object) && e.ValueKind == JsonValueKind.Object)
+                            foreach (var v in e.EnumerateObject())
+                            {
+                                var pf = part.GetType().GetField(v.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                                if (pf != null && !typeof(Object).IsAssignableFrom(pf.FieldType)) pf.SetValue(part, Resources.Convert(v.Value, pf.FieldType));
+                            }
                         parts.Add(part);
                     }
                     var list = (IList)(t.IsArray ? Array.CreateInstance(elem, parts.Count) : Activator.CreateInstance(t));
