@@ -61,6 +61,32 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void MyPageRaisesTheLevelShowsPosterMaintenanceAndCampaign()
+        {
+            Server.Edit(d =>
+            {
+                d["rpc"]["MagicShop.get_campaign"] = System.Text.Json.Nodes.JsonNode.Parse("{\"campaign_data\":{\"message\":\"Double magic stones until Sunday!\"},\"user_status\":{\"new\":true}}");
+                d["rpc"]["Poster.get"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"poster_id\":5,\"url\":\"\"}]");
+                d["rpc"]["General.get_maintenance_notification"] = 3600;
+                d["rpc_writes"]["UserGrowth.try_grow"] = System.Text.Json.Nodes.JsonNode.Parse("{\"status.level\":{\"value\":13}}");
+                d["asset_bundles"].AsArray().Add("Poster_ios/5");
+            });
+            var mypage = LoginToMypage();
+            var balloons = mypage.view.mypage_Alert.alert.GetComponentsInChildren<Text>(true).Select(t => t.text).ToList();
+            Assert.Contains("社長レベルが13に上がりました", balloons);
+            var screen = Game.Screen();
+            Assert.Contains("level: 13", screen);
+            Assert.Contains("timeText:", screen);
+            Assert.True(mypage.view.PosterObj.activeSelf);
+            Assert.Equal("5", mypage.view.posterImage.sprite.name);
+            // The notices wait for the poster; the campaign balloon waits for the notices.
+            Tap("closeButton");
+            Assert.False(mypage.view.PosterObj.activeSelf);
+            FrameLoop.RunUntil(() => Game.Screen().Contains("BaloonText: Double magic stones until Sunday!"), 30);
+            Assert.Contains("BaloonText: Double magic stones until Sunday!", Game.Screen());
+        }
+
+        [Fact]
         public void OptionsShowTheVolumesAndSavePowerSaving()
         {
             LoginToMypage();
