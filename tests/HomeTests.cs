@@ -45,6 +45,43 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void AnEmptyMailboxShowsTheEmptyMessage()
+        {
+            Server.Edit(d => d["rpc"]["MailBox.get_subjects"] = new System.Text.Json.Nodes.JsonArray());
+            LoginToMypage();
+            Tap("subMenuButton");
+            Tap("mailButton");
+            var mail = WaitFor<MailAction>();
+            Assert.True(mail.view.emptyMessage.activeSelf);
+            Assert.False(mail.view.items.activeSelf);
+            Assert.DoesNotContain("title:", Game.Screen());
+        }
+
+        [Fact]
+        public void ALateMissionClaimShowsTheExpiryAlert()
+        {
+            Server.Edit(d => d["rpc"]["GrowthMission.confirm"]["prize"] = false);
+            LoginToMypage();
+            Tap("missionButton");
+            WaitFor<MissionAction>();
+            Tap("getButton");
+            var screen = Game.Screen();
+            Assert.Contains("期限が終了しています", screen);
+            Assert.DoesNotContain("RewardPopupView", screen);
+            Assert.Contains("missionNameText: Clear quest 1-1", screen);
+        }
+
+        [Fact]
+        public void NoSaveDataIsANetworkFailure()
+        {
+            Server.Edit(d => d["http"]["/guestaccount/get_savedata"]["savedata"] = new System.Text.Json.Nodes.JsonArray());
+            BootTo<TitleAction>();
+            Tap("dataSelectButton");
+            Assert.Contains("通信に失敗しました", Game.Screen());
+            Assert.False(Server.WasCalled("/guestaccount/set_savedata"));
+        }
+
+        [Fact]
         public void MyPageShowsTheNoticesHeaderAndSecretaryAndOpensTheMenu()
         {
             var mypage = LoginToMypage();
@@ -187,7 +224,7 @@ namespace Brirezo.Tests
         }
 
         [Fact]
-        public void CollectionShowsCardsDetailPhotoAndSign()
+        public void CollectionShowsCardsDetailPhotoSignAndGift()
         {
             LoginToMypage();
             Tap("collectionListButton");
@@ -208,6 +245,14 @@ namespace Brirezo.Tests
             TapNth("signScaleButton", 2);
             WaitFor<SignScalingAction>();
             Assert.Contains("fullname: Alice the Swordswoman", Game.Screen());
+            Tap("closeButton");
+            TapNth("giftButton", 2);
+            WaitFor<CollectionGiftAction>();
+            Tap("honmeiButton");
+            WaitFor<CollectionGift15021402Action>();
+            Assert.Contains(Server.Requests, r => r.Command == "CardBook.get_card_situation_text" && r.Args.ToJsonString() == "[10100101,15021402]");
+            Assert.Contains("messageText: Happy Valentine's Day, president! I made these myself.", Game.Screen());
+            Tap("closeButton");
             Tap("closeButton");
             Tap("closeButton");
             Assert.Contains(Server.Requests, r => r.Command == "CardBook.reset_new" && r.Args.ToJsonString() == "[[10100101]]");
