@@ -124,6 +124,28 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void MyPageTakesTheEventsLooksAndOpensTheEvent()
+        {
+            Server.Edit(d =>
+            {
+                d["user"]["status"]["events"] = System.Text.Json.Nodes.JsonNode.Parse("[\"17083101\"]");
+                d["user"]["status"]["event_swf"] = System.Text.Json.Nodes.JsonNode.Parse("{\"17083101\":\"sp_event_17083101\"}");
+                d["rpc"]["Event.get_looks"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"object_name\":\"backgroundImage\",\"replacement_name\":\"xmas\"},{\"object_name\":\"bgm\",\"replacement_name\":\"xmas\"}]");
+                d["asset_bundles"].AsArray().Add("LwfdatasEvent/17083101");
+                d["asset_bundles"].AsArray().Add("MypageBackground/bg_mypage_xmas_01");
+            });
+            var mypage = LoginToMypage();
+            Assert.Contains(Server.Requests, r => r.Command == "Event.get_looks" && r.Args.ToJsonString() == "[\"mypage\"]");
+            Assert.Equal("bg_mypage_xmas_01", mypage.view.background.GetComponent<Image>().sprite.name);
+            Assert.Equal("xmas", Or.DI.Container.Get<SoundService>().getTopPageBGM());
+            FrameLoop.Run(200);
+            Tap("EventButtonPlayer(Clone)");
+            // The event's own screen loads next (its data belongs to the event).
+            FrameLoop.RunUntil(() => Server.WasCalled("Event17083101.get"), 30);
+            Assert.True(Server.WasCalled("Event17083101.get"));
+        }
+
+        [Fact]
         public void OptionsShowTheVolumesAndSavePowerSaving()
         {
             LoginToMypage();
