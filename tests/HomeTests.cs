@@ -146,6 +146,32 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void BirthdayPopupCongratulatesThenHandsOverThePresent()
+        {
+            // The popup belongs to the third-anniversary event's screen, reached from my page.
+            Server.Edit(d =>
+            {
+                d["user"]["status"]["events"] = System.Text.Json.Nodes.JsonNode.Parse("[\"17083101\"]");
+                d["user"]["status"]["event_swf"] = System.Text.Json.Nodes.JsonNode.Parse("{\"17083101\":\"sp_event_17083101\"}");
+                d["rpc"]["Event17083101.get"] = System.Text.Json.Nodes.JsonNode.Parse("{\"bg_img_name\":\"bg_01\",\"count\":3,\"vote_type\":0,\"is_birth_day\":true}");
+                d["rpc"]["Event17083101.save_enter_log"] = null;
+                d["rpc"]["Event17083101.get_special_present"] = System.Text.Json.Nodes.JsonNode.Parse("{\"item_name\":\"Cake\",\"quantity\":1,\"image_id\":1}");
+                d["asset_bundles"].AsArray().Add("LwfdatasEvent/17083101");
+                d["asset_bundles"].AsArray().Add("EventImages/17083101");
+            });
+            LoginToMypage();
+            FrameLoop.Run(200);
+            Tap("EventButtonPlayer(Clone)");
+            FrameLoop.RunUntil(() => Game.Screen().Contains("3周年おめでとうございます"), 60);
+            Game.Settle();
+            Assert.Contains("社長、3周年おめでとうございます！", Game.Screen());
+            Assert.False(Server.WasCalled("Event17083101.get_special_present"));
+            Tap("tapArea");
+            Assert.True(Server.WasCalled("Event17083101.get_special_present"));
+            Assert.Contains("Event17083101ItemGetView", Game.Screen());
+        }
+
+        [Fact]
         public void OptionsShowTheVolumesAndSavePowerSaving()
         {
             LoginToMypage();
