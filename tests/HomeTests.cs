@@ -82,6 +82,20 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void RegistrationLinkageIsOfferedWithoutAPlatformSave()
+        {
+            Server.Edit(d => d["http"]["/guestaccount/get_savedata"]["savedata"].AsArray().RemoveAt(0));
+            BootTo<TitleAction>();
+            Tap("dataSelectButton");
+            WaitFor<RegistrationAction>();
+            Tap("torvatraLinkageButton");
+            WaitFor<RegistrationLinkageAction>();
+            Tap("cancelButton");
+            Assert.DoesNotContain("RegistrationLinkageView", Game.Screen());
+            Assert.Contains("RegistrationView", Game.Screen());
+        }
+
+        [Fact]
         public void MyPageShowsTheNoticesHeaderAndSecretaryAndOpensTheMenu()
         {
             var mypage = LoginToMypage();
@@ -93,6 +107,12 @@ namespace Brirezo.Tests
             Assert.True(Server.WasCalled("Deck.get_secretary"));
             Assert.True(Server.WasCalled("General.get_maintenance_notification"));
             FrameLoop.Run(200);
+            // The company button slides the menus away; a tap on the background brings them back.
+            float y = mypage.view.headerMenu.transform.position.y;
+            Tap("companyButton");
+            Assert.Equal(y + 200f, mypage.view.headerMenu.transform.position.y, 1);
+            Tap("background");
+            Assert.Equal(y, mypage.view.headerMenu.transform.position.y, 1);
             Tap("subMenuButton");
             WaitFor<MenuAction>();
         }
@@ -269,6 +289,23 @@ namespace Brirezo.Tests
             Assert.Contains(Server.Requests, r => r.Command == "BgmPlayer.update" && r.Args[0].ToString() == "xmas");
             Assert.Equal("xmas", Or.DI.Container.Get<Core.Engine>().user.status.bgm);
             Assert.DoesNotContain("BgmPlayerPopupView", Game.Screen());
+        }
+
+        [Fact]
+        public void BgmPlayerResetsTheSavedTrack()
+        {
+            Server.Edit(d => d["user"]["status"]["bgm_file_name"] = "onsen");
+            LoginToMypage();
+            Tap("subMenuButton");
+            Tap("optionButton");
+            Tap("BgmPlayerButton");
+            var player = WaitFor<BgmPlayerPopupAction>();
+            Assert.True(player.view.ResetButton.interactable);
+            Tap("ResetButton");
+            Assert.True(Server.WasCalled("BgmPlayer.reset"));
+            Assert.False(player.view.ResetButton.interactable);
+            Tap("closeButton");
+            Assert.False(Server.WasCalled("BgmPlayer.update"));
         }
 
         [Fact]
