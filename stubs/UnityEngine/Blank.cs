@@ -6,7 +6,8 @@
 // component the code asks it for. Where the project ships the serialized values of a class (a
 // view's or prefab's parts, as Resources/Prefabs/<class>.json), they are written over the blanks:
 // a JSON object for a component or GameObject field describes that part, a JSON array for an
-// array of them gives one blank part per element.
+// array of them gives one blank part per element; in a part's object, "parent" names the field
+// (or blank child) that holds it and "children" names blank children nested under it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
