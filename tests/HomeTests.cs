@@ -292,6 +292,17 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void WithoutTheSoundTrackItemThereIsNoBgmPlayer()
+        {
+            Server.Edit(d => d["user"]["status"]["effects"] = new System.Text.Json.Nodes.JsonArray());
+            LoginToMypage();
+            Tap("subMenuButton");
+            Tap("optionButton");
+            WaitFor<OptionAction>();
+            Assert.Equal(0, Game.Find("BgmPlayerButton"));
+        }
+
+        [Fact]
         public void BgmPlayerResetsTheSavedTrack()
         {
             Server.Edit(d => d["user"]["status"]["bgm_file_name"] = "onsen");
@@ -318,6 +329,9 @@ namespace Brirezo.Tests
             WaitFor<CollectionListAction>();
             Assert.Contains(Server.Requests, r => r.Command == "CardBook.get_cards" && r.Args.ToJsonString() == "[1,12,0]");
             Assert.Contains("cardName: Alice", Game.Screen());
+            // Only the shelves the player has cards on are offered.
+            Assert.True(Game.Find("collaboStaffButton") > 0);
+            Assert.Equal(0, Game.Find("specialStaffButton"));
             TapNth("button", 1);
             WaitFor<CollectionDetailAction>();
             var screen = Game.Screen();
