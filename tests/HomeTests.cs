@@ -47,8 +47,13 @@ namespace Brirezo.Tests
         [Fact]
         public void AnEmptyMailboxShowsTheEmptyMessage()
         {
-            Server.Edit(d => d["rpc"]["MailBox.get_subjects"] = new System.Text.Json.Nodes.JsonArray());
-            LoginToMypage();
+            Server.Edit(d =>
+            {
+                d["rpc"]["MailBox.get_subjects"] = new System.Text.Json.Nodes.JsonArray();
+                d["rpc"]["MailBox.get_summary"]["count"] = 0;
+            });
+            var mypage = LoginToMypage();
+            Assert.False(mypage.view.subMenuInformation.activeSelf);
             Tap("subMenuButton");
             Tap("mailButton");
             var mail = WaitFor<MailAction>();
@@ -106,6 +111,8 @@ namespace Brirezo.Tests
             Assert.Contains("companyName: たろうさんの会社", Game.Screen());
             Assert.True(Server.WasCalled("Deck.get_secretary"));
             Assert.True(Server.WasCalled("General.get_maintenance_notification"));
+            // Two unread mails light the sub menu's badge.
+            Assert.True(mypage.view.subMenuInformation.activeSelf);
             FrameLoop.Run(200);
             // The company button slides the menus away; a tap on the background brings them back.
             float y = mypage.view.headerMenu.transform.position.y;
