@@ -394,7 +394,12 @@ namespace Brirezo.Tests
             BootTo<TitleAction>();
             Tap("platformId");
             WaitFor<DebugMenuAction>();
-            Assert.Contains("フレームレート変更", Game.Screen());
+            Assert.Contains("フレームレート変更 / (now:60)", Game.Screen());
+            Tap("changeFrameRateButton");
+            Assert.Contains("フレームレート変更 / (now:30)", Game.Screen());
+            Assert.Equal(30, Application.targetFrameRate);
+            Tap("changeFrameRateButton");
+            Assert.Equal(60, Application.targetFrameRate);
             Tap("linkageButton");
             WaitFor<DebugLinkageAction>();
             Assert.Contains("Guest Platform ID:", Game.Screen());
