@@ -1,6 +1,7 @@
 // Home and account jobs: registration, debug menus, my page, menu and options, mail, missions and
 // achievements, the BGM player, library and collection, movie/photo/sign scaling, the tutorial.
 using System.Linq;
+using Brirezo.Services;
 using Brirezo.Views;
 using Headless;
 using UnityEngine;
@@ -13,6 +14,92 @@ namespace Brirezo.Tests
     {
         public HomeTests(ServerFixture f) : base(f) { }
 
+        /// <summary>Taps the k-th control (1-based) of this name, for lists of like rows.</summary>
+        static void TapNth(string name, int k)
+        {
+            var controls = Game.Controls();
+            int seen = 0;
+            for (int i = 0; i < controls.Count; i++)
+                if (controls[i].name == name && ++seen == k) { Assert.True(Game.Click(i + 1)); Game.Settle(); return; }
+            Assert.Fail(name + " #" + k + " is not on the screen:\n" + Game.Screen());
+        }
+
+        [Fact]
+        public void RegistrationSwitchesToTheOtherSaveData()
+        {
+            BootTo<TitleAction>();
+            Tap("dataSelectButton");
+            WaitFor<RegistrationAction>();
+            Assert.Contains("nowFileName: ファイルB", Game.Screen());
+            Tap("unselect");
+            Tap("changeButton");
+            WaitFor<RegistrationDataSelectAction>();
+            var screen = Game.Screen();
+            Assert.Contains("savedataName: 「ファイルA」", screen);
+            Assert.Contains("userName: Hanako", screen);
+            Assert.Contains("userLv: 30", screen);
+            Tap("confirmButton");
+            WaitFor<TitleAction>();
+            Assert.Contains(Server.Requests, r => r.Path == "/guestaccount/set_savedata" && r.Form["savedata_type"] == "1");
+            Assert.DoesNotContain("RegistrationView", Game.Screen());
+        }
+
+        [Fact]
+        public void AnEmptyMailboxShowsTheEmptyMessage()
+        {
+            Server.Edit(d =>
+            {
+                d["rpc"]["MailBox.get_subjects"] = new System.Text.Json.Nodes.JsonArray();
+                d["rpc"]["MailBox.get_summary"]["count"] = 0;
+            });
+            var mypage = LoginToMypage();
+            Assert.False(mypage.view.subMenuInformation.activeSelf);
+            Tap("subMenuButton");
+            Tap("mailButton");
+            var mail = WaitFor<MailAction>();
+            Assert.True(mail.view.emptyMessage.activeSelf);
+            Assert.False(mail.view.items.activeSelf);
+            Assert.DoesNotContain("title:", Game.Screen());
+        }
+
+        [Fact]
+        public void ALateMissionClaimShowsTheExpiryAlert()
+        {
+            Server.Edit(d => d["rpc"]["GrowthMission.confirm"]["prize"] = false);
+            LoginToMypage();
+            Tap("missionButton");
+            WaitFor<MissionAction>();
+            Tap("getButton");
+            var screen = Game.Screen();
+            Assert.Contains("期限が終了しています", screen);
+            Assert.DoesNotContain("RewardPopupView", screen);
+            Assert.Contains("missionNameText: Clear quest 1-1", screen);
+        }
+
+        [Fact]
+        public void NoSaveDataIsANetworkFailure()
+        {
+            Server.Edit(d => d["http"]["/guestaccount/get_savedata"]["savedata"] = new System.Text.Json.Nodes.JsonArray());
+            BootTo<TitleAction>();
+            Tap("dataSelectButton");
+            Assert.Contains("通信に失敗しました", Game.Screen());
+            Assert.False(Server.WasCalled("/guestaccount/set_savedata"));
+        }
+
+        [Fact]
+        public void RegistrationLinkageIsOfferedWithoutAPlatformSave()
+        {
+            Server.Edit(d => d["http"]["/guestaccount/get_savedata"]["savedata"].AsArray().RemoveAt(0));
+            BootTo<TitleAction>();
+            Tap("dataSelectButton");
+            WaitFor<RegistrationAction>();
+            Tap("torvatraLinkageButton");
+            WaitFor<RegistrationLinkageAction>();
+            Tap("cancelButton");
+            Assert.DoesNotContain("RegistrationLinkageView", Game.Screen());
+            Assert.Contains("RegistrationView", Game.Screen());
+        }
+
         [Fact]
         public void MyPageShowsTheNoticesHeaderAndSecretaryAndOpensTheMenu()
         {
@@ -24,9 +111,371 @@ namespace Brirezo.Tests
             Assert.Contains("companyName: たろうさんの会社", Game.Screen());
             Assert.True(Server.WasCalled("Deck.get_secretary"));
             Assert.True(Server.WasCalled("General.get_maintenance_notification"));
+            // Two unread mails light the sub menu's badge.
+            Assert.True(mypage.view.subMenuInformation.activeSelf);
             FrameLoop.Run(200);
+            // The company button slides the menus away; a tap on the background brings them back.
+            float y = mypage.view.headerMenu.transform.position.y;
+            Tap("companyButton");
+            Assert.Equal(y + 200f, mypage.view.headerMenu.transform.position.y, 1);
+            Tap("background");
+            Assert.Equal(y, mypage.view.headerMenu.transform.position.y, 1);
             Tap("subMenuButton");
             WaitFor<MenuAction>();
+        }
+
+        [Fact]
+        public void MyPageRaisesTheLevelShowsPosterMaintenanceAndCampaign()
+        {
+            Server.Edit(d =>
+            {
+                d["rpc"]["MagicShop.get_campaign"] = System.Text.Json.Nodes.JsonNode.Parse("{\"campaign_data\":{\"message\":\"Double magic stones until Sunday!\"},\"user_status\":{\"new\":true}}");
+                d["rpc"]["Poster.get"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"poster_id\":5,\"url\":\"\"}]");
+                d["rpc"]["General.get_maintenance_notification"] = 3600;
+                d["rpc_writes"]["UserGrowth.try_grow"] = System.Text.Json.Nodes.JsonNode.Parse("{\"status.level\":{\"value\":13}}");
+                d["asset_bundles"].AsArray().Add("Poster_ios/5");
+            });
+            var mypage = LoginToMypage();
+            var balloons = mypage.view.mypage_Alert.alert.GetComponentsInChildren<Text>(true).Select(t => t.text).ToList();
+            Assert.Contains("社長レベルが13に上がりました", balloons);
+            var screen = Game.Screen();
+            Assert.Contains("level: 13", screen);
+            Assert.Contains("timeText:", screen);
+            Assert.True(mypage.view.PosterObj.activeSelf);
+            Assert.Equal("5", mypage.view.posterImage.sprite.name);
+            // The notices wait for the poster; the campaign balloon waits for the notices.
+            Tap("closeButton");
+            Assert.False(mypage.view.PosterObj.activeSelf);
+            FrameLoop.RunUntil(() => Game.Screen().Contains("BaloonText: Double magic stones until Sunday!"), 30);
+            Assert.Contains("BaloonText: Double magic stones until Sunday!", Game.Screen());
+        }
+
+        [Fact]
+        public void MyPageTakesTheEventsLooksAndOpensTheEvent()
+        {
+            Server.Edit(d =>
+            {
+                d["user"]["status"]["events"] = System.Text.Json.Nodes.JsonNode.Parse("[\"17083101\"]");
+                d["user"]["status"]["event_swf"] = System.Text.Json.Nodes.JsonNode.Parse("{\"17083101\":\"sp_event_17083101\"}");
+                d["rpc"]["Event.get_looks"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"object_name\":\"backgroundImage\",\"replacement_name\":\"xmas\"},{\"object_name\":\"bgm\",\"replacement_name\":\"xmas\"}]");
+                d["asset_bundles"].AsArray().Add("LwfdatasEvent/17083101");
+                d["asset_bundles"].AsArray().Add("MypageBackground/bg_mypage_xmas_01");
+            });
+            var mypage = LoginToMypage();
+            Assert.Contains(Server.Requests, r => r.Command == "Event.get_looks" && r.Args.ToJsonString() == "[\"mypage\"]");
+            Assert.Equal("bg_mypage_xmas_01", mypage.view.background.GetComponent<Image>().sprite.name);
+            Assert.Equal("xmas", Or.DI.Container.Get<SoundService>().getTopPageBGM());
+            FrameLoop.Run(200);
+            Tap("EventButtonPlayer(Clone)");
+            // The event's own screen loads next (its data belongs to the event).
+            FrameLoop.RunUntil(() => Server.WasCalled("Event17083101.get"), 30);
+            Assert.True(Server.WasCalled("Event17083101.get"));
+        }
+
+        [Fact]
+        public void BirthdayPopupCongratulatesThenHandsOverThePresent()
+        {
+            // The popup belongs to the third-anniversary event's screen, reached from my page.
+            Server.Edit(d =>
+            {
+                d["user"]["status"]["events"] = System.Text.Json.Nodes.JsonNode.Parse("[\"17083101\"]");
+                d["user"]["status"]["event_swf"] = System.Text.Json.Nodes.JsonNode.Parse("{\"17083101\":\"sp_event_17083101\"}");
+                d["rpc"]["Event17083101.get"] = System.Text.Json.Nodes.JsonNode.Parse("{\"bg_img_name\":\"bg_01\",\"count\":3,\"vote_type\":0,\"is_birth_day\":true}");
+                d["rpc"]["Event17083101.save_enter_log"] = null;
+                d["rpc"]["Event17083101.get_special_present"] = System.Text.Json.Nodes.JsonNode.Parse("{\"item_name\":\"Cake\",\"quantity\":1,\"image_id\":1}");
+                d["asset_bundles"].AsArray().Add("LwfdatasEvent/17083101");
+                d["asset_bundles"].AsArray().Add("EventImages/17083101");
+            });
+            LoginToMypage();
+            FrameLoop.Run(200);
+            Tap("EventButtonPlayer(Clone)");
+            FrameLoop.RunUntil(() => Game.Screen().Contains("3周年おめでとうございます"), 60);
+            Game.Settle();
+            Assert.Contains("社長、3周年おめでとうございます！", Game.Screen());
+            Assert.False(Server.WasCalled("Event17083101.get_special_present"));
+            Tap("tapArea");
+            Assert.True(Server.WasCalled("Event17083101.get_special_present"));
+            Assert.Contains("Event17083101ItemGetView", Game.Screen());
+        }
+
+        [Fact]
+        public void OptionsShowTheVolumesAndSavePowerSaving()
+        {
+            LoginToMypage();
+            Tap("subMenuButton");
+            Tap("optionButton");
+            var option = WaitFor<OptionAction>();
+            Assert.Contains("bgmText: 40%", Game.Screen());
+            option.view.bgmSlider.value = 75;
+            Assert.Equal("75%", option.view.bgmText.text);
+            Tap("powerSaveOnToggle");
+            Tap("closeButton");
+            var settings = Or.DI.Container.Get<UserSettingsService>();
+            Assert.True(settings.powerSave);
+            Assert.Equal(75u, settings.bgmVolume);
+            Assert.DoesNotContain("OptionView", Game.Screen());
+        }
+
+        [Fact]
+        public void MailListOpensAMailAndDeletesIt()
+        {
+            LoginToMypage();
+            Tap("subMenuButton");
+            Tap("mailButton");
+            WaitFor<MailAction>();
+            var screen = Game.Screen();
+            Assert.Contains("title: Login bonus", screen);
+            Assert.Contains("period: 2018年01月15日 / 23:59:59", screen);
+            Assert.Contains("title: Welcome gift", screen);
+            TapNth("confirmButton", 1);
+            WaitFor<MailDetailAction>();
+            Assert.Contains("content: Thank you for playing. / Here is your gift.", Game.Screen());
+            Assert.Contains(Server.Requests, r => r.Command == "MailBox.open" && r.Args[0].ToString() == "501");
+            Assert.Contains(Server.Requests, r => r.Command == "MailBox.delete" && r.Args[0].ToString() == "501");
+            Server.ClearRequests();
+            Tap("closeButton");
+            Assert.True(Server.WasCalled("MailBox.get_subjects"));
+            Assert.DoesNotContain("MailDetailView", Game.Screen());
+        }
+
+        [Fact]
+        public void MissionRewardIsReceivedAndTheListRefreshed()
+        {
+            LoginToMypage();
+            Tap("missionButton");
+            WaitFor<MissionAction>();
+            var screen = Game.Screen();
+            Assert.Contains("missionNameText: Clear quest 1-1", screen);
+            Assert.Contains("achievementText: 1/10", screen);
+            Assert.Contains("button getButton (disabled)", screen);
+            Tap("getButton");
+            WaitFor<RewardPopupAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "GrowthMission.confirm" && r.Args.ToJsonString() == "[11,1]");
+            Assert.Contains("missionName: Clear quest 1-1", Game.Screen());
+            Tap("confirmButton");
+            screen = Game.Screen();
+            Assert.DoesNotContain("RewardPopupView", screen);
+            Assert.DoesNotContain("Log in today", screen);
+            Assert.Equal(0, Game.Find("getButton") > 0 && Game.Controls()[Game.Find("getButton") - 1].GetComponent<Button>().interactable ? 1 : 0);
+        }
+
+        [Fact]
+        public void AchievementsShowFramesListAndDetail()
+        {
+            LoginToMypage();
+            Tap("subMenuButton");
+            Tap("AchievementButton");
+            WaitFor<AchievementAction>();
+            Assert.True(Server.WasCalled("Achievement.get_all"));
+            Tap("framechanege_btn_on0");
+            Tap("SelectButton");
+            TapNth("SelectButton", 2);
+            var screen = Game.Screen();
+            Assert.Contains("Name_txt: First Steps", screen);
+            Assert.Contains("condition_txt: Do First Steps", screen);
+            Assert.Contains("attained_at_date_txt: 2017-11-30 10:00:00", screen);
+            Tap("closeButton");
+            Tap("ListModeButton");
+            Assert.Contains("Name_txt: Summer Memory", Game.Screen());
+        }
+
+        [Fact]
+        public void BgmPlayerSavesTheChosenTrack()
+        {
+            LoginToMypage();
+            Tap("subMenuButton");
+            Tap("optionButton");
+            Tap("BgmPlayerButton");
+            WaitFor<BgmPlayerPopupAction>();
+            Assert.True(Server.WasCalled("BgmPlayer.get_bgm_list"));
+            Assert.Equal(3, Game.Controls().Count(c => c.name == "ButtonUI"));
+            var xmas = Object.FindObjectsOfType<BgmPlayerItem>().First(i => i.getBgmFileName() == "xmas");
+            Assert.True(Game.Click(Game.Controls().IndexOf(xmas.GetComponentInChildren<Button>().gameObject) + 1));
+            Game.Settle();
+            Tap("closeButton");
+            Assert.Contains(Server.Requests, r => r.Command == "BgmPlayer.update" && r.Args[0].ToString() == "xmas");
+            Assert.Equal("xmas", Or.DI.Container.Get<Core.Engine>().user.status.bgm);
+            Assert.DoesNotContain("BgmPlayerPopupView", Game.Screen());
+        }
+
+        [Fact]
+        public void WithoutTheSoundTrackItemThereIsNoBgmPlayer()
+        {
+            Server.Edit(d => d["user"]["status"]["effects"] = new System.Text.Json.Nodes.JsonArray());
+            LoginToMypage();
+            Tap("subMenuButton");
+            Tap("optionButton");
+            WaitFor<OptionAction>();
+            Assert.Equal(0, Game.Find("BgmPlayerButton"));
+        }
+
+        [Fact]
+        public void BgmPlayerResetsTheSavedTrack()
+        {
+            Server.Edit(d => d["user"]["status"]["bgm_file_name"] = "onsen");
+            LoginToMypage();
+            Tap("subMenuButton");
+            Tap("optionButton");
+            Tap("BgmPlayerButton");
+            var player = WaitFor<BgmPlayerPopupAction>();
+            Assert.True(player.view.ResetButton.interactable);
+            Tap("ResetButton");
+            Assert.True(Server.WasCalled("BgmPlayer.reset"));
+            Assert.False(player.view.ResetButton.interactable);
+            Tap("closeButton");
+            Assert.False(Server.WasCalled("BgmPlayer.update"));
+        }
+
+        [Fact]
+        public void CollectionShowsCardsDetailPhotoSignAndGift()
+        {
+            LoginToMypage();
+            Tap("collectionListButton");
+            WaitFor<LibraryAction>();
+            Tap("CollectionButton");
+            WaitFor<CollectionListAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "CardBook.get_cards" && r.Args.ToJsonString() == "[1,12,0]");
+            Assert.Contains("cardName: Alice", Game.Screen());
+            // Only the shelves the player has cards on are offered.
+            Assert.True(Game.Find("collaboStaffButton") > 0);
+            Assert.Equal(0, Game.Find("specialStaffButton"));
+            TapNth("button", 1);
+            WaitFor<CollectionDetailAction>();
+            var screen = Game.Screen();
+            Assert.Contains("cardName: Alice the Swordswoman", screen);
+            Assert.Contains("voiceActor: Voice of Alice", screen);
+            TapNth("photoScaleButton", 2);
+            var photo = WaitFor<PhotoScalingAction>();
+            Assert.Equal("full", photo.view.image.sprite.name);
+            Tap("closeButton");
+            TapNth("signScaleButton", 2);
+            WaitFor<SignScalingAction>();
+            Assert.Contains("fullname: Alice the Swordswoman", Game.Screen());
+            Tap("closeButton");
+            TapNth("giftButton", 2);
+            WaitFor<CollectionGiftAction>();
+            Tap("honmeiButton");
+            WaitFor<CollectionGift15021402Action>();
+            Assert.Contains(Server.Requests, r => r.Command == "CardBook.get_card_situation_text" && r.Args.ToJsonString() == "[10100101,15021402]");
+            Assert.Contains("messageText: Happy Valentine's Day, president! I made these myself.", Game.Screen());
+            Tap("closeButton");
+            Tap("closeButton");
+            Tap("closeButton");
+            Assert.Contains(Server.Requests, r => r.Command == "CardBook.reset_new" && r.Args.ToJsonString() == "[[10100101]]");
+        }
+            [Fact]
+        public void TutorialTalksWaitsForTapsPlaysTheMovieAndCompletes()
+        {
+            Server.Edit(d => d["user"]["status"]["tutorial_stage"] = 3);
+            Handheld.playedMovies.Clear();
+            LoginToMypage();
+            Assert.True(Server.WasCalled("Tutorial.enter_sp"));
+            Assert.Contains("_message: Welcome, president!", Game.Screen());
+            Tap("button");
+            var tutorial = Object.FindObjectOfType<Tutorial.ModalTutorial>();
+            Assert.True(tutorial.image.gameObject.activeSelf);
+            Assert.True(tutorial.arrow.activeSelf);
+            Assert.Equal("tutorial_01", tutorial.imageSelector.selectedKey);
+            // The highlighted button is tapped through the guard's hole.
+            Tap("missionButton");
+            WaitFor<MypageAction>();
+            FrameLoop.RunUntil(() => Server.WasCalled("Tutorial.complete"), 30);
+            Game.Settle();
+            Assert.Contains(Server.Requests, r => r.Command == "Tutorial.click" && r.Args.ToJsonString() == "[3,2]");
+            Assert.Contains(Server.Requests, r => r.Command == "Tutorial.complete" && r.Args.ToJsonString() == "[3]");
+            Assert.Contains(Handheld.playedMovies, m => m.EndsWith("sp/movie/op.mp4"));
+            Assert.Null(Object.FindObjectOfType<Tutorial.ModalTutorial>());
+            Assert.Equal(1, Server.Requests.Count(r => r.Command == "Tutorial.enter_sp"));
+        }
+
+        [Fact]
+        public void DebugMenuSetsTheGuestAccountAndShowsTheLinkage()
+        {
+            BootTo<TitleAction>();
+            Tap("platformId");
+            WaitFor<DebugMenuAction>();
+            Assert.Contains("フレームレート変更 / (now:60)", Game.Screen());
+            Tap("changeFrameRateButton");
+            Assert.Contains("フレームレート変更 / (now:30)", Game.Screen());
+            Assert.Equal(30, Application.targetFrameRate);
+            Tap("changeFrameRateButton");
+            Assert.Equal(60, Application.targetFrameRate);
+            Tap("linkageButton");
+            WaitFor<DebugLinkageAction>();
+            Assert.Contains("Guest Platform ID:", Game.Screen());
+            Tap("closeButton");
+            Tap("debugGuestIdSettingButton");
+            WaitFor<DebugGuestIdSettingAction>();
+            Assert.True(Game.Type(Game.Find("guestPlatformId"), "g200002"));
+            Assert.True(Game.Type(Game.Find("guestSecureToken"), "5ecfe7"));
+            Tap("okButton");
+            WaitFor<TitleAction>();
+            // The next start logs in with the account set here.
+            Tap("clickArea");
+            WaitFor<RegistrationWorldSelectAction>();
+            Assert.False(Server.WasCalled("/guestaccount/create"));
+            Assert.Contains(Server.Requests, r => r.Path == "/guestaccount/get_savedata" && r.Form["platform_id"] == "g200002" && r.Form["secure_token"] == "5ecfe7");
+        }
+
+        [Fact]
+        public void DebugLoginAsksForTheIdBeforeTheTitle()
+        {
+            // A debug build: the setting is read when the start-up runs, on the first frames.
+            typeof(BootstrapAction).GetField("s_initialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+            Game.Boot();
+            ConfigService.instance.general.IS_DEBUG_LOGIN = true;
+            WaitFor<DebugLoginAction>();
+            Assert.Contains("field \"1000\"", Game.Screen());
+            Assert.True(Game.Type(Game.Find("platformIdField"), "2345"));
+            Tap("loginButton");
+            WaitFor<TitleAction>();
+            Assert.Equal("2345", PlayerPrefs.GetString("DebugLoginAction.torvatraId"));
+            Assert.Equal("2345", Or.DI.Container.Get<UserService>().debugTorvatraPlatformId);
+        }
+
+        [Fact]
+        public void StorePlatformPopupsCacheClearAndPresentBackup()
+        {
+            // The store's own popups: the platform is fixed to Google Play, so the title never
+            // offers them; they are opened through the dispatcher as the title and menu would.
+            BootTo<TitleAction>();
+            var dispatcher = Or.DI.Container.Get<Core.Dispatcher>();
+            dispatcher.AddPopupAction<CacheClearPopupAction>();
+            WaitFor<CacheClearPopupAction>();
+            Tap("confirmButton");
+            WaitFor<CacheClearConfirmPopupAction>();
+            Assert.DoesNotContain("CacheClearPopupView", Game.Screen());
+            Tap("confirmButton");
+            Assert.DoesNotContain("CacheClearConfirmPopupView", Game.Screen());
+
+            dispatcher.AddPopupAction<PresentBackupPopupAction>();
+            WaitFor<PresentBackupPopupAction>();
+            Tap("checkBoxButton");
+            Tap("ConfirmButton");
+            Assert.Equal("checked", PlayerPrefs.GetString("PresentBackupChecked"));
+        }
+
+        [Fact]
+        public void RulesAndTheDialogueLogOpenOverMyPage()
+        {
+            // The rules popup is the menu's on the other stores; the log is the scenario's.
+            LoginToMypage();
+            var dispatcher = Or.DI.Container.Get<Core.Dispatcher>();
+            dispatcher.AddPopupAction<RuleAction>();
+            WaitFor<RuleAction>();
+            Tap("closeButton");
+            Assert.DoesNotContain("RuleView", Game.Screen());
+
+            var log = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>>
+            {
+                new System.Collections.Generic.Dictionary<string, string> { { "card_name", "Alice" }, { "text", "Good morning!" } },
+            };
+            dispatcher.AddPopupAction<LogPopupAction>(new LogPopupAction.Args(log));
+            WaitFor<LogPopupAction>();
+            Assert.Contains("chara: Alice", Game.Screen());
+            Assert.Contains("text: Good morning!", Game.Screen());
+            Tap("closeButton");
+            Assert.DoesNotContain("LogPopupView", Game.Screen());
         }
     }
 }

@@ -7,8 +7,9 @@
 // view's or prefab's parts, as Resources/Prefabs/<class>.json), they are written over the blanks:
 // a JSON object for a component or GameObject field describes that part, a JSON array for an
 // array of them gives one blank part per element, a name points the field at the part another field
-// holds, "+Class" adds a child part carrying that behaviour, and "activeSelf": false leaves a part
-// inactive.
+// holds, "+Class" adds a child part carrying that behaviour, "activeSelf": false leaves a part
+// inactive; in a part's object, "parent" names the field (or blank child) that holds it and
+// "children" names blank children nested under it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -120,10 +121,14 @@ namespace UnityEngine
                 if (p.Name.StartsWith("+")) { AddPart(c, p.Name.Substring(1), p.Value, depth, chain); continue; }
                 if (p.Name == "activeSelf") { c.gameObject.SetActive(p.Value.GetBoolean()); continue; }
                 FieldInfo f;
+                // "children": names of blank children the prefab nests under this part.
+                if (p.Name == "children" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
+                    foreach (var n in p.Value.EnumerateArray()) s_shapeless.Add(Child(c, n.GetString()));
                 if (!fields.TryGetValue(p.Name, out f)) continue;
                 var t = f.FieldType;
                 var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
-                if (elem != null && IsPart(elem) && p.Value.ValueKind == JsonValueKind.Array)
+                // Parts, or plain serializable classes holding parts (one blank element each).
+                if (elem != null && (IsPart(elem) || elem.IsClass && elem != typeof(string) && !typeof(Object).IsAssignableFrom(elem)) && p.Value.ValueKind == JsonValueKind.Array)
                 {
                     var parts = new List<object>();
                     int i = 0;
@@ -131,6 +136,12 @@ namespace UnityEngine
                     {
                         var part = BlankValue(elem, f.Name + i++, c, depth, chain);
                         if (part is Component pc && e.ValueKind == JsonValueKind.Object) Apply(pc, e, depth + 1, chain);
+                        else if (part != null && !(part is Object) && e.ValueKind == JsonValueKind.Object)
+                            foreach (var v in e.EnumerateObject())
+                            {
+                                var pf = part.GetType().GetField(v.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                                if (pf != null && !typeof(Object).IsAssignableFrom(pf.FieldType)) pf.SetValue(part, Resources.Convert(v.Value, pf.FieldType));
+                            }
                         parts.Add(part);
                     }
                     var list = (IList)(t.IsArray ? Array.CreateInstance(elem, parts.Count) : Activator.CreateInstance(t));
@@ -146,6 +157,7 @@ namespace UnityEngine
                     var carried = cur is GameObject g && p.Value.TryGetProperty("m_Script", out script) ? Shape(g, BehaviourNamed(script.GetString()) ?? typeof(Transform)) : null;
                     if ((carried ?? cur) is Component pc) Apply(pc, p.Value, depth + 1, chain);
                     else if (cur is GameObject pg) Apply(pg.transform, p.Value, depth + 1, chain);
+                    Reparent(c, fields, cur, p.Value);
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.String)
                 {
@@ -188,6 +200,28 @@ namespace UnityEngine
                     if (v != null && t.IsInstanceOfType(v)) return v;
                 }
             return null;
+        }
+
+        // "parent": the owner's field whose part holds this part in the prefab (its nesting), or
+        // else the name of a blank child of the owner that holds it.
+        static void Reparent(Component owner, Dictionary<string, FieldInfo> fields, object part, JsonElement json)
+        {
+            JsonElement name;
+            FieldInfo f;
+            if (!json.TryGetProperty("parent", out name)) return;
+            object holder = null;
+            if (fields.TryGetValue(name.GetString(), out f)) holder = f.GetValue(owner);
+            else
+            {
+                holder = owner.transform.m_children.Select(ch => ch.gameObject).FirstOrDefault(g => g.name == name.GetString());
+                if (holder == null) { var g = Child(owner, name.GetString()); s_shapeless.Add(g); holder = g; }
+            }
+            var to = holder is Component hc ? hc.transform : holder is GameObject hg ? hg.transform : null;
+            var t = part is Component pc ? pc.transform : part is GameObject pg ? pg.transform : null;
+            if (to == null || t == null || t.m_parent == to) return;
+            if (t.m_parent != null) t.m_parent.m_children.Remove(t);
+            t.m_parent = to;
+            to.m_children.Add(t);
         }
 
         static bool IsPart(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
