@@ -6,13 +6,14 @@
 // component the code asks it for. Where the project ships the serialized values of a class (a
 // view's or prefab's parts, as Resources/Prefabs/<class>.json), they are written over the blanks:
 // a JSON object for a component or GameObject field describes that part, a JSON array for an
-// array of them gives one blank part per element, a string names a prefab (an asset, not a child),
-// "#children": N (or a list of parts with their "m_Script" and "m_Name") gives child objects that no
-// field names,
-// "#components" names the other components the part's
-// object carries, "#row": true puts a part in a row object of its own, "m_Script" names a part's
-// class (a subclass of its field's type), "m_Name" its object's name, and parts given the same "#id"
-// in one file are one object.
+// array of them gives one blank part per element, a name points the field at the part another field
+// holds, "+Class" adds a child part carrying that behaviour, "activeSelf": false leaves a part
+// inactive; in a part's object, "parent" names the field (or blank child) that holds it,
+// "children" names blank children nested under it (or gives them the behaviour an "m_Script" names),
+// "m_Name" names its object, "m_Script" a subclass of the field's type and "components" the other
+// behaviours its object carries. A name may also point at a
+// blank child of that name (e.g. a toggle group added with "+ToggleGroup"). Elements of an array of
+// plain classes (or structs) holding parts take the same values for their parts.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,7 +26,7 @@ namespace UnityEngine
 {
     internal static class Blank
     {
-        const int MaxDepth = 3;
+        const int MaxDepth = 4;
         static readonly HashSet<GameObject> s_shapeless = new HashSet<GameObject>();
         static Dictionary<string, Type> s_behaviours;
 
@@ -94,14 +95,14 @@ namespace UnityEngine
             if (type != null && type != typeof(Transform))
             {
                 var c = go.AddComponent(type);
-                if (c != null) Fill(c, 0, new HashSet<Type> { type });
+                if (c != null) Fill(c, 0, new List<object> { c });
             }
             else s_shapeless.Add(go);
             return go;
         }
 
         /// <summary>Fills the empty serialized fields of a component with blank objects.</summary>
-        internal static void Fill(Component c, int depth, HashSet<Type> chain)
+        internal static void Fill(Component c, int depth, List<object> chain)
         {
             foreach (var f in Cloner.SerializedFields(c.GetType()))
             {
@@ -112,143 +113,200 @@ namespace UnityEngine
             }
             var file = Path.Combine(Player.ResourcesPath, "Prefabs", c.GetType().Name + ".json");
             if (File.Exists(file))
-                using (var doc = JsonDocument.Parse(File.ReadAllText(file))) Apply(c, doc.RootElement, depth, chain, new Dictionary<string, object>());
+                using (var doc = JsonDocument.Parse(File.ReadAllText(file))) Apply(c, doc.RootElement, depth, chain);
         }
 
-        // Writes shipped values over a component's blank fields (or over those of a plain serializable
-        // object the component holds; parts named in an element of an array of such objects are built
-        // under a row object of their own, as a list's rows are).
-        // A part given "#id" is one object wherever the same file names that id (e.g. the group of a tab row).
-        static void Apply(Component c, JsonElement json, int depth, HashSet<Type> chain, Dictionary<string, object> ids)
+        // Writes shipped values over a component's blank fields.
+        static void Apply(Component c, JsonElement json, int depth, List<object> chain)
         {
-            Apply(c, c, json, depth, chain, ids);
-        }
-
-        static void Apply(object target, Component c, JsonElement json, int depth, HashSet<Type> chain, Dictionary<string, object> ids)
-        {
-            var fields = Cloner.SerializedFields(target.GetType()).ToDictionary(f => f.Name);
+            var fields = Cloner.SerializedFields(c.GetType()).ToDictionary(f => f.Name);
             foreach (var p in json.EnumerateObject())
             {
-                // "#children": N gives the part N plain child objects that no field names (e.g. a layout's items).
-                // An array of them gives each child the component its "m_Script" names, with those values.
-                if (p.Name == "#children")
+                if (p.Name.StartsWith("+")) { AddPart(c, p.Name.Substring(1), p.Value, depth, chain); continue; }
+                if (p.Name == "activeSelf") { c.gameObject.SetActive(p.Value.GetBoolean()); continue; }
+                if (p.Name == "m_Name") { c.gameObject.name = p.Value.GetString(); continue; }
+                // "components": the other behaviours the part's object carries (a name, or an object
+                // with its "m_Script" and values), e.g. a view's flick handler.
+                if (p.Name == "components" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
                 {
-                    int n = p.Value.ValueKind == JsonValueKind.Array ? p.Value.GetArrayLength() : p.Value.GetInt32();
-                    for (int i = 0; i < n; i++)
-                    {
-                        var g = Child(c, "child" + i);
-                        s_shapeless.Add(g);
-                        JsonElement e, script, name;
-                        if (p.Value.ValueKind != JsonValueKind.Array || (e = p.Value[i]).ValueKind != JsonValueKind.Object) continue;
-                        if (e.TryGetProperty("m_Name", out name)) g.name = name.GetString();
-                        if (!e.TryGetProperty("m_Script", out script)) continue;
-                        var ct = BehaviourNamed(script.GetString());
-                        var part = ct == null ? null : g.AddComponent(ct);
-                        if (part == null) continue;
-                        if (ct.Assembly != typeof(Object).Assembly) Fill(part, depth + 1, new HashSet<Type>(chain) { ct });
-                        Apply(part, e, depth + 1, chain, ids);
-                    }
-                    continue;
-                }
-                if (p.Name == "m_Name" && target is Component self) { self.gameObject.name = p.Value.GetString(); continue; }
-                // "#components": the other components the part's object carries beside this one (e.g. an icon's Image).
-                if (p.Name == "#components")
-                {
-                    // (a name, or a part with its "m_Script" and values)
                     foreach (var n in p.Value.EnumerateArray())
                     {
-                        var ct = BehaviourNamed(n.ValueKind == JsonValueKind.String ? n.GetString() : n.GetProperty("m_Script").GetString());
-                        if (ct == null || c.gameObject.GetComponents<Component>().Any(x => ct.IsInstanceOfType(x))) continue;
-                        var added = c.gameObject.AddComponent(ct);
-                        if (added != null && ct.Assembly != typeof(Object).Assembly) Fill(added, depth + 1, new HashSet<Type>(chain) { ct });
-                        if (added != null && n.ValueKind == JsonValueKind.Object) Apply(added, n, depth + 1, chain, ids);
+                        var type = BehaviourNamed(n.ValueKind == JsonValueKind.String ? n.GetString() : n.GetProperty("m_Script").GetString());
+                        if (type == null || c.gameObject.m_components.Any(x => type.IsInstanceOfType(x))) continue;
+                        var added = Scene.AddComponent(c.gameObject, type, false);
+                        if (added == null) continue;
+                        if (type.Assembly != typeof(Object).Assembly) Fill(added, depth + 1, chain);
+                        if (n.ValueKind == JsonValueKind.Object) Apply(added, n, depth + 1, chain);
                     }
                     continue;
                 }
                 FieldInfo f;
+                // "children": names of blank children the prefab nests under this part, or
+                // {"m_Name", "m_Script"} for a child carrying that behaviour (e.g. a grid's cells).
+                if (p.Name == "children" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
+                    foreach (var n in p.Value.EnumerateArray())
+                    {
+                        JsonElement script;
+                        var g = Child(c, n.ValueKind == JsonValueKind.String ? n.GetString() : n.GetProperty("m_Name").GetString());
+                        s_shapeless.Add(g);
+                        if (n.ValueKind == JsonValueKind.Object && n.TryGetProperty("m_Script", out script)) Shape(g, BehaviourNamed(script.GetString()) ?? typeof(Transform));
+                    }
                 if (!fields.TryGetValue(p.Name, out f)) continue;
                 var t = f.FieldType;
                 var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+                // Parts, or plain serializable classes (or structs) holding parts (one blank element each).
                 if (elem != null && (IsPart(elem) || IsHolder(elem)) && p.Value.ValueKind == JsonValueKind.Array)
                 {
                     var parts = new List<object>();
                     int i = 0;
                     foreach (var e in p.Value.EnumerateArray())
                     {
-                        object part;
-                        if (IsPart(elem))
-                        {
-                            part = BlankValue(elem, f.Name + i, c, 0, chain);
-                            if (part is Component pc && e.ValueKind == JsonValueKind.Object) Apply(pc, e, depth + 1, chain, ids);
-                        }
-                        else
-                        {
-                            part = Cloner.New(elem);
-                            Cloner.InitSerialized(part);
-                            var row = Child(c, f.Name + i);
-                            s_shapeless.Add(row);
-                            if (e.ValueKind == JsonValueKind.Object) Apply(part, row.transform, e, depth + 1, chain, ids);
-                        }
-                        i++;
+                        // Parts the shipped values name are built however deep they sit.
+                        var part = elem.IsValueType ? Holder(elem, f.Name + i++, c, 0, chain) : BlankValue(elem, f.Name + i++, c, 0, chain);
+                        if (part is Component pc && e.ValueKind == JsonValueKind.Object) Apply(pc, e, depth + 1, chain);
+                        else if (part != null && !(part is Object) && e.ValueKind == JsonValueKind.Object)
+                            foreach (var v in e.EnumerateObject())
+                            {
+                                var pf = part.GetType().GetField(v.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                                if (pf == null) continue;
+                                if (!typeof(Object).IsAssignableFrom(pf.FieldType)) pf.SetValue(part, Resources.Convert(v.Value, pf.FieldType));
+                                // A part of the element: a name points at another field's part, an
+                                // object describes it (its "parent" among the owner's children).
+                                else if (IsPart(pf.FieldType) && v.Value.ValueKind == JsonValueKind.String) pf.SetValue(part, Held(c, v.Value.GetString(), pf.FieldType) ?? pf.GetValue(part));
+                                else if (pf.GetValue(part) is Object po && v.Value.ValueKind == JsonValueKind.Object)
+                                {
+                                    if (po is Component epc) Apply(epc, v.Value, depth + 1, chain);
+                                    else if (po is GameObject epg) Apply(epg.transform, v.Value, depth + 1, chain);
+                                    Reparent(c, fields, po, v.Value);
+                                }
+                            }
                         parts.Add(part);
                     }
                     var list = (IList)(t.IsArray ? Array.CreateInstance(elem, parts.Count) : Activator.CreateInstance(t));
                     for (i = 0; i < parts.Count; i++) { if (t.IsArray) list[i] = parts[i]; else list.Add(parts[i]); }
-                    f.SetValue(target, list);
+                    f.SetValue(c, list);
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
                 {
-                    JsonElement id;
-                    object same;
-                    bool named = p.Value.TryGetProperty("#id", out id);
-                    if (named && ids.TryGetValue(id.GetString(), out same))
-                    {
-                        // One object shared by a GameObject field and a component field.
-                        if (t == typeof(GameObject) && same is Component sc) same = sc.gameObject;
-                        else if (t != typeof(GameObject) && same is GameObject sg) same = sg.GetComponent(t);
-                        f.SetValue(target, same);
-                        continue;
-                    }
-                    // A part deeper than the blanks reach is built when the shipped values name it.
-                    // "#row": true builds it inside a row object of its own (code that shows or hides its parent).
-                    JsonElement row;
-                    Component under = c;
-                    if (p.Value.TryGetProperty("#row", out row) && row.GetBoolean())
-                    {
-                        var r = Child(c, f.Name + "Row");
-                        s_shapeless.Add(r);
-                        under = r.transform;
-                        var made = f.GetValue(target) as Object;
-                        if (!Object.IsNull(made)) (made is GameObject g ? g.transform : ((Component)made).transform).SetParent(r.transform, false);
-                    }
-                    // "m_Script" names the part's class where it is a subclass of the field's type.
+                    var cur = f.GetValue(c);
                     JsonElement script;
-                    var pt = p.Value.TryGetProperty("m_Script", out script) ? BehaviourNamed(script.GetString()) ?? t : t;
-                    if (f.GetValue(target) is Component old && !pt.IsInstanceOfType(old)) { Object.DestroyImmediate(old.gameObject, true); f.SetValue(target, null); }
-                    if (Object.IsNull(f.GetValue(target) as Object)) f.SetValue(target, BlankValue(pt, f.Name, under, 0, chain));
-                    if (named) ids[id.GetString()] = f.GetValue(target);
-                    if (f.GetValue(target) is Component pc) Apply(pc, p.Value, depth + 1, chain, ids);
+                    // A component part whose m_Script names a subclass of the field's type is that subclass.
+                    var sub = !(cur is GameObject) && p.Value.TryGetProperty("m_Script", out script) ? BehaviourNamed(script.GetString()) : null;
+                    if (sub != null && t.IsAssignableFrom(sub) && cur is Component old && !sub.IsInstanceOfType(old))
+                    {
+                        Object.DestroyImmediate(old.gameObject, true);
+                        f.SetValue(c, cur = BlankValue(sub, f.Name, c, 0, chain));
+                    }
+                    if (cur == null || (cur is Object co && Object.IsNull(co))) f.SetValue(c, cur = BlankValue(sub ?? t, f.Name, c, 0, chain));
+                    // A GameObject part names in m_Script the behaviour its prefab carries.
+                    var carried = cur is GameObject g && p.Value.TryGetProperty("m_Script", out script) ? Shape(g, BehaviourNamed(script.GetString()) ?? typeof(Transform)) : null;
+                    if ((carried ?? cur) is Component pc) Apply(pc, p.Value, depth + 1, chain);
+                    else if (cur is GameObject pg) Apply(pg.transform, p.Value, depth + 1, chain);
+                    Reparent(c, fields, cur, p.Value);
                 }
-                else if (IsHolder(t) && p.Value.ValueKind == JsonValueKind.Object)
+                else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.String)
                 {
-                    var inner = f.GetValue(target);
-                    if (inner == null) { inner = Cloner.New(t); Cloner.InitSerialized(inner); f.SetValue(target, inner); }
-                    Apply(inner, c, p.Value, depth + 1, chain, ids);
+                    var held = Held(c, p.Value.GetString(), t);
+                    if (held == null) continue;
+                    // The blank part the field had is dropped from the tree.
+                    var was = f.GetValue(c) is Component wc ? wc.gameObject : f.GetValue(c) as GameObject;
+                    if (was != null && was.transform.m_parent == c.transform) { c.transform.m_children.Remove(was.transform); was.transform.m_parent = null; }
+                    f.SetValue(c, held);
                 }
-                else f.SetValue(target, Resources.Convert(p.Value, t));
+                else f.SetValue(c, Resources.Convert(p.Value, t));
             }
         }
 
-        // A plain serializable class whose fields may hold parts.
+        // "+Class" (or "+Namespace.Class"): a part of the prefab that no field holds (e.g. an engine
+        // the code finds by its type): a child object carrying that behaviour, filled as a field's part is.
+        static void AddPart(Component owner, string name, JsonElement json, int depth, List<object> chain)
+        {
+            var type = name.Contains('.') ? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(x => x != null) : BehaviourNamed(name);
+            if (type == null || chain.OfType<Component>().Any(a => a.GetType() == type)) return;
+            var g = Child(owner, type.Name);
+            s_shapeless.Add(g);
+            var added = Scene.AddComponent(g, type, false);
+            chain.Add(added);
+            foreach (var part in g.m_components.ToArray())
+                if (part.GetType().Assembly != typeof(Object).Assembly) Fill(part, depth + 1, chain);
+            chain.Remove(added);
+            if (json.ValueKind == JsonValueKind.Object) Apply(g.GetComponent(type), json, depth + 1, chain);
+        }
+
+        // A field given as a name: the part that a field of that name holds, on this object or the
+        // nearest one above it (two fields of a prefab pointing at one part).
+        static Object Held(Component c, string name, Type t)
+        {
+            for (var tr = c.transform; tr != null; tr = tr.m_parent)
+            {
+                foreach (var other in tr.gameObject.m_components)
+                {
+                    var f = Cloner.SerializedFields(other.GetType()).FirstOrDefault(x => x.Name == name);
+                    var v = Fit(f == null ? null : f.GetValue(other) as Object, t);
+                    if (v != null) return v;
+                }
+                // Or a child of that name (a part no field holds, e.g. "+ToggleGroup").
+                foreach (var ch in tr.m_children)
+                {
+                    var v = ch.gameObject.name == name ? Fit(ch.gameObject, t) : null;
+                    if (v != null) return v;
+                }
+            }
+            return null;
+        }
+
+        // The part as the field's type: a GameObject field takes a component's object, a component
+        // field the component of its type on an object.
+        static Object Fit(Object v, Type t)
+        {
+            if (v == null || t.IsInstanceOfType(v)) return v;
+            if (t == typeof(GameObject) && v is Component vc) return vc.gameObject;
+            if (v is GameObject vg) return vg.m_components.FirstOrDefault(x => t.IsInstanceOfType(x));
+            if (v is Component oc) return oc.gameObject.m_components.FirstOrDefault(x => t.IsInstanceOfType(x));
+            return null;
+        }
+
+        // A plain serializable class or struct whose fields may hold parts.
         static bool IsHolder(Type t)
         {
-            return (t.IsClass || t.IsValueType && !t.IsPrimitive && !t.IsEnum) && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && !t.IsGenericType
-                && Cloner.SerializedFields(t).Any(f => IsPart(f.FieldType) || f.FieldType.IsArray && IsPart(f.FieldType.GetElementType()));
+            return (t.IsClass || t.IsValueType && !t.IsPrimitive && !t.IsEnum) && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
+                && !t.IsArray && !t.IsGenericType;
+        }
+
+        // A struct element with its parts filled (a struct is not made by BlankValue).
+        static object Holder(Type t, string name, Component owner, int depth, List<object> chain)
+        {
+            var inner = Cloner.New(t);
+            foreach (var f in Cloner.SerializedFields(t))
+                if (f.GetValue(inner) == null) f.SetValue(inner, BlankValue(f.FieldType, f.Name, owner, depth + 1, chain));
+            return inner;
+        }
+
+        // "parent": the owner's field whose part holds this part in the prefab (its nesting), or
+        // else the name of a blank child of the owner that holds it.
+        static void Reparent(Component owner, Dictionary<string, FieldInfo> fields, object part, JsonElement json)
+        {
+            JsonElement name;
+            FieldInfo f;
+            if (!json.TryGetProperty("parent", out name)) return;
+            object holder = null;
+            if (fields.TryGetValue(name.GetString(), out f)) holder = f.GetValue(owner);
+            else
+            {
+                holder = owner.transform.m_children.Select(ch => ch.gameObject).FirstOrDefault(g => g.name == name.GetString());
+                if (holder == null) { var g = Child(owner, name.GetString()); s_shapeless.Add(g); holder = g; }
+            }
+            var to = holder is Component hc ? hc.transform : holder is GameObject hg ? hg.transform : null;
+            var t = part is Component pc ? pc.transform : part is GameObject pg ? pg.transform : null;
+            if (to == null || t == null || t.m_parent == to) return;
+            if (t.m_parent != null) t.m_parent.m_children.Remove(t);
+            t.m_parent = to;
+            to.m_children.Add(t);
         }
 
         static bool IsPart(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
 
-        static object BlankValue(Type t, string name, Component owner, int depth, HashSet<Type> chain)
+        static object BlankValue(Type t, string name, Component owner, int depth, List<object> chain)
         {
             if (t == typeof(string)) return string.Empty;
             if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
@@ -272,7 +330,12 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(t))
             {
                 var ct = Concrete(t);
-                if (ct == null || depth >= MaxDepth || chain.Contains(ct)) return null;
+                // A part of the type of an object above it on the path is that object (as a
+                // prefab's part pointing back at its owner).
+                if (ct == null) return null;
+                var ancestor = chain.OfType<Component>().LastOrDefault(a => ct.IsInstanceOfType(a));
+                if (ancestor != null) return ancestor;
+                if (depth >= MaxDepth) return null;
                 var g = Child(owner, name);
                 s_shapeless.Add(g);
                 if (ct == typeof(Transform)) return g.transform;
@@ -280,9 +343,9 @@ namespace UnityEngine
                 if (comp == null) return null;
                 if (ct.Assembly != typeof(Object).Assembly)
                 {
-                    chain.Add(ct);
+                    chain.Add(comp);
                     Fill(comp, depth + 1, chain);
-                    chain.Remove(ct);
+                    chain.Remove(comp);
                 }
                 return comp;
             }
@@ -314,7 +377,7 @@ namespace UnityEngine
             if (ct == null || !typeof(Component).IsAssignableFrom(ct) || typeof(Transform).IsAssignableFrom(ct)) return null;
             s_shapeless.Remove(go);
             var c = Scene.AddComponent(go, ct, false);
-            if (c != null && ct.Assembly != typeof(Object).Assembly) Fill(c, 1, new HashSet<Type> { ct });
+            if (c != null && ct.Assembly != typeof(Object).Assembly) Fill(c, 1, new List<object> { c });
             s_shapeless.Add(go);
             if (!go.m_isAsset) { Scene.SetAssetFlag(go, false); Scene.AwakeTree(go); }
             return c;
