@@ -572,28 +572,17 @@ namespace Brirezo.Tests
         [Fact]
         public void TheItemPopupsOtherScreensOpenShowWhatTheyAreGiven()
         {
-            // Quests, missions and events open these; here they are opened the same way from my page.
+            // Quests and events open these (missions open the reward popup, tested with them); here
+            // they are opened the same way from my page.
             Server.Edit(d => { d["user"]["status"]["is_over_weapon_box"] = true; d["new_user"]["status"]["weapon_count"] = 120; });
             LoginToMypage();
             OpenPopup<ItemBoxLimitErrorPopupAction>();
             Assert.Contains("weaponCount: <color=red>120</color>/100", Game.Screen());
             Tap("button");
 
-            var reward = (Or.Serialization.JsonDictionary)Or.Serialization.Json.Deserialize("{\"items\": [{\"item_name\": \"Hero Medal\", \"image_id\": 90100}]}");
-            var popup = OpenPopup<RewardPopupAction>(new RewardPopupAction.Args("Win three battles", reward));
-            bool closed = false;
-            popup.CloseEvent += () => closed = true;
-            var screen = Game.Screen();
-            Assert.Contains("missionName: Win three battles", screen);
-            Assert.Contains("rewardItemName: Hero Medal", screen);
-            Tap("confirmButton");
-            Assert.True(closed);
-            popup.RemoveSelf();
-            Game.Settle();
-
             var item = (Or.Serialization.JsonDictionary)Or.Serialization.Json.Deserialize("{\"item_name\": \"Food Crate\", \"image_id\": 80010, \"usable_type\": 1, \"quantity\": 3}");
             OpenPopup<EventItemGetPopupAction>(new EventItemGetPopupAction.Args(item));
-            screen = Game.Screen();
+            var screen = Game.Screen();
             Assert.Contains("itemName: Food Crate", screen);
             Assert.Contains("itemCount: 3個", screen);
             Tap("button");
