@@ -46,6 +46,8 @@ namespace Brirezo.ServerStandIn
     ///   "user": {"status", "resources"} sent with every RPC answer as "user";
     ///   "new_user": merged into "user" when /guestaccount/create makes a new account;
     ///   "rpc": command -> the "body" of a 200 answer;
+    ///   "rpc_by_arg": command -> {first arg as text -> the "body"}, for a command whose answer
+    ///     depends on what it asks for (e.g. one building of several); else "rpc" answers;
     ///   "rpc_status": command -> a status_code to answer instead (a wrong answer);
     ///   "rpc_writes": command -> {"dotted.path.in.user": index of the arg written there, or {"value": v}};
     ///   "asset_bundles": bundle paths (or whole index entries) listed in the asset index;
@@ -237,6 +239,9 @@ namespace Brirezo.ServerStandIn
             lock (m_lock)
             {
                 var rpc = m_data["rpc"] as JsonObject;
+                string arg = request.Args is JsonArray list && list.Count > 0 && list[0] is JsonValue first ? first.ToString() : null;
+                if (command != null && arg != null && m_data["rpc_by_arg"] is JsonObject byArg && byArg[command] is JsonObject answers && answers.ContainsKey(arg))
+                    rpc = new JsonObject { [command] = answers[arg]?.DeepClone() };
                 int code = 200;
                 if (command != null && m_data["rpc_status"] is JsonObject codes && codes[command] is JsonValue c) code = c.GetValue<int>();
                 else if (command == null || rpc == null || !rpc.ContainsKey(command)) { code = 404; missing = true; }

@@ -9,7 +9,11 @@
 // array of them gives one blank part per element, a name points the field at the part another field
 // holds, "+Class" adds a child part carrying that behaviour, "activeSelf": false leaves a part
 // inactive; in a part's object, "parent" names the field (or blank child) that holds it and
-// "children" names blank children nested under it.
+// "children" names blank children nested under it. A part may also say "m_Name" (its object's
+// name), "m_IsPrefab": true (an asset outside the tree, as a prefab a field refers to: Instantiate
+// copies it) and "m_Script" (its class, a subclass of the field's type); a serializable class (or
+// an array of them) is described as a part is. A part the values describe, and a class whose
+// values ship, is made whole whatever the depth it is found at.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -100,6 +104,14 @@ namespace UnityEngine
         /// <summary>Fills the empty serialized fields of a component with blank objects.</summary>
         internal static void Fill(Component c, int depth, List<object> chain)
         {
+            var file = Path.Combine(Player.ResourcesPath, "Prefabs", c.GetType().Name + ".json");
+            FillBlanks(c, File.Exists(file) ? Math.Min(depth, 1) : depth, chain);
+            if (File.Exists(file))
+                using (var doc = JsonDocument.Parse(File.ReadAllText(file))) Apply(c, doc.RootElement, depth, chain);
+        }
+
+        static void FillBlanks(Component c, int depth, List<object> chain)
+        {
             foreach (var f in Cloner.SerializedFields(c.GetType()))
             {
                 var v = f.GetValue(c);
@@ -107,70 +119,102 @@ namespace UnityEngine
                 var value = BlankValue(f.FieldType, f.Name, c, depth, chain);
                 if (value != null) f.SetValue(c, value);
             }
-            var file = Path.Combine(Player.ResourcesPath, "Prefabs", c.GetType().Name + ".json");
-            if (File.Exists(file))
-                using (var doc = JsonDocument.Parse(File.ReadAllText(file))) Apply(c, doc.RootElement, depth, chain);
         }
 
         // Writes shipped values over a component's blank fields.
-        static void Apply(Component c, JsonElement json, int depth, List<object> chain)
+        static void Apply(Component c, JsonElement json, int depth, List<object> chain) { Apply(c, c, json, depth, chain); }
+
+        // Writes shipped values over the blank fields of a component or of a serializable class
+        // that one holds (c: the component, whose object holds the blank parts).
+        static void Apply(object target, Component c, JsonElement json, int depth, List<object> chain)
         {
-            var fields = Cloner.SerializedFields(c.GetType()).ToDictionary(f => f.Name);
+            var fields = Cloner.SerializedFields(target.GetType()).ToDictionary(f => f.Name);
             foreach (var p in json.EnumerateObject())
             {
-                if (p.Name.StartsWith("+")) { AddPart(c, p.Name.Substring(1), p.Value, depth, chain); continue; }
-                if (p.Name == "activeSelf") { c.gameObject.SetActive(p.Value.GetBoolean()); continue; }
+                if (target == c && p.Name.StartsWith("+")) { AddPart(c, p.Name.Substring(1), p.Value, depth, chain); continue; }
+                if (target == c && p.Name == "activeSelf") { c.gameObject.SetActive(p.Value.GetBoolean()); continue; }
+                if (target == c && p.Name == "m_Name") { c.gameObject.name = p.Value.GetString(); continue; }
+                if (target == c && p.Name == "m_IsPrefab") { if (p.Value.GetBoolean()) Detach(c.gameObject); continue; }
                 FieldInfo f;
                 // "children": names of blank children the prefab nests under this part.
-                if (p.Name == "children" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
+                if (target == c && p.Name == "children" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
                     foreach (var n in p.Value.EnumerateArray()) s_shapeless.Add(Child(c, n.GetString()));
                 if (!fields.TryGetValue(p.Name, out f)) continue;
                 var t = f.FieldType;
                 var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
                 // Parts, or plain serializable classes holding parts (one blank element each).
-                if (elem != null && (IsPart(elem) || elem.IsClass && elem != typeof(string) && !typeof(Object).IsAssignableFrom(elem)) && p.Value.ValueKind == JsonValueKind.Array)
+                if (elem != null && (IsPart(elem) || IsPlain(elem)) && p.Value.ValueKind == JsonValueKind.Array)
                 {
                     var parts = new List<object>();
                     int i = 0;
                     foreach (var e in p.Value.EnumerateArray())
                     {
-                        var part = BlankValue(elem, f.Name + i++, c, depth, chain);
-                        if (part is Component pc && e.ValueKind == JsonValueKind.Object) Apply(pc, e, depth + 1, chain);
-                        else if (part != null && !(part is Object) && e.ValueKind == JsonValueKind.Object)
-                            foreach (var v in e.EnumerateObject())
-                            {
-                                var pf = part.GetType().GetField(v.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                                if (pf != null && !typeof(Object).IsAssignableFrom(pf.FieldType)) pf.SetValue(part, Resources.Convert(v.Value, pf.FieldType));
-                            }
+                        var part = BlankValue(elem, f.Name + i++, c, Math.Min(depth, 1), chain);
+                        if (e.ValueKind == JsonValueKind.Object) part = Describe(part, c, e, depth, chain);
                         parts.Add(part);
                     }
                     var list = (IList)(t.IsArray ? Array.CreateInstance(elem, parts.Count) : Activator.CreateInstance(t));
                     for (i = 0; i < parts.Count; i++) { if (t.IsArray) list[i] = parts[i]; else list.Add(parts[i]); }
-                    f.SetValue(c, list);
+                    f.SetValue(target, list);
                 }
-                else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
+                else if ((IsPart(t) || IsPlain(t)) && p.Value.ValueKind == JsonValueKind.Object)
                 {
-                    var cur = f.GetValue(c);
-                    if (cur == null || (cur is Object co && Object.IsNull(co))) f.SetValue(c, cur = BlankValue(t, f.Name, c, depth, chain));
-                    // A GameObject part names in m_Script the behaviour its prefab carries.
+                    var cur = f.GetValue(target);
                     JsonElement script;
-                    var carried = cur is GameObject g && p.Value.TryGetProperty("m_Script", out script) ? Shape(g, BehaviourNamed(script.GetString()) ?? typeof(Transform)) : null;
-                    if ((carried ?? cur) is Component pc) Apply(pc, p.Value, depth + 1, chain);
-                    else if (cur is GameObject pg) Apply(pg.transform, p.Value, depth + 1, chain);
-                    Reparent(c, fields, cur, p.Value);
+                    var st = p.Value.TryGetProperty("m_Script", out script) ? BehaviourNamed(script.GetString()) : null;
+                    // A component part names in m_Script its class, a subclass of the field's type.
+                    if (st != null && typeof(Component).IsAssignableFrom(t) && t.IsAssignableFrom(st) && !(cur != null && cur.GetType() == st))
+                    {
+                        if (cur is Component old) Detach(old.gameObject);
+                        cur = null;
+                        t = st;
+                    }
+                    if (cur == null || (cur is Object co && Object.IsNull(co))) cur = BlankValue(t, f.Name, c, Math.Min(depth, 1), chain);
+                    f.SetValue(target, cur = Describe(cur, c, p.Value, depth, chain));
+                    Reparent(target, c, fields, cur, p.Value);
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.String)
                 {
                     var held = Held(c, p.Value.GetString(), t);
                     if (held == null) continue;
                     // The blank part the field had is dropped from the tree.
-                    var was = f.GetValue(c) is Component wc ? wc.gameObject : f.GetValue(c) as GameObject;
-                    if (was != null && was.transform.m_parent == c.transform) { c.transform.m_children.Remove(was.transform); was.transform.m_parent = null; }
-                    f.SetValue(c, held);
+                    var was = f.GetValue(target) is Component wc ? wc.gameObject : f.GetValue(target) as GameObject;
+                    if (was != null && was.transform.m_parent == c.transform) Detach(was);
+                    f.SetValue(target, held);
                 }
-                else f.SetValue(c, Resources.Convert(p.Value, t));
+                else f.SetValue(target, Resources.Convert(p.Value, t));
             }
         }
+
+        // Writes the values that describe a part (a component, a GameObject or a serializable
+        // class); a described part is made whole. A GameObject part names in m_Script the
+        // behaviour its prefab carries (the field still holds the GameObject).
+        static object Describe(object part, Component c, JsonElement json, int depth, List<object> chain)
+        {
+            if (part == null) return null;
+            if (!(part is Object)) { Apply(part, c, json, depth + 1, chain); return part; }
+            JsonElement script;
+            var carried = part is GameObject g && json.TryGetProperty("m_Script", out script) ? Shape(g, BehaviourNamed(script.GetString()) ?? typeof(Transform)) : null;
+            var pc = (carried ?? part) as Component ?? (part as GameObject)?.transform;
+            if (pc == null) return part;
+            if (pc.GetType().Assembly != typeof(Object).Assembly && !chain.Contains(pc))
+            {
+                chain.Add(pc);
+                FillBlanks(pc, 1, chain);
+                chain.Remove(pc);
+            }
+            Apply(pc, json, depth + 1, chain);
+            return part;
+        }
+
+        static void Detach(GameObject go)
+        {
+            if (go.transform.m_parent != null) go.transform.m_parent.m_children.Remove(go.transform);
+            go.transform.m_parent = null;
+        }
+
+        // A serializable class of the project's (not a Unity object, string, value or array).
+        static bool IsPlain(Type t) { return t.IsClass && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && Cloner.IsSerializable(t, 1); }
 
         // "+Class" (or "+Namespace.Class"): a part of the prefab that no field holds (e.g. an engine
         // the code finds by its type): a child object carrying that behaviour, filled as a field's part is.
@@ -202,15 +246,15 @@ namespace UnityEngine
             return null;
         }
 
-        // "parent": the owner's field whose part holds this part in the prefab (its nesting), or
-        // else the name of a blank child of the owner that holds it.
-        static void Reparent(Component owner, Dictionary<string, FieldInfo> fields, object part, JsonElement json)
+        // "parent": the field (of the same object) whose part holds this part in the prefab (its
+        // nesting), or else the name of a blank child of the owner that holds it.
+        static void Reparent(object target, Component owner, Dictionary<string, FieldInfo> fields, object part, JsonElement json)
         {
             JsonElement name;
             FieldInfo f;
             if (!json.TryGetProperty("parent", out name)) return;
             object holder = null;
-            if (fields.TryGetValue(name.GetString(), out f)) holder = f.GetValue(owner);
+            if (fields.TryGetValue(name.GetString(), out f)) holder = f.GetValue(target);
             else
             {
                 holder = owner.transform.m_children.Select(ch => ch.gameObject).FirstOrDefault(g => g.name == name.GetString());
