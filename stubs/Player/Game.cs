@@ -54,14 +54,14 @@ namespace Headless
 
         /// <summary>Runs frames until the screen has stayed the same for a second and a half of
         /// game time with no request in flight and no screen change under way, or until the time
-        /// runs out.</summary>
+        /// runs out. A clock counting down (h:mm:ss) does not count as a change.</summary>
         public static void Settle(float seconds = 30f)
         {
             string last = null;
             float since = Time.time;
             FrameLoop.RunUntil(() =>
             {
-                var now = Screen();
+                var now = System.Text.RegularExpressions.Regex.Replace(Screen(), @"\d+:\d\d:\d\d", "h:mm:ss");
                 if (now != last || Busy) { last = now; since = Time.time; }
                 return Time.time - since > 1.5f;
             }, seconds);
