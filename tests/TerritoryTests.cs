@@ -13,14 +13,13 @@ namespace Brirezo.Tests
     {
         public TerritoryTests(ServerFixture f) : base(f) { }
 
-        TerritoryAction OpenTerritory()
+        void OpenTerritory()
         {
             LoginToMypage();
             Tap("subMenuButton");
             Tap("territoryButton");
-            var territory = WaitFor<TerritoryAction>();
+            WaitFor<TerritoryAction>();
             Server.ClearRequests();
-            return territory;
         }
 
         /// <summary>Opens a building's panel on the map and one of its buttons.</summary>
@@ -98,6 +97,23 @@ namespace Brirezo.Tests
             Assert.Contains("addCount: 2/20", Game.Screen());
             Tap("entryUpperLimitReleaseButton");
             Assert.Equal("[9001,2]", Args("Territory.research"));
+        }
+
+        [Fact]
+        public void LimitsAtTheirMaximumCannotBeReleasedAgain()
+        {
+            Server.Edit(d =>
+            {
+                foreach (var key in new[] { "rpc", "rpc_by_arg" })
+                {
+                    var office = key == "rpc" ? d[key]["Territory.get_all_buildings"]["office"] : d[key]["Territory.get_building"]["office"];
+                    office["researches"]["9002"] = System.Text.Json.Nodes.JsonNode.Parse("{\"current\":{\"research_id\":9002,\"level\":3,\"max_level\":3},\"next\":null}");
+                }
+            });
+            OpenTerritory();
+            Tap("officeButton");
+            Assert.Contains("button party (disabled)", Game.Screen());
+            Assert.DoesNotContain("button chara (disabled)", Game.Screen());
         }
 
         [Fact]
@@ -283,6 +299,11 @@ namespace Brirezo.Tests
             Tap("LockButton");
             Assert.Equal("[[9001]]", Args("EquipmentBox.lock"));
             Assert.True(result.view.LockIcon.activeSelf);
+            // The result makes the same product again.
+            Server.ClearRequests();
+            Tap("productButton");
+            Assert.Equal("[101,{\"money\":\"1000\",\"food\":\"100\",\"wood\":\"200\",\"stone\":\"100\",\"iron\":\"300\"}]", Args("Territory.produce"));
+            Assert.NotSame(result, WaitFor<TerritoryProductResultAction>());
             Server.ClearRequests();
             Tap("closeButton");
             Assert.True(Server.WasCalled("Territory.get_products"));
