@@ -122,15 +122,15 @@ namespace Brirezo.Tests
             Server.Edit(d => d["new_user"]["resources"]["magic"] = 500);
             OpenTerritory();
             OpenPanel("office", "nowlevelup");
-            var popup = WaitFor<TerritoryNowLevelUpAction>();
+            WaitFor<TerritoryNowLevelUpAction>();
             var screen = Game.Screen();
             Assert.Contains("nowTime: 01:30:00", screen);
             Assert.Contains("nextTime: 00:00:00", screen);
             Assert.Contains("haveMagicCount: 500", screen);
             Assert.Contains("nowLevel: 3", screen);
             Assert.Contains("nextLevel: 4", screen);
-            Assert.True(popup.view.okMagic.activeSelf);
-            Assert.False(popup.view.ngMagic.activeSelf);
+            Assert.Contains("okMagicCount: 20", screen);
+            Assert.DoesNotContain("ngMagicCount", screen);
             Server.ClearRequests();
             Tap("levelUpButton");
             Assert.Equal("[\"office\"]", Args("Territory.skip_wait"));
@@ -143,10 +143,10 @@ namespace Brirezo.Tests
         {
             OpenTerritory();
             OpenPanel("office", "nowlevelup");
-            var popup = WaitFor<TerritoryNowLevelUpAction>();
+            WaitFor<TerritoryNowLevelUpAction>();
             Assert.Contains("haveMagicCount: 0", Game.Screen());
-            Assert.False(popup.view.okMagic.activeSelf);
-            Assert.True(popup.view.ngMagic.activeSelf);
+            Assert.Contains("ngMagicCount: 20", Game.Screen());
+            Assert.DoesNotContain("okMagicCount", Game.Screen());
             Tap("buyButton");
             WaitFor<MagicShopAction_Google>();
         }
