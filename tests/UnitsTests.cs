@@ -1,6 +1,7 @@
 // Units and items: all units (info, equipment, class-up tabs, costume, layoff), deck, compose,
 // class-up, transmigration, the item box and its popups, and the equipment expanders.
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Brirezo.Components;
@@ -15,7 +16,17 @@ namespace Brirezo.Tests
 {
     public class UnitsTests : GameTest
     {
-        public UnitsTests(ServerFixture f) : base(f) { }
+        public UnitsTests(ServerFixture f) : base(f)
+        {
+            // The territory's data (60-territory.json, merged later) answers the card box and the
+            // materials with its own, thinner lists; these screens read the units data's.
+            var units = JsonNode.Parse(File.ReadAllText(Path.Combine(Brirezo.ServerStandIn.Server.DefaultDataFile, "20-units.json")));
+            Server.Edit(d =>
+            {
+                foreach (var command in new[] { "CardBox.get_cards_all", "ItemBox.get_material_items_all" })
+                    d["rpc"][command] = units["rpc"][command].DeepClone();
+            });
+        }
 
         // ---- helpers ---------------------------------------------------------------------
 
@@ -268,6 +279,11 @@ namespace Brirezo.Tests
             Tap("cell1");
             TapCard("Cecil");
             Assert.Equal("[0,1,3]", Args("Deck.set_slot").ToJsonString());
+
+            // The second flag shows the second deck, which is empty.
+            TapObject(UnityEngine.Object.FindObjectsOfType<DeckFlag>().First(f => f.index == 1).buttonUI.gameObject);
+            Assert.Equal("[1]", Args("Deck.get").ToJsonString());
+            Assert.Contains("deckIndexText: 第２部隊", Game.Screen());
         }
 
         [Fact]
@@ -289,7 +305,7 @@ namespace Brirezo.Tests
         [Fact]
         public void TheLastLeaderOfTheFirstDeckCannotBeRemoved()
         {
-            Server.Edit(d => d["rpc"]["Deck.get"]["cards"].AsArray().RemoveAt(1));
+            Server.Edit(d => d["rpc_by_arg"]["Deck.get"]["0"]["cards"].AsArray().RemoveAt(1));
             LoginToMypage();
             OpenFromMenu("Deck");
             WaitFor<DeckAction>();

@@ -8,12 +8,15 @@
 // a JSON object for a component or GameObject field describes that part, a JSON array for an
 // array of them gives one blank part per element, a name points the field at the part another field
 // holds, "+Class" adds a child part carrying that behaviour, "activeSelf": false leaves a part
-// inactive; in a part's object, "parent" names the field (or blank child) that holds it,
-// "children" names blank children nested under it (or gives them the behaviour an "m_Script" names),
-// "m_Name" names its object, "m_Script" a subclass of the field's type and "components" the other
-// behaviours its object carries. A name may also point at a
-// blank child of that name (e.g. a toggle group added with "+ToggleGroup"). Elements of an array of
-// plain classes (or structs) holding parts take the same values for their parts.
+// inactive; in a part's object, "parent" names the field (or blank child) that holds it and
+// "children" names blank children nested under it. A part may also say "m_Name" (its object's
+// name), "m_IsPrefab": true (an asset outside the tree, as a prefab a field refers to: Instantiate
+// copies it) and "m_Script" (its class, a subclass of the field's type); a serializable class (or
+// an array of them) is described as a part is, a struct too. A part the values describe, and a class
+// whose values ship, is made whole whatever the depth it is found at. A child named in "children" may
+// carry a behaviour ({"m_Name", "m_Script"}), "components" lists the other behaviours a part's object
+// carries (a name, or {"m_Script", values}), and a name may point at a blank child of that name
+// (e.g. one added with "+Class") or at the object of a part a field holds.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -104,6 +107,14 @@ namespace UnityEngine
         /// <summary>Fills the empty serialized fields of a component with blank objects.</summary>
         internal static void Fill(Component c, int depth, List<object> chain)
         {
+            var file = Path.Combine(Player.ResourcesPath, "Prefabs", c.GetType().Name + ".json");
+            FillBlanks(c, File.Exists(file) ? Math.Min(depth, 1) : depth, chain);
+            if (File.Exists(file))
+                using (var doc = JsonDocument.Parse(File.ReadAllText(file))) Apply(c, doc.RootElement, depth, chain);
+        }
+
+        static void FillBlanks(Component c, int depth, List<object> chain)
+        {
             foreach (var f in Cloner.SerializedFields(c.GetType()))
             {
                 var v = f.GetValue(c);
@@ -111,39 +122,39 @@ namespace UnityEngine
                 var value = BlankValue(f.FieldType, f.Name, c, depth, chain);
                 if (value != null) f.SetValue(c, value);
             }
-            var file = Path.Combine(Player.ResourcesPath, "Prefabs", c.GetType().Name + ".json");
-            if (File.Exists(file))
-                using (var doc = JsonDocument.Parse(File.ReadAllText(file))) Apply(c, doc.RootElement, depth, chain);
         }
 
         // Writes shipped values over a component's blank fields.
-        static void Apply(Component c, JsonElement json, int depth, List<object> chain)
+        static void Apply(Component c, JsonElement json, int depth, List<object> chain) { Apply(c, c, json, depth, chain); }
+
+        // Writes shipped values over the blank fields of a component or of a serializable class
+        // that one holds (c: the component, whose object holds the blank parts).
+        static void Apply(object target, Component c, JsonElement json, int depth, List<object> chain)
         {
-            var fields = Cloner.SerializedFields(c.GetType()).ToDictionary(f => f.Name);
+            var fields = Cloner.SerializedFields(target.GetType()).ToDictionary(f => f.Name);
             foreach (var p in json.EnumerateObject())
             {
-                if (p.Name.StartsWith("+")) { AddPart(c, p.Name.Substring(1), p.Value, depth, chain); continue; }
-                if (p.Name == "activeSelf") { c.gameObject.SetActive(p.Value.GetBoolean()); continue; }
-                if (p.Name == "m_Name") { c.gameObject.name = p.Value.GetString(); continue; }
-                // "components": the other behaviours the part's object carries (a name, or an object
-                // with its "m_Script" and values), e.g. a view's flick handler.
-                if (p.Name == "components" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
+                if (target == c && p.Name.StartsWith("+")) { AddPart(c, p.Name.Substring(1), p.Value, depth, chain); continue; }
+                if (target == c && p.Name == "activeSelf") { c.gameObject.SetActive(p.Value.GetBoolean()); continue; }
+                if (target == c && p.Name == "m_Name") { c.gameObject.name = p.Value.GetString(); continue; }
+                if (target == c && p.Name == "m_IsPrefab") { if (p.Value.GetBoolean()) Detach(c.gameObject); continue; }
+                // "components": the other behaviours this part's object carries (e.g. a view's flick handler).
+                if (target == c && p.Name == "components" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
                 {
                     foreach (var n in p.Value.EnumerateArray())
                     {
                         var type = BehaviourNamed(n.ValueKind == JsonValueKind.String ? n.GetString() : n.GetProperty("m_Script").GetString());
                         if (type == null || c.gameObject.m_components.Any(x => type.IsInstanceOfType(x))) continue;
                         var added = Scene.AddComponent(c.gameObject, type, false);
-                        if (added == null) continue;
-                        if (type.Assembly != typeof(Object).Assembly) Fill(added, depth + 1, chain);
-                        if (n.ValueKind == JsonValueKind.Object) Apply(added, n, depth + 1, chain);
+                        if (added != null && type.Assembly != typeof(Object).Assembly) Fill(added, depth + 1, chain);
+                        if (added != null && n.ValueKind == JsonValueKind.Object) Apply(added, n, depth + 1, chain);
                     }
                     continue;
                 }
                 FieldInfo f;
                 // "children": names of blank children the prefab nests under this part, or
                 // {"m_Name", "m_Script"} for a child carrying that behaviour (e.g. a grid's cells).
-                if (p.Name == "children" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
+                if (target == c && p.Name == "children" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
                     foreach (var n in p.Value.EnumerateArray())
                     {
                         JsonElement script;
@@ -154,67 +165,87 @@ namespace UnityEngine
                 if (!fields.TryGetValue(p.Name, out f)) continue;
                 var t = f.FieldType;
                 var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
-                // Parts, or plain serializable classes (or structs) holding parts (one blank element each).
-                if (elem != null && (IsPart(elem) || IsHolder(elem)) && p.Value.ValueKind == JsonValueKind.Array)
+                // Parts, or plain serializable classes holding parts (one blank element each).
+                if (elem != null && (IsPart(elem) || IsPlain(elem)) && p.Value.ValueKind == JsonValueKind.Array)
                 {
                     var parts = new List<object>();
                     int i = 0;
                     foreach (var e in p.Value.EnumerateArray())
                     {
-                        // Parts the shipped values name are built however deep they sit.
-                        var part = elem.IsValueType ? Holder(elem, f.Name + i++, c, 0, chain) : BlankValue(elem, f.Name + i++, c, 0, chain);
-                        if (part is Component pc && e.ValueKind == JsonValueKind.Object) Apply(pc, e, depth + 1, chain);
-                        else if (part != null && !(part is Object) && e.ValueKind == JsonValueKind.Object)
-                            foreach (var v in e.EnumerateObject())
-                            {
-                                var pf = part.GetType().GetField(v.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                                if (pf == null) continue;
-                                if (!typeof(Object).IsAssignableFrom(pf.FieldType)) pf.SetValue(part, Resources.Convert(v.Value, pf.FieldType));
-                                // A part of the element: a name points at another field's part, an
-                                // object describes it (its "parent" among the owner's children).
-                                else if (IsPart(pf.FieldType) && v.Value.ValueKind == JsonValueKind.String) pf.SetValue(part, Held(c, v.Value.GetString(), pf.FieldType) ?? pf.GetValue(part));
-                                else if (pf.GetValue(part) is Object po && v.Value.ValueKind == JsonValueKind.Object)
-                                {
-                                    if (po is Component epc) Apply(epc, v.Value, depth + 1, chain);
-                                    else if (po is GameObject epg) Apply(epg.transform, v.Value, depth + 1, chain);
-                                    Reparent(c, fields, po, v.Value);
-                                }
-                            }
+                        var part = elem.IsValueType ? Struct(elem, c, chain) : BlankValue(elem, f.Name + i++, c, Math.Min(depth, 1), chain);
+                        if (e.ValueKind == JsonValueKind.Object) part = Describe(part, c, e, depth, chain);
                         parts.Add(part);
                     }
                     var list = (IList)(t.IsArray ? Array.CreateInstance(elem, parts.Count) : Activator.CreateInstance(t));
                     for (i = 0; i < parts.Count; i++) { if (t.IsArray) list[i] = parts[i]; else list.Add(parts[i]); }
-                    f.SetValue(c, list);
+                    f.SetValue(target, list);
                 }
-                else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
+                else if ((IsPart(t) || IsPlain(t)) && p.Value.ValueKind == JsonValueKind.Object)
                 {
-                    var cur = f.GetValue(c);
+                    var cur = f.GetValue(target);
                     JsonElement script;
-                    // A component part whose m_Script names a subclass of the field's type is that subclass.
-                    var sub = !(cur is GameObject) && p.Value.TryGetProperty("m_Script", out script) ? BehaviourNamed(script.GetString()) : null;
-                    if (sub != null && t.IsAssignableFrom(sub) && cur is Component old && !sub.IsInstanceOfType(old))
+                    var st = p.Value.TryGetProperty("m_Script", out script) ? BehaviourNamed(script.GetString()) : null;
+                    // A component part names in m_Script its class, a subclass of the field's type.
+                    if (st != null && typeof(Component).IsAssignableFrom(t) && t.IsAssignableFrom(st) && !(cur != null && cur.GetType() == st))
                     {
-                        Object.DestroyImmediate(old.gameObject, true);
-                        f.SetValue(c, cur = BlankValue(sub, f.Name, c, 0, chain));
+                        if (cur is Component old) Detach(old.gameObject);
+                        cur = null;
+                        t = st;
                     }
-                    if (cur == null || (cur is Object co && Object.IsNull(co))) f.SetValue(c, cur = BlankValue(sub ?? t, f.Name, c, 0, chain));
-                    // A GameObject part names in m_Script the behaviour its prefab carries.
-                    var carried = cur is GameObject g && p.Value.TryGetProperty("m_Script", out script) ? Shape(g, BehaviourNamed(script.GetString()) ?? typeof(Transform)) : null;
-                    if ((carried ?? cur) is Component pc) Apply(pc, p.Value, depth + 1, chain);
-                    else if (cur is GameObject pg) Apply(pg.transform, p.Value, depth + 1, chain);
-                    Reparent(c, fields, cur, p.Value);
+                    if (cur == null || (cur is Object co && Object.IsNull(co))) cur = t.IsValueType ? Struct(t, c, chain) : BlankValue(t, f.Name, c, Math.Min(depth, 1), chain);
+                    f.SetValue(target, cur = Describe(cur, c, p.Value, depth, chain));
+                    Reparent(target, c, fields, cur, p.Value);
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.String)
                 {
                     var held = Held(c, p.Value.GetString(), t);
                     if (held == null) continue;
                     // The blank part the field had is dropped from the tree.
-                    var was = f.GetValue(c) is Component wc ? wc.gameObject : f.GetValue(c) as GameObject;
-                    if (was != null && was.transform.m_parent == c.transform) { c.transform.m_children.Remove(was.transform); was.transform.m_parent = null; }
-                    f.SetValue(c, held);
+                    var was = f.GetValue(target) is Component wc ? wc.gameObject : f.GetValue(target) as GameObject;
+                    if (was != null && was.transform.m_parent == c.transform) Detach(was);
+                    f.SetValue(target, held);
                 }
-                else f.SetValue(c, Resources.Convert(p.Value, t));
+                else f.SetValue(target, Resources.Convert(p.Value, t));
             }
+        }
+
+        // Writes the values that describe a part (a component, a GameObject or a serializable
+        // class); a described part is made whole. A GameObject part names in m_Script the
+        // behaviour its prefab carries (the field still holds the GameObject).
+        static object Describe(object part, Component c, JsonElement json, int depth, List<object> chain)
+        {
+            if (part == null) return null;
+            if (!(part is Object)) { Apply(part, c, json, depth + 1, chain); return part; }
+            JsonElement script;
+            var carried = part is GameObject g && json.TryGetProperty("m_Script", out script) ? Shape(g, BehaviourNamed(script.GetString()) ?? typeof(Transform)) : null;
+            var pc = (carried ?? part) as Component ?? (part as GameObject)?.transform;
+            if (pc == null) return part;
+            if (pc.GetType().Assembly != typeof(Object).Assembly && !chain.Contains(pc))
+            {
+                chain.Add(pc);
+                FillBlanks(pc, 1, chain);
+                chain.Remove(pc);
+            }
+            Apply(pc, json, depth + 1, chain);
+            return part;
+        }
+
+        static void Detach(GameObject go)
+        {
+            if (go.transform.m_parent != null) go.transform.m_parent.m_children.Remove(go.transform);
+            go.transform.m_parent = null;
+        }
+
+        // A serializable class of the project's (not a Unity object, string, value or array).
+        static bool IsPlain(Type t) { return (t.IsClass || t.IsValueType && !t.IsPrimitive && !t.IsEnum) && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && Cloner.IsSerializable(t, 1); }
+
+        // A serializable struct of the project's with its parts (BlankValue makes no value types).
+        static object Struct(Type t, Component owner, List<object> chain)
+        {
+            var inner = Cloner.New(t);
+            foreach (var f in Cloner.SerializedFields(t))
+                if (f.GetValue(inner) == null) f.SetValue(inner, BlankValue(f.FieldType, f.Name, owner, 1, chain));
+            return inner;
         }
 
         // "+Class" (or "+Namespace.Class"): a part of the prefab that no field holds (e.g. an engine
@@ -245,7 +276,7 @@ namespace UnityEngine
                     var v = Fit(f == null ? null : f.GetValue(other) as Object, t);
                     if (v != null) return v;
                 }
-                // Or a child of that name (a part no field holds, e.g. "+ToggleGroup").
+                // Or a child of that name (a part no field holds, e.g. one added with "+Class").
                 foreach (var ch in tr.m_children)
                 {
                     var v = ch.gameObject.name == name ? Fit(ch.gameObject, t) : null;
@@ -256,41 +287,24 @@ namespace UnityEngine
         }
 
         // The part as the field's type: a GameObject field takes a component's object, a component
-        // field the component of its type on an object.
+        // field the component of its type on that object.
         static Object Fit(Object v, Type t)
         {
             if (v == null || t.IsInstanceOfType(v)) return v;
-            if (t == typeof(GameObject) && v is Component vc) return vc.gameObject;
-            if (v is GameObject vg) return vg.m_components.FirstOrDefault(x => t.IsInstanceOfType(x));
-            if (v is Component oc) return oc.gameObject.m_components.FirstOrDefault(x => t.IsInstanceOfType(x));
-            return null;
+            var go = v is Component vc ? vc.gameObject : v as GameObject;
+            if (go == null) return null;
+            return t == typeof(GameObject) ? (Object)go : go.m_components.FirstOrDefault(x => t.IsInstanceOfType(x));
         }
 
-        // A plain serializable class or struct whose fields may hold parts.
-        static bool IsHolder(Type t)
-        {
-            return (t.IsClass || t.IsValueType && !t.IsPrimitive && !t.IsEnum) && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
-                && !t.IsArray && !t.IsGenericType;
-        }
-
-        // A struct element with its parts filled (a struct is not made by BlankValue).
-        static object Holder(Type t, string name, Component owner, int depth, List<object> chain)
-        {
-            var inner = Cloner.New(t);
-            foreach (var f in Cloner.SerializedFields(t))
-                if (f.GetValue(inner) == null) f.SetValue(inner, BlankValue(f.FieldType, f.Name, owner, depth + 1, chain));
-            return inner;
-        }
-
-        // "parent": the owner's field whose part holds this part in the prefab (its nesting), or
-        // else the name of a blank child of the owner that holds it.
-        static void Reparent(Component owner, Dictionary<string, FieldInfo> fields, object part, JsonElement json)
+        // "parent": the field (of the same object) whose part holds this part in the prefab (its
+        // nesting), or else the name of a blank child of the owner that holds it.
+        static void Reparent(object target, Component owner, Dictionary<string, FieldInfo> fields, object part, JsonElement json)
         {
             JsonElement name;
             FieldInfo f;
             if (!json.TryGetProperty("parent", out name)) return;
             object holder = null;
-            if (fields.TryGetValue(name.GetString(), out f)) holder = f.GetValue(owner);
+            if (fields.TryGetValue(name.GetString(), out f)) holder = f.GetValue(target);
             else
             {
                 holder = owner.transform.m_children.Select(ch => ch.gameObject).FirstOrDefault(g => g.name == name.GetString());
