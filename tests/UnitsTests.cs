@@ -607,11 +607,17 @@ namespace Brirezo.Tests
 
         // ---- 19. Equipment expanders -----------------------------------------------------
 
+        /// <summary>Opens the territory from the menu and the atelier's page of this kind
+        /// ("attach", "strong" or "detach").</summary>
         AtelierBuildingAction OpenAtelier(string type)
         {
-            // The territory's atelier buttons open the workshop popup this way.
             LoginToMypage();
-            return OpenPopup<AtelierBuildingAction>(new AtelierBuildingAction.Args(null, type, false));
+            Tap("subMenuButton");
+            Tap("territoryButton");
+            WaitFor<TerritoryAction>();
+            Tap("atelierButton");
+            Tap(type);
+            return WaitFor<AtelierBuildingAction>();
         }
 
         [Fact]
