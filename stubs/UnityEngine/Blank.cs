@@ -6,7 +6,8 @@
 // component the code asks it for. Where the project ships the serialized values of a class (a
 // view's or prefab's parts, as Resources/Prefabs/<class>.json), they are written over the blanks:
 // a JSON object for a component or GameObject field describes that part, a JSON array for an
-// array of them gives one blank part per element.
+// array of them gives one blank part per element, and "children" lists the parts placed below a
+// part besides its fields ({"behaviour": class name, field values...} or {} for a blank object).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -116,6 +117,13 @@ namespace UnityEngine
             foreach (var p in json.EnumerateObject())
             {
                 FieldInfo f;
+                if (p.Name == "children" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
+                {
+                    // Parts the prefab holds below this one besides its fields (e.g. the stars placed under a layout).
+                    int n = 0;
+                    foreach (var e in p.Value.EnumerateArray()) ChildPart(c, e, "child" + n++);
+                    continue;
+                }
                 if (!fields.TryGetValue(p.Name, out f)) continue;
                 var t = f.FieldType;
                 var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
@@ -135,10 +143,25 @@ namespace UnityEngine
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
                 {
+                    // A part described here is made even where blank parts stop (MaxDepth).
+                    if (!(f.GetValue(c) is Object part) || Object.IsNull(part)) f.SetValue(c, BlankValue(t, f.Name, c, 0, new HashSet<Type>()));
                     if (f.GetValue(c) is Component pc) Apply(pc, p.Value, depth + 1, chain);
                 }
                 else f.SetValue(c, Resources.Convert(p.Value, t));
             }
+        }
+
+        // A child part: a blank object, carrying the behaviour its "behaviour" names (with the values given) if any.
+        static void ChildPart(Component owner, JsonElement e, string name)
+        {
+            var g = Child(owner, name);
+            JsonElement b;
+            var type = e.ValueKind == JsonValueKind.Object && e.TryGetProperty("behaviour", out b) ? BehaviourNamed(b.GetString()) : null;
+            if (type == null) { s_shapeless.Add(g); return; }
+            var comp = g.AddComponent(type);
+            if (comp == null) return;
+            Fill(comp, 0, new HashSet<Type> { type });
+            Apply(comp, e, 0, new HashSet<Type> { type });
         }
 
         static bool IsPart(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
