@@ -7,7 +7,9 @@
 // view's or prefab's parts, as Resources/Prefabs/<class>.json), they are written over the blanks:
 // a JSON object for a component or GameObject field describes that part, a JSON array for an
 // array of them gives one blank part per element, and "children" lists the parts placed below a
-// part besides its fields ({"behaviour": class name, field values...} or {} for a blank object).
+// part besides its fields ({"behaviour": class name, field values...} or {} for a blank object);
+// a part may name its "behaviour" (a subclass of the field's type) and be an "asset" (a prefab the
+// field refers to, outside the tree).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -143,12 +145,35 @@ namespace UnityEngine
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
                 {
-                    // A part described here is made even where blank parts stop (MaxDepth).
+                    // A part described here is made even where blank parts stop (MaxDepth); "behaviour" names
+                    // its class where the prefab holds a subclass of the field's type; "asset": true makes it a
+                    // prefab of the project (outside this one's tree, as the templates a layout copies are).
+                    JsonElement b, a;
+                    var sub = p.Value.TryGetProperty("behaviour", out b) ? BehaviourNamed(b.GetString()) : null;
+                    if (sub != null && !t.IsAssignableFrom(sub)) sub = null;
+                    bool asset = p.Value.TryGetProperty("asset", out a) && a.ValueKind == JsonValueKind.True;
+                    if (asset || (sub != null && !sub.IsInstanceOfType(f.GetValue(c))))
+                    {
+                        var old = f.GetValue(c) is Component oc && !Object.IsNull(oc) ? oc.gameObject : f.GetValue(c) as GameObject;
+                        if (old != null && !Object.IsNull(old)) Object.DestroyImmediate(old, true);
+                        f.SetValue(c, asset ? AssetPart(sub ?? t, f.Name, c.transform is RectTransform) : BlankValue(sub, f.Name, c, 0, new HashSet<Type>()));
+                    }
                     if (!(f.GetValue(c) is Object part) || Object.IsNull(part)) f.SetValue(c, BlankValue(t, f.Name, c, 0, new HashSet<Type>()));
                     if (f.GetValue(c) is Component pc) Apply(pc, p.Value, depth + 1, chain);
                 }
                 else f.SetValue(c, Resources.Convert(p.Value, t));
             }
+        }
+
+        // A prefab a field refers to: a blank root (a UI one under a UI owner), carrying the component asked for.
+        static Object AssetPart(Type type, string name, bool ui)
+        {
+            var go = new GameObject(name, true);
+            if (ui) go.AddComponent<RectTransform>();
+            if (type == typeof(GameObject)) { s_shapeless.Add(go); return go; }
+            var comp = go.AddComponent(type);
+            if (comp != null) Fill(comp, 0, new HashSet<Type> { type });
+            return comp;
         }
 
         // A child part: a blank object, carrying the behaviour its "behaviour" names (with the values given) if any.
