@@ -104,7 +104,7 @@ namespace Brirezo.Views
 		private IEnumerator SavaEnterLog()
 		{
 			// イベント情報閲覧を送信
-			Commands.Event17010101.SaveEnterLog();
+			yield return engine.rpc.CallWait(Commands.Event17010101.SaveEnterLog(), null);
 
 			yield break;
 		}
