@@ -9,7 +9,8 @@
 // array of them gives one blank part per element, and "children" lists the parts placed below a
 // part besides its fields ({"behaviour": class name, field values...} or {} for a blank object);
 // a part may name its "behaviour" (a subclass of the field's type) and be an "asset" (a prefab the
-// field refers to, outside the tree).
+// field refers to, outside the tree); "components" lists the behaviours its object carries besides;
+// an event's "m_PersistentCalls" ({"m_Target": "^Class", "m_MethodName"}) call a behaviour at or above the part.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -126,6 +127,18 @@ namespace UnityEngine
                     foreach (var e in p.Value.EnumerateArray()) ChildPart(c, e, "child" + n++);
                     continue;
                 }
+                if (p.Name == "components" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
+                {
+                    // Behaviours the prefab's object carries besides this one.
+                    foreach (var e in p.Value.EnumerateArray())
+                    {
+                        var type = BehaviourNamed(e.GetString());
+                        if (type == null || c.gameObject.GetComponents(type).Length > 0) continue;
+                        var comp = c.gameObject.AddComponent(type);
+                        if (comp != null) Fill(comp, depth, new HashSet<Type> { type });
+                    }
+                    continue;
+                }
                 if (!fields.TryGetValue(p.Name, out f)) continue;
                 var t = f.FieldType;
                 var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
@@ -161,8 +174,28 @@ namespace UnityEngine
                     if (!(f.GetValue(c) is Object part) || Object.IsNull(part)) f.SetValue(c, BlankValue(t, f.Name, c, 0, new HashSet<Type>()));
                     if (f.GetValue(c) is Component pc) Apply(pc, p.Value, depth + 1, chain);
                 }
+                else if (typeof(Events.UnityEventBase).IsAssignableFrom(t) && p.Value.ValueKind == JsonValueKind.Object)
+                {
+                    // Calls set in the inspector; a target "^Class" is the nearest behaviour of that class at or above this part.
+                    var ev = (Events.UnityEventBase)(f.GetValue(c) ?? Cloner.New(t));
+                    JsonElement calls;
+                    if (p.Value.TryGetProperty("m_PersistentCalls", out calls))
+                        foreach (var call in calls.EnumerateArray())
+                            ev.AddPersistentCall(Above(c, call.GetProperty("m_Target").GetString().TrimStart('^')), call.GetProperty("m_MethodName").GetString());
+                    f.SetValue(c, ev);
+                }
                 else f.SetValue(c, Resources.Convert(p.Value, t));
             }
+        }
+
+        static Component Above(Component c, string className)
+        {
+            for (var t = c.transform; t != null; t = t.parent)
+            {
+                var found = t.gameObject.GetComponent(className);
+                if (found != null) return found;
+            }
+            return null;
         }
 
         // A prefab a field refers to: a blank root (a UI one under a UI owner), carrying the component asked for.
