@@ -110,7 +110,7 @@ namespace Brirezo.Views
         }
 
         IEnumerator SavaEnterLog(){
-            Event17042801.SaveEnterLog();
+            yield return engine.rpc.CallWait(Event17042801.SaveEnterLog(), null);
             yield break;
         }
 

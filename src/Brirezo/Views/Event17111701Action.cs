@@ -144,7 +144,7 @@ namespace Brirezo.Views
         /// <returns></returns>
         private IEnumerator SavaEnterLog()
         {
-            Brirezo.Commands.Event17111701.SaveEnterLog();
+            yield return engine.rpc.CallWait(Brirezo.Commands.Event17111701.SaveEnterLog(), null);
             yield break;
         }
 

@@ -129,7 +129,7 @@ namespace Brirezo.Views
     }
     IEnumerator SavaEnterLog()
     {
-      Event17113001.SaveEnterLog();
+      yield return engine.rpc.CallWait(Event17113001.SaveEnterLog(), null);
       yield break;
     }
 
