@@ -1,0 +1,449 @@
+// The events of late 2016 to 2017, each switched on for its own test and opened from my page's event button.
+using System.Linq;
+using System.Text.Json.Nodes;
+using Brirezo.Views;
+using Headless;
+using UnityEngine;
+using Xunit;
+
+namespace Brirezo.Tests
+{
+    public class EventsBTests : GameTest
+    {
+        public EventsBTests(ServerFixture f) : base(f) { }
+
+        // Runs these events for the user (as the server's status says) before the login.
+        void Running(params string[] ids)
+        {
+            Server.Edit(d =>
+            {
+                var status = d["user"]["status"];
+                status["events"] = new JsonArray(ids.Select(i => (JsonNode)i).ToArray());
+                var swf = new JsonObject();
+                foreach (var i in ids) swf[i] = i;
+                status["event_swf"] = swf;
+            });
+        }
+
+        void Answer(string command, string json) { Server.Edit(d => d["rpc"][command] = JsonNode.Parse(json)); }
+
+        T Open<T>(string id) where T : Core.Action
+        {
+            Running(id);
+            LoginToMypage();
+            Tap("EventButtonPlayer(Clone)");
+            return WaitFor<T>();
+        }
+
+        // Taps the n-th control (from 1) of this name.
+        static void TapNth(string name, int n)
+        {
+            var controls = Game.Controls();
+            int index = controls.Select((c, i) => new { c, i }).Where(x => x.c.name == name).Select(x => x.i + 1).ElementAtOrDefault(n - 1);
+            Assert.True(index > 0, name + " #" + n + " is not on the screen:\n" + Game.Screen());
+            Assert.True(Game.Click(index));
+            Game.Settle();
+        }
+
+        static void Frames(int n) { FrameLoop.Run(n); Game.Settle(); }
+
+        static void Shows(params string[] texts)
+        {
+            var screen = Game.Screen();
+            foreach (var t in texts) Assert.True(screen.Contains(t), "\"" + t + "\" is not on the screen:\n" + screen);
+        }
+
+        // The command was sent with these args (as JSON).
+        void Sent(string command, string args)
+        {
+            var sent = Server.Requests.Where(r => r.Command == command).Select(r => r.Args.ToJsonString()).ToList();
+            Assert.True(sent.Contains(args), command + " " + args + " was not sent; sent: " + string.Join(" ", sent));
+        }
+
+        [Fact]
+        public void BathEventMensBathGiftsAndWomensBathBathing()
+        {
+            Open<Event16102801Action>("16102801");
+            Shows("EventResourceCount_text: 7");
+            Assert.True(Server.WasCalled("Event16102801.save_enter_log"));
+
+            Tap("MenButton");
+            WaitFor<Event16102801MenBathTopAction>();
+            Tap("RivalButton");
+            Shows("ショウ・フジヤマ", "また来たのか");
+            Tap("m_clickableArea");
+            Tap("m_clickableArea");
+            WaitFor<Event16102801MenBathItemGetPopupAction>();
+            Shows("text_ItemName: 湯ッキングマジック");
+            Assert.True(Server.WasCalled("Event16102801.rival_talk_finish"));
+            Tap("confirmButton");
+            Tap("backButton");
+
+            WaitFor<Event16102801Action>();
+            Tap("WomenButton");
+            WaitFor<Event16102801WomenBathTopAction>();
+            Shows("bathCount: 1/16", "unitNameUI: Dana", "入浴中 残り25分");
+            TapNth("button", 2);    // Alice, level 20 (the list is sorted by level)
+            Shows("bathCount: 2/16", "unitNameUI: Alice");
+            Server.ClearRequests();
+            Tap("bathInButton");
+            Sent("Event16102801.bathing_start", "[[1]]");
+            WaitFor<Event16102801_EF1_PopupAction>();
+            Frames(600);
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event16102801_EF1_PopupAction);
+            Assert.True(Server.WasCalled("Event16102801.get"));
+        }
+
+        [Fact]
+        public void BathEventShopAndRestingStaffReturn()
+        {
+            Open<Event16102801Action>("16102801");
+            Tap("ShopButton");
+            WaitFor<Event16102801ShopPopupAction>();
+            Shows("goodsName: フルーツ牛乳", "eventPointCount: 7");
+            Tap("plusButton");
+            Tap("orderButton");
+            WaitFor<Event16102801ShopOrderEventPointConfirmAction>();
+            Shows("price: 6");
+            Tap("orderButton");
+            WaitFor<Event16102801ShopOrderResultAction>();
+            Sent("Event16102801.buy", "[1610280101,2,{\"40061002\":\"6\"}]");
+            Tap("confirmButton");
+            Tap("backButton");
+
+            Tap("WomenButton");
+            WaitFor<Event16102801WomenBathTopAction>();
+            TapNth("button", 3);    // Cora is resting
+            WaitFor<Event16102801WomenReturnAction>();
+            Shows("time: 50分", "itemName: フルーツ牛乳", "itemCarryCount: 4");
+            TapNth("button", 2);
+            Tap("returnButton");
+            WaitFor<Event16102801WomenReturnResultAction>();
+            Sent("Event16102801.skip_break_time", "[[3]]");
+            Shows("itemName: ・フルーツ牛乳1個");
+        }
+
+        [Fact]
+        public void BathEventTalkOnEntryAndARefusedBath()
+        {
+            Answer("Event16102801.get", "{\"is_first_access\":false,\"ticket_item_data\":{\"quantity\":2},\"message_data\":{\"card_data\":{\"card_id\":20000109,\"card_name\":\"妖精ユノ\",\"honor_name\":\"湯の妖精\"},\"talk\":[{\"message\":\"ようこそ\"}]}}");
+            Answer("Event16102801.bathing_start", "{\"result\":false,\"error\":\"入浴できる社員がいません\"}");
+            Running("16102801");
+            LoginToMypage();
+            Tap("EventButtonPlayer(Clone)");
+            WaitFor<Event16102801TalkPopupAction>();
+            Shows("WindowName: 妖精ユノ", "ようこそ");
+            Tap("m_clickableArea");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event16102801TalkPopupAction);
+
+            Tap("WomenButton");
+            WaitFor<Event16102801WomenBathTopAction>();
+            TapNth("button", 2);
+            Tap("bathInButton");
+            Shows("入浴できる社員がいません");
+            Assert.Contains(Game.OpenActions(), a => a is Event16102801WomenBathTopAction);
+        }
+
+        [Fact]
+        public void LampEventHandsInOilAndShowsTheItem()
+        {
+            Open<Event16120901Action>("16120901");
+            Shows("Text_CounterValue: 0");
+            TapNth("myBt", 3);      // +10
+            Shows("Text_CounterValue: 10");
+            Tap("EnterButton");
+            Sent("Event16120901.hang_down_oil", "[10]");
+            FrameLoop.RunUntil(() => Game.OpenActions().Any(a => a is Event16120901ItemGetAction), 60);
+            WaitFor<Event16120901ItemGetAction>();
+            Shows("itemName: キャンドルの欠片", "itemCount: 3個");
+        }
+
+        [Fact]
+        public void RuinsSearchAssignsAndStarts()
+        {
+            Open<Event16122801Action>("16122801");
+            Shows("txt_Floor: 地下3階", "txt_NeedFoods: 500", "探索隊が地下1階に到達しました");
+            Tap("AssignButton");
+            WaitFor<Event16122801AssignPopupAction>();
+            Shows("unitNameUI: Cora");
+            TapNth("button", 1);    // Dana
+            Sent("Event16122801.assign", "[[3,4]]");
+            Tap("closeButton");
+            Tap("startButton");
+            WaitFor<Event16122801EnterPopupAction>();
+            Shows("text_FoodCount: 500");
+            Tap("ConfirmButton");
+            Sent("Event16122801.enter_conquest", "[[3]]");
+        }
+
+        [Fact]
+        public void RuinsSearchResultShowsPrizesThenTheDeck()
+        {
+            Server.Edit(d => d["rpc"]["Event16122801.get"]["conquest"] = JsonNode.Parse("{\"rest_time\":0,\"boxes\":[{\"place\":3,\"rarity\":2}]}"));
+            Answer("Event16122801.finish_conquest", "{\"elevation\":\"地下4階\",\"prize\":{\"exp\":320,\"resource\":{\"money\":1500,\"food\":0,\"wood\":200,\"stone\":100,\"iron\":50}},\"boxes\":[{\"battle_coin\":30}],\"growth_cards\":[{\"card_seq_id\":3,\"exp\":120,\"level\":1}]}");
+            Open<Event16122801Action>("16122801");
+            Tap("resultButton");
+            WaitFor<Event16122801ResultPrizeAction>();
+            Shows("txt_FloorCount: 地下4階", "valueMoneyUI: 1,500", "quantityUI: ×30");
+            Tap("nextButton");
+            Tap("nextButton");
+            WaitFor<Event16122801ResultDeckAction>();
+            Shows("unitName: Cora");
+            Frames(300);
+            TapNth("nextButton", 2);
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event16122801ResultDeckAction);
+            Assert.True(Server.WasCalled("Event16122801.finish_conquest"));
+        }
+
+        [Fact]
+        public void RuinsSearchWithTooLittleFoodOpensTheFoodShop()
+        {
+            Server.Edit(d => d["rpc"]["Event16122801.get"]["food"] = 100);
+            Open<Event16122801Action>("16122801");
+            Tap("startButton");
+            Tap("ConfirmButton");
+            WaitFor<Event16122801FoodShopAction>();
+            Sent("Resource.get_shop_lineup", "[1000]");
+            Shows("foodNeedCount: 500");
+            Assert.False(Server.WasCalled("Event16122801.enter_conquest"));
+        }
+
+        [Fact]
+        public void RuinsSearchThatEndedWhileOnMyPageGoesBack()
+        {
+            Running("16122801");
+            LoginToMypage();
+            Running();
+            Tap("EventButtonPlayer(Clone)");
+            Shows("イベント期間外です。社長室に戻ります。");
+            Assert.False(Server.WasCalled("Event16122801.get"));
+        }
+
+        [Fact]
+        public void NewYearLuckyBagAndDedication()
+        {
+            Server.Edit(d => d["new_user"]["resources"]["magic"] = 100);
+            Open<Event17010101Action>("17010101");
+            Assert.True(Server.WasCalled("Event17010101.save_enter_log"));
+            Shows("needCount: 30", "needCount: 20000");
+            TapNth("detailButton", 1);
+            WaitFor<Event17010101LuckybagDetailAction>();
+            Shows("・福袋の衣装 x1", "・魔法石 x5");
+            Tap("closeButton");
+            TapNth("buyButton", 1);
+            WaitFor<Event17010101LuckybagConfirmAction>();
+            Tap("itemOrderButton");
+            WaitFor<Event17010101LuckybagResultAction>();
+            Sent("Event17010101.buy", "[1701010101,1,{\"magic\":\"30\"}]");
+            Tap("button");
+
+            Tap("dedicationButton");
+            WaitFor<Event17010101DedicationAction>();
+            Tap("itemOrderButton");
+            Assert.True(Server.WasCalled("Event17010101.buy_temple"));
+            FrameLoop.RunUntil(() => Game.OpenActions().Any(a => a is Event17010101DedicationResultAction), 60);
+            WaitFor<Event17010101DedicationResultAction>();
+            Shows("itemName: 大吉のお守り");
+            Tap("button");
+            Assert.True(Server.WasCalled("Event17010101.set_effect"));
+        }
+
+        [Fact]
+        public void NewYearLuckyBagRulesAndARefusedPurchase()
+        {
+            Server.Edit(d => d["new_user"]["resources"]["magic"] = 20);
+            Answer("Event17010101.buy", "{\"result\":true,\"error_code\":2}");
+            Open<Event17010101Action>("17010101");
+            TapNth("buyButton", 3);     // sold out
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event17010101LuckybagConfirmAction);
+            TapNth("buyButton", 1);     // 30 stones, 20 held
+            WaitFor<Event17010101LuckybagConfirmAction>();
+            Shows("haveCount: 20");
+            Assert.Contains("itemOrderButton (disabled)", Game.Screen());
+            Tap("closeButton");
+            TapNth("buyButton", 2);     // 10 stones
+            Tap("itemOrderButton");
+            Shows("購入エラー");
+        }
+
+        [Fact]
+        public void AliceBookShowsPageQuestsMovesByBookmarkAndShops()
+        {
+            Open<Event17022401Action>("17022401");
+            Frames(700);
+            Shows("EventResourceCount_text: 25", "txt_food: 100", "txt_money: 1,500");
+            TapNth("enterbutton", 2);   // page 2's bookmark
+            Frames(900);
+            Shows("txt_food: 250", "txt_money: 1,200");
+            Assert.DoesNotContain("txt_food: 100", Game.Screen());
+
+            TapNth("enterbutton", 3);   // the shop's bookmark
+            WaitFor<Event17022401ShopPopupAction>();
+            Shows("goodsName: アリスのリボン", "eventPointCount: 25");
+            Tap("orderButton");
+            Tap("orderButton");
+            WaitFor<Event17022401ShopOrderResultAction>();
+            Sent("Event17022401.buy", "[1702240101,1,{\"40070001\":\"10\"}]");
+        }
+
+        [Fact]
+        public void AliceBookQuestOpensTheDeckPopup()
+        {
+            Open<Event17022401Action>("17022401");
+            Frames(700);
+            TapNth("enterButton", 1);
+            WaitFor<QuestDeckPopupAction>();
+            Shows("titletext: 不思議の国の入口");
+        }
+
+        [Fact]
+        public void AliceBookPrologueOpensTheTalk()
+        {
+            Open<Event17022401Action>("17022401");
+            Frames(700);
+            Tap("BookCloseButton");
+            Frames(900);
+            Tap("button_prologue");
+            WaitFor<TalkAction>();
+            Assert.True(Server.WasCalled("Event17022401.prologue_enter"));
+        }
+
+        [Fact]
+        public void EventShopsOfSpringAutumnAndWinter()
+        {
+            Running("17042801", "17111701", "17113001");
+            LoginToMypage();
+            foreach (var shop in new[] { new { n = 3, item = "goodsName: 春の花冠", points = "eventPointCount: 40", cmd = "Event17042801.buy", args = "[1704280101,1,{\"40068001\":\"15\"}]" },
+                                         new { n = 2, item = "goodsName: 紅葉の髪飾り", points = "eventPointCount: 30", cmd = "Event17111701.buy", args = "[1711170101,1,{\"40059001\":\"12\"}]" },
+                                         new { n = 1, item = "goodsName: 雪の結晶", points = "eventPointCount: 18", cmd = "Event17113001.buy", args = "[1711300101,1,{\"40058001\":\"6\"}]" } })
+            {
+                WaitFor<MypageAction>();
+                TapNth("EventButtonPlayer(Clone)", shop.n);
+                Tap("ShopButton");
+                Shows(shop.item, shop.points);
+                Tap("orderButton");
+                Tap("orderButton");
+                Sent(shop.cmd, shop.args);
+                Tap("confirmButton");
+                Tap("closeButton");
+                Tap("homeButton");
+            }
+            Assert.True(Server.WasCalled("Event17042801.save_enter_log"));
+            Assert.True(Server.WasCalled("Event17111701.save_enter_log"));
+            Assert.True(Server.WasCalled("Event17113001.save_enter_log"));
+        }
+
+        [Fact]
+        public void HerbMachineSuppliesLevelsUpAndShips()
+        {
+            Open<Event17053101Action>("17053101");
+            Frames(200);
+            Shows("herbCount_txt: 6", "time_left_min_txt: 10", "text_maxSupplyCount: 10", "supply_level_txt: 2");
+            Tap("HerbChrageMaxButton");
+            Assert.True(Server.WasCalled("Event17052601.add_max_fuel"));
+            Shows("herbCount_txt: 0", "time_left_min_txt: 55");
+
+            Tap("ChargeLvUpButton");
+            WaitFor<Event17053101LvUpPopupAction>();
+            Shows("txt_before: 2", "txt_after: 3", "txt_needDrink: 100");
+            Tap("EnterButton");
+            Sent("Event17052601.levelup", "[2]");
+            Tap("returnButton");
+
+            Tap("QuestEnterButton");
+            WaitFor<Event17053101ShipmentPopupAction>();
+            Shows("txt_Name: パン屋 様", "txt_need_drink: 200");
+            Assert.Contains("ButtonEnter (disabled)", Game.Screen());   // 120 drinks, 200 needed
+            TapNth("ButtonDetail", 1);
+            Shows("txt_description: パン屋への出荷依頼", "txt_money: 800");
+        }
+
+        [Fact]
+        public void HerbMachineSpecialCustomerTalksAndLastShipmentPaysOut()
+        {
+            Server.Edit(d =>
+            {
+                var get = d["rpc"]["Event17052601.get"];
+                get["notice_card_data"] = JsonNode.Parse("{\"card_id\":10100101}");
+                get["shipment_result"] = JsonNode.Parse("{\"prize_data\":{\"items\":[{\"item_id\":17053113,\"item_name\":\"特製ハーブティー\",\"usable_type\":0,\"image_id\":17053113,\"quantity\":2}]}}");
+            });
+            Open<Event17053101Action>("17053101");
+            Frames(200);
+            WaitFor<Event17053101ItemGetAction>();
+            Shows("itemName: 特製ハーブティー", "itemCount: 2個");
+            Tap("button");
+            Tap("SpecialQuestCharaButton");
+            WaitFor<Event17053101TalkPopupAction>();
+            Shows("特別なお客様からの注文が届きました！");
+            Tap("m_clickableArea");
+            Tap("m_clickableArea");
+            Assert.True(Server.WasCalled("Event17052601.set_rare_shipment_quest"));
+        }
+
+        [Fact]
+        public void BakeEventFinishesBakesAndSkips()
+        {
+            Open<Event17072801Action>("17072801");
+            Shows("text_fuel_Count: 12", "text_BakeCounter: 0");
+            TapNth("bts0", 3);      // grill 3 is baked
+            WaitFor<Event17072801FinishPopupAction>();
+            Shows("text_ItemName_Before: 小麦粉 x5", "text_ItemName_After: 焼きたてパン x2");
+            Sent("Event16072901.finish_baked", "[3]");
+            Tap("ItemConfirmButton");
+
+            TapNth("bts0", 1);      // grill 1 is empty
+            WaitFor<Event17072801ItemPopupAction>();
+            TapNth("button", 1);
+            Shows("text_have: 8", "text_need: 5");
+            Tap("bakeButton");
+            Tap("confirmButton");
+            Sent("Event16072901.set_grill_item", "[1,17072811,8]");
+            Frames(500);
+
+            TapNth("bts0", 2);      // grill 2 is baking
+            WaitFor<Event17072801SkipConfirmPopupAction>();
+            Shows("needCount_Stone: 3", "haveCount_Item: 2");
+            Tap("ItemConfirm");
+            Sent("Event16072901.skip_bake_use_item", "[2]");
+            WaitFor<Event17072801FinishPopupAction>();
+        }
+
+        [Fact]
+        public void BakeEventFuelStoneGrillAndLockedGrill()
+        {
+            Server.Edit(d => d["new_user"]["resources"]["magic"] = 5);
+            Open<Event17072801Action>("17072801");
+            TapNth("bts0", 5);      // grill 5 opens after 10 bakes
+            Shows("needCount: 10");
+            TapNth("bts0", 7);      // the stone grill
+            WaitFor<Event17072801StoneBakeConfirmPopupAction>();
+            Shows("text_haveCount: 5", "text_needCount: 1");
+            Tap("confirmButton");
+            Sent("Event16072901.set_grill_magic_stone", "[7]");
+            Frames(500);
+            Tap("AddFuel_Button");  // the fire is out until fuel goes in
+            Sent("Event16072901.add_fuel", "[1]");
+            Shows("text_fuel_Count: 11");
+        }
+
+        [Fact]
+        public void AnniversaryTalkGiftDetailAndVote()
+        {
+            Open<Event17083101TalkPopupAction>("17083101");
+            Shows("WindowName: Alice", "3周年ありがとう！");
+            Tap("m_clickableArea");
+            Tap("m_clickableArea");
+            WaitFor<Event17083101ItemGetAction>();
+            Assert.True(Server.WasCalled("Event17083101.message_finish"));
+            Shows("titleText: Aliceからアイテムをもらいました", "itemName: 記念メダル");
+            Tap("button");
+            Tap("detailButton");
+            WaitFor<Event17083101DetailAction>();
+            Tap("closeButton");
+            Tap("voteButton");
+            var web = Object.FindObjectOfType<WebViewObject>();
+            Assert.NotNull(web);
+            Assert.Contains("/vote?user_id=100001", web.url);
+        }
+    }
+}
