@@ -1,6 +1,6 @@
 // A plain stand-in for the game's servers, on 127.0.0.1 only: the version, maintenance, guest-account,
-// login and world calls, the RPC endpoint and the asset server (encrypted index, blank bundles), each
-// answered from a JSON data file holding the user's state; it computes none of the game's rules.
+// login and world calls, the RPC endpoint and the asset server (encrypted index, blank bundles, blank
+// images), each answered from a JSON data file holding the user's state; it computes none of the game's rules.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,12 +41,13 @@ namespace Brirezo.ServerStandIn
 
     /// <summary>
     /// The data file is a JSON object:
-    ///   "http": login-server path (or a prefix ending in "/") -> the body answered as is;
+    ///   "http": login-server path (or a prefix ending in "/") -> the body answered as is (a string
+    ///     "base64:..." is answered as those bytes, e.g. an image);
     ///   "user": {"status", "resources"} sent with every RPC answer as "user";
     ///   "new_user": merged into "user" when /guestaccount/create makes a new account;
     ///   "rpc": command -> the "body" of a 200 answer;
     ///   "rpc_status": command -> a status_code to answer instead (a wrong answer);
-    ///   "rpc_writes": command -> {"dotted.path.in.user": index of the arg written there};
+    ///   "rpc_writes": command -> {"dotted.path.in.user": index of the arg written there, or {"value": v}};
     ///   "asset_bundles": bundle paths (or whole index entries) listed in the asset index;
     ///   "index_password": the password the index is encrypted with.
     /// "{server}" in any answer becomes this server's base URL. A path or command the data does not
@@ -173,6 +174,7 @@ namespace Brirezo.ServerStandIn
                 string path = context.Request.Url.AbsolutePath;
                 if (path.EndsWith("/json/raw")) AnswerRpc(context, path, body);
                 else if (path.Contains("/sp/bundles/")) AnswerAsset(context, path);
+                else if (path.EndsWith(".png") && context.Request.HttpMethod == "GET") AnswerImage(context, path);
                 else AnswerHttp(context, path, body);
             }
             catch (Exception e)
@@ -187,6 +189,7 @@ namespace Brirezo.ServerStandIn
         {
             var request = new ServerRequest { Kind = "http", Path = path, Form = ParseForm(body, context.Request.ContentType) };
             string text = null;
+            byte[] file = null;
             lock (m_lock)
             {
                 var http = m_data["http"] as JsonObject;
@@ -201,12 +204,15 @@ namespace Brirezo.ServerStandIn
                         Merge((JsonObject)m_data["user"], newUser);
                     }
                     var answer = http[key];
+                    // A file (an image the client fetches) is written as "base64:<its bytes>".
+                    if (answer is JsonValue f && f.TryGetValue(out string b64) && b64.StartsWith("base64:")) file = Convert.FromBase64String(b64.Substring(7));
                     request.StatusCode = answer is JsonObject o && o["status_code"] is JsonValue v && v.TryGetValue(out int code) ? code : 200;
                     text = answer == null ? "null" : answer.ToJsonString(s_write);
                 }
                 else request.StatusCode = 404;
                 m_requests.Add(request);
             }
+            if (file != null) { Send(context, 200, file, "application/octet-stream"); return; }
             if (text == null)
             {
                 Console.Error.WriteLine("[server] the data holds no answer for " + path);
@@ -282,6 +288,49 @@ namespace Brirezo.ServerStandIn
             Send(context, 200, new byte[0], "application/octet-stream");
         }
 
+        // A blank 1024x1024 palette PNG (one transparent colour): wide enough for any frame of a sheet.
+        static readonly byte[] s_blankImage = BlankPng(1024);
+
+        static byte[] BlankPng(int size)
+        {
+            var png = new MemoryStream();
+            png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 });
+            var head = new byte[13];
+            head[2] = head[6] = (byte)(size >> 8); head[3] = head[7] = (byte)size; head[8] = 8; head[9] = 3;
+            var pixels = new MemoryStream();
+            using (var z = new System.IO.Compression.ZLibStream(pixels, System.IO.Compression.CompressionLevel.Optimal, true))
+                for (int y = 0; y < size; y++) z.Write(new byte[size + 1]);
+            Chunk(png, "IHDR", head);
+            Chunk(png, "PLTE", new byte[3]);
+            Chunk(png, "tRNS", new byte[1]);
+            Chunk(png, "IDAT", pixels.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void Chunk(Stream png, string type, byte[] data)
+        {
+            var body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+            uint crc = 0xffffffff;
+            foreach (var b in body)
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xedb88320 ^ (crc >> 1) : crc >> 1;
+            }
+            png.Write(new[] { (byte)(data.Length >> 24), (byte)(data.Length >> 16), (byte)(data.Length >> 8), (byte)data.Length });
+            png.Write(body);
+            crc = ~crc;
+            png.Write(new[] { (byte)(crc >> 24), (byte)(crc >> 16), (byte)(crc >> 8), (byte)crc });
+        }
+
+        // External images (unit motion sheets and the like under EXTERNAL_ASSET_URI): the art is not
+        // here, each is blank.
+        void AnswerImage(HttpListenerContext context, string path)
+        {
+            lock (m_lock) m_requests.Add(new ServerRequest { Kind = "asset", Path = path, StatusCode = 200 });
+            Send(context, 200, s_blankImage, "image/png");
+        }
+
         JsonObject BuildIndex()
         {
             var bundles = new JsonArray();
@@ -303,17 +352,24 @@ namespace Brirezo.ServerStandIn
             if (!(m_data["user"] is JsonObject)) m_data["user"] = new JsonObject();
             foreach (var target in targets)
             {
+                // {"value": v} writes v itself (e.g. a stage the command completes).
+                if (target.Value is JsonObject fixedValue) { WriteAt(target.Key, fixedValue["value"]?.DeepClone()); continue; }
                 int index = target.Value.GetValue<int>();
                 var value = args is JsonArray a && index >= 0 && index < a.Count ? a[index]?.DeepClone() : null;
-                var node = (JsonObject)m_data["user"];
-                var names = target.Key.Split('.');
-                for (int i = 0; i < names.Length - 1; i++)
-                {
-                    if (!(node[names[i]] is JsonObject next)) node[names[i]] = next = new JsonObject();
-                    node = next;
-                }
-                node[names[names.Length - 1]] = value;
+                WriteAt(target.Key, value);
             }
+        }
+
+        void WriteAt(string path, JsonNode value)
+        {
+            var node = (JsonObject)m_data["user"];
+            var names = path.Split('.');
+            for (int i = 0; i < names.Length - 1; i++)
+            {
+                if (!(node[names[i]] is JsonObject next)) node[names[i]] = next = new JsonObject();
+                node = next;
+            }
+            node[names[names.Length - 1]] = value;
         }
 
         static void Merge(JsonObject into, JsonObject from)

@@ -6,11 +6,14 @@
 // component the code asks it for. Where the project ships the serialized values of a class (a
 // view's or prefab's parts, as Resources/Prefabs/<class>.json), they are written over the blanks:
 // a JSON object for a component or GameObject field describes that part, a JSON array for an
-// array of them gives one blank part per element, and "children" lists the parts placed below a
-// part besides its fields ({"behaviour": class name, field values...} or {} for a blank object);
-// a part may name its "behaviour" (a subclass of the field's type) and be an "asset" (a prefab the
-// field refers to, outside the tree); "components" lists the behaviours its object carries besides;
-// an event's "m_PersistentCalls" ({"m_Target": "^Class", "m_MethodName"}) call a behaviour at or above the part.
+// array of them gives one blank part per element, a name points the field at the part another field
+// holds, "+Class" adds a child part carrying that behaviour, "activeSelf": false leaves a part
+// inactive; in a part's object, "parent" names the field (or blank child) that holds it and
+// "children" names blank children nested under it (or, as {"m_Script": class, values...}, children carrying
+// that behaviour). A component part may name in m_Script the subclass the prefab holds, and be an "asset"
+// (a prefab the field refers to, outside the tree); "components" lists the behaviours a part's object
+// carries besides; an event's "m_PersistentCalls" ({"m_Target": "^Class", "m_MethodName"}) call the
+// nearest behaviour of that class at or above the part.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,7 +26,7 @@ namespace UnityEngine
 {
     internal static class Blank
     {
-        const int MaxDepth = 3;
+        const int MaxDepth = 4;
         static readonly HashSet<GameObject> s_shapeless = new HashSet<GameObject>();
         static Dictionary<string, Type> s_behaviours;
 
@@ -92,14 +95,14 @@ namespace UnityEngine
             if (type != null && type != typeof(Transform))
             {
                 var c = go.AddComponent(type);
-                if (c != null) Fill(c, 0, new HashSet<Type> { type });
+                if (c != null) Fill(c, 0, new List<object> { c });
             }
             else s_shapeless.Add(go);
             return go;
         }
 
         /// <summary>Fills the empty serialized fields of a component with blank objects.</summary>
-        internal static void Fill(Component c, int depth, HashSet<Type> chain)
+        internal static void Fill(Component c, int depth, List<object> chain)
         {
             foreach (var f in Cloner.SerializedFields(c.GetType()))
             {
@@ -114,35 +117,35 @@ namespace UnityEngine
         }
 
         // Writes shipped values over a component's blank fields.
-        static void Apply(Component c, JsonElement json, int depth, HashSet<Type> chain)
+        static void Apply(Component c, JsonElement json, int depth, List<object> chain)
         {
             var fields = Cloner.SerializedFields(c.GetType()).ToDictionary(f => f.Name);
             foreach (var p in json.EnumerateObject())
             {
+                if (p.Name.StartsWith("+")) { AddPart(c, p.Name.Substring(1), p.Value, depth, chain); continue; }
+                if (p.Name == "activeSelf") { c.gameObject.SetActive(p.Value.GetBoolean()); continue; }
                 FieldInfo f;
+                // "children": names of blank children the prefab nests under this part.
                 if (p.Name == "children" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
                 {
-                    // Parts the prefab holds below this one besides its fields (e.g. the stars placed under a layout).
-                    int n = 0;
-                    foreach (var e in p.Value.EnumerateArray()) ChildPart(c, e, "child" + n++);
-                    continue;
+                    int k = 0;
+                    foreach (var n in p.Value.EnumerateArray())
+                        if (n.ValueKind == JsonValueKind.Object) ChildPart(c, n, "child" + k++);
+                        else s_shapeless.Add(Child(c, n.GetString()));
                 }
                 if (p.Name == "components" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
-                {
-                    // Behaviours the prefab's object carries besides this one.
-                    foreach (var e in p.Value.EnumerateArray())
+                    foreach (var n in p.Value.EnumerateArray())
                     {
-                        var type = BehaviourNamed(e.GetString());
+                        var type = BehaviourNamed(n.GetString());
                         if (type == null || c.gameObject.GetComponents(type).Length > 0) continue;
                         var comp = c.gameObject.AddComponent(type);
-                        if (comp != null) Fill(comp, depth, new HashSet<Type> { type });
+                        if (comp != null) Fill(comp, depth, new List<object> { comp });
                     }
-                    continue;
-                }
                 if (!fields.TryGetValue(p.Name, out f)) continue;
                 var t = f.FieldType;
                 var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
-                if (elem != null && IsPart(elem) && p.Value.ValueKind == JsonValueKind.Array)
+                // Parts, or plain serializable classes holding parts (one blank element each).
+                if (elem != null && (IsPart(elem) || elem.IsClass && elem != typeof(string) && !typeof(Object).IsAssignableFrom(elem)) && p.Value.ValueKind == JsonValueKind.Array)
                 {
                     var parts = new List<object>();
                     int i = 0;
@@ -150,6 +153,12 @@ namespace UnityEngine
                     {
                         var part = BlankValue(elem, f.Name + i++, c, depth, chain);
                         if (part is Component pc && e.ValueKind == JsonValueKind.Object) Apply(pc, e, depth + 1, chain);
+                        else if (part != null && !(part is Object) && e.ValueKind == JsonValueKind.Object)
+                            foreach (var v in e.EnumerateObject())
+                            {
+                                var pf = part.GetType().GetField(v.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                                if (pf != null && !typeof(Object).IsAssignableFrom(pf.FieldType)) pf.SetValue(part, Resources.Convert(v.Value, pf.FieldType));
+                            }
                         parts.Add(part);
                     }
                     var list = (IList)(t.IsArray ? Array.CreateInstance(elem, parts.Count) : Activator.CreateInstance(t));
@@ -158,25 +167,36 @@ namespace UnityEngine
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
                 {
-                    // A part described here is made even where blank parts stop (MaxDepth); "behaviour" names
-                    // its class where the prefab holds a subclass of the field's type; "asset": true makes it a
-                    // prefab of the project (outside this one's tree, as the templates a layout copies are).
-                    JsonElement b, a;
-                    var sub = p.Value.TryGetProperty("behaviour", out b) ? BehaviourNamed(b.GetString()) : null;
-                    if (sub != null && !t.IsAssignableFrom(sub)) sub = null;
-                    bool asset = p.Value.TryGetProperty("asset", out a) && a.ValueKind == JsonValueKind.True;
-                    if (asset || (sub != null && !sub.IsInstanceOfType(f.GetValue(c))))
+                    var cur = f.GetValue(c);
+                    JsonElement sub, asset;
+                    var subclass = !(cur is GameObject) && p.Value.TryGetProperty("m_Script", out sub) ? BehaviourNamed(sub.GetString()) : null;
+                    if (subclass != null && (!t.IsAssignableFrom(subclass) || subclass.IsInstanceOfType(cur))) subclass = null;
+                    bool isAsset = p.Value.TryGetProperty("asset", out asset) && asset.ValueKind == JsonValueKind.True;
+                    if (subclass != null || isAsset)
                     {
-                        var old = f.GetValue(c) is Component oc && !Object.IsNull(oc) ? oc.gameObject : f.GetValue(c) as GameObject;
-                        if (old != null && !Object.IsNull(old)) Object.DestroyImmediate(old, true);
-                        f.SetValue(c, asset ? AssetPart(sub ?? t, f.Name, c.transform is RectTransform) : BlankValue(sub, f.Name, c, 0, new HashSet<Type>()));
+                        var was = cur is Component wc && !Object.IsNull(wc) ? wc.gameObject : cur as GameObject;
+                        if (was != null && !Object.IsNull(was)) Object.DestroyImmediate(was, true);
+                        f.SetValue(c, cur = isAsset ? AssetPart(subclass ?? t, f.Name, c.transform is RectTransform) : BlankValue(subclass, f.Name, c, depth, chain));
                     }
-                    if (!(f.GetValue(c) is Object part) || Object.IsNull(part)) f.SetValue(c, BlankValue(t, f.Name, c, 0, new HashSet<Type>()));
-                    if (f.GetValue(c) is Component pc) Apply(pc, p.Value, depth + 1, chain);
+                    if (cur == null || (cur is Object co && Object.IsNull(co))) f.SetValue(c, cur = BlankValue(t, f.Name, c, depth, chain));
+                    // A GameObject part names in m_Script the behaviour its prefab carries.
+                    JsonElement script;
+                    var carried = cur is GameObject g && p.Value.TryGetProperty("m_Script", out script) ? Shape(g, BehaviourNamed(script.GetString()) ?? typeof(Transform)) : null;
+                    if ((carried ?? cur) is Component pc) Apply(pc, p.Value, depth + 1, chain);
+                    else if (cur is GameObject pg) Apply(pg.transform, p.Value, depth + 1, chain);
+                    Reparent(c, fields, cur, p.Value);
+                }
+                else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.String)
+                {
+                    var held = Held(c, p.Value.GetString(), t);
+                    if (held == null) continue;
+                    // The blank part the field had is dropped from the tree.
+                    var was = f.GetValue(c) is Component wc ? wc.gameObject : f.GetValue(c) as GameObject;
+                    if (was != null && was.transform.m_parent == c.transform) { c.transform.m_children.Remove(was.transform); was.transform.m_parent = null; }
+                    f.SetValue(c, held);
                 }
                 else if (typeof(Events.UnityEventBase).IsAssignableFrom(t) && p.Value.ValueKind == JsonValueKind.Object)
                 {
-                    // Calls set in the inspector; a target "^Class" is the nearest behaviour of that class at or above this part.
                     var ev = (Events.UnityEventBase)(f.GetValue(c) ?? Cloner.New(t));
                     JsonElement calls;
                     if (p.Value.TryGetProperty("m_PersistentCalls", out calls))
@@ -188,6 +208,7 @@ namespace UnityEngine
             }
         }
 
+        // The nearest behaviour of this class at or above a part.
         static Component Above(Component c, string className)
         {
             for (var t = c.transform; t != null; t = t.parent)
@@ -198,33 +219,85 @@ namespace UnityEngine
             return null;
         }
 
-        // A prefab a field refers to: a blank root (a UI one under a UI owner), carrying the component asked for.
+        // A prefab a field refers to: a blank root (a UI one under a UI owner) carrying the component asked for.
         static Object AssetPart(Type type, string name, bool ui)
         {
             var go = new GameObject(name, true);
             if (ui) go.AddComponent<RectTransform>();
             if (type == typeof(GameObject)) { s_shapeless.Add(go); return go; }
             var comp = go.AddComponent(type);
-            if (comp != null) Fill(comp, 0, new HashSet<Type> { type });
+            if (comp != null) Fill(comp, 0, new List<object> { comp });
             return comp;
         }
 
-        // A child part: a blank object, carrying the behaviour its "behaviour" names (with the values given) if any.
+        // A child carrying the behaviour its m_Script names, with the values given.
         static void ChildPart(Component owner, JsonElement e, string name)
         {
+            JsonElement script;
+            var type = e.TryGetProperty("m_Script", out script) ? BehaviourNamed(script.GetString()) : null;
             var g = Child(owner, name);
-            JsonElement b;
-            var type = e.ValueKind == JsonValueKind.Object && e.TryGetProperty("behaviour", out b) ? BehaviourNamed(b.GetString()) : null;
             if (type == null) { s_shapeless.Add(g); return; }
             var comp = g.AddComponent(type);
             if (comp == null) return;
-            Fill(comp, 0, new HashSet<Type> { type });
-            Apply(comp, e, 0, new HashSet<Type> { type });
+            Fill(comp, 0, new List<object> { comp });
+            Apply(comp, e, 0, new List<object> { comp });
+        }
+
+        // "+Class" (or "+Namespace.Class"): a part of the prefab that no field holds (e.g. an engine
+        // the code finds by its type): a child object carrying that behaviour, filled as a field's part is.
+        static void AddPart(Component owner, string name, JsonElement json, int depth, List<object> chain)
+        {
+            var type = name.Contains('.') ? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(x => x != null) : BehaviourNamed(name);
+            if (type == null || chain.OfType<Component>().Any(a => a.GetType() == type)) return;
+            var g = Child(owner, type.Name);
+            s_shapeless.Add(g);
+            var added = Scene.AddComponent(g, type, false);
+            chain.Add(added);
+            foreach (var part in g.m_components.ToArray())
+                if (part.GetType().Assembly != typeof(Object).Assembly) Fill(part, depth + 1, chain);
+            chain.Remove(added);
+            if (json.ValueKind == JsonValueKind.Object) Apply(g.GetComponent(type), json, depth + 1, chain);
+        }
+
+        // A field given as a name: the part that a field of that name holds, on this object or the
+        // nearest one above it (two fields of a prefab pointing at one part).
+        static Object Held(Component c, string name, Type t)
+        {
+            for (var tr = c.transform; tr != null; tr = tr.m_parent)
+                foreach (var other in tr.gameObject.m_components)
+                {
+                    var f = Cloner.SerializedFields(other.GetType()).FirstOrDefault(x => x.Name == name);
+                    var v = f == null ? null : f.GetValue(other) as Object;
+                    if (v != null && t.IsInstanceOfType(v)) return v;
+                }
+            return null;
+        }
+
+        // "parent": the owner's field whose part holds this part in the prefab (its nesting), or
+        // else the name of a blank child of the owner that holds it.
+        static void Reparent(Component owner, Dictionary<string, FieldInfo> fields, object part, JsonElement json)
+        {
+            JsonElement name;
+            FieldInfo f;
+            if (!json.TryGetProperty("parent", out name)) return;
+            object holder = null;
+            if (fields.TryGetValue(name.GetString(), out f)) holder = f.GetValue(owner);
+            else
+            {
+                holder = owner.transform.m_children.Select(ch => ch.gameObject).FirstOrDefault(g => g.name == name.GetString());
+                if (holder == null) { var g = Child(owner, name.GetString()); s_shapeless.Add(g); holder = g; }
+            }
+            var to = holder is Component hc ? hc.transform : holder is GameObject hg ? hg.transform : null;
+            var t = part is Component pc ? pc.transform : part is GameObject pg ? pg.transform : null;
+            if (to == null || t == null || t.m_parent == to) return;
+            if (t.m_parent != null) t.m_parent.m_children.Remove(t);
+            t.m_parent = to;
+            to.m_children.Add(t);
         }
 
         static bool IsPart(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
 
-        static object BlankValue(Type t, string name, Component owner, int depth, HashSet<Type> chain)
+        static object BlankValue(Type t, string name, Component owner, int depth, List<object> chain)
         {
             if (t == typeof(string)) return string.Empty;
             if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
@@ -248,7 +321,12 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(t))
             {
                 var ct = Concrete(t);
-                if (ct == null || depth >= MaxDepth || chain.Contains(ct)) return null;
+                // A part of the type of an object above it on the path is that object (as a
+                // prefab's part pointing back at its owner).
+                if (ct == null) return null;
+                var ancestor = chain.OfType<Component>().LastOrDefault(a => ct.IsInstanceOfType(a));
+                if (ancestor != null) return ancestor;
+                if (depth >= MaxDepth) return null;
                 var g = Child(owner, name);
                 s_shapeless.Add(g);
                 if (ct == typeof(Transform)) return g.transform;
@@ -256,9 +334,9 @@ namespace UnityEngine
                 if (comp == null) return null;
                 if (ct.Assembly != typeof(Object).Assembly)
                 {
-                    chain.Add(ct);
+                    chain.Add(comp);
                     Fill(comp, depth + 1, chain);
-                    chain.Remove(ct);
+                    chain.Remove(comp);
                 }
                 return comp;
             }
@@ -290,7 +368,7 @@ namespace UnityEngine
             if (ct == null || !typeof(Component).IsAssignableFrom(ct) || typeof(Transform).IsAssignableFrom(ct)) return null;
             s_shapeless.Remove(go);
             var c = Scene.AddComponent(go, ct, false);
-            if (c != null && ct.Assembly != typeof(Object).Assembly) Fill(c, 1, new HashSet<Type> { ct });
+            if (c != null && ct.Assembly != typeof(Object).Assembly) Fill(c, 1, new List<object> { c });
             s_shapeless.Add(go);
             if (!go.m_isAsset) { Scene.SetAssetFlag(go, false); Scene.AwakeTree(go); }
             return c;
