@@ -161,6 +161,17 @@ namespace Brirezo.Tests
         [Fact]
         public void RuinsSearchAssignsAndStarts()
         {
+            // The card box holds the assigned Cora and a free Dana.
+            Server.Edit(d =>
+            {
+                var cora = d["rpc"]["Event16122801.get"]["cards"][0];
+                var dana = cora.DeepClone();
+                dana["card_seq_id"] = 4;
+                dana["card_id"] = 10400101;
+                dana["card_name"] = "Dana";
+                dana["level"] = 20;
+                d["rpc"]["CardBox.get_cards_all"] = new JsonArray(cora.DeepClone(), dana);
+            });
             Open<Event16122801Action>("16122801");
             Shows("txt_Floor: 地下3階", "txt_NeedFoods: 500", "探索隊が地下1階に到達しました");
             Tap("AssignButton");
