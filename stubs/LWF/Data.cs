@@ -1,5 +1,6 @@
 // Stand-in for the LWF runtime's data side (LWF.Data, LWF.Format, LWF.UnityRenderer.ResourceCache):
-// the animation files are not here, so every file loads as blank data that holds the names asked for.
+// the animation files are not here, so every file loads as blank data that holds the names asked for
+// (and those the project lists for it in Resources/Lwf).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -117,6 +118,11 @@ namespace LWF
                 if (dataLoader != null) dataLoader(path);
                 else Resources.Load<TextAsset>(path);
                 data = new Data();
+                // The names a file exports, where the project ships them (Resources/Lwf/<file>.json, a
+                // JSON array): its blank data holds them from the start, as the real file would.
+                var names = Resources.Load<TextAsset>("Lwf/" + System.IO.Path.GetFileName(path ?? string.Empty));
+                if (names != null && !string.IsNullOrEmpty(names.text))
+                    foreach (var name in System.Text.Json.JsonSerializer.Deserialize<string[]>(names.text)) data.Linkage(name);
                 m_data[path ?? string.Empty] = data;
                 return data;
             }

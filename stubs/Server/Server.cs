@@ -1,5 +1,5 @@
 // A plain stand-in for the game's servers, on 127.0.0.1 only: the version, maintenance, guest-account,
-// login and world calls, the RPC endpoint and the asset server (encrypted index, blank bundles), each
+// login and world calls, the RPC endpoint and the asset server (encrypted index, blank bundles and images), each
 // answered from a JSON data file holding the user's state; it computes none of the game's rules.
 using System;
 using System.Collections.Generic;
@@ -173,6 +173,7 @@ namespace Brirezo.ServerStandIn
                 string path = context.Request.Url.AbsolutePath;
                 if (path.EndsWith("/json/raw")) AnswerRpc(context, path, body);
                 else if (path.Contains("/sp/bundles/")) AnswerAsset(context, path);
+                else if (path.Contains("/img/") && path.EndsWith(".png")) AnswerImage(context, path);
                 else AnswerHttp(context, path, body);
             }
             catch (Exception e)
@@ -280,6 +281,16 @@ namespace Brirezo.ServerStandIn
             }
             lock (m_lock) m_requests.Add(request);
             Send(context, 200, new byte[0], "application/octet-stream");
+        }
+
+        // The external images (character and battle sprites, art that is not here): a blank palette PNG, one
+        // row 2048 wide, so that any frame of a sprite sheet falls inside it.
+        static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAACAAAAAABCAMAAAB9yr7AAAAAA1BMVEUAAACnej3aAAAAAXRSTlMAQObYZgAAABdJREFUeNpjYBgFo2AUjIJRMApGwYgDAAgBAAH0U/BNAAAAAElFTkSuQmCC");
+
+        void AnswerImage(HttpListenerContext context, string path)
+        {
+            lock (m_lock) m_requests.Add(new ServerRequest { Kind = "asset", Path = path, StatusCode = 200 });
+            Send(context, 200, BlankPng, "image/png");
         }
 
         JsonObject BuildIndex()

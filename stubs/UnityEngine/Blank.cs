@@ -116,7 +116,17 @@ namespace UnityEngine
             foreach (var p in json.EnumerateObject())
             {
                 FieldInfo f;
-                if (!fields.TryGetValue(p.Name, out f)) continue;
+                if (!fields.TryGetValue(p.Name, out f))
+                {
+                    // A class name: the object also carries that behaviour (e.g. the engine a view's prefab holds).
+                    var more = p.Value.ValueKind == JsonValueKind.Object ? BehaviourNamed(p.Name) : null;
+                    if (more != null && c.GetComponents(more).Length == 0 && c.gameObject.AddComponent(more) is Component added)
+                    {
+                        Fill(added, depth, new HashSet<Type> { more });
+                        Apply(added, p.Value, depth, chain);
+                    }
+                    continue;
+                }
                 var t = f.FieldType;
                 var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
                 if (elem != null && IsPart(elem) && p.Value.ValueKind == JsonValueKind.Array)
@@ -135,6 +145,8 @@ namespace UnityEngine
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
                 {
+                    // A part the values describe exists even below the depth blanks stop at.
+                    if (f.GetValue(c) == null) f.SetValue(c, BlankValue(t, f.Name, c, Math.Min(depth, MaxDepth - 1), chain));
                     if (f.GetValue(c) is Component pc) Apply(pc, p.Value, depth + 1, chain);
                 }
                 else f.SetValue(c, Resources.Convert(p.Value, t));
@@ -200,6 +212,19 @@ namespace UnityEngine
             g.transform.m_parent = owner.transform;
             owner.transform.m_children.Add(g.transform);
             return g;
+        }
+
+        /// <summary>A component asked "in children" of a blank that already carries one of the project's
+        /// behaviours: a new blank child takes it on (a prefab keeps such parts on objects of their own).</summary>
+        internal static Component ShapeInChildren(GameObject go, Type type)
+        {
+            if (!go.m_components.Any(c => c is MonoBehaviour && c.GetType().Assembly != typeof(Object).Assembly)) return Shape(go, type);
+            var ct = Concrete(type);
+            if (ct == null || !typeof(Component).IsAssignableFrom(ct) || typeof(Transform).IsAssignableFrom(ct)) return null;
+            var child = Child(go.transform, ct.Name);
+            s_shapeless.Add(child);
+            if (!go.m_isAsset) Scene.SetAssetFlag(child, false);
+            return Shape(child, ct);
         }
 
         /// <summary>A component asked of a shapeless blank object: added on first request.</summary>

@@ -86,7 +86,7 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             return Descendants(includeInactive).SelectMany(g => g.m_components).FirstOrDefault(c => !c.m_destroyed && type.IsInstanceOfType(c))
-                ?? (!m_destroyed && Blank.IsShapeless(this) && (includeInactive || activeInHierarchy) ? Blank.Shape(this, type) : null);
+                ?? (!m_destroyed && Blank.IsShapeless(this) && (includeInactive || activeInHierarchy) ? Blank.ShapeInChildren(this, type) : null);
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
