@@ -116,17 +116,7 @@ namespace UnityEngine
             foreach (var p in json.EnumerateObject())
             {
                 FieldInfo f;
-                if (!fields.TryGetValue(p.Name, out f))
-                {
-                    // A class name: the object also carries that behaviour (e.g. the engine a view's prefab holds).
-                    var more = p.Value.ValueKind == JsonValueKind.Object ? BehaviourNamed(p.Name) : null;
-                    if (more != null && c.GetComponents(more).Length == 0 && c.gameObject.AddComponent(more) is Component added)
-                    {
-                        Fill(added, depth, new HashSet<Type> { more });
-                        Apply(added, p.Value, depth, chain);
-                    }
-                    continue;
-                }
+                if (!fields.TryGetValue(p.Name, out f)) { Carry(c.gameObject, p.Name, p.Value, depth, chain); continue; }
                 var t = f.FieldType;
                 var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
                 if (elem != null && IsPart(elem) && p.Value.ValueKind == JsonValueKind.Array)
@@ -143,6 +133,13 @@ namespace UnityEngine
                     for (i = 0; i < parts.Count; i++) { if (t.IsArray) list[i] = parts[i]; else list.Add(parts[i]); }
                     f.SetValue(c, list);
                 }
+                else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.String)
+                {
+                    // The name of a field another behaviour of this object fills: both hold the same part.
+                    var held = c.gameObject.m_components.Where(o => o != c).SelectMany(o => Cloner.SerializedFields(o.GetType())
+                        .Where(of => of.Name == p.Value.GetString() && t.IsAssignableFrom(of.FieldType)).Select(of => of.GetValue(o))).FirstOrDefault();
+                    if (held != null) f.SetValue(c, held);
+                }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
                 {
                     // A part the values describe exists even below the depth blanks stop at.
@@ -150,6 +147,28 @@ namespace UnityEngine
                     if (f.GetValue(c) is Component pc) Apply(pc, p.Value, depth + 1, chain);
                 }
                 else f.SetValue(c, Resources.Convert(p.Value, t));
+            }
+        }
+
+        // A member that names no field: a class name makes the object also carry that behaviour (e.g. the
+        // engine a view's prefab holds), "children" lists blank child objects described the same way.
+        static void Carry(GameObject go, string name, JsonElement value, int depth, HashSet<Type> chain)
+        {
+            if (name == "children" && value.ValueKind == JsonValueKind.Array)
+            {
+                int i = 0;
+                foreach (var e in value.EnumerateArray())
+                {
+                    var g = Child(go.transform, go.name + "_" + i++);
+                    if (e.ValueKind == JsonValueKind.Object) foreach (var q in e.EnumerateObject()) Carry(g, q.Name, q.Value, depth, chain);
+                }
+                return;
+            }
+            var more = value.ValueKind == JsonValueKind.Object ? BehaviourNamed(name) : null;
+            if (more != null && go.GetComponents(more).Length == 0 && go.AddComponent(more) is Component added)
+            {
+                Apply(added, value, depth, chain);
+                Fill(added, depth, new HashSet<Type> { more });
             }
         }
 
