@@ -5,6 +5,7 @@ using System.Linq;
 using Brirezo.Views;
 using Headless;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Brirezo.Tests
@@ -23,6 +24,23 @@ namespace Brirezo.Tests
             Game.Settle();
         }
 
+        /// <summary>Taps a control that has no caption of its own: the button of the first open part of this kind.</summary>
+        static void TapPart<T>(Func<T, Component> button, int nth = 0) where T : Component
+        {
+            var part = UnityEngine.Object.FindObjectsOfType<T>().ElementAt(nth);
+            int n = Game.Controls().IndexOf(button(part).gameObject) + 1;
+            Assert.True(n > 0, typeof(T).Name + " has no control on the screen:\n" + Game.Screen());
+            Assert.True(Game.Click(n));
+            Game.Settle();
+        }
+
+        static void TapNth(string name, int nth)
+        {
+            var found = Game.Controls().Where(c => c.name == name).ElementAt(nth);
+            Assert.True(Game.Click(Game.Controls().IndexOf(found) + 1));
+            Game.Settle();
+        }
+
         QuestAction OpenQuests()
         {
             LoginToMypage();
@@ -30,36 +48,207 @@ namespace Brirezo.Tests
             return WaitFor<QuestAction>();
         }
 
+        /// <summary>From the quest list into the battle of the newest stage, past its talk and choice.</summary>
+        void EnterTheMillBattle()
+        {
+            OpenQuests();
+            Tap("questRecieveButton");
+            WaitFor<QuestDeckPopupAction>();
+            Tap("questButton");
+            WaitFor<BattleAction>();
+            FrameLoop.RunUntil(() => Game.Find("scenarioSkipButton") > 0, 30);
+            Tap("scenarioSkipButton");
+            WaitFor<BattleScenarioSkipPopupAction>();
+            Tap("skipButton");
+            WaitFor<BattleChoicesAction>();
+            Tap("Charge the gate");
+        }
+
         [Fact]
-        public void AQuestBattleRunsItsRoundToTheResultAndBackToMyPage()
+        public void TheQuestListShowsStagesAndSpecialQuestsAndOpensTheDeckPopup()
         {
             OpenQuests();
             // The newest open chapter's stages, the first one's detail.
             var screen = Game.Screen();
+            Assert.Contains("titleText: 第一部 旅立ちの港", screen);
             Assert.Contains("title: Bandits at the Mill", screen);
+            Assert.Contains("title: Road to the Mill", screen);
             Assert.Contains("recieveText: 30", screen);
             Assert.Contains("rewardText1: 1200", screen);
-            Assert.True(Server.WasCalled("Quest.main_stages"));
+            Assert.Contains(Server.Requests, r => r.Command == "Quest.main_stages" && r.Args.ToJsonString() == "[2]");
+
+            Tap("specialTabButton");
+            TapPart<Views.Quest.SpecialChapter>(c => c.button);
+            Assert.Contains(Server.Requests, r => r.Command == "Quest.special_stages" && r.Args.ToJsonString() == "[7]");
+            screen = Game.Screen();
+            Assert.Contains("title: Ruins Gate", screen);
+            Assert.Contains("rewardText2: 300", screen);
 
             Tap("questRecieveButton");
             WaitFor<QuestDeckPopupAction>();
-            Assert.Contains("unitNameUI: Alice", Game.Screen());
-            Tap("questButton");
+            screen = Game.Screen();
+            Assert.Contains("titletext: Ruins Gate", screen);
+            Assert.Contains("costCount: 40", screen);
+            Assert.Contains("unitNameUI: Carla", screen);
+            Tap("closeButton");
+            Assert.DoesNotContain("QuestDeckPopupView", Game.Screen());
+        }
 
-            WaitFor<BattleResultPrizeAction>(120);
+        [Fact]
+        public void AQuestBattlePlaysItsTalkChoiceAndRoundToTheResult()
+        {
+            OpenQuests();
+            Tap("questRecieveButton");
+            WaitFor<QuestDeckPopupAction>();
+            Tap("questButton");
+            WaitFor<BattleAction>();
             Assert.Contains(Server.Requests, r => r.Command == "Quest.main_enter" && r.Args.ToJsonString() == "[2,12,0,false,{\"food\":30},null]");
+
+            FrameLoop.RunUntil(() => Game.Screen().Contains("m_target: Bandits hold the mill"), 30);
+            Tap("m_clickableArea");
+            WaitFor<BattleChoicesAction>();
+            Tap("Sneak round the back");
+            FrameLoop.RunUntil(() => Game.Screen().Contains("m_target: Quietly, then."), 30);
+            Tap("m_clickableArea");
+
+            WaitFor<BattleResultFirstPrizeAction>(120);
+            Assert.Contains(Server.Requests, r => r.Command == "Quest.battle" && r.Args.ToJsonString() == "[6]");
             Assert.True(Server.WasCalled("Quest.start_round"));
             Assert.True(Server.WasCalled("Quest.end_round"));
             Assert.True(Server.WasCalled("Quest.finish"));
-            screen = Game.Screen();
+        }
+
+        [Fact]
+        public void TheResultShowsFirstPrizePrizeDeckAndNewUnitThenMyPage()
+        {
+            EnterTheMillBattle();
+            WaitFor<BattleResultFirstPrizeAction>(120);
+            Assert.Contains("m_titleUI: Bandits at the Mill", Game.Screen());
+            Tap("nextButton");
+            WaitFor<BattleResultPrizeAction>();
+            var screen = Game.Screen();
             Assert.Contains("valueExpUI: 120", screen);
             Assert.Contains("valueMoneyUI: 1,200", screen);
-
+            Assert.Contains("valueIronUI: 10", screen);
+            // The first tap ends the count-up if it still runs, the next goes on.
             Tap("nextButton");
+            if (!Game.OpenActions().OfType<BattleResultDeckAction>().Any()) Tap("nextButton");
             WaitFor<BattleResultDeckAction>();
             Assert.Contains("unitName: Berta", Game.Screen());
             Tap("nextButton");
+            WaitFor<BattleResultGachaAction>();
+            screen = Game.Screen();
+            Assert.Contains("unitNameUI: Dora", screen);
+            Assert.Contains("jobNameUI: Mage", screen);
+            Assert.Contains("hpUI: 410", screen);
+            Tap("nextButton");
             WaitFor<MypageAction>();
+        }
+
+        [Fact]
+        public void ALostRoundOffersAContinueThatRetriesTheBattle()
+        {
+            Server.Edit(d => { d["rpc"]["Quest.end_round"] = System.Text.Json.Nodes.JsonNode.Parse("{\"win\": false}"); d["new_user"]["resources"]["magic"] = 10; });
+            EnterTheMillBattle();
+            WaitFor<BattleLosePopupAction>(120);
+            Tap("recoveryButton");
+            WaitFor<BattleContinuePopupAction>();
+            Server.Edit(d => d["rpc"]["Quest.end_round"]["win"] = true);
+            Tap("recoveryButton");
+            WaitFor<BattleResultFirstPrizeAction>(120);
+            Assert.True(Server.WasCalled("Quest.retry"));
+            Assert.Equal(2, Server.Requests.Count(r => r.Command == "Quest.start_round"));
+        }
+
+        [Fact]
+        public void GivingUpALostBattleReturnsToMyPage()
+        {
+            Server.Edit(d => d["rpc"]["Quest.end_round"] = System.Text.Json.Nodes.JsonNode.Parse("{\"win\": false}"));
+            EnterTheMillBattle();
+            WaitFor<BattleLosePopupAction>(120);
+            // Without two magic stones the lose popup offers the shop instead of a continue.
+            Assert.Equal(0, Game.Find("recoveryButton"));
+            Assert.True(Game.Find("buyButton") > 0);
+            Tap("giveupButton");
+            WaitFor<BattleGiveupPopupAction>();
+            Tap("giveupButton");
+            WaitFor<MypageAction>();
+            Assert.True(Server.WasCalled("Quest.give_up"));
+            Assert.False(Server.WasCalled("Quest.finish"));
+        }
+
+        [Fact]
+        public void TheHundredthRoundAsksToGoOnAndWithdrawingGivesUp()
+        {
+            Server.Edit(d =>
+            {
+                d["rpc"]["Quest.start_round"]["round"] = 100;
+                d["rpc"]["Quest.end_round"] = System.Text.Json.Nodes.JsonNode.Parse("{\"win\": null}");
+            });
+            EnterTheMillBattle();
+            WaitFor<BattleRoundConfirmPopupAction>(120);
+            Tap("withdrawalButton");
+            WaitFor<MypageAction>();
+            Assert.True(Server.WasCalled("Quest.give_up"));
+        }
+
+        [Fact]
+        public void APlayerSkillCostingMoreThanTheVitalityOpensThePowerPopup()
+        {
+            EnterTheMillBattle();
+            FrameLoop.RunUntil(() => Game.Find("playerSkillButton") > 0 && Game.Controls()[Game.Find("playerSkillButton") - 1].GetComponent<Button>().interactable, 30);
+            Tap("playerSkillButton");
+            TapNth("buttonUI", 1);
+            Assert.Contains("infoSkillNameUI: Meteor", Game.Screen());
+            TapNth("buttonUI", 1);
+            WaitFor<BattlePlayerPowerPopupAction>();
+            Tap("cancelButton");
+            Assert.DoesNotContain("BattlePlayerPowerPopupView", Game.Screen());
+            Assert.False(Server.WasCalled("Quest.player_skill"));
+        }
+
+        [Fact]
+        public void AnUnfinishedQuestIsOfferedAtLoginAndResumesItsBattle()
+        {
+            Server.Edit(d => d["rpc"]["Quest.has_quest"] = true);
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<RegistrationNameAction>();
+            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
+            Tap("confirmButton");
+            Tap("requestButton");
+            WaitFor<QuestReopenPopupAction>();
+            Tap("yesButton");
+            WaitFor<BattleResultFirstPrizeAction>(120);
+            Assert.True(Server.WasCalled("Quest.restore"));
+            Assert.False(Server.WasCalled("Quest.battle"));
+            Assert.True(Server.WasCalled("Quest.start_round"));
+        }
+
+        [Fact]
+        public void AnEndedSpecialQuestOrTooMuchFoodStopsTheEntry()
+        {
+            Server.Edit(d => d["rpc"]["Quest.special_enter"] = false);
+            OpenQuests();
+            Tap("specialTabButton");
+            TapPart<Views.Quest.SpecialChapter>(c => c.button);
+            Tap("questRecieveButton");
+            WaitFor<QuestDeckPopupAction>();
+            Tap("questButton");
+            Assert.Contains("時間限定クエストは終了しました", Game.Screen());
+            Tap("button");
+            WaitFor<QuestAction>();
+            Assert.DoesNotContain(Server.Requests, r => r.Command == "Quest.battle");
+
+            // A stage whose food cost is beyond the food cap cannot be taken.
+            Server.Edit(d => d["rpc"]["Quest.special_stages"][0]["need_resource"]["food"] = 6000);
+            Tap("specialTabButton");
+            TapPart<Views.Quest.SpecialChapter>(c => c.button);
+            Tap("questRecieveButton");
+            Assert.Contains("クエスト受注不可", Game.Screen());
+            Assert.DoesNotContain("QuestDeckPopupView", Game.Screen());
         }
     }
 }
