@@ -97,16 +97,21 @@ namespace UnityEngine
         /// <summary>Fills the empty serialized fields of a component with blank objects.</summary>
         internal static void Fill(Component c, int depth, HashSet<Type> chain)
         {
-            foreach (var f in Cloner.SerializedFields(c.GetType()))
-            {
-                var v = f.GetValue(c);
-                if (v != null && !(v is Object o && Object.IsNull(o))) continue;
-                var value = BlankValue(f.FieldType, f.Name, c, depth, chain);
-                if (value != null) f.SetValue(c, value);
-            }
             var file = Path.Combine(Player.ResourcesPath, "Prefabs", c.GetType().Name + ".json");
-            if (File.Exists(file))
-                using (var doc = JsonDocument.Parse(File.ReadAllText(file))) Apply(c, doc.RootElement, depth, chain);
+            using (var doc = File.Exists(file) ? JsonDocument.Parse(File.ReadAllText(file)) : null)
+            {
+                foreach (var f in Cloner.SerializedFields(c.GetType()))
+                {
+                    var v = f.GetValue(c);
+                    if (v != null && !(v is Object o && Object.IsNull(o))) continue;
+                    // A part the shipped values name as another's gets no blank of its own.
+                    JsonElement named;
+                    if (doc != null && doc.RootElement.TryGetProperty(f.Name, out named) && named.ValueKind == JsonValueKind.String && IsPart(f.FieldType)) continue;
+                    var value = BlankValue(f.FieldType, f.Name, c, depth, chain);
+                    if (value != null) f.SetValue(c, value);
+                }
+                if (doc != null) Apply(c, doc.RootElement, depth, chain);
+            }
         }
 
         // Writes shipped values over a component's blank fields.
@@ -135,9 +140,11 @@ namespace UnityEngine
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.String)
                 {
-                    // The name of a field another behaviour of this object fills: both hold the same part.
+                    // The name of a field another behaviour of this object fills: both hold the same part;
+                    // the name of the field's type: the object's own component of that type.
                     var held = c.gameObject.m_components.Where(o => o != c).SelectMany(o => Cloner.SerializedFields(o.GetType())
-                        .Where(of => of.Name == p.Value.GetString() && t.IsAssignableFrom(of.FieldType)).Select(of => of.GetValue(o))).FirstOrDefault();
+                        .Where(of => of.Name == p.Value.GetString() && t.IsAssignableFrom(of.FieldType)).Select(of => of.GetValue(o))).FirstOrDefault()
+                        ?? (p.Value.GetString() == t.Name ? c.gameObject.m_components.FirstOrDefault(o => t.IsInstanceOfType(o)) : null);
                     if (held != null) f.SetValue(c, held);
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
@@ -146,8 +153,39 @@ namespace UnityEngine
                     if (f.GetValue(c) == null) f.SetValue(c, BlankValue(t, f.Name, c, Math.Min(depth, MaxDepth - 1), chain));
                     if (f.GetValue(c) is Component pc) Apply(pc, p.Value, depth + 1, chain);
                 }
-                else f.SetValue(c, Resources.Convert(p.Value, t));
+                else f.SetValue(c, Value(p.Value, t, f.Name, c, depth, chain));
             }
+        }
+
+        // A shipped value; plain serializable classes may hold parts, made as blank parts of the owner.
+        static object Value(JsonElement v, Type t, string name, Component owner, int depth, HashSet<Type> chain)
+        {
+            var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+            if (elem != null && v.ValueKind == JsonValueKind.Array && HoldsParts(elem))
+            {
+                var items = v.EnumerateArray().Select((e, i) => Value(e, elem, name + i, owner, depth, chain)).ToList();
+                var list = (IList)(t.IsArray ? Array.CreateInstance(elem, items.Count) : Activator.CreateInstance(t));
+                for (int i = 0; i < items.Count; i++) { if (t.IsArray) list[i] = items[i]; else list.Add(items[i]); }
+                return list;
+            }
+            if (v.ValueKind != JsonValueKind.Object || !HoldsParts(t)) return Resources.Convert(v, t);
+            var o = Cloner.New(t);
+            var fields = Cloner.SerializedFields(t).ToDictionary(f => f.Name);
+            foreach (var q in v.EnumerateObject())
+            {
+                FieldInfo f;
+                if (!fields.TryGetValue(q.Name, out f)) continue;
+                if (!IsPart(f.FieldType)) { f.SetValue(o, Value(q.Value, f.FieldType, name, owner, depth, chain)); continue; }
+                var part = BlankValue(f.FieldType, name + "_" + q.Name, owner, Math.Min(depth, MaxDepth - 1), chain);
+                if (part is Component pc && q.Value.ValueKind == JsonValueKind.Object) Apply(pc, q.Value, depth + 1, chain);
+                f.SetValue(o, part);
+            }
+            return o;
+        }
+
+        static bool HoldsParts(Type t)
+        {
+            return !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && Cloner.SerializedFields(t).Any(f => IsPart(f.FieldType));
         }
 
         // A member that names no field: a class name makes the object also carry that behaviour (e.g. the
