@@ -250,5 +250,135 @@ namespace Brirezo.Tests
             Assert.Contains("クエスト受注不可", Game.Screen());
             Assert.DoesNotContain("QuestDeckPopupView", Game.Screen());
         }
+    
+        [Fact]
+        public void TheBattlefieldRunsFromTheTopThroughTheMapAndItsBattlesToTheResult()
+        {
+            LoginToMypage();
+            TapMenu("BattlefieldTop");
+            WaitFor<BattlefieldTopAction>();
+            Assert.True(Server.WasCalled("Battlefield.get_areas"));
+            TapPart<Views.BattlefieldTop.BattlefieldAreaButton>(b => (Button)typeof(Views.BattlefieldTop.BattlefieldAreaButton)
+                .GetField("_button", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b), 0);
+            WaitFor<BattlefieldAreaDetailAction>();
+            var screen = Game.Screen();
+            Assert.Contains("roundCount: 5", screen);
+            Assert.Contains("level: 25", screen);         // the highest open level is chosen
+            Assert.Contains("maxBattleCount: 5", screen);
+            TapPart<Views.BattlefieldTop.BattlefieldEnterButton>(b => (Button)typeof(Views.BattlefieldTop.BattlefieldEnterButton)
+                .GetField("_button", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b));
+            WaitFor<BattlefieldEnterConfirmAction>();
+            Tap("enterButton");
+            WaitFor<BattlefieldMapAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "Battlefield.enter" && r.Args.ToJsonString() == "[1,2,0]");
+            Assert.Contains("areaName: Wolf Plains", Game.Screen());
+
+            // Walking to the boss passes the box and meets the wolf on the way; after that battle
+            // the walk goes on to the boss.
+            Tap("cellBossPrefab(Clone)");
+            WaitFor<BattlefieldBattleAction>(60);
+            Assert.Contains(Server.Requests, r => r.Command == "Battlefield.move" && r.Args.ToJsonString() == "[2]");
+            WaitFor<BattlefieldResultPrizeAction>(240);
+            Assert.Contains(Server.Requests, r => r.Command == "Battlefield.move" && r.Args.ToJsonString() == "[3]");
+            Assert.Equal(2, Server.Requests.Count(r => r.Command == "Battlefield.start_round"));
+            Assert.True(Server.WasCalled("Battlefield.finish"));
+            screen = Game.Screen();
+            Assert.Contains("m_titleUI: Normal", screen);
+            Assert.Contains("valueExpUI: 340", screen);
+            Tap("nextButton");
+            if (!Game.OpenActions().OfType<BattlefieldResultDeckAction>().Any()) Tap("nextButton");
+            WaitFor<BattlefieldResultDeckAction>();
+            Tap("nextButton");
+            WaitFor<MypageAction>();
+        }
+
+        [Fact]
+        public void EscapingTheBattlefieldGivesUpAndAnUnfinishedOneIsOfferedAtLogin()
+        {
+            Server.Edit(d => d["rpc"]["Battlefield.exists"] = true);
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<RegistrationNameAction>();
+            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
+            Tap("confirmButton");
+            Tap("requestButton");
+            WaitFor<BattlefieldRestorePopupAction>();
+            Tap("restartButton");
+            WaitFor<BattlefieldMapAction>();
+            Assert.True(Server.WasCalled("Battlefield.restore"));
+            Assert.Contains("m_prizeBronzeText: ×1", Game.Screen());
+
+            Tap("escapeButton");
+            WaitFor<BattlefieldEscapePopupAction>();
+            Tap("giveupButton");
+            WaitFor<BattlefieldResultPrizeAction>(60);
+            Assert.True(Server.WasCalled("Battlefield.give_up"));
+            Assert.Contains("valueExpUI: 0", Game.Screen());
+        }
+
+        [Fact]
+        public void TheLargeBossGateLeadsToTheBossBattleAndItsResult()
+        {
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossGateAction>();
+            // The first visit of a season opens the how-to.
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            var screen = Game.Screen();
+            Assert.Contains("text_KeyCount: x3", screen);
+            Assert.Contains("text_BossLV: 4", screen);
+            Assert.Contains("text_minRound: 12", screen);
+            FrameLoop.Run(30);
+            Tap("ButtonEnter");
+            WaitFor<QuestDeckPopupAction>();
+            Assert.Contains("m_largeBoss_Operation_text: Attack", Game.Screen());
+            Tap("LargeBossEnterButton");
+            WaitFor<LargeBossBattleAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.enter" && r.Args.ToJsonString() == "[1,0,[]]");
+            WaitFor<LargeBossResultAction>(120);
+            Assert.True(Server.WasCalled("LargeBoss.end_round"));
+            screen = Game.Screen();
+            Assert.Contains("text_level: 5", screen);
+            Assert.Contains("text_round: 1", screen);
+            Tap("nextButton");
+            WaitFor<LargeBossGateAction>();
+        }
+
+        [Fact]
+        public void AClosedLargeBossEventSendsThePlayerBackFromTheGate()
+        {
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            Server.Edit(d => d["user"]["status"]["is_large_boss_available"] = false);
+            FrameLoop.Run(30);
+            Tap("ButtonEnter");
+            WaitFor<LargeBossReturnPopupAction>();
+            Assert.False(Server.WasCalled("LargeBoss.enter"));
+        }
+
+        [Fact]
+        public void TheQuestBookListsPartsChaptersAndStageStories()
+        {
+            LoginToMypage();
+            Tap("collectionListButton");
+            WaitFor<LibraryAction>();
+            Tap("QuestBookButton");
+            WaitFor<QuestBookAction>();
+            Assert.True(Server.WasCalled("QuestBook.top"));
+            TapPart<Components.QuestBookPartContent>(p => p.button);
+            TapPart<Components.QuestBookContent>(c => c.button, UnityEngine.Object.FindObjectsOfType<Components.QuestBookContent>().ToList().FindIndex(c => (int)c.stageInfo["chapter_id"] == 2));
+            Assert.Contains(Server.Requests, r => r.Command == "QuestBook.get_main_stages" && r.Args.ToJsonString() == "[2]");
+            var screen = Game.Screen();
+            Assert.Contains("title: Road to the Mill", screen);
+            Assert.Contains("questNumber: Quest 12", screen);
+            TapPart<Components.QuestBookContent>(c => c.button, UnityEngine.Object.FindObjectsOfType<Components.QuestBookContent>().ToList().FindIndex(c => c.stageInfo.ContainsKey("quest_id") && (int)c.stageInfo["quest_id"] == 1202));
+            Assert.Contains("questDetail: Bandits have taken the old mill.", Game.Screen());
+            Assert.True(Game.Find("readButton") > 0);
+        }
     }
 }

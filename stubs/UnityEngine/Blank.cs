@@ -152,6 +152,9 @@ namespace UnityEngine
                     // A part the values describe exists even below the depth blanks stop at.
                     if (f.GetValue(c) == null) f.SetValue(c, BlankValue(t, f.Name, c, Math.Min(depth, MaxDepth - 1), chain));
                     if (f.GetValue(c) is Component pc) Apply(pc, p.Value, depth + 1, chain);
+                    // As in Unity's asset files, m_IsActive false is a part that starts inactive.
+                    JsonElement active;
+                    if (f.GetValue(c) is GameObject g && p.Value.TryGetProperty("m_IsActive", out active) && active.ValueKind == JsonValueKind.False) g.m_activeSelf = false;
                 }
                 else f.SetValue(c, Value(p.Value, t, f.Name, c, depth, chain));
             }
