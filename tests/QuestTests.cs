@@ -380,5 +380,57 @@ namespace Brirezo.Tests
             Assert.Contains("questDetail: Bandits have taken the old mill.", Game.Screen());
             Assert.True(Game.Find("readButton") > 0);
         }
+
+        [Fact]
+        public void TheDungeonWalksToAMonsterFightsItAndClearsTheFloor()
+        {
+            LoginToMypage();
+            TapMenu("Dungeon");
+            WaitFor<DungeonAction>();
+            Assert.True(Server.WasCalled("Dungeon.top"));
+            Tap("AreaButton");
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.get_floor" && r.Args.ToJsonString() == "[1101,1]");
+            Assert.Contains("testText: 第1層", Game.Screen());
+            Tap("UImodeChange_forQuest");
+            Tap("hit_2");
+            TapPart<DungeonEnterButton>(b => (Button)typeof(DungeonEnterButton)
+                .GetField("EnterButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b));
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.enter" && r.Args.ToJsonString() == "[1101,1,0,2,0,false]");
+            WaitFor<DungeonBattleAction>(120);
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.move" && r.Args.ToJsonString() == "[2]");
+            FrameLoop.RunUntil(() => Server.WasCalled("Dungeon.finish") && !Game.OpenActions().OfType<DungeonBattleAction>().Any(), 240);
+            Assert.True(Server.WasCalled("Dungeon.end_round"));
+            Assert.True(Server.WasCalled("Dungeon.finish"));
+            Assert.DoesNotContain(Game.OpenActions(), a => a is DungeonBattleAction);
+            Game.Settle();
+            // The floor is read again once it is cleared.
+            Assert.Equal(2, Server.Requests.Count(r => r.Command == "Dungeon.get_floor"));
+        }
+
+        [Fact]
+        public void TheDungeonHowToOpensAndAnUnfinishedDungeonCanBeGivenUpAtLogin()
+        {
+            Server.Edit(d => d["rpc"]["Dungeon.exists"] = true);
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<RegistrationNameAction>();
+            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
+            Tap("confirmButton");
+            Tap("requestButton");
+            WaitFor<DungeonReopenPopupAction>();
+            Tap("noButton");
+            WaitFor<MypageAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.give_up" && r.Args.ToJsonString() == "[-1]");
+
+            Server.Edit(d => d["rpc"]["Dungeon.exists"] = false);
+            TapMenu("Dungeon");
+            WaitFor<DungeonAction>();
+            Tap("HowtoButton");
+            WaitFor<DungeonHowToPopupAction>();
+            Tap("closeButton");
+            Assert.DoesNotContain("DungeonHowToPopupView", Game.Screen());
+        }
     }
 }

@@ -89,9 +89,33 @@ namespace UnityEngine
             {
                 var c = go.AddComponent(type);
                 if (c != null) Fill(c, 0, new HashSet<Type> { type });
+                ResolveNamed(go);
             }
             else s_shapeless.Add(go);
             return go;
+        }
+
+        // Parts named by the shipped values that no behaviour of their own object holds: once the
+        // whole prefab is built, the part a field of that name holds anywhere in it (the root first).
+        static readonly List<KeyValuePair<Component, FieldInfo>> s_named = new List<KeyValuePair<Component, FieldInfo>>();
+        static readonly Dictionary<Component, Dictionary<string, string>> s_names = new Dictionary<Component, Dictionary<string, string>>();
+
+        static void ResolveNamed(GameObject any)
+        {
+            var root = any.transform;
+            while (root.m_parent != null) root = root.m_parent;
+            foreach (var pair in s_named.ToList())
+            {
+                var c = pair.Key;
+                var f = pair.Value;
+                if (c == null || f.GetValue(c) != null) continue;
+                var name = s_names[c][f.Name];
+                var held = root.gameObject.Descendants(true).SelectMany(g => g.m_components).Where(o => o != c)
+                    .SelectMany(o => Cloner.SerializedFields(o.GetType()).Where(of => of.Name == name && f.FieldType.IsAssignableFrom(of.FieldType)).Select(of => of.GetValue(o)))
+                    .FirstOrDefault(v => v != null);
+                if (held != null) f.SetValue(c, held);
+            }
+            s_named.RemoveAll(p => p.Key == null || p.Value.GetValue(p.Key) != null);
         }
 
         /// <summary>Fills the empty serialized fields of a component with blank objects.</summary>
@@ -146,6 +170,12 @@ namespace UnityEngine
                         .Where(of => of.Name == p.Value.GetString() && t.IsAssignableFrom(of.FieldType)).Select(of => of.GetValue(o))).FirstOrDefault()
                         ?? (p.Value.GetString() == t.Name ? c.gameObject.m_components.FirstOrDefault(o => t.IsInstanceOfType(o)) : null);
                     if (held != null) f.SetValue(c, held);
+                    else
+                    {
+                        if (!s_names.ContainsKey(c)) s_names[c] = new Dictionary<string, string>();
+                        s_names[c][f.Name] = p.Value.GetString();
+                        s_named.Add(new KeyValuePair<Component, FieldInfo>(c, f));
+                    }
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.Object)
                 {
@@ -294,7 +324,7 @@ namespace UnityEngine
             if (ct == null || !typeof(Component).IsAssignableFrom(ct) || typeof(Transform).IsAssignableFrom(ct)) return null;
             s_shapeless.Remove(go);
             var c = Scene.AddComponent(go, ct, false);
-            if (c != null && ct.Assembly != typeof(Object).Assembly) Fill(c, 1, new HashSet<Type> { ct });
+            if (c != null && ct.Assembly != typeof(Object).Assembly) { Fill(c, 1, new HashSet<Type> { ct }); ResolveNamed(go); }
             s_shapeless.Add(go);
             if (!go.m_isAsset) { Scene.SetAssetFlag(go, false); Scene.AwakeTree(go); }
             return c;
