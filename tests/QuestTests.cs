@@ -432,5 +432,53 @@ namespace Brirezo.Tests
             Tap("closeButton");
             Assert.DoesNotContain("DungeonHowToPopupView", Game.Screen());
         }
+
+        [Fact]
+        public void TheLargeBossGateShowsAWonEquipmentAndOffersItsGrowthTypes()
+        {
+            Server.Edit(d => d["rpc"]["LargeBoss.get_equipment_notice"] = new System.Text.Json.Nodes.JsonObject
+            {
+                ["result_type"] = "",
+                ["equipment"] = d["rpc"]["LargeBoss.get"]["equipments"][0].DeepClone(),
+            });
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossGateGrowPopupAction>();
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            var screen = Game.Screen();
+            Assert.Contains("text_equipment_name: Night Blade", screen);
+            Assert.Contains("texts_val0: 120", screen);
+            Tap("confirmButton");
+            Assert.DoesNotContain("LargeBossGateGrowPopupView", Game.Screen());
+
+            // With no equipment set, the boss equipment button offers the growth types to pick.
+            FrameLoop.Run(30);
+            Tap("InnerButton");
+            WaitFor<LargeBossGateEqChangePopupAction>();
+            Assert.Equal(2, Game.Controls().Count(c => c.name == "Bt"));
+            Assert.Contains("text_equipment_name: Night Blade", Game.Screen());
+            Tap("cancelButton");
+            Assert.DoesNotContain("LargeBossGateEqChangePopupView", Game.Screen());
+        }
+
+        [Fact]
+        public void AnUnfinishedLargeBossBattleCanBeGivenUpAtLogin()
+        {
+            Server.Edit(d => d["rpc"]["LargeBoss.exists"] = true);
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<RegistrationNameAction>();
+            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
+            Tap("confirmButton");
+            Tap("requestButton");
+            WaitFor<LargeBossReopenPopupAction>();
+            Tap("noButton");
+            WaitFor<LargeBossGateAction>();
+            Assert.True(Server.WasCalled("LargeBoss.give_up"));
+            Assert.False(Server.WasCalled("LargeBoss.restore"));
+        }
     }
 }
