@@ -6,7 +6,9 @@
 // component the code asks it for. Where the project ships the serialized values of a class (a
 // view's or prefab's parts, as Resources/Prefabs/<class>.json), they are written over the blanks:
 // a JSON object for a component or GameObject field describes that part, a JSON array for an
-// array of them gives one blank part per element.
+// array of them gives one blank part per element, a string names a part held elsewhere in the
+// prefab (or the object's own component of that type); a class name adds that behaviour to the
+// object and "children" adds blank child objects.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -116,6 +118,7 @@ namespace UnityEngine
                 if (held != null) f.SetValue(c, held);
             }
             s_named.RemoveAll(p => p.Key == null || p.Value.GetValue(p.Key) != null);
+            foreach (var c in s_names.Keys.Where(k => !s_named.Any(p => p.Key == k)).ToList()) s_names.Remove(c);
         }
 
         /// <summary>Fills the empty serialized fields of a component with blank objects.</summary>
