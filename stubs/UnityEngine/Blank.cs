@@ -7,7 +7,8 @@
 // view's or prefab's parts, as Resources/Prefabs/<class>.json), they are written over the blanks:
 // a JSON object for a component or GameObject field describes that part, a JSON array for an
 // array of them gives one blank part per element, a name points the field at the part another field
-// holds, "+Class" adds a child part carrying that behaviour, "activeSelf": false leaves a part
+// holds (or, named after the field's type, the object's own component of it), a member named after
+// a behaviour makes the object carry it, "+Class" adds a child part carrying that behaviour, "activeSelf": false leaves a part
 // inactive; in a part's object, "parent" names the field (or blank child) that holds it and
 // "children" names blank children nested under it. A part may also say "m_Name" (its object's
 // name), "m_IsPrefab": true (an asset outside the tree, as a prefab a field refers to: Instantiate
@@ -99,9 +100,29 @@ namespace UnityEngine
             {
                 var c = go.AddComponent(type);
                 if (c != null) Fill(c, 0, new List<object> { c });
+                ResolveNamed(go);
             }
             else s_shapeless.Add(go);
             return go;
+        }
+
+        // Parts the shipped values name as another's that were not built yet when named: once the
+        // whole prefab is built, the part a field of that name holds anywhere in it.
+        static readonly List<Tuple<object, FieldInfo, string>> s_named = new List<Tuple<object, FieldInfo, string>>();
+
+        static void ResolveNamed(GameObject any)
+        {
+            var root = any.transform;
+            while (root.m_parent != null) root = root.m_parent;
+            foreach (var n in s_named.ToList())
+            {
+                var held = root.gameObject.Descendants(true).SelectMany(g => g.m_components).Where(o => o != n.Item1)
+                    .SelectMany(o => Cloner.SerializedFields(o.GetType()).Where(of => of.Name == n.Item3 && n.Item2.FieldType.IsAssignableFrom(of.FieldType)).Select(of => of.GetValue(o) as Object))
+                    .FirstOrDefault(v => v != null);
+                if (held == null) continue;
+                n.Item2.SetValue(n.Item1, held);
+                s_named.Remove(n);
+            }
         }
 
         /// <summary>Fills the empty serialized fields of a component with blank objects.</summary>
@@ -155,7 +176,17 @@ namespace UnityEngine
                         var comp = c.gameObject.AddComponent(type);
                         if (comp != null) Fill(comp, depth, new List<object> { comp });
                     }
-                if (!fields.TryGetValue(p.Name, out f)) continue;
+                if (!fields.TryGetValue(p.Name, out f))
+                {
+                    // A member naming a behaviour: the object also carries it (e.g. the engine a view's prefab holds).
+                    var bt = target == c && p.Value.ValueKind == JsonValueKind.Object ? BehaviourNamed(p.Name) : null;
+                    if (bt != null && c.gameObject.GetComponents(bt).Length == 0 && c.gameObject.AddComponent(bt) is Component added)
+                    {
+                        Fill(added, depth, new List<object> { added });
+                        Apply(added, p.Value, depth, chain);
+                    }
+                    continue;
+                }
                 var t = f.FieldType;
                 var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
                 // Parts, or plain serializable classes holding parts (one blank element each).
@@ -200,8 +231,9 @@ namespace UnityEngine
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.String)
                 {
-                    var held = Held(c, p.Value.GetString(), t);
-                    if (held == null) continue;
+                    var held = Held(c, p.Value.GetString(), t)
+                        ?? (p.Value.GetString() == t.Name ? c.gameObject.m_components.FirstOrDefault(o => o != target && t.IsInstanceOfType(o)) : null);
+                    if (held == null) { s_named.Add(Tuple.Create(target, f, p.Value.GetString())); continue; }
                     // The blank part the field had is dropped from the tree.
                     var was = f.GetValue(target) is Component wc ? wc.gameObject : f.GetValue(target) as GameObject;
                     if (was != null && was.transform.m_parent == c.transform) Detach(was);
@@ -383,6 +415,19 @@ namespace UnityEngine
             return g;
         }
 
+        /// <summary>A component asked "in children" of a blank that already carries one of the project's
+        /// behaviours: a new blank child takes it on (a prefab keeps such parts on objects of their own).</summary>
+        internal static Component ShapeInChildren(GameObject go, Type type)
+        {
+            if (!go.m_components.Any(c => c is MonoBehaviour && c.GetType().Assembly != typeof(Object).Assembly)) return Shape(go, type);
+            var ct = Concrete(type);
+            if (ct == null || !typeof(Component).IsAssignableFrom(ct) || typeof(Transform).IsAssignableFrom(ct)) return null;
+            var child = Child(go.transform, ct.Name);
+            s_shapeless.Add(child);
+            if (!go.m_isAsset) Scene.SetAssetFlag(child, false);
+            return Shape(child, ct);
+        }
+
         /// <summary>A component asked of a shapeless blank object: added on first request.</summary>
         internal static Component Shape(GameObject go, Type type)
         {
@@ -390,7 +435,7 @@ namespace UnityEngine
             if (ct == null || !typeof(Component).IsAssignableFrom(ct) || typeof(Transform).IsAssignableFrom(ct)) return null;
             s_shapeless.Remove(go);
             var c = Scene.AddComponent(go, ct, false);
-            if (c != null && ct.Assembly != typeof(Object).Assembly) Fill(c, 1, new List<object> { c });
+            if (c != null && ct.Assembly != typeof(Object).Assembly) { Fill(c, 1, new List<object> { c }); ResolveNamed(go); }
             s_shapeless.Add(go);
             if (!go.m_isAsset) { Scene.SetAssetFlag(go, false); Scene.AwakeTree(go); }
             return c;

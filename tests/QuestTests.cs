@@ -1,0 +1,484 @@
+// Quests and battles (jobs 20-25): reached from my page as the game joins them, run against the
+// server stand-in's data (stubs/Server/data/30-quest.json).
+using System;
+using System.Linq;
+using Brirezo.Views;
+using Headless;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Brirezo.Tests
+{
+    public class QuestTests : GameTest
+    {
+        public QuestTests(ServerFixture f) : base(f) { }
+
+        // The my page side menu's buttons, in the order Views/Mypage/LeftMenu lists them.
+        static readonly string[] s_menu = { "Quest", "Deck", "Territory", "AllUnit", "Dungeon", "BattlefieldTop", "Compose" };
+
+        static void TapMenu(string name)
+        {
+            var buttons = Game.Controls().Where(c => c.name == "StandardButtonPlayer(Clone)").ToList();
+            Assert.True(Game.Click(Game.Controls().IndexOf(buttons[Array.IndexOf(s_menu, name)]) + 1));
+            Game.Settle();
+        }
+
+        /// <summary>Taps a control that has no caption of its own: the button of the first open part of this kind.</summary>
+        static void TapPart<T>(Func<T, Component> button, int nth = 0) where T : Component
+        {
+            var part = UnityEngine.Object.FindObjectsOfType<T>().ElementAt(nth);
+            int n = Game.Controls().IndexOf(button(part).gameObject) + 1;
+            Assert.True(n > 0, typeof(T).Name + " has no control on the screen:\n" + Game.Screen());
+            Assert.True(Game.Click(n));
+            Game.Settle();
+        }
+
+        static void TapNth(string name, int nth)
+        {
+            var found = Game.Controls().Where(c => c.name == name).ElementAt(nth);
+            Assert.True(Game.Click(Game.Controls().IndexOf(found) + 1));
+            Game.Settle();
+        }
+
+        QuestAction OpenQuests()
+        {
+            LoginToMypage();
+            TapMenu("Quest");
+            return WaitFor<QuestAction>();
+        }
+
+        /// <summary>From the quest list into the battle of the newest stage, past its talk and choice.</summary>
+        void EnterTheMillBattle()
+        {
+            OpenQuests();
+            Tap("questRecieveButton");
+            WaitFor<QuestDeckPopupAction>();
+            Tap("questButton");
+            WaitFor<BattleAction>();
+            FrameLoop.RunUntil(() => Game.Find("scenarioSkipButton") > 0, 30);
+            Tap("scenarioSkipButton");
+            WaitFor<BattleScenarioSkipPopupAction>();
+            Tap("skipButton");
+            WaitFor<BattleChoicesAction>();
+            Tap("Charge the gate");
+        }
+
+        [Fact]
+        public void TheQuestListShowsStagesAndSpecialQuestsAndOpensTheDeckPopup()
+        {
+            OpenQuests();
+            // The newest open chapter's stages, the first one's detail.
+            var screen = Game.Screen();
+            Assert.Contains("titleText: 第一部 旅立ちの港", screen);
+            Assert.Contains("title: Bandits at the Mill", screen);
+            Assert.Contains("title: Road to the Mill", screen);
+            Assert.Contains("recieveText: 30", screen);
+            Assert.Contains("rewardText1: 1200", screen);
+            Assert.Contains(Server.Requests, r => r.Command == "Quest.main_stages" && r.Args.ToJsonString() == "[2]");
+
+            Tap("specialTabButton");
+            TapPart<Views.Quest.SpecialChapter>(c => c.button);
+            Assert.Contains(Server.Requests, r => r.Command == "Quest.special_stages" && r.Args.ToJsonString() == "[7]");
+            screen = Game.Screen();
+            Assert.Contains("title: Ruins Gate", screen);
+            Assert.Contains("rewardText2: 300", screen);
+
+            Tap("questRecieveButton");
+            WaitFor<QuestDeckPopupAction>();
+            screen = Game.Screen();
+            Assert.Contains("titletext: Ruins Gate", screen);
+            Assert.Contains("costCount: 40", screen);
+            Assert.Contains("unitNameUI: Carla", screen);
+            Tap("closeButton");
+            Assert.DoesNotContain("QuestDeckPopupView", Game.Screen());
+        }
+
+        [Fact]
+        public void AQuestBattlePlaysItsTalkChoiceAndRoundToTheResult()
+        {
+            OpenQuests();
+            Tap("questRecieveButton");
+            WaitFor<QuestDeckPopupAction>();
+            Tap("questButton");
+            WaitFor<BattleAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "Quest.main_enter" && r.Args.ToJsonString() == "[2,12,0,false,{\"food\":30},null]");
+
+            FrameLoop.RunUntil(() => Game.Screen().Contains("m_target: Bandits hold the mill"), 30);
+            Tap("m_clickableArea");
+            WaitFor<BattleChoicesAction>();
+            Tap("Sneak round the back");
+            FrameLoop.RunUntil(() => Game.Screen().Contains("m_target: Quietly, then."), 30);
+            Tap("m_clickableArea");
+
+            WaitFor<BattleResultFirstPrizeAction>(120);
+            Assert.Contains(Server.Requests, r => r.Command == "Quest.battle" && r.Args.ToJsonString() == "[6]");
+            Assert.True(Server.WasCalled("Quest.start_round"));
+            Assert.True(Server.WasCalled("Quest.end_round"));
+            Assert.True(Server.WasCalled("Quest.finish"));
+        }
+
+        [Fact]
+        public void TheResultShowsFirstPrizePrizeDeckAndNewUnitThenMyPage()
+        {
+            EnterTheMillBattle();
+            WaitFor<BattleResultFirstPrizeAction>(120);
+            Assert.Contains("m_titleUI: Bandits at the Mill", Game.Screen());
+            Tap("nextButton");
+            WaitFor<BattleResultPrizeAction>();
+            var screen = Game.Screen();
+            Assert.Contains("valueExpUI: 120", screen);
+            Assert.Contains("valueMoneyUI: 1,200", screen);
+            Assert.Contains("valueIronUI: 10", screen);
+            // The first tap ends the count-up if it still runs, the next goes on.
+            Tap("nextButton");
+            if (!Game.OpenActions().OfType<BattleResultDeckAction>().Any()) Tap("nextButton");
+            WaitFor<BattleResultDeckAction>();
+            Assert.Contains("unitName: Berta", Game.Screen());
+            Tap("nextButton");
+            WaitFor<BattleResultGachaAction>();
+            screen = Game.Screen();
+            Assert.Contains("unitNameUI: Dora", screen);
+            Assert.Contains("jobNameUI: Mage", screen);
+            Assert.Contains("hpUI: 410", screen);
+            Tap("nextButton");
+            WaitFor<MypageAction>();
+        }
+
+        [Fact]
+        public void ALostRoundOffersAContinueThatRetriesTheBattle()
+        {
+            Server.Edit(d => { d["rpc"]["Quest.end_round"] = System.Text.Json.Nodes.JsonNode.Parse("{\"win\": false}"); d["new_user"]["resources"]["magic"] = 10; });
+            EnterTheMillBattle();
+            WaitFor<BattleLosePopupAction>(120);
+            Tap("recoveryButton");
+            WaitFor<BattleContinuePopupAction>();
+            Server.Edit(d => d["rpc"]["Quest.end_round"]["win"] = true);
+            Tap("recoveryButton");
+            WaitFor<BattleResultFirstPrizeAction>(120);
+            Assert.True(Server.WasCalled("Quest.retry"));
+            Assert.Equal(2, Server.Requests.Count(r => r.Command == "Quest.start_round"));
+        }
+
+        [Fact]
+        public void GivingUpALostBattleReturnsToMyPage()
+        {
+            Server.Edit(d => d["rpc"]["Quest.end_round"] = System.Text.Json.Nodes.JsonNode.Parse("{\"win\": false}"));
+            EnterTheMillBattle();
+            WaitFor<BattleLosePopupAction>(120);
+            // Without two magic stones the lose popup offers the shop instead of a continue.
+            Assert.Equal(0, Game.Find("recoveryButton"));
+            Assert.True(Game.Find("buyButton") > 0);
+            Tap("giveupButton");
+            WaitFor<BattleGiveupPopupAction>();
+            Tap("giveupButton");
+            WaitFor<MypageAction>();
+            Assert.True(Server.WasCalled("Quest.give_up"));
+            Assert.False(Server.WasCalled("Quest.finish"));
+        }
+
+        [Fact]
+        public void TheHundredthRoundAsksToGoOnAndWithdrawingGivesUp()
+        {
+            Server.Edit(d =>
+            {
+                d["rpc"]["Quest.start_round"]["round"] = 100;
+                d["rpc"]["Quest.end_round"] = System.Text.Json.Nodes.JsonNode.Parse("{\"win\": null}");
+            });
+            EnterTheMillBattle();
+            WaitFor<BattleRoundConfirmPopupAction>(120);
+            Tap("withdrawalButton");
+            WaitFor<MypageAction>();
+            Assert.True(Server.WasCalled("Quest.give_up"));
+        }
+
+        [Fact]
+        public void APlayerSkillCostingMoreThanTheVitalityOpensThePowerPopup()
+        {
+            EnterTheMillBattle();
+            FrameLoop.RunUntil(() => Game.Find("playerSkillButton") > 0 && Game.Controls()[Game.Find("playerSkillButton") - 1].GetComponent<Button>().interactable, 30);
+            Tap("playerSkillButton");
+            TapNth("buttonUI", 1);
+            Assert.Contains("infoSkillNameUI: Meteor", Game.Screen());
+            TapNth("buttonUI", 1);
+            WaitFor<BattlePlayerPowerPopupAction>();
+            Tap("cancelButton");
+            Assert.DoesNotContain("BattlePlayerPowerPopupView", Game.Screen());
+            Assert.False(Server.WasCalled("Quest.player_skill"));
+        }
+
+        [Fact]
+        public void AnUnfinishedQuestIsOfferedAtLoginAndResumesItsBattle()
+        {
+            Server.Edit(d => d["rpc"]["Quest.has_quest"] = true);
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<RegistrationNameAction>();
+            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
+            Tap("confirmButton");
+            Tap("requestButton");
+            WaitFor<QuestReopenPopupAction>();
+            Tap("yesButton");
+            WaitFor<BattleResultFirstPrizeAction>(120);
+            Assert.True(Server.WasCalled("Quest.restore"));
+            Assert.False(Server.WasCalled("Quest.battle"));
+            Assert.True(Server.WasCalled("Quest.start_round"));
+        }
+
+        [Fact]
+        public void AnEndedSpecialQuestOrTooMuchFoodStopsTheEntry()
+        {
+            Server.Edit(d => d["rpc"]["Quest.special_enter"] = false);
+            OpenQuests();
+            Tap("specialTabButton");
+            TapPart<Views.Quest.SpecialChapter>(c => c.button);
+            Tap("questRecieveButton");
+            WaitFor<QuestDeckPopupAction>();
+            Tap("questButton");
+            Assert.Contains("時間限定クエストは終了しました", Game.Screen());
+            Tap("button");
+            WaitFor<QuestAction>();
+            Assert.DoesNotContain(Server.Requests, r => r.Command == "Quest.battle");
+
+            // A stage whose food cost is beyond the food cap cannot be taken.
+            Server.Edit(d => d["rpc"]["Quest.special_stages"][0]["need_resource"]["food"] = 6000);
+            Tap("specialTabButton");
+            TapPart<Views.Quest.SpecialChapter>(c => c.button);
+            Tap("questRecieveButton");
+            Assert.Contains("クエスト受注不可", Game.Screen());
+            Assert.DoesNotContain("QuestDeckPopupView", Game.Screen());
+        }
+    
+        [Fact]
+        public void TheBattlefieldRunsFromTheTopThroughTheMapAndItsBattlesToTheResult()
+        {
+            LoginToMypage();
+            TapMenu("BattlefieldTop");
+            WaitFor<BattlefieldTopAction>();
+            Assert.True(Server.WasCalled("Battlefield.get_areas"));
+            TapPart<Views.BattlefieldTop.BattlefieldAreaButton>(b => (Button)typeof(Views.BattlefieldTop.BattlefieldAreaButton)
+                .GetField("_button", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b), 0);
+            WaitFor<BattlefieldAreaDetailAction>();
+            var screen = Game.Screen();
+            Assert.Contains("roundCount: 5", screen);
+            Assert.Contains("level: 25", screen);         // the highest open level is chosen
+            Assert.Contains("maxBattleCount: 5", screen);
+            TapPart<Views.BattlefieldTop.BattlefieldEnterButton>(b => (Button)typeof(Views.BattlefieldTop.BattlefieldEnterButton)
+                .GetField("_button", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b));
+            WaitFor<BattlefieldEnterConfirmAction>();
+            Tap("enterButton");
+            WaitFor<BattlefieldMapAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "Battlefield.enter" && r.Args.ToJsonString() == "[1,2,0]");
+            Assert.Contains("areaName: Wolf Plains", Game.Screen());
+
+            // Walking to the boss passes the box and meets the wolf on the way; after that battle
+            // the walk goes on to the boss.
+            Tap("cellBossPrefab(Clone)");
+            WaitFor<BattlefieldBattleAction>(60);
+            Assert.Contains(Server.Requests, r => r.Command == "Battlefield.move" && r.Args.ToJsonString() == "[2]");
+            WaitFor<BattlefieldResultPrizeAction>(240);
+            Assert.Contains(Server.Requests, r => r.Command == "Battlefield.move" && r.Args.ToJsonString() == "[3]");
+            Assert.Equal(2, Server.Requests.Count(r => r.Command == "Battlefield.start_round"));
+            Assert.True(Server.WasCalled("Battlefield.finish"));
+            screen = Game.Screen();
+            Assert.Contains("m_titleUI: Normal", screen);
+            Assert.Contains("valueExpUI: 340", screen);
+            Tap("nextButton");
+            if (!Game.OpenActions().OfType<BattlefieldResultDeckAction>().Any()) Tap("nextButton");
+            WaitFor<BattlefieldResultDeckAction>();
+            Tap("nextButton");
+            WaitFor<MypageAction>();
+        }
+
+        [Fact]
+        public void EscapingTheBattlefieldGivesUpAndAnUnfinishedOneIsOfferedAtLogin()
+        {
+            Server.Edit(d => d["rpc"]["Battlefield.exists"] = true);
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<RegistrationNameAction>();
+            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
+            Tap("confirmButton");
+            Tap("requestButton");
+            WaitFor<BattlefieldRestorePopupAction>();
+            Tap("restartButton");
+            WaitFor<BattlefieldMapAction>();
+            Assert.True(Server.WasCalled("Battlefield.restore"));
+            Assert.Contains("m_prizeBronzeText: ×1", Game.Screen());
+
+            Tap("escapeButton");
+            WaitFor<BattlefieldEscapePopupAction>();
+            Tap("giveupButton");
+            WaitFor<BattlefieldResultPrizeAction>(60);
+            Assert.True(Server.WasCalled("Battlefield.give_up"));
+            Assert.Contains("valueExpUI: 0", Game.Screen());
+        }
+
+        [Fact]
+        public void TheLargeBossGateLeadsToTheBossBattleAndItsResult()
+        {
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossGateAction>();
+            // The first visit of a season opens the how-to.
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            var screen = Game.Screen();
+            Assert.Contains("text_KeyCount: x3", screen);
+            Assert.Contains("text_BossLV: 4", screen);
+            Assert.Contains("text_minRound: 12", screen);
+            FrameLoop.Run(30);
+            Tap("ButtonEnter");
+            WaitFor<QuestDeckPopupAction>();
+            Assert.Contains("m_largeBoss_Operation_text: Attack", Game.Screen());
+            Tap("LargeBossEnterButton");
+            WaitFor<LargeBossBattleAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.enter" && r.Args.ToJsonString() == "[1,0,[]]");
+            WaitFor<LargeBossResultAction>(120);
+            Assert.True(Server.WasCalled("LargeBoss.end_round"));
+            screen = Game.Screen();
+            Assert.Contains("text_level: 5", screen);
+            Assert.Contains("text_round: 1", screen);
+            Tap("nextButton");
+            WaitFor<LargeBossGateAction>();
+        }
+
+        [Fact]
+        public void AClosedLargeBossEventSendsThePlayerBackFromTheGate()
+        {
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            Server.Edit(d => d["user"]["status"]["is_large_boss_available"] = false);
+            FrameLoop.Run(30);
+            Tap("ButtonEnter");
+            WaitFor<LargeBossReturnPopupAction>();
+            Assert.False(Server.WasCalled("LargeBoss.enter"));
+        }
+
+        [Fact]
+        public void TheQuestBookListsPartsChaptersAndStageStories()
+        {
+            LoginToMypage();
+            Tap("collectionListButton");
+            WaitFor<LibraryAction>();
+            Tap("QuestBookButton");
+            WaitFor<QuestBookAction>();
+            Assert.True(Server.WasCalled("QuestBook.top"));
+            TapPart<Components.QuestBookPartContent>(p => p.button);
+            TapPart<Components.QuestBookContent>(c => c.button, UnityEngine.Object.FindObjectsOfType<Components.QuestBookContent>().ToList().FindIndex(c => (int)c.stageInfo["chapter_id"] == 2));
+            Assert.Contains(Server.Requests, r => r.Command == "QuestBook.get_main_stages" && r.Args.ToJsonString() == "[2]");
+            var screen = Game.Screen();
+            Assert.Contains("title: Road to the Mill", screen);
+            Assert.Contains("questNumber: Quest 12", screen);
+            TapPart<Components.QuestBookContent>(c => c.button, UnityEngine.Object.FindObjectsOfType<Components.QuestBookContent>().ToList().FindIndex(c => c.stageInfo.ContainsKey("quest_id") && (int)c.stageInfo["quest_id"] == 1202));
+            Assert.Contains("questDetail: Bandits have taken the old mill.", Game.Screen());
+            Assert.True(Game.Find("readButton") > 0);
+        }
+
+        [Fact]
+        public void TheDungeonWalksToAMonsterFightsItAndClearsTheFloor()
+        {
+            LoginToMypage();
+            TapMenu("Dungeon");
+            WaitFor<DungeonAction>();
+            Assert.True(Server.WasCalled("Dungeon.top"));
+            Tap("AreaButton");
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.get_floor" && r.Args.ToJsonString() == "[1101,1]");
+            Assert.Contains("testText: 第1層", Game.Screen());
+            Tap("UImodeChange_forQuest");
+            Tap("hit_2");
+            TapPart<DungeonEnterButton>(b => (Button)typeof(DungeonEnterButton)
+                .GetField("EnterButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b));
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.enter" && r.Args.ToJsonString() == "[1101,1,0,2,0,false]");
+            WaitFor<DungeonBattleAction>(120);
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.move" && r.Args.ToJsonString() == "[2]");
+            FrameLoop.RunUntil(() => Server.WasCalled("Dungeon.finish") && !Game.OpenActions().OfType<DungeonBattleAction>().Any(), 240);
+            Assert.True(Server.WasCalled("Dungeon.end_round"));
+            Assert.True(Server.WasCalled("Dungeon.finish"));
+            Assert.DoesNotContain(Game.OpenActions(), a => a is DungeonBattleAction);
+            Game.Settle();
+            // The floor is read again once it is cleared.
+            Assert.Equal(2, Server.Requests.Count(r => r.Command == "Dungeon.get_floor"));
+        }
+
+        [Fact]
+        public void TheDungeonHowToOpensAndAnUnfinishedDungeonCanBeGivenUpAtLogin()
+        {
+            Server.Edit(d => d["rpc"]["Dungeon.exists"] = true);
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<RegistrationNameAction>();
+            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
+            Tap("confirmButton");
+            Tap("requestButton");
+            WaitFor<DungeonReopenPopupAction>();
+            Tap("noButton");
+            WaitFor<MypageAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.give_up" && r.Args.ToJsonString() == "[-1]");
+
+            Server.Edit(d => d["rpc"]["Dungeon.exists"] = false);
+            TapMenu("Dungeon");
+            WaitFor<DungeonAction>();
+            Tap("HowtoButton");
+            WaitFor<DungeonHowToPopupAction>();
+            Tap("closeButton");
+            Assert.DoesNotContain("DungeonHowToPopupView", Game.Screen());
+        }
+
+        [Fact]
+        public void TheLargeBossGateShowsAWonEquipmentAndOffersItsGrowthTypes()
+        {
+            Server.Edit(d => d["rpc"]["LargeBoss.get_equipment_notice"] = new System.Text.Json.Nodes.JsonObject
+            {
+                ["result_type"] = "",
+                ["equipment"] = d["rpc"]["LargeBoss.get"]["equipments"][0].DeepClone(),
+            });
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossGateGrowPopupAction>();
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            var screen = Game.Screen();
+            Assert.Contains("text_equipment_name: Night Blade", screen);
+            Assert.Contains("texts_val0: 120", screen);
+            Tap("confirmButton");
+            Assert.DoesNotContain("LargeBossGateGrowPopupView", Game.Screen());
+
+            // With no equipment set, the boss equipment button offers the growth types to pick.
+            FrameLoop.Run(30);
+            Tap("InnerButton");
+            WaitFor<LargeBossGateEqChangePopupAction>();
+            Assert.Equal(2, Game.Controls().Count(c => c.name == "Bt"));
+            Assert.Contains("text_equipment_name: Night Blade", Game.Screen());
+            Tap("cancelButton");
+            Assert.DoesNotContain("LargeBossGateEqChangePopupView", Game.Screen());
+        }
+
+        [Fact]
+        public void AnUnfinishedLargeBossBattleCanBeGivenUpAtLogin()
+        {
+            Server.Edit(d => d["rpc"]["LargeBoss.exists"] = true);
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<RegistrationNameAction>();
+            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
+            Tap("confirmButton");
+            Tap("requestButton");
+            WaitFor<LargeBossReopenPopupAction>();
+            Tap("noButton");
+            WaitFor<LargeBossGateAction>();
+            Assert.True(Server.WasCalled("LargeBoss.give_up"));
+            Assert.False(Server.WasCalled("LargeBoss.restore"));
+        }
+    }
+}
