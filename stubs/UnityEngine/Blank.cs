@@ -7,16 +7,17 @@
 // view's or prefab's parts, as Resources/Prefabs/<class>.json), they are written over the blanks:
 // a JSON object for a component or GameObject field describes that part, a JSON array for an
 // array of them gives one blank part per element, a name points the field at the part another field
-// holds, "+Class" adds a child part carrying that behaviour, "activeSelf": false leaves a part
+// holds (or, named after the field's type, the object's own component of it), a member named after
+// a behaviour makes the object carry it, "+Class" adds a child part carrying that behaviour, "activeSelf": false leaves a part
 // inactive; in a part's object, "parent" names the field (or blank child) that holds it and
 // "children" names blank children nested under it. A part may also say "m_Name" (its object's
 // name), "m_IsPrefab": true (an asset outside the tree, as a prefab a field refers to: Instantiate
 // copies it) and "m_Script" (its class, a subclass of the field's type); a serializable class (or
-// an array of them) is described as a part is, a struct too. A part the values describe, and a class
-// whose values ship, is made whole whatever the depth it is found at. A child named in "children" may
-// carry a behaviour ({"m_Name", "m_Script"}), "components" lists the other behaviours a part's object
-// carries (a name, or {"m_Script", values}), and a name may point at a blank child of that name
-// (e.g. one added with "+Class") or at the object of a part a field holds.
+// an array of them) is described as a part is. A part the values describe, and a class whose
+// values ship, is made whole whatever the depth it is found at. A "children" entry may also be an
+// object ({"m_Script": class, values...}): a child carrying that behaviour; "components" lists the
+// behaviours a part's object carries besides; an event's "m_PersistentCalls" ({"m_Target":
+// "^Class", "m_MethodName"}) call the nearest behaviour of that class at or above the part.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -99,9 +100,29 @@ namespace UnityEngine
             {
                 var c = go.AddComponent(type);
                 if (c != null) Fill(c, 0, new List<object> { c });
+                ResolveNamed(go);
             }
             else s_shapeless.Add(go);
             return go;
+        }
+
+        // Parts the shipped values name as another's that were not built yet when named: once the
+        // whole prefab is built, the part a field of that name holds anywhere in it.
+        static readonly List<Tuple<object, FieldInfo, string>> s_named = new List<Tuple<object, FieldInfo, string>>();
+
+        static void ResolveNamed(GameObject any)
+        {
+            var root = any.transform;
+            while (root.m_parent != null) root = root.m_parent;
+            foreach (var n in s_named.ToList())
+            {
+                var held = root.gameObject.Descendants(true).SelectMany(g => g.m_components).Where(o => o != n.Item1)
+                    .SelectMany(o => Cloner.SerializedFields(o.GetType()).Where(of => of.Name == n.Item3 && n.Item2.FieldType.IsAssignableFrom(of.FieldType)).Select(of => of.GetValue(o) as Object))
+                    .FirstOrDefault(v => v != null);
+                if (held == null) continue;
+                n.Item2.SetValue(n.Item1, held);
+                s_named.Remove(n);
+            }
         }
 
         /// <summary>Fills the empty serialized fields of a component with blank objects.</summary>
@@ -138,31 +159,34 @@ namespace UnityEngine
                 if (target == c && p.Name == "activeSelf") { c.gameObject.SetActive(p.Value.GetBoolean()); continue; }
                 if (target == c && p.Name == "m_Name") { c.gameObject.name = p.Value.GetString(); continue; }
                 if (target == c && p.Name == "m_IsPrefab") { if (p.Value.GetBoolean()) Detach(c.gameObject); continue; }
-                // "components": the other behaviours this part's object carries (e.g. a view's flick handler).
-                if (target == c && p.Name == "components" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
+                FieldInfo f;
+                // "children": names of blank children the prefab nests under this part.
+                if (target == c && p.Name == "children" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
                 {
+                    int k = 0;
+                    foreach (var n in p.Value.EnumerateArray())
+                        if (n.ValueKind == JsonValueKind.Object) ChildPart(c, n, "child" + k++);
+                        else s_shapeless.Add(Child(c, n.GetString()));
+                }
+                if (target == c && p.Name == "components" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
                     foreach (var n in p.Value.EnumerateArray())
                     {
-                        var type = BehaviourNamed(n.ValueKind == JsonValueKind.String ? n.GetString() : n.GetProperty("m_Script").GetString());
-                        if (type == null || c.gameObject.m_components.Any(x => type.IsInstanceOfType(x))) continue;
-                        var added = Scene.AddComponent(c.gameObject, type, false);
-                        if (added != null && type.Assembly != typeof(Object).Assembly) Fill(added, depth + 1, chain);
-                        if (added != null && n.ValueKind == JsonValueKind.Object) Apply(added, n, depth + 1, chain);
+                        var type = BehaviourNamed(n.GetString());
+                        if (type == null || c.gameObject.GetComponents(type).Length > 0) continue;
+                        var comp = c.gameObject.AddComponent(type);
+                        if (comp != null) Fill(comp, depth, new List<object> { comp });
+                    }
+                if (!fields.TryGetValue(p.Name, out f))
+                {
+                    // A member naming a behaviour: the object also carries it (e.g. the engine a view's prefab holds).
+                    var bt = target == c && p.Value.ValueKind == JsonValueKind.Object ? BehaviourNamed(p.Name) : null;
+                    if (bt != null && c.gameObject.GetComponents(bt).Length == 0 && c.gameObject.AddComponent(bt) is Component added)
+                    {
+                        Fill(added, depth, new List<object> { added });
+                        Apply(added, p.Value, depth, chain);
                     }
                     continue;
                 }
-                FieldInfo f;
-                // "children": names of blank children the prefab nests under this part, or
-                // {"m_Name", "m_Script"} for a child carrying that behaviour (e.g. a grid's cells).
-                if (target == c && p.Name == "children" && !fields.ContainsKey(p.Name) && p.Value.ValueKind == JsonValueKind.Array)
-                    foreach (var n in p.Value.EnumerateArray())
-                    {
-                        JsonElement script;
-                        var g = Child(c, n.ValueKind == JsonValueKind.String ? n.GetString() : n.GetProperty("m_Name").GetString());
-                        s_shapeless.Add(g);
-                        if (n.ValueKind == JsonValueKind.Object && n.TryGetProperty("m_Script", out script)) Shape(g, BehaviourNamed(script.GetString()) ?? typeof(Transform));
-                    }
-                if (!fields.TryGetValue(p.Name, out f)) continue;
                 var t = f.FieldType;
                 var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
                 // Parts, or plain serializable classes holding parts (one blank element each).
@@ -172,13 +196,22 @@ namespace UnityEngine
                     int i = 0;
                     foreach (var e in p.Value.EnumerateArray())
                     {
-                        var part = elem.IsValueType ? Struct(elem, c, chain) : BlankValue(elem, f.Name + i++, c, Math.Min(depth, 1), chain);
+                        var part = BlankValue(elem, f.Name + i++, c, Math.Min(depth, 1), chain);
                         if (e.ValueKind == JsonValueKind.Object) part = Describe(part, c, e, depth, chain);
                         parts.Add(part);
                     }
                     var list = (IList)(t.IsArray ? Array.CreateInstance(elem, parts.Count) : Activator.CreateInstance(t));
                     for (i = 0; i < parts.Count; i++) { if (t.IsArray) list[i] = parts[i]; else list.Add(parts[i]); }
                     f.SetValue(target, list);
+                }
+                else if (typeof(Events.UnityEventBase).IsAssignableFrom(t) && p.Value.ValueKind == JsonValueKind.Object)
+                {
+                    var ev = (Events.UnityEventBase)(f.GetValue(target) ?? Cloner.New(t));
+                    JsonElement calls;
+                    if (p.Value.TryGetProperty("m_PersistentCalls", out calls))
+                        foreach (var call in calls.EnumerateArray())
+                            ev.AddPersistentCall(Above(c, call.GetProperty("m_Target").GetString().TrimStart('^')), call.GetProperty("m_MethodName").GetString());
+                    f.SetValue(target, ev);
                 }
                 else if ((IsPart(t) || IsPlain(t)) && p.Value.ValueKind == JsonValueKind.Object)
                 {
@@ -192,14 +225,15 @@ namespace UnityEngine
                         cur = null;
                         t = st;
                     }
-                    if (cur == null || (cur is Object co && Object.IsNull(co))) cur = t.IsValueType ? Struct(t, c, chain) : BlankValue(t, f.Name, c, Math.Min(depth, 1), chain);
+                    if (cur == null || (cur is Object co && Object.IsNull(co))) cur = BlankValue(t, f.Name, c, Math.Min(depth, 1), chain);
                     f.SetValue(target, cur = Describe(cur, c, p.Value, depth, chain));
                     Reparent(target, c, fields, cur, p.Value);
                 }
                 else if (IsPart(t) && p.Value.ValueKind == JsonValueKind.String)
                 {
-                    var held = Held(c, p.Value.GetString(), t);
-                    if (held == null) continue;
+                    var held = Held(c, p.Value.GetString(), t)
+                        ?? (p.Value.GetString() == t.Name ? c.gameObject.m_components.FirstOrDefault(o => o != target && t.IsInstanceOfType(o)) : null);
+                    if (held == null) { s_named.Add(Tuple.Create(target, f, p.Value.GetString())); continue; }
                     // The blank part the field had is dropped from the tree.
                     var was = f.GetValue(target) is Component wc ? wc.gameObject : f.GetValue(target) as GameObject;
                     if (was != null && was.transform.m_parent == c.transform) Detach(was);
@@ -207,6 +241,30 @@ namespace UnityEngine
                 }
                 else f.SetValue(target, Resources.Convert(p.Value, t));
             }
+        }
+
+        // The nearest behaviour of this class at or above a part.
+        static Component Above(Component c, string className)
+        {
+            for (var t = c.transform; t != null; t = t.parent)
+            {
+                var found = t.gameObject.GetComponent(className);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        // A child carrying the behaviour its m_Script names, with the values given.
+        static void ChildPart(Component owner, JsonElement e, string name)
+        {
+            JsonElement script;
+            var type = e.TryGetProperty("m_Script", out script) ? BehaviourNamed(script.GetString()) : null;
+            var g = Child(owner, name);
+            if (type == null) { s_shapeless.Add(g); return; }
+            var comp = g.AddComponent(type);
+            if (comp == null) return;
+            Fill(comp, 0, new List<object> { comp });
+            Apply(comp, e, 0, new List<object> { comp });
         }
 
         // Writes the values that describe a part (a component, a GameObject or a serializable
@@ -237,16 +295,7 @@ namespace UnityEngine
         }
 
         // A serializable class of the project's (not a Unity object, string, value or array).
-        static bool IsPlain(Type t) { return (t.IsClass || t.IsValueType && !t.IsPrimitive && !t.IsEnum) && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && Cloner.IsSerializable(t, 1); }
-
-        // A serializable struct of the project's with its parts (BlankValue makes no value types).
-        static object Struct(Type t, Component owner, List<object> chain)
-        {
-            var inner = Cloner.New(t);
-            foreach (var f in Cloner.SerializedFields(t))
-                if (f.GetValue(inner) == null) f.SetValue(inner, BlankValue(f.FieldType, f.Name, owner, 1, chain));
-            return inner;
-        }
+        static bool IsPlain(Type t) { return t.IsClass && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && Cloner.IsSerializable(t, 1); }
 
         // "+Class" (or "+Namespace.Class"): a part of the prefab that no field holds (e.g. an engine
         // the code finds by its type): a child object carrying that behaviour, filled as a field's part is.
@@ -269,31 +318,13 @@ namespace UnityEngine
         static Object Held(Component c, string name, Type t)
         {
             for (var tr = c.transform; tr != null; tr = tr.m_parent)
-            {
                 foreach (var other in tr.gameObject.m_components)
                 {
                     var f = Cloner.SerializedFields(other.GetType()).FirstOrDefault(x => x.Name == name);
-                    var v = Fit(f == null ? null : f.GetValue(other) as Object, t);
-                    if (v != null) return v;
+                    var v = f == null ? null : f.GetValue(other) as Object;
+                    if (v != null && t.IsInstanceOfType(v)) return v;
                 }
-                // Or a child of that name (a part no field holds, e.g. one added with "+Class").
-                foreach (var ch in tr.m_children)
-                {
-                    var v = ch.gameObject.name == name ? Fit(ch.gameObject, t) : null;
-                    if (v != null) return v;
-                }
-            }
             return null;
-        }
-
-        // The part as the field's type: a GameObject field takes a component's object, a component
-        // field the component of its type on that object.
-        static Object Fit(Object v, Type t)
-        {
-            if (v == null || t.IsInstanceOfType(v)) return v;
-            var go = v is Component vc ? vc.gameObject : v as GameObject;
-            if (go == null) return null;
-            return t == typeof(GameObject) ? (Object)go : go.m_components.FirstOrDefault(x => t.IsInstanceOfType(x));
         }
 
         // "parent": the field (of the same object) whose part holds this part in the prefab (its
@@ -384,6 +415,19 @@ namespace UnityEngine
             return g;
         }
 
+        /// <summary>A component asked "in children" of a blank that already carries one of the project's
+        /// behaviours: a new blank child takes it on (a prefab keeps such parts on objects of their own).</summary>
+        internal static Component ShapeInChildren(GameObject go, Type type)
+        {
+            if (!go.m_components.Any(c => c is MonoBehaviour && c.GetType().Assembly != typeof(Object).Assembly)) return Shape(go, type);
+            var ct = Concrete(type);
+            if (ct == null || !typeof(Component).IsAssignableFrom(ct) || typeof(Transform).IsAssignableFrom(ct)) return null;
+            var child = Child(go.transform, ct.Name);
+            s_shapeless.Add(child);
+            if (!go.m_isAsset) Scene.SetAssetFlag(child, false);
+            return Shape(child, ct);
+        }
+
         /// <summary>A component asked of a shapeless blank object: added on first request.</summary>
         internal static Component Shape(GameObject go, Type type)
         {
@@ -391,7 +435,7 @@ namespace UnityEngine
             if (ct == null || !typeof(Component).IsAssignableFrom(ct) || typeof(Transform).IsAssignableFrom(ct)) return null;
             s_shapeless.Remove(go);
             var c = Scene.AddComponent(go, ct, false);
-            if (c != null && ct.Assembly != typeof(Object).Assembly) Fill(c, 1, new List<object> { c });
+            if (c != null && ct.Assembly != typeof(Object).Assembly) { Fill(c, 1, new List<object> { c }); ResolveNamed(go); }
             s_shapeless.Add(go);
             if (!go.m_isAsset) { Scene.SetAssetFlag(go, false); Scene.AwakeTree(go); }
             return c;
