@@ -75,10 +75,12 @@ namespace Brirezo.Tests
         {
             OpenEvent<SummerFes2015Action>("15073101");
             Tap("shootingButton");
-            WaitFor<SummerFes2015ShootingActioin>();
+            var shooting = WaitFor<SummerFes2015ShootingActioin>();
             See("glassQuantity: 45");
             Tap("shortBowButton");
-            Tap("centerImage");
+            // The target's button is the one under its image.
+            Assert.True(Game.Click(Game.Controls().IndexOf(shooting.view.centerImage.GetComponentInChildren<UnityEngine.UI.Button>().gameObject) + 1));
+            Game.Settle();
             Wait(() => Server.WasCalled("Event15073101.play"), "no shot was sent");
             Assert.Equal("[1,0]", Server.Requests.Single(r => r.Command == "Event15073101.play").Args.ToJsonString());
         }

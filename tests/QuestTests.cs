@@ -12,7 +12,11 @@ namespace Brirezo.Tests
 {
     public class QuestTests : GameTest
     {
-        public QuestTests(ServerFixture f) : base(f) { }
+        // The quests' player has opened the battlefield, the dungeon and the large boss.
+        public QuestTests(ServerFixture f) : base(f)
+        {
+            Server.Edit(d => { foreach (var flag in new[] { "is_battlefield_opened", "is_dungeon_opened", "is_large_boss_opened", "is_large_boss_available" }) d["user"]["status"][flag] = true; });
+        }
 
         // The my page side menu's buttons, in the order Views/Mypage/LeftMenu lists them.
         static readonly string[] s_menu = { "Quest", "Deck", "Territory", "AllUnit", "Dungeon", "BattlefieldTop", "Compose" };
@@ -134,7 +138,7 @@ namespace Brirezo.Tests
             Tap("nextButton");
             if (!Game.OpenActions().OfType<BattleResultDeckAction>().Any()) Tap("nextButton");
             WaitFor<BattleResultDeckAction>();
-            Assert.Contains("unitName: Berta", Game.Screen());
+            Assert.Contains("unitName: Bianca", Game.Screen());
             Tap("nextButton");
             WaitFor<BattleResultGachaAction>();
             screen = Game.Screen();

@@ -38,8 +38,8 @@ namespace Brirezo.Tests
             Tap("QuestBookButton");
             WaitFor<QuestBookAction>();
             Tap("button");
-            TapObject(Object.FindObjectsOfType<Components.QuestBookContent>().First(c => (string)c.stageInfo["quest_name"] == "第1章 旅立ち").button.gameObject);
-            TapObject(Object.FindObjectsOfType<Components.QuestBookContent>().First(c => (string)c.stageInfo["quest_name"] == "新しい仲間").button.gameObject);
+            TapObject(Object.FindObjectsOfType<Components.QuestBookContent>().First(c => c.stageInfo.ContainsKey("quest_name") && (string)c.stageInfo["quest_name"] == "第1章 旅立ち").button.gameObject);
+            TapObject(Object.FindObjectsOfType<Components.QuestBookContent>().First(c => c.stageInfo.ContainsKey("quest_name") && (string)c.stageInfo["quest_name"] == "新しい仲間").button.gameObject);
             Tap("readButton");
             return WaitFor<ScenarioAction>();
         }
@@ -132,8 +132,8 @@ namespace Brirezo.Tests
             Tap("collectionListButton");
             Tap("QuestBookButton");
             Tap("button");
-            TapObject(Object.FindObjectsOfType<Components.QuestBookContent>().First(c => (string)c.stageInfo["quest_name"] == "第1章 旅立ち").button.gameObject);
-            TapObject(Object.FindObjectsOfType<Components.QuestBookContent>().First(c => (string)c.stageInfo["quest_name"] == "新しい仲間").button.gameObject);
+            TapObject(Object.FindObjectsOfType<Components.QuestBookContent>().First(c => c.stageInfo.ContainsKey("quest_name") && (string)c.stageInfo["quest_name"] == "第1章 旅立ち").button.gameObject);
+            TapObject(Object.FindObjectsOfType<Components.QuestBookContent>().First(c => c.stageInfo.ContainsKey("quest_name") && (string)c.stageInfo["quest_name"] == "新しい仲間").button.gameObject);
             Tap("readButton");
             Assert.Contains("ModalAlert", Game.Screen());
             Assert.DoesNotContain("m_clickableArea", Game.Screen());

@@ -7,13 +7,13 @@
 // view's or prefab's parts, as Resources/Prefabs/<class>.json), they are written over the blanks:
 // a JSON object for a component or GameObject field describes that part, a JSON array for an
 // array of them gives one blank part per element, a name points the field at the part another field
-// holds (or, named after the field's type, the object's own component of it), a member named after
+// holds or a blank child of that name (or, named after the field's type, the object's own component of it), a member named after
 // a behaviour makes the object carry it, "+Class" adds a child part carrying that behaviour, "activeSelf": false leaves a part
 // inactive; in a part's object, "parent" names the field (or blank child) that holds it and
 // "children" names blank children nested under it. A part may also say "m_Name" (its object's
 // name), "m_IsPrefab": true (an asset outside the tree, as a prefab a field refers to: Instantiate
 // copies it) and "m_Script" (its class, a subclass of the field's type); a serializable class (or
-// an array of them) is described as a part is. A part the values describe, and a class whose
+// an array of them) is described as a part is, a struct too. A part the values describe, and a class whose
 // values ship, is made whole whatever the depth it is found at. A "children" entry may also be an
 // object ({"m_Script": class, values...}): a child carrying that behaviour; "components" lists the
 // behaviours a part's object carries besides; an event's "m_PersistentCalls" ({"m_Target":
@@ -196,7 +196,7 @@ namespace UnityEngine
                     int i = 0;
                     foreach (var e in p.Value.EnumerateArray())
                     {
-                        var part = BlankValue(elem, f.Name + i++, c, Math.Min(depth, 1), chain);
+                        var part = elem.IsValueType ? Struct(elem, c, chain) : BlankValue(elem, f.Name + i++, c, Math.Min(depth, 1), chain);
                         if (e.ValueKind == JsonValueKind.Object) part = Describe(part, c, e, depth, chain);
                         parts.Add(part);
                     }
@@ -225,7 +225,7 @@ namespace UnityEngine
                         cur = null;
                         t = st;
                     }
-                    if (cur == null || (cur is Object co && Object.IsNull(co))) cur = BlankValue(t, f.Name, c, Math.Min(depth, 1), chain);
+                    if (cur == null || (cur is Object co && Object.IsNull(co))) cur = t.IsValueType ? Struct(t, c, chain) : BlankValue(t, f.Name, c, Math.Min(depth, 1), chain);
                     f.SetValue(target, cur = Describe(cur, c, p.Value, depth, chain));
                     Reparent(target, c, fields, cur, p.Value);
                 }
@@ -295,7 +295,16 @@ namespace UnityEngine
         }
 
         // A serializable class of the project's (not a Unity object, string, value or array).
-        static bool IsPlain(Type t) { return t.IsClass && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && Cloner.IsSerializable(t, 1); }
+        static bool IsPlain(Type t) { return (t.IsClass || t.IsValueType && !t.IsPrimitive && !t.IsEnum) && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && Cloner.IsSerializable(t, 1); }
+
+        // A serializable struct of the project's with its parts (BlankValue makes no value types).
+        static object Struct(Type t, Component owner, List<object> chain)
+        {
+            var inner = Cloner.New(t);
+            foreach (var f in Cloner.SerializedFields(t))
+                if (f.GetValue(inner) == null) f.SetValue(inner, BlankValue(f.FieldType, f.Name, owner, 1, chain));
+            return inner;
+        }
 
         // "+Class" (or "+Namespace.Class"): a part of the prefab that no field holds (e.g. an engine
         // the code finds by its type): a child object carrying that behaviour, filled as a field's part is.
@@ -318,13 +327,31 @@ namespace UnityEngine
         static Object Held(Component c, string name, Type t)
         {
             for (var tr = c.transform; tr != null; tr = tr.m_parent)
+            {
                 foreach (var other in tr.gameObject.m_components)
                 {
                     var f = Cloner.SerializedFields(other.GetType()).FirstOrDefault(x => x.Name == name);
-                    var v = f == null ? null : f.GetValue(other) as Object;
-                    if (v != null && t.IsInstanceOfType(v)) return v;
+                    var v = Fit(f == null ? null : f.GetValue(other) as Object, t);
+                    if (v != null) return v;
                 }
+                // Or a child of that name (a part no field holds, e.g. one added with "+Class").
+                foreach (var ch in tr.m_children)
+                {
+                    var v = ch.gameObject.name == name ? Fit(ch.gameObject, t) : null;
+                    if (v != null) return v;
+                }
+            }
             return null;
+        }
+
+        // The part as the field's type: a GameObject field takes a component's object, a component
+        // field the component of its type on that object.
+        static Object Fit(Object v, Type t)
+        {
+            if (v == null || t.IsInstanceOfType(v)) return v;
+            var go = v is Component vc ? vc.gameObject : v as GameObject;
+            if (go == null) return null;
+            return t == typeof(GameObject) ? (Object)go : go.m_components.FirstOrDefault(x => t.IsInstanceOfType(x));
         }
 
         // "parent": the field (of the same object) whose part holds this part in the prefab (its
