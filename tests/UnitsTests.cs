@@ -86,12 +86,6 @@ namespace Brirezo.Tests
 
         JsonNode Args(string command) { return Server.Requests.Last(r => r.Command == command).Args; }
 
-        T OpenPopup<T>(Core.ActionArgs args = null) where T : Core.Action
-        {
-            Or.DI.Container.Get<Core.Dispatcher>().AddPopupAction<T>(args);
-            return WaitFor<T>();
-        }
-
         // ---- 13. All units ---------------------------------------------------------------
 
         [Fact]
@@ -140,6 +134,29 @@ namespace Brirezo.Tests
             RunUntil(() => Game.OpenActions().OfType<AllUnitLayoffAction>().Count() == 0, "the layoff popup closes");
             Assert.Equal("[[3]]", Args("CardBox.sale").ToJsonString());
             Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<CardBoxIcon>(), i => i.card != null && i.card.cardName == "Cecil");
+        }
+
+        [Fact]
+        public void LayingOffARaisedCardAsksFirst()
+        {
+            Server.Edit(d => d["rpc"]["CardBox.get_cards_all"][2]["level"] = 5);
+            LoginToMypage();
+            OpenFromMenu("AllUnit");
+            WaitFor<AllUnitAction>();
+            TapCard("Cecil");
+            Tap("layoffButton");
+            WaitFor<AllUnitLayoffAction>();
+            Tap("layoffButton");
+            var warning = UnityEngine.Object.FindObjectOfType<AllUnitBulkLayoffWarningPopupView>();
+            Assert.True(warning.WarningText_Lv.activeSelf);
+            Assert.False(warning.WarningText_Rarity.activeSelf);
+            Tap("CancelButton");
+            Assert.False(Server.WasCalled("CardBox.sale"));
+
+            Tap("layoffButton");
+            Tap("ConfirmButton");
+            RunUntil(() => Game.OpenActions().OfType<AllUnitLayoffAction>().Count() == 0, "the layoff popup closes");
+            Assert.Equal("[[3]]", Args("CardBox.sale").ToJsonString());
         }
 
         [Fact]
@@ -585,24 +602,63 @@ namespace Brirezo.Tests
             Assert.Empty(Game.OpenActions().OfType<TimeLimitItemEffectAction>());
         }
 
-        [Fact]
-        public void TheItemPopupsOtherScreensOpenShowWhatTheyAreGiven()
+        /// <summary>Runs this event from my page's event banner.</summary>
+        void Running(string id)
         {
-            // Quests and events open these (missions open the reward popup, tested with them); here
-            // they are opened the same way from my page.
+            Server.Edit(d => { d["user"]["status"]["events"] = new JsonArray(id); d["user"]["status"]["event_swf"] = new JsonObject { [id] = id }; });
+        }
+
+        [Fact]
+        public void AFullWeaponBoxStopsTheQuestWithTheLimitPopup()
+        {
             Server.Edit(d => { d["user"]["status"]["is_over_weapon_box"] = true; d["new_user"]["status"]["weapon_count"] = 120; });
             LoginToMypage();
-            OpenPopup<ItemBoxLimitErrorPopupAction>();
+            OpenFromMenu("Quest");
+            WaitFor<QuestAction>();
+            Tap("questRecieveButton");
+            WaitFor<ItemBoxLimitErrorPopupAction>();
             Assert.Contains("weaponCount: <color=red>120</color>/100", Game.Screen());
             Tap("button");
+            Assert.Empty(Game.OpenActions().OfType<ItemBoxLimitErrorPopupAction>());
+            Assert.Empty(Game.OpenActions().OfType<QuestDeckPopupAction>());
+        }
 
-            var item = (Or.Serialization.JsonDictionary)Or.Serialization.Json.Deserialize("{\"item_name\": \"Food Crate\", \"image_id\": 80010, \"usable_type\": 1, \"quantity\": 3}");
-            OpenPopup<EventItemGetPopupAction>(new EventItemGetPopupAction.Args(item));
+        [Fact]
+        public void AnEventsFirstGiftShowsInTheItemGetPopup()
+        {
+            Running("17111701");
+            Server.Edit(d => d["rpc"]["Event17111701.get"]["first_add_item"] = JsonNode.Parse("{\"item_name\": \"Food Crate\", \"image_id\": 80010, \"usable_type\": 1, \"quantity\": 3}"));
+            LoginToMypage();
+            Tap("EventButtonPlayer(Clone)");
+            WaitFor<EventItemGetPopupAction>();
             var screen = Game.Screen();
             Assert.Contains("itemName: Food Crate", screen);
             Assert.Contains("itemCount: 3個", screen);
             Tap("button");
             Assert.Empty(Game.OpenActions().OfType<EventItemGetPopupAction>());
+            Assert.NotEmpty(Game.OpenActions().OfType<Event17111701Action>());
+        }
+
+        [Fact]
+        public void TheEquipmentGrillShowsTheChosenWeaponsWindow()
+        {
+            Running("17072801");
+            Server.Edit(d =>
+            {
+                d["rpc"]["Event16072901.get_bake_equipments_at_part"] = d["rpc"]["EquipmentBox.get_equipments_at_part"].DeepClone();
+                d["rpc"]["Event16072901.check_bake_equipment"] = JsonNode.Parse("{\"is_bake\": true}");
+            });
+            LoginToMypage();
+            Tap("EventButtonPlayer(Clone)");
+            WaitFor<Event17072801Action>();
+            TapNth("bts0", 3);      // grill 4 bakes equipment
+            WaitFor<Event17072801ItemPopupAction>();
+            TapItem("Iron Sword");
+            Assert.Equal("[4,201]", Args("Event16072901.check_bake_equipment").ToJsonString());
+            var screen = Game.Screen();
+            Assert.Contains("text_ItemName: Iron Sword", screen);
+            Assert.Contains("text_SkillName_1: Cleave", screen);
+            Assert.Contains("StandardValues0: 45", screen);
         }
 
         // ---- 19. Equipment expanders -----------------------------------------------------
