@@ -211,6 +211,59 @@ namespace Brirezo.Tests
             WaitFor<DebugMenuAction>();
         }
 
+        // The title logs out and the test battle screens ask the server at once: the session they
+        // need is the one the title keeps when a new player closes the name popup after logging in.
+        void OpenDebugMenuLoggedIn()
+        {
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<RegistrationNameAction>();
+            Tap("cancelButton");
+            Tap("platformId");
+            WaitFor<DebugMenuAction>();
+        }
+
+        [Fact]
+        public void TheBattleTestScreenListsTheChaptersAndStartsThePickedStage()
+        {
+            OpenDebugMenuLoggedIn();
+            Tap("testBattleButton");
+            WaitFor<TestBattleAction>();
+            Assert.True(Server.WasCalled("Quest.has_quest"));
+            Assert.Contains("[gui] The Snow Pass", Game.Screen());
+            TapGui("The Old Mill");
+            Assert.Contains(Server.Requests, r => r.Command == "Quest.main_stages" && r.Args[0].ToString() == "2");
+            TapGui("Bandits at the Mill");
+            WaitFor<BattleAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "Quest.main_enter" && r.Args.ToJsonString().StartsWith("[2,12,0,false"));
+        }
+
+        [Fact]
+        public void TheScenarioTestScreenResumesTheRunningQuestAndOpensTheBattlePopups()
+        {
+            Server.Edit(d => d["rpc"]["Quest.has_quest"] = true);
+            OpenDebugMenuLoggedIn();
+            Tap("testScenarioButton");
+            WaitFor<TestScenarioAction>();
+            Assert.DoesNotContain("[gui] The Snow Pass", Game.Screen());
+
+            // A popup hides the screen's buttons until it is closed.
+            TapGui("Continue");
+            WaitFor<BattleContinuePopupAction>();
+            Assert.Empty(GUI.drawn);
+            Tap("cancelButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is BattleContinuePopupAction);
+            Assert.Contains("[gui] comeBack", Game.Screen());
+
+            TapGui("comeBack");
+            WaitFor<BattleAction>();
+            Assert.True(Server.WasCalled("Quest.get_quest"));
+            Assert.True(Server.WasCalled("Quest.restore"));
+            Assert.False(Server.WasCalled("Quest.main_enter"));
+        }
+
         [Fact]
         public void TheLwfTestScreenListsItsFilesAndPlaysThePickedOne()
         {
