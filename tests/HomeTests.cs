@@ -456,26 +456,40 @@ namespace Brirezo.Tests
         }
 
         [Fact]
-        public void RulesAndTheDialogueLogOpenOverMyPage()
+        public void TheMenuShowsTheRulesOnTheWebAndTheRulePopupCloses()
         {
-            // The rules popup is the menu's on the other stores; the log is the scenario's.
+            // The platform is fixed to Google Play: the menu's rule button opens the terms on the
+            // web; the rules popup is the other stores', opened as the menu opens it there.
             LoginToMypage();
-            var dispatcher = Or.DI.Container.Get<Core.Dispatcher>();
-            dispatcher.AddPopupAction<RuleAction>();
+            Tap("subMenuButton");
+            Application.openedUrls.Clear();
+            Tap("ruleButton");
+            Assert.Contains(Application.openedUrls, u => u.EndsWith("/terms_googleplay.html"));
+            Assert.DoesNotContain("RuleView", Game.Screen());
+            Or.DI.Container.Get<Core.Dispatcher>().AddPopupAction<RuleAction>();
             WaitFor<RuleAction>();
             Tap("closeButton");
             Assert.DoesNotContain("RuleView", Game.Screen());
+        }
 
-            var log = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>>
-            {
-                new System.Collections.Generic.Dictionary<string, string> { { "card_name", "Alice" }, { "text", "Good morning!" } },
-            };
-            dispatcher.AddPopupAction<LogPopupAction>(new LogPopupAction.Args(log));
-            WaitFor<LogPopupAction>();
-            Assert.Contains("chara: Alice", Game.Screen());
-            Assert.Contains("text: Good morning!", Game.Screen());
-            Tap("closeButton");
-            Assert.DoesNotContain("LogPopupView", Game.Screen());
+        [Fact]
+        public void TheChristmasGiftOfACardPlaysItsTalkOverTheCollection()
+        {
+            Server.Edit(d => d["rpc"]["CardBook.get_cards"]["1"]["situations"].AsArray().Add(16120902));
+            LoginToMypage();
+            Tap("collectionListButton");
+            Tap("CollectionButton");
+            TapNth("button", 1);
+            TapNth("giftButton", 2);
+            WaitFor<CollectionGiftAction>();
+            Tap("xmasPresent2016Button");
+            WaitFor<TalkAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "CardBook.get_card_situation_scenario" && r.Args.ToJsonString() == "[10100101,16120902]");
+            Assert.Contains("m_characterName: Alice", Game.Screen());
+            Assert.DoesNotContain("CollectionGiftView", Game.Screen());
+            Tap("m_clickableArea");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is TalkAction);
+            Assert.Contains("CollectionGiftView", Game.Screen());
         }
     }
 }
