@@ -400,6 +400,9 @@ namespace Brirezo.Tests
             Assert.Equal(30, Application.targetFrameRate);
             Tap("changeFrameRateButton");
             Assert.Equal(60, Application.targetFrameRate);
+            Handheld.playedMovies.Clear();
+            Tap("openingMovieButton");
+            Assert.Contains(Handheld.playedMovies, m => m.EndsWith("/sp/movie/op.mp4"));
             Tap("linkageButton");
             WaitFor<DebugLinkageAction>();
             Assert.Contains("Guest Platform ID:", Game.Screen());
