@@ -83,6 +83,23 @@ namespace Brirezo.Tests
             Game.Settle();
             Wait(() => Server.WasCalled("Event15073101.play"), "no shot was sent");
             Assert.Equal("[1,0]", Server.Requests.Single(r => r.Command == "Event15073101.play").Args.ToJsonString());
+            WaitFor<ShootingSuccessAction>();
+            See("itemName: Goldfish", "quantity: 2");
+            TapIn<ShootingSuccessAction>("confirmButton");
+            Assert.True(shooting.view.topButton.interactable);
+        }
+
+        [Fact]
+        public void SummerFes2015MissedShotShowsTheMissPopup()
+        {
+            Server.Edit(d => d["rpc"]["Event15073101.play"]["result"] = false);
+            OpenEvent<SummerFes2015Action>("15073101");
+            Tap("shootingButton");
+            var shooting = WaitFor<SummerFes2015ShootingActioin>();
+            Tap("oowashiBowButton");
+            Assert.True(Game.Click(Game.Controls().IndexOf(shooting.view.leftImage.GetComponentInChildren<UnityEngine.UI.Button>().gameObject) + 1));
+            WaitFor<ShootingFalseAction>();
+            Assert.DoesNotContain(Game.OpenActions(), a => a is ShootingSuccessAction);
         }
 
         [Fact]
@@ -97,6 +114,12 @@ namespace Brirezo.Tests
             Assert.Equal("1", make["40092002"].ToString());
             Assert.Equal("1", make["40092003"].ToString());
             Assert.Contains(Game.OpenActions(), a => a is Event2015HalloweenAnimationAction);
+            WaitFor<Event2015HalloweenResultAction>();
+            See("pointText: 15", "descriptionText: A pie baked from pumpkins.");
+            TapIn<Event2015HalloweenResultAction>("confirmButton");
+            See("m_hasQuantityIndicator: 10", "totalPointIndicator: 255");
+            WaitFor<Event2015HalloweenRewardAction>();
+            See("descriptionText: A lantern for reaching the point.");
         }
 
         [Fact]
@@ -150,6 +173,16 @@ namespace Brirezo.Tests
             TapIn<Event2016ValentineTradeOrderConfirmAction>("orderButton");
             WaitFor<Event2016ValentineTradeOrderResultAction>();
             Assert.Equal("[2901,1000]", Server.Requests.Single(r => r.Command == "Event16012901.buy").Args.ToJsonString());
+        }
+
+        [Fact]
+        public void ValentineMaxFuelMakesChocolate()
+        {
+            OpenEvent<Event2016ValentineAction>("16012901");
+            Tap("maxButton");
+            Wait(() => Server.WasCalled("Event16012901.add_max_fuel"), "no fuel was added");
+            See("productLevel: 4", "cacaoCount: 0");
+            Assert.Equal("1300", string.Concat(Game.OpenActions().OfType<Event2016ValentineAction>().Single().view.choco.numbers.Where(n => n.gameObject.activeSelf).Select(n => n.selectedKey)));
         }
 
         [Fact]
