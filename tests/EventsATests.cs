@@ -210,6 +210,41 @@ namespace Brirezo.Tests
             WaitFor<Event16042201ShopPopupAction>();
             Assert.True(Server.WasCalled("Event16042201.get_lineup"));
             See("goodsName: Magic Chalk");
+            TapIn<Event16042201ShopPopupAction>("orderButton");
+            WaitFor<Event16042201ShopOrderEventPointConfirmAction>();
+            See("price: 100");
+            TapIn<Event16042201ShopOrderEventPointConfirmAction>("orderButton");
+            WaitFor<Event16042201ShopOrderResultAction>();
+            var buy = Server.Requests.Single(r => r.Command == "Event16042201.buy");
+            Assert.Equal("4201", buy.Args[0].ToString());
+            Assert.Equal("100", buy.Args[2]["40085011"].ToString());
+            TapIn<Event16042201ShopOrderResultAction>("confirmButton");
+            TapIn<Event16042201ShopPopupAction>("backButton");
+            Wait(() => Server.Requests.Count(r => r.Command == "Event16042201.get") == 2, "the map was not reloaded");
+        }
+
+        [Fact]
+        public void Event16042201TalksInARoomAndShowsTheHowTo()
+        {
+            OpenEvent<Event16042201Action>("16042201");
+            Tap("bts0");
+            WaitFor<Event16042201_TalkPopupAction>();
+            Assert.Equal("[1]", Server.Requests.Single(r => r.Command == "Event16042201.is_message").Args.ToJsonString());
+            FrameLoop.RunUntil(() => Game.Screen().Contains("MessageText: Welcome to the magic school."), 30f);
+            See("CharaNametext: Alice", "MessageText: Welcome to the magic school.");
+            TapIn<Event16042201_TalkPopupAction>("closeButton");
+            Tap("HowToButton");
+            WaitFor<Event16042201HowToPopupAction>();
+        }
+
+        [Fact]
+        public void Event16042201ShowsTheClearRewardOnceComplete()
+        {
+            Server.Edit(d => d["rpc"]["Event16042201.get"]["complete"] = new JsonObject { ["item_name"] = "Crystal Wand", ["description"] = "The school is repaired.", ["quantity"] = 1, ["image_id"] = 4202 });
+            OpenEvent<Event16042201Action>("16042201");
+            // The tap area answers once the effect's text has run.
+            Wait(() => Game.OpenActions().Any(a => a is Event16042201ClearResultPopupAction) || !Game.Click(Game.Find("tapArea")), "no clear reward");
+            See("itemName: Crystal Wand", "description_text: The school is repaired.");
         }
 
         [Fact]
