@@ -248,15 +248,75 @@ namespace Brirezo.Tests
         }
 
         [Fact]
-        public void Event16052701ShowsTheFloorAndOpensTheAssignPopup()
+        public void Event16052701AssignsACardAndEntersTheRuins()
         {
-            // The assign popup lists the card box: the secretary card unless the data holds more.
-            Server.Edit(d => { if (d["rpc"]["CardBox.get_cards_all"] == null) d["rpc"]["CardBox.get_cards_all"] = new JsonArray(d["rpc"]["Deck.get_secretary"].DeepClone()); });
-            OpenEvent<Event16052701Action>("16052701");
+            var main = OpenEvent<Event16052701Action>("16052701");
             See("txt_Floor: 4", "txt_NeedFoods: 120");
             Tap("AssignButton");
             WaitFor<Event16052701AssignPopupAction>();
             Assert.True(Server.WasCalled("CardBox.get_cards_all"));
+            var icon = Game.OpenActions().OfType<Event16052701AssignPopupAction>().Single().view.cardBoxList.icons.First(i => i.button.interactable);
+            var seq = icon.card.cardSeqId;
+            // The server now answers with the card assigned.
+            Server.Edit(d => d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"].AsArray().First(c => (long)c["card_seq_id"] == seq).DeepClone()));
+            Assert.True(Game.Click(Game.Controls().IndexOf(icon.button.gameObject) + 1));
+            Wait(() => main.view.startButton.interactable, "the assigned card did not reach the screen");
+            Assert.Equal("[[" + seq + "]]", Server.Requests.Single(r => r.Command == "Event16052701.assign").Args.ToJsonString());
+            TapIn<Event16052701AssignPopupAction>("closeButton");
+            Tap("startButton");
+            WaitFor<Event16052701EnterPopupAction>();
+            See("text_FoodCount: 120");
+            TapIn<Event16052701EnterPopupAction>("ConfirmButton");
+            Wait(() => Server.WasCalled("Event16052701.enter_conquest"), "the ruins were not entered");
+            Assert.Equal("[[" + seq + "]]", Server.Requests.Single(r => r.Command == "Event16052701.enter_conquest").Args.ToJsonString());
+        }
+
+        [Fact]
+        public void Event16052701ShortOfFoodBuysFoodBeforeEntering()
+        {
+            Server.Edit(d => { d["rpc"]["Event16052701.get"]["food"] = 50; d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"][0].DeepClone()); });
+            OpenEvent<Event16052701Action>("16052701", magic: 100);
+            Tap("startButton");
+            WaitFor<Event16052701EnterPopupAction>();
+            TapIn<Event16052701EnterPopupAction>("ConfirmButton");
+            WaitFor<Event16052701FoodShopAction>();
+            Assert.True(Server.WasCalled("Resource.get_shop_lineup"));
+            See("buyCount: 500", "magicNeedCount: 5");
+            TapIn<Event16052701FoodShopAction>("replaceButton");
+            WaitFor<Event16052701FoodShopConfirmAction>();
+            TapIn<Event16052701FoodShopConfirmAction>("button");
+            Wait(() => Server.WasCalled("Resource.buy"), "no food was bought");
+            Assert.Equal("[1001]", Server.Requests.Single(r => r.Command == "Resource.buy").Args.ToJsonString());
+        }
+
+        [Fact]
+        public void Event16052701SuspendsARunningSearch()
+        {
+            Server.Edit(d => { d["rpc"]["Event16052701.get"]["conquest"] = new JsonObject { ["rest_time"] = 300, ["boxes"] = new JsonArray() }; d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"][0].DeepClone()); });
+            OpenEvent<Event16052701Action>("16052701");
+            Tap("stopButton");
+            WaitFor<Event16052701SuspendPopupAction>();
+            TapIn<Event16052701SuspendPopupAction>("ConfirmButton");
+            Wait(() => Server.WasCalled("Event16052701.suspend_conquest"), "the search was not suspended");
+        }
+
+        [Fact]
+        public void Event16052701ShowsTheSearchResult()
+        {
+            Server.Edit(d => { d["rpc"]["Event16052701.get"]["conquest"] = new JsonObject { ["rest_time"] = 0, ["boxes"] = new JsonArray() }; d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"][0].DeepClone()); });
+            OpenEvent<Event16052701Action>("16052701");
+            Tap("resultButton");
+            WaitFor<Event16052701ResultPrizeAction>();
+            Assert.True(Server.WasCalled("Event16052701.finish_conquest"));
+            See("txt_FloorCount: 3");
+            // The first tap skips the count-up if it still runs, the next one goes on.
+            TapIn<Event16052701ResultPrizeAction>("nextButton");
+            if (!Game.OpenActions().Any(a => a is Event16052701ResultDeckAction)) TapIn<Event16052701ResultPrizeAction>("nextButton");
+            WaitFor<Event16052701ResultDeckAction>();
+            See("unitName: Alice");
+            TapIn<Event16052701ResultDeckAction>("nextButton");
+            if (Game.OpenActions().Any(a => a is Event16052701ResultDeckAction)) TapIn<Event16052701ResultDeckAction>("nextButton");
+            Wait(() => !Game.OpenActions().Any(a => a is Event16052701ResultDeckAction || a is Event16052701ResultPrizeAction), "the result stayed open");
         }
 
         [Fact]
