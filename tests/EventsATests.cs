@@ -137,6 +137,34 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void XmasOpensTheTreePresent()
+        {
+            var xmas = OpenEvent<Event2015XmasAction>("15121101");
+            Assert.True(Game.Click(Game.Controls().IndexOf(xmas.view.treePresents.present.gameObject) + 1));
+            WaitFor<Event2015XmasPresentAction>();
+            Assert.True(Server.WasCalled("Event15121101.get_tree_present"));
+            See("itemName: Star Ornament", "itemCount: 2個");
+            TapIn<Event2015XmasPresentAction>("button");
+            Wait(() => Server.Requests.Count(r => r.Command == "Event15121101.get") == 2, "the tree was not fetched again");
+        }
+
+        [Fact]
+        public void XmasGivesAPresentToAGirl()
+        {
+            OpenEvent<Event2015XmasAction>("15121101");
+            Tap("girlPresentButton");
+            WaitFor<Event2015XmasGirlPresentAction>();
+            See("presentCount: 2", "charaName: Alice");
+            Tap("presentButton");
+            var confirm = WaitFor<Event2015XmasGirlPresentConfirmAction>();
+            Assert.True(Game.Click(Game.Controls().IndexOf(confirm.view.button.gameObject) + 1));
+            WaitFor<Event2015XmasAnimationAction>();
+            FrameLoop.RunUntil(() => Game.Screen().Contains("text: Thank you for the present!"), 30f);
+            See("text: Thank you for the present!");
+            Assert.Equal("[10100101]", Server.Requests.Single(r => r.Command == "Event15121101.send_present").Args.ToJsonString());
+        }
+
+        [Fact]
         public void NewYearBuysALuckyBagWithMagic()
         {
             OpenEvent<Event2016NewYearAction>("16010101", magic: 500);
@@ -158,6 +186,37 @@ namespace Brirezo.Tests
             See("haveCount: 100");
             Assert.Equal(0, Game.Find("itemOrderButton"));
             Assert.True(Game.Find("spOrderButton") > 0);
+        }
+
+        [Fact]
+        public void NewYearTradesMochiForAnItem()
+        {
+            OpenEvent<Event2016NewYearAction>("16010101");
+            Tap("tradeButton");
+            WaitFor<Event2016NewYearTradeAction>();
+            See("mochiCount: 25", "ticketCount: 2", "goodsName: Kagami Mochi");
+            TapIn<Event2016NewYearTradeAction>("orderButton");
+            WaitFor<Event2016NewYearTradeOrderConfirmAction>();
+            TapIn<Event2016NewYearTradeOrderConfirmAction>("orderButton");
+            WaitFor<Event2016NewYearTradeOrderResultAction>();
+            var trade = Server.Requests.Single(r => r.Command == "Event16010101.trade");
+            Assert.Equal("1611", trade.Args[0].ToString());
+            Assert.Equal("5", trade.Args[2]["migarami"].ToString());
+        }
+
+        [Fact]
+        public void NewYearDedicationPaysMoneyAtTheTemple()
+        {
+            OpenEvent<Event2016NewYearAction>("16010101");
+            Tap("dedicationButton");
+            WaitFor<Event2016NewYearDedicationAction>();
+            TapIn<Event2016NewYearDedicationAction>("button");
+            WaitFor<Event2016NewYearDedicationResultAction>();
+            Assert.Equal("1621", Server.Requests.Single(r => r.Command == "Event16010101.buy_temple").Args[0].ToString());
+            See("itemName: Lucky Arrow", "detail: An arrow that wards off evil.");
+            TapIn<Event2016NewYearDedicationResultAction>("button");
+            Assert.True(Server.WasCalled("Event16010101.set_effect"));
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event2016NewYearDedicationResultAction || a is Event2016NewYearAnimationAction);
         }
 
         [Fact]
