@@ -297,6 +297,18 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void Event16042201FirstVisitShowsTheHowToThenTheNewQuest()
+        {
+            Server.Edit(d => { d["rpc"]["Event16042201.get"]["is_first_access"] = true; d["rpc"]["Event16042201.get"]["is_add_quest"] = true; });
+            OpenEvent<Event16042201Action>("16042201");
+            WaitFor<Event16042201HowToPopupAction>();
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event16042201_EF1_PopupAction);
+            TapIn<Event16042201HowToPopupAction>("closeButton");
+            WaitFor<Event16042201_EF1_PopupAction>();
+            Wait(() => !Game.OpenActions().Any(a => a is Event16042201_EF1_PopupAction), "the new-quest effect did not close itself");
+        }
+
+        [Fact]
         public void Event16042201ShowsTheClearRewardOnceComplete()
         {
             Server.Edit(d => d["rpc"]["Event16042201.get"]["complete"] = new JsonObject { ["item_name"] = "Crystal Wand", ["description"] = "The school is repaired.", ["quantity"] = 1, ["image_id"] = 4202 });
