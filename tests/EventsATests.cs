@@ -189,6 +189,17 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void NewYearHowToRaisesTheEventLevel()
+        {
+            OpenEvent<Event2016NewYearAction>("16010101");
+            Tap("howToButton");
+            WaitFor<Event2016NewYearHowToAction>();
+            Assert.True(Server.WasCalled("Event16010101.levelup"));
+            TapIn<Event2016NewYearHowToAction>("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event2016NewYearHowToAction);
+        }
+
+        [Fact]
         public void NewYearTradesMochiForAnItem()
         {
             OpenEvent<Event2016NewYearAction>("16010101");
