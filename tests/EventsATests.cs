@@ -354,6 +354,16 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void Event16052701FirstVisitShowsTheHowTo()
+        {
+            Server.Edit(d => d["rpc"]["Event16052701.get"]["is_first_access"] = true);
+            OpenEvent<Event16052701Action>("16052701");
+            WaitFor<Event16052701HowToPopupAction>();
+            TapIn<Event16052701HowToPopupAction>("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event16052701HowToPopupAction);
+        }
+
+        [Fact]
         public void Event16052701ShortOfFoodBuysFoodBeforeEntering()
         {
             Server.Edit(d => { d["rpc"]["Event16052701.get"]["food"] = 50; d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"][0].DeepClone()); });
