@@ -256,6 +256,20 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void ValentineLongPressSpendsCacao()
+        {
+            var valentine = OpenEvent<Event2016ValentineAction>("16012901");
+            var press = valentine.view.press.gameObject;
+            var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(press, data, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+            FrameLoop.RunUntil(() => false, 1f);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(press, data, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);
+            Wait(() => Server.WasCalled("Event16012901.add_fuel"), "no cacao was spent");
+            Assert.True(int.Parse(Server.Requests.Single(r => r.Command == "Event16012901.add_fuel").Args[0].ToString()) > 0);
+            See("cacaoCount: 3");
+        }
+
+        [Fact]
         public void FirstAnniversaryOrdersAnItemWithMagic()
         {
             OpenEvent<FirstAnniversaryAction>("15090101", magic: 500);
