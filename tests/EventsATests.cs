@@ -71,6 +71,17 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void SummerFes2015FirstVisitRaisesTheLevelAndShowsTheHowTo()
+        {
+            Server.Edit(d => d["rpc"]["Event15073101.get"]["event_level"] = 0);
+            OpenEvent<SummerFes2015Action>("15073101");
+            Assert.True(Server.WasCalled("Event15073101.levelup"));
+            WaitFor<SummerFes2015HowtoAction>();
+            TapIn<SummerFes2015HowtoAction>("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is SummerFes2015HowtoAction);
+        }
+
+        [Fact]
         public void SummerFes2015ShootingSendsTheChosenBowAndTarget()
         {
             OpenEvent<SummerFes2015Action>("15073101");
@@ -134,6 +145,25 @@ namespace Brirezo.Tests
             WaitFor<Event2015XmasGiftOneAction>();
             Assert.Equal("[0]", Server.Requests.Single(r => r.Command == "Event15121101.buy").Args.ToJsonString());
             See("itemName: Candy Cane", "itemCount: 3個", "haveCount: 59");
+        }
+
+        [Fact]
+        public void XmasFiftyDrawsThatGrowTheTreeShowTheBlessing()
+        {
+            Server.Edit(d => d["rpc"]["Event15121101.buy"]["growth"] = new JsonObject { ["is_levelup"] = true, ["level"] = 4, ["levelup_message"] = "The tree grew!" });
+            OpenEvent<Event2015XmasAction>("15121101");
+            Tap("fiftyButton");
+            WaitFor<Event2015XmasErudoraidoUseAction>();
+            See("itemCount: 50個");
+            TapIn<Event2015XmasErudoraidoUseAction>("button");
+            WaitFor<Event2015XmasGiftTenAction>();
+            See("itemNames0: Candy Cane", "itemCounts0: 3個");
+            Assert.Equal("[1]", Server.Requests.Single(r => r.Command == "Event15121101.buy").Args.ToJsonString());
+            TapIn<Event2015XmasGiftTenAction>("button");
+            WaitFor<Event2015XmasBressAction>();
+            See("message: The tree grew!");
+            TapIn<Event2015XmasBressAction>("button");
+            Wait(() => Server.Requests.Count(r => r.Command == "Event15121101.get") == 2, "the tree was not fetched again");
         }
 
         [Fact]
