@@ -315,6 +315,20 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void FirstAnniversaryShowsTheDetailAndOpensTheVote()
+        {
+            OpenEvent<FirstAnniversaryAction>("15090101");
+            Tap("detailButton");
+            WaitFor<FirstAnniversaryDetailAction>();
+            TapIn<FirstAnniversaryDetailAction>("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is FirstAnniversaryDetailAction);
+            Tap("popularityButton");
+            var web = Object.FindObjectOfType<WebViewObject>();
+            Assert.NotNull(web);
+            Assert.Contains("/vote/?user_id=100001&session_id=", web.url);
+        }
+
+        [Fact]
         public void Event16042201ShowsItsPointsAndOpensTheShop()
         {
             OpenEvent<Event16042201Action>("16042201");
