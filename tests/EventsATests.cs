@@ -71,6 +71,17 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void SummerFes2015FirstVisitRaisesTheLevelAndShowsTheHowTo()
+        {
+            Server.Edit(d => d["rpc"]["Event15073101.get"]["event_level"] = 0);
+            OpenEvent<SummerFes2015Action>("15073101");
+            Assert.True(Server.WasCalled("Event15073101.levelup"));
+            WaitFor<SummerFes2015HowtoAction>();
+            TapIn<SummerFes2015HowtoAction>("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is SummerFes2015HowtoAction);
+        }
+
+        [Fact]
         public void SummerFes2015ShootingSendsTheChosenBowAndTarget()
         {
             OpenEvent<SummerFes2015Action>("15073101");
@@ -83,6 +94,23 @@ namespace Brirezo.Tests
             Game.Settle();
             Wait(() => Server.WasCalled("Event15073101.play"), "no shot was sent");
             Assert.Equal("[1,0]", Server.Requests.Single(r => r.Command == "Event15073101.play").Args.ToJsonString());
+            WaitFor<ShootingSuccessAction>();
+            See("itemName: Goldfish", "quantity: 2");
+            TapIn<ShootingSuccessAction>("confirmButton");
+            Assert.True(shooting.view.topButton.interactable);
+        }
+
+        [Fact]
+        public void SummerFes2015MissedShotShowsTheMissPopup()
+        {
+            Server.Edit(d => d["rpc"]["Event15073101.play"]["result"] = false);
+            OpenEvent<SummerFes2015Action>("15073101");
+            Tap("shootingButton");
+            var shooting = WaitFor<SummerFes2015ShootingActioin>();
+            Tap("oowashiBowButton");
+            Assert.True(Game.Click(Game.Controls().IndexOf(shooting.view.leftImage.GetComponentInChildren<UnityEngine.UI.Button>().gameObject) + 1));
+            WaitFor<ShootingFalseAction>();
+            Assert.DoesNotContain(Game.OpenActions(), a => a is ShootingSuccessAction);
         }
 
         [Fact]
@@ -97,6 +125,12 @@ namespace Brirezo.Tests
             Assert.Equal("1", make["40092002"].ToString());
             Assert.Equal("1", make["40092003"].ToString());
             Assert.Contains(Game.OpenActions(), a => a is Event2015HalloweenAnimationAction);
+            WaitFor<Event2015HalloweenResultAction>();
+            See("pointText: 15", "descriptionText: A pie baked from pumpkins.");
+            TapIn<Event2015HalloweenResultAction>("confirmButton");
+            See("m_hasQuantityIndicator: 10", "totalPointIndicator: 255");
+            WaitFor<Event2015HalloweenRewardAction>();
+            See("descriptionText: A lantern for reaching the point.");
         }
 
         [Fact]
@@ -111,6 +145,53 @@ namespace Brirezo.Tests
             WaitFor<Event2015XmasGiftOneAction>();
             Assert.Equal("[0]", Server.Requests.Single(r => r.Command == "Event15121101.buy").Args.ToJsonString());
             See("itemName: Candy Cane", "itemCount: 3個", "haveCount: 59");
+        }
+
+        [Fact]
+        public void XmasFiftyDrawsThatGrowTheTreeShowTheBlessing()
+        {
+            Server.Edit(d => d["rpc"]["Event15121101.buy"]["growth"] = new JsonObject { ["is_levelup"] = true, ["level"] = 4, ["levelup_message"] = "The tree grew!" });
+            OpenEvent<Event2015XmasAction>("15121101");
+            Tap("fiftyButton");
+            WaitFor<Event2015XmasErudoraidoUseAction>();
+            See("itemCount: 50個");
+            TapIn<Event2015XmasErudoraidoUseAction>("button");
+            WaitFor<Event2015XmasGiftTenAction>();
+            See("itemNames0: Candy Cane", "itemCounts0: 3個");
+            Assert.Equal("[1]", Server.Requests.Single(r => r.Command == "Event15121101.buy").Args.ToJsonString());
+            TapIn<Event2015XmasGiftTenAction>("button");
+            WaitFor<Event2015XmasBressAction>();
+            See("message: The tree grew!");
+            TapIn<Event2015XmasBressAction>("button");
+            Wait(() => Server.Requests.Count(r => r.Command == "Event15121101.get") == 2, "the tree was not fetched again");
+        }
+
+        [Fact]
+        public void XmasOpensTheTreePresent()
+        {
+            var xmas = OpenEvent<Event2015XmasAction>("15121101");
+            Assert.True(Game.Click(Game.Controls().IndexOf(xmas.view.treePresents.present.gameObject) + 1));
+            WaitFor<Event2015XmasPresentAction>();
+            Assert.True(Server.WasCalled("Event15121101.get_tree_present"));
+            See("itemName: Star Ornament", "itemCount: 2個");
+            TapIn<Event2015XmasPresentAction>("button");
+            Wait(() => Server.Requests.Count(r => r.Command == "Event15121101.get") == 2, "the tree was not fetched again");
+        }
+
+        [Fact]
+        public void XmasGivesAPresentToAGirl()
+        {
+            OpenEvent<Event2015XmasAction>("15121101");
+            Tap("girlPresentButton");
+            WaitFor<Event2015XmasGirlPresentAction>();
+            See("presentCount: 2", "charaName: Alice");
+            Tap("presentButton");
+            var confirm = WaitFor<Event2015XmasGirlPresentConfirmAction>();
+            Assert.True(Game.Click(Game.Controls().IndexOf(confirm.view.button.gameObject) + 1));
+            WaitFor<Event2015XmasAnimationAction>();
+            FrameLoop.RunUntil(() => Game.Screen().Contains("text: Thank you for the present!"), 30f);
+            See("text: Thank you for the present!");
+            Assert.Equal("[10100101]", Server.Requests.Single(r => r.Command == "Event15121101.send_present").Args.ToJsonString());
         }
 
         [Fact]
@@ -138,6 +219,48 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void NewYearHowToRaisesTheEventLevel()
+        {
+            OpenEvent<Event2016NewYearAction>("16010101");
+            Tap("howToButton");
+            WaitFor<Event2016NewYearHowToAction>();
+            Assert.True(Server.WasCalled("Event16010101.levelup"));
+            TapIn<Event2016NewYearHowToAction>("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event2016NewYearHowToAction);
+        }
+
+        [Fact]
+        public void NewYearTradesMochiForAnItem()
+        {
+            OpenEvent<Event2016NewYearAction>("16010101");
+            Tap("tradeButton");
+            WaitFor<Event2016NewYearTradeAction>();
+            See("mochiCount: 25", "ticketCount: 2", "goodsName: Kagami Mochi");
+            TapIn<Event2016NewYearTradeAction>("orderButton");
+            WaitFor<Event2016NewYearTradeOrderConfirmAction>();
+            TapIn<Event2016NewYearTradeOrderConfirmAction>("orderButton");
+            WaitFor<Event2016NewYearTradeOrderResultAction>();
+            var trade = Server.Requests.Single(r => r.Command == "Event16010101.trade");
+            Assert.Equal("1611", trade.Args[0].ToString());
+            Assert.Equal("5", trade.Args[2]["migarami"].ToString());
+        }
+
+        [Fact]
+        public void NewYearDedicationPaysMoneyAtTheTemple()
+        {
+            OpenEvent<Event2016NewYearAction>("16010101");
+            Tap("dedicationButton");
+            WaitFor<Event2016NewYearDedicationAction>();
+            TapIn<Event2016NewYearDedicationAction>("button");
+            WaitFor<Event2016NewYearDedicationResultAction>();
+            Assert.Equal("1621", Server.Requests.Single(r => r.Command == "Event16010101.buy_temple").Args[0].ToString());
+            See("itemName: Lucky Arrow", "detail: An arrow that wards off evil.");
+            TapIn<Event2016NewYearDedicationResultAction>("button");
+            Assert.True(Server.WasCalled("Event16010101.set_effect"));
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event2016NewYearDedicationResultAction || a is Event2016NewYearAnimationAction);
+        }
+
+        [Fact]
         public void ValentineTradesChocolateForAnItem()
         {
             OpenEvent<Event2016ValentineAction>("16012901");
@@ -150,6 +273,30 @@ namespace Brirezo.Tests
             TapIn<Event2016ValentineTradeOrderConfirmAction>("orderButton");
             WaitFor<Event2016ValentineTradeOrderResultAction>();
             Assert.Equal("[2901,1000]", Server.Requests.Single(r => r.Command == "Event16012901.buy").Args.ToJsonString());
+        }
+
+        [Fact]
+        public void ValentineMaxFuelMakesChocolate()
+        {
+            OpenEvent<Event2016ValentineAction>("16012901");
+            Tap("maxButton");
+            Wait(() => Server.WasCalled("Event16012901.add_max_fuel"), "no fuel was added");
+            See("productLevel: 4", "cacaoCount: 0");
+            Assert.Equal("1300", string.Concat(Game.OpenActions().OfType<Event2016ValentineAction>().Single().view.choco.numbers.Where(n => n.gameObject.activeSelf).Select(n => n.selectedKey)));
+        }
+
+        [Fact]
+        public void ValentineLongPressSpendsCacao()
+        {
+            var valentine = OpenEvent<Event2016ValentineAction>("16012901");
+            var press = valentine.view.press.gameObject;
+            var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(press, data, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+            FrameLoop.RunUntil(() => false, 1f);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(press, data, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);
+            Wait(() => Server.WasCalled("Event16012901.add_fuel"), "no cacao was spent");
+            Assert.True(int.Parse(Server.Requests.Single(r => r.Command == "Event16012901.add_fuel").Args[0].ToString()) > 0);
+            See("cacaoCount: 3");
         }
 
         [Fact]
@@ -168,6 +315,20 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void FirstAnniversaryShowsTheDetailAndOpensTheVote()
+        {
+            OpenEvent<FirstAnniversaryAction>("15090101");
+            Tap("detailButton");
+            WaitFor<FirstAnniversaryDetailAction>();
+            TapIn<FirstAnniversaryDetailAction>("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is FirstAnniversaryDetailAction);
+            Tap("popularityButton");
+            var web = Object.FindObjectOfType<WebViewObject>();
+            Assert.NotNull(web);
+            Assert.Contains("/vote/?user_id=100001&session_id=", web.url);
+        }
+
+        [Fact]
         public void Event16042201ShowsItsPointsAndOpensTheShop()
         {
             OpenEvent<Event16042201Action>("16042201");
@@ -177,18 +338,135 @@ namespace Brirezo.Tests
             WaitFor<Event16042201ShopPopupAction>();
             Assert.True(Server.WasCalled("Event16042201.get_lineup"));
             See("goodsName: Magic Chalk");
+            TapIn<Event16042201ShopPopupAction>("orderButton");
+            WaitFor<Event16042201ShopOrderEventPointConfirmAction>();
+            See("price: 100");
+            TapIn<Event16042201ShopOrderEventPointConfirmAction>("orderButton");
+            WaitFor<Event16042201ShopOrderResultAction>();
+            var buy = Server.Requests.Single(r => r.Command == "Event16042201.buy");
+            Assert.Equal("4201", buy.Args[0].ToString());
+            Assert.Equal("100", buy.Args[2]["40085011"].ToString());
+            TapIn<Event16042201ShopOrderResultAction>("confirmButton");
+            TapIn<Event16042201ShopPopupAction>("backButton");
+            Wait(() => Server.Requests.Count(r => r.Command == "Event16042201.get") == 2, "the map was not reloaded");
         }
 
         [Fact]
-        public void Event16052701ShowsTheFloorAndOpensTheAssignPopup()
+        public void Event16042201TalksInARoomAndShowsTheHowTo()
         {
-            // The assign popup lists the card box: the secretary card unless the data holds more.
-            Server.Edit(d => { if (d["rpc"]["CardBox.get_cards_all"] == null) d["rpc"]["CardBox.get_cards_all"] = new JsonArray(d["rpc"]["Deck.get_secretary"].DeepClone()); });
-            OpenEvent<Event16052701Action>("16052701");
+            OpenEvent<Event16042201Action>("16042201");
+            Tap("bts0");
+            WaitFor<Event16042201_TalkPopupAction>();
+            Assert.Equal("[1]", Server.Requests.Single(r => r.Command == "Event16042201.is_message").Args.ToJsonString());
+            FrameLoop.RunUntil(() => Game.Screen().Contains("MessageText: Welcome to the magic school."), 30f);
+            See("CharaNametext: Alice", "MessageText: Welcome to the magic school.");
+            TapIn<Event16042201_TalkPopupAction>("closeButton");
+            Tap("HowToButton");
+            WaitFor<Event16042201HowToPopupAction>();
+        }
+
+        [Fact]
+        public void Event16042201FirstVisitShowsTheHowToThenTheNewQuest()
+        {
+            Server.Edit(d => { d["rpc"]["Event16042201.get"]["is_first_access"] = true; d["rpc"]["Event16042201.get"]["is_add_quest"] = true; });
+            OpenEvent<Event16042201Action>("16042201");
+            WaitFor<Event16042201HowToPopupAction>();
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event16042201_EF1_PopupAction);
+            TapIn<Event16042201HowToPopupAction>("closeButton");
+            WaitFor<Event16042201_EF1_PopupAction>();
+            Wait(() => !Game.OpenActions().Any(a => a is Event16042201_EF1_PopupAction), "the new-quest effect did not close itself");
+        }
+
+        [Fact]
+        public void Event16042201ShowsTheClearRewardOnceComplete()
+        {
+            Server.Edit(d => d["rpc"]["Event16042201.get"]["complete"] = new JsonObject { ["item_name"] = "Crystal Wand", ["description"] = "The school is repaired.", ["quantity"] = 1, ["image_id"] = 4202 });
+            OpenEvent<Event16042201Action>("16042201");
+            // The tap area answers once the effect's text has run.
+            Wait(() => Game.OpenActions().Any(a => a is Event16042201ClearResultPopupAction) || !Game.Click(Game.Find("tapArea")), "no clear reward");
+            See("itemName: Crystal Wand", "description_text: The school is repaired.");
+        }
+
+        [Fact]
+        public void Event16052701AssignsACardAndEntersTheRuins()
+        {
+            var main = OpenEvent<Event16052701Action>("16052701");
             See("txt_Floor: 4", "txt_NeedFoods: 120");
             Tap("AssignButton");
             WaitFor<Event16052701AssignPopupAction>();
             Assert.True(Server.WasCalled("CardBox.get_cards_all"));
+            var icon = Game.OpenActions().OfType<Event16052701AssignPopupAction>().Single().view.cardBoxList.icons.First(i => i.button.interactable);
+            var seq = icon.card.cardSeqId;
+            // The server now answers with the card assigned.
+            Server.Edit(d => d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"].AsArray().First(c => (long)c["card_seq_id"] == seq).DeepClone()));
+            Assert.True(Game.Click(Game.Controls().IndexOf(icon.button.gameObject) + 1));
+            Wait(() => main.view.startButton.interactable, "the assigned card did not reach the screen");
+            Assert.Equal("[[" + seq + "]]", Server.Requests.Single(r => r.Command == "Event16052701.assign").Args.ToJsonString());
+            TapIn<Event16052701AssignPopupAction>("closeButton");
+            Tap("startButton");
+            WaitFor<Event16052701EnterPopupAction>();
+            See("text_FoodCount: 120");
+            TapIn<Event16052701EnterPopupAction>("ConfirmButton");
+            Wait(() => Server.WasCalled("Event16052701.enter_conquest"), "the ruins were not entered");
+            Assert.Equal("[[" + seq + "]]", Server.Requests.Single(r => r.Command == "Event16052701.enter_conquest").Args.ToJsonString());
+        }
+
+        [Fact]
+        public void Event16052701FirstVisitShowsTheHowTo()
+        {
+            Server.Edit(d => d["rpc"]["Event16052701.get"]["is_first_access"] = true);
+            OpenEvent<Event16052701Action>("16052701");
+            WaitFor<Event16052701HowToPopupAction>();
+            TapIn<Event16052701HowToPopupAction>("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event16052701HowToPopupAction);
+        }
+
+        [Fact]
+        public void Event16052701ShortOfFoodBuysFoodBeforeEntering()
+        {
+            Server.Edit(d => { d["rpc"]["Event16052701.get"]["food"] = 50; d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"][0].DeepClone()); });
+            OpenEvent<Event16052701Action>("16052701", magic: 100);
+            Tap("startButton");
+            WaitFor<Event16052701EnterPopupAction>();
+            TapIn<Event16052701EnterPopupAction>("ConfirmButton");
+            WaitFor<Event16052701FoodShopAction>();
+            Assert.True(Server.WasCalled("Resource.get_shop_lineup"));
+            See("buyCount: 500", "magicNeedCount: 5");
+            TapIn<Event16052701FoodShopAction>("replaceButton");
+            WaitFor<Event16052701FoodShopConfirmAction>();
+            TapIn<Event16052701FoodShopConfirmAction>("button");
+            Wait(() => Server.WasCalled("Resource.buy"), "no food was bought");
+            Assert.Equal("[1001]", Server.Requests.Single(r => r.Command == "Resource.buy").Args.ToJsonString());
+        }
+
+        [Fact]
+        public void Event16052701SuspendsARunningSearch()
+        {
+            Server.Edit(d => { d["rpc"]["Event16052701.get"]["conquest"] = new JsonObject { ["rest_time"] = 300, ["boxes"] = new JsonArray() }; d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"][0].DeepClone()); });
+            OpenEvent<Event16052701Action>("16052701");
+            Tap("stopButton");
+            WaitFor<Event16052701SuspendPopupAction>();
+            TapIn<Event16052701SuspendPopupAction>("ConfirmButton");
+            Wait(() => Server.WasCalled("Event16052701.suspend_conquest"), "the search was not suspended");
+        }
+
+        [Fact]
+        public void Event16052701ShowsTheSearchResult()
+        {
+            Server.Edit(d => { d["rpc"]["Event16052701.get"]["conquest"] = new JsonObject { ["rest_time"] = 0, ["boxes"] = new JsonArray() }; d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"][0].DeepClone()); });
+            OpenEvent<Event16052701Action>("16052701");
+            Tap("resultButton");
+            WaitFor<Event16052701ResultPrizeAction>();
+            Assert.True(Server.WasCalled("Event16052701.finish_conquest"));
+            See("txt_FloorCount: 3");
+            // The first tap skips the count-up if it still runs, the next one goes on.
+            TapIn<Event16052701ResultPrizeAction>("nextButton");
+            if (!Game.OpenActions().Any(a => a is Event16052701ResultDeckAction)) TapIn<Event16052701ResultPrizeAction>("nextButton");
+            WaitFor<Event16052701ResultDeckAction>();
+            See("unitName: Alice");
+            TapIn<Event16052701ResultDeckAction>("nextButton");
+            if (Game.OpenActions().Any(a => a is Event16052701ResultDeckAction)) TapIn<Event16052701ResultDeckAction>("nextButton");
+            Wait(() => !Game.OpenActions().Any(a => a is Event16052701ResultDeckAction || a is Event16052701ResultPrizeAction), "the result stayed open");
         }
 
         [Fact]
