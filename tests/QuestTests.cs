@@ -386,7 +386,7 @@ namespace Brirezo.Tests
         }
 
         [Fact]
-        public void TheDungeonWalksToAMonsterFightsItAndClearsTheFloor()
+        public void TheDungeonWalksToAMonsterFightsItAndClearsTheFloorAndAMission()
         {
             LoginToMypage();
             TapMenu("Dungeon");
@@ -402,12 +402,16 @@ namespace Brirezo.Tests
             Assert.Contains(Server.Requests, r => r.Command == "Dungeon.enter" && r.Args.ToJsonString() == "[1101,1,0,2,0,false]");
             WaitFor<DungeonBattleAction>(120);
             Assert.Contains(Server.Requests, r => r.Command == "Dungeon.move" && r.Args.ToJsonString() == "[2]");
-            FrameLoop.RunUntil(() => Server.WasCalled("Dungeon.finish") && !Game.OpenActions().OfType<DungeonBattleAction>().Any(), 240);
+            WaitFor<DungeonMissionCompleteAction>(240);
             Assert.True(Server.WasCalled("Dungeon.end_round"));
             Assert.True(Server.WasCalled("Dungeon.finish"));
             Assert.DoesNotContain(Game.OpenActions(), a => a is DungeonBattleAction);
-            Game.Settle();
-            // The floor is read again once it is cleared.
+            // The newly attained mission is confirmed and its prize shown before the floor is read again.
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.confirm_mission" && r.Args.ToJsonString() == "[1101,1]");
+            Tap("buttonUI");
+            Assert.Contains("itemNameUI: Moss Lantern", Game.Screen());
+            Assert.Equal(1, Server.Requests.Count(r => r.Command == "Dungeon.get_floor"));
+            Tap("NextButton");
             Assert.Equal(2, Server.Requests.Count(r => r.Command == "Dungeon.get_floor"));
         }
 
