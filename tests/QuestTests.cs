@@ -471,6 +471,67 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void TheGateShowsItsSavedEquipmentAndAtLevelOneAsksAboutAnEmptySlot()
+        {
+            Server.Edit(d =>
+            {
+                d["rpc"]["LargeBoss.get"]["next_level"] = "1";
+                d["rpc"]["LargeBoss.get"]["temporarily_equipments"] = new System.Text.Json.Nodes.JsonArray(d["rpc"]["LargeBoss.get"]["equipments"][0].DeepClone());
+            });
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            FrameLoop.Run(30);
+            Tap("Fixed_On");
+            WaitFor<LargeBossGateFixedPopupAction>();
+            Assert.Contains("text_equipment_name: Night Blade", Game.Screen());
+            Assert.Contains("text_LV: Lv3", Game.Screen());
+            Tap("confirmButton");
+            Assert.DoesNotContain("LargeBossGateFixedPopupView", Game.Screen());
+
+            FrameLoop.Run(30);
+            Tap("ButtonEnter");
+            WaitFor<LargeBossGateNoSetCheckPopupAction>();
+            Tap("ConfirmButton");
+            WaitFor<QuestDeckPopupAction>();
+        }
+
+        [Fact]
+        public void ARerollWithoutItsItemOpensTheShopWhereMagicBuysThem()
+        {
+            Server.Edit(d =>
+            {
+                d["rpc"]["LargeBoss.get_equipment_notice"] = System.Text.Json.Nodes.JsonNode.Parse("{\"result_type\": \"level_up\", \"reroll_data\": {\"need_item\": {\"item_id\": 70101, \"need_quantity\": \"1\"}, \"has_item\": false, \"can_reroll_count\": 3, \"reroll_count\": 1}}");
+                d["rpc"]["LargeBoss.get_equipment_notice"]["equipment"] = d["rpc"]["LargeBoss.get"]["equipments"][0].DeepClone();
+                d["new_user"]["resources"]["magic"] = 100;
+            });
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossGateGrowPopupAction>();
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            Assert.Contains("text_CanRerollCount: 2", Game.Screen());
+            Tap("rerollButton");
+            WaitFor<LargeBossRerollConfirmPopupAction>();
+            Assert.Contains("text_haveItemCount: 0", Game.Screen());
+            Tap("RerollConfirmButton");
+            WaitFor<LargeBossGateRerollShopAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "ItemQuicklyShop.get_lineup" && r.Args.ToJsonString() == "[70101]");
+            Assert.Contains("magicNeedCount: 20", Game.Screen());
+            Tap("plusButton");
+            Tap("replaceButton");
+            WaitFor<LargeBossGateRerollShopConfirmAction>();
+            Assert.Contains("txt_itemCount:  x5", Game.Screen());
+            Assert.Contains("needMagicCount: 90", Game.Screen());
+            // With enough magic the buy button buys them; the shop closes and the grow popup reads its notice again.
+            Tap("button");
+            Assert.Contains(Server.Requests, r => r.Command == "ItemQuicklyShop.buy" && r.Args.ToJsonString() == "[70101,5]");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is LargeBossGateRerollShopAction);
+            Assert.Equal(2, Server.Requests.Count(r => r.Command == "LargeBoss.get_equipment_notice"));
+        }
+
+        [Fact]
         public void AnUnfinishedLargeBossBattleCanBeGivenUpAtLogin()
         {
             Server.Edit(d => d["rpc"]["LargeBoss.exists"] = true);
