@@ -532,6 +532,32 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void AClosedSeasonLetsThePlayerKeepTheSavedEquipmentAtMyPage()
+        {
+            Server.Edit(d =>
+            {
+                var eq = d["rpc"]["LargeBoss.get"]["equipments"][0];
+                d["rpc"]["LargeBoss.close_season"] = new System.Text.Json.Nodes.JsonObject { ["80001"] = new System.Text.Json.Nodes.JsonObject { ["current_equipment"] = eq.DeepClone(), ["temporarily_equipment"] = eq.DeepClone() } };
+                d["rpc"]["LargeBoss.close_season"]["80001"]["temporarily_equipment"]["equipment_level"] = "2";
+            });
+            LoginToMypage();
+            // The season's grown equipment and the saved one are offered side by side.
+            WaitFor<LargeBossCloseSeasonChoicePopupAction>();
+            Assert.Contains("text_LV: Lv3", Game.Screen());
+            Assert.Contains("text_LV: Lv2", Game.Screen());
+            Tap("savedEqButton");
+            WaitFor<LargeBossChoicedPopupAction>();
+            Tap("DecideButton");
+            WaitFor<LargeBossCloseSeasonPopupAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.choice_finish_equipment_save" && r.Args.ToJsonString() == "[80001,true]");
+            Assert.Contains("text_ItemLv:  Lv4", Game.Screen());
+            Server.Edit(d => d["rpc"]["LargeBoss.close_season"] = false);
+            Tap("ConfirmButton");
+            WaitFor<MypageAction>();
+            Assert.DoesNotContain("LargeBossCloseSeasonPopupView", Game.Screen());
+        }
+
+        [Fact]
         public void AnUnfinishedLargeBossBattleCanBeGivenUpAtLogin()
         {
             Server.Edit(d => d["rpc"]["LargeBoss.exists"] = true);
