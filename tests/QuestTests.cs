@@ -232,6 +232,26 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void DecliningAnUnfinishedBossChallengeAtLoginFinishesItToTheResult()
+        {
+            Server.Edit(d => { d["rpc"]["Quest.has_quest"] = true; d["rpc"]["Quest.is_challenger"] = true; });
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<RegistrationNameAction>();
+            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
+            Tap("confirmButton");
+            Tap("requestButton");
+            WaitFor<QuestReopenPopupAction>();
+            Tap("noButton");
+            WaitFor<BattleResultFirstPrizeAction>(60);
+            Assert.True(Server.WasCalled("Quest.finish"));
+            Assert.False(Server.WasCalled("Quest.give_up"));
+            Assert.Contains("m_titleUI: Bandits at the Mill", Game.Screen());
+        }
+
+        [Fact]
         public void AnEndedSpecialQuestOrTooMuchFoodStopsTheEntry()
         {
             Server.Edit(d => d["rpc"]["Quest.special_enter"] = false);
