@@ -386,6 +386,20 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void AnEventsHowToButtonShowsItsHowToImageUntilClosed()
+        {
+            Server.Edit(d => { d["user"]["status"]["events"] = new System.Text.Json.Nodes.JsonArray("16102801"); d["user"]["status"]["event_swf"] = new System.Text.Json.Nodes.JsonObject { ["16102801"] = "16102801" }; });
+            LoginToMypage();
+            Tap("EventButtonPlayer(Clone)");
+            WaitFor<Event16102801Action>();
+            Tap("HowToButton");
+            // The close button answers once the event's how-to image is taken from the cache.
+            WaitFor<HowToPopupAction>();
+            Tap("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is HowToPopupAction);
+        }
+
+        [Fact]
         public void TheQuestBookListsPartsChaptersAndStageStories()
         {
             LoginToMypage();
