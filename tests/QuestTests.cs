@@ -182,7 +182,7 @@ namespace Brirezo.Tests
         }
 
         [Fact]
-        public void TheHundredthRoundAsksToGoOnAndWithdrawingGivesUp()
+        public void TheHundredthRoundAsksToGoOnAndGoesOnOrWithdrawingGivesUp()
         {
             Server.Edit(d =>
             {
@@ -190,6 +190,11 @@ namespace Brirezo.Tests
                 d["rpc"]["Quest.end_round"] = System.Text.Json.Nodes.JsonNode.Parse("{\"win\": null}");
             });
             EnterTheMillBattle();
+            WaitFor<BattleRoundConfirmPopupAction>(120);
+            // Going on plays the next round, which asks again.
+            Tap("cancelButton");
+            FrameLoop.RunUntil(() => Server.Requests.Count(r => r.Command == "Quest.start_round") == 2, 60);
+            Assert.Equal(2, Server.Requests.Count(r => r.Command == "Quest.start_round"));
             WaitFor<BattleRoundConfirmPopupAction>(120);
             Tap("withdrawalButton");
             WaitFor<MypageAction>();
