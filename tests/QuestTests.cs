@@ -45,6 +45,19 @@ namespace Brirezo.Tests
             Game.Settle();
         }
 
+        /// <summary>Starts as a new player up to the end of the name registration, where unfinished battles are offered.</summary>
+        void RegisterANewPlayer()
+        {
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<RegistrationNameAction>();
+            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
+            Tap("confirmButton");
+            Tap("requestButton");
+        }
+
         QuestAction OpenQuests()
         {
             LoginToMypage();
@@ -220,14 +233,7 @@ namespace Brirezo.Tests
         public void AnUnfinishedQuestIsOfferedAtLoginAndResumesItsBattle()
         {
             Server.Edit(d => d["rpc"]["Quest.has_quest"] = true);
-            BootTo<TitleAction>();
-            Tap("clickArea");
-            Tap("WorldButtonObjs0(Clone)");
-            Tap("decisionButton");
-            WaitFor<RegistrationNameAction>();
-            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
-            Tap("confirmButton");
-            Tap("requestButton");
+            RegisterANewPlayer();
             WaitFor<QuestReopenPopupAction>();
             Tap("yesButton");
             WaitFor<BattleResultFirstPrizeAction>(120);
@@ -240,14 +246,7 @@ namespace Brirezo.Tests
         public void DecliningAnUnfinishedBossChallengeAtLoginFinishesItToTheResult()
         {
             Server.Edit(d => { d["rpc"]["Quest.has_quest"] = true; d["rpc"]["Quest.is_challenger"] = true; });
-            BootTo<TitleAction>();
-            Tap("clickArea");
-            Tap("WorldButtonObjs0(Clone)");
-            Tap("decisionButton");
-            WaitFor<RegistrationNameAction>();
-            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
-            Tap("confirmButton");
-            Tap("requestButton");
+            RegisterANewPlayer();
             WaitFor<QuestReopenPopupAction>();
             Tap("noButton");
             WaitFor<BattleResultFirstPrizeAction>(60);
@@ -325,14 +324,7 @@ namespace Brirezo.Tests
         public void EscapingTheBattlefieldGivesUpAndAnUnfinishedOneIsOfferedAtLogin()
         {
             Server.Edit(d => d["rpc"]["Battlefield.exists"] = true);
-            BootTo<TitleAction>();
-            Tap("clickArea");
-            Tap("WorldButtonObjs0(Clone)");
-            Tap("decisionButton");
-            WaitFor<RegistrationNameAction>();
-            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
-            Tap("confirmButton");
-            Tap("requestButton");
+            RegisterANewPlayer();
             WaitFor<BattlefieldRestorePopupAction>();
             Tap("restartButton");
             WaitFor<BattlefieldMapAction>();
@@ -458,14 +450,7 @@ namespace Brirezo.Tests
         public void TheDungeonHowToOpensAndAnUnfinishedDungeonCanBeGivenUpAtLogin()
         {
             Server.Edit(d => d["rpc"]["Dungeon.exists"] = true);
-            BootTo<TitleAction>();
-            Tap("clickArea");
-            Tap("WorldButtonObjs0(Clone)");
-            Tap("decisionButton");
-            WaitFor<RegistrationNameAction>();
-            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
-            Tap("confirmButton");
-            Tap("requestButton");
+            RegisterANewPlayer();
             WaitFor<DungeonReopenPopupAction>();
             Tap("noButton");
             WaitFor<MypageAction>();
@@ -597,17 +582,30 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void AnUnfinishedLargeBossBattleResumesAtLoginToItsResult()
+        {
+            Server.Edit(d =>
+            {
+                d["rpc"]["LargeBoss.exists"] = true;
+                var restore = d["rpc"]["LargeBoss.restore"] = d["rpc"]["LargeBoss.enter"].DeepClone();
+                restore["deck_index"] = 0;
+                restore["is_battle"] = true;
+                restore["lose"] = false;
+            });
+            RegisterANewPlayer();
+            WaitFor<LargeBossReopenPopupAction>();
+            Tap("yesButton");
+            WaitFor<LargeBossResultAction>(120);
+            Assert.True(Server.WasCalled("LargeBoss.restore"));
+            Assert.False(Server.WasCalled("LargeBoss.enter"));
+            Assert.True(Server.WasCalled("LargeBoss.finish"));
+        }
+
+        [Fact]
         public void AnUnfinishedLargeBossBattleCanBeGivenUpAtLogin()
         {
             Server.Edit(d => d["rpc"]["LargeBoss.exists"] = true);
-            BootTo<TitleAction>();
-            Tap("clickArea");
-            Tap("WorldButtonObjs0(Clone)");
-            Tap("decisionButton");
-            WaitFor<RegistrationNameAction>();
-            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
-            Tap("confirmButton");
-            Tap("requestButton");
+            RegisterANewPlayer();
             WaitFor<LargeBossReopenPopupAction>();
             Tap("noButton");
             WaitFor<LargeBossGateAction>();
