@@ -522,6 +522,35 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void AGrownEquipmentIsChosenAgainstTheSavedOneBeforeItIsSaved()
+        {
+            Server.Edit(d =>
+            {
+                var eq = d["rpc"]["LargeBoss.get"]["equipments"][0];
+                var notice = new System.Text.Json.Nodes.JsonObject { ["result_type"] = "level_up", ["equipment"] = eq.DeepClone(), ["temporarily_equipment"] = eq.DeepClone() };
+                notice["temporarily_equipment"]["equipment_level"] = "2";
+                d["rpc"]["LargeBoss.delete_equipment_notice"] = notice.DeepClone();
+                d["rpc"]["LargeBoss.get_equipment_notice"] = notice;
+            });
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossGateGrowPopupAction>();
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            Tap("confirmButton");
+            WaitFor<LargeBossChoiceEquipmentPopupAction>();
+            Assert.True(Server.WasCalled("LargeBoss.delete_equipment_notice"));
+            Assert.Contains("Lv_NowVal: 3", Game.Screen());
+            Assert.Contains("Lv_NowVal: 2", Game.Screen());
+            Tap("growthEqButton");
+            WaitFor<LargeBossChoicedPopupAction>();
+            Tap("DecideButton");
+            Tap("ConfirmButton");
+            Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.choice_equipment_save" && r.Args.ToJsonString() == "[true]");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is LargeBossGateGrowPopupAction);
+        }
+
+        [Fact]
         public void ARerollWithoutItsItemOpensTheShopWhereMagicBuysThem()
         {
             Server.Edit(d =>
