@@ -380,6 +380,8 @@ namespace Brirezo.Tests
             Tap("ButtonEnter");
             WaitFor<LargeBossReturnPopupAction>();
             Assert.False(Server.WasCalled("LargeBoss.enter"));
+            Tap("ConfirmButton");
+            WaitFor<MypageAction>();
         }
 
         [Fact]
