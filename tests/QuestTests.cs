@@ -122,6 +122,12 @@ namespace Brirezo.Tests
             Assert.Contains(Server.Requests, r => r.Command == "Quest.main_enter" && r.Args.ToJsonString() == "[2,12,0,false,{\"food\":30},null]");
 
             FrameLoop.RunUntil(() => Game.Screen().Contains("m_target: Bandits hold the mill"), 30);
+            // Cancelling the skip keeps the talk going.
+            Tap("scenarioSkipButton");
+            WaitFor<BattleScenarioSkipPopupAction>();
+            Tap("cancelButton");
+            Assert.DoesNotContain("BattleScenarioSkipPopupView", Game.Screen());
+            Assert.Contains("m_target: Bandits hold the mill", Game.Screen());
             Tap("m_clickableArea");
             WaitFor<BattleChoicesAction>();
             Tap("Sneak round the back");
