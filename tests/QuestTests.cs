@@ -367,6 +367,9 @@ namespace Brirezo.Tests
             Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.enter" && r.Args.ToJsonString() == "[1,0,[]]");
             WaitFor<LargeBossResultAction>(120);
             Assert.True(Server.WasCalled("LargeBoss.end_round"));
+            // The first clear's prize comes before the records.
+            Assert.DoesNotContain("text_level", Game.Screen());
+            Tap("nextButton");
             screen = Game.Screen();
             Assert.Contains("text_level: 5", screen);
             Assert.Contains("text_round: 1", screen);
