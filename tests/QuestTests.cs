@@ -562,6 +562,33 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void ARerollWithItsItemsRerollsTheEquipmentAndShowsTheNewGrowth()
+        {
+            Server.Edit(d =>
+            {
+                var notice = System.Text.Json.Nodes.JsonNode.Parse("{\"result_type\": \"level_up\", \"reroll_data\": {\"need_item\": {\"item_id\": 70101, \"need_quantity\": \"1\"}, \"has_item\": {\"item_id\": 70101, \"quantity\": \"2\"}, \"can_reroll_count\": 3, \"reroll_count\": 1}}");
+                notice["equipment"] = d["rpc"]["LargeBoss.get"]["equipments"][0].DeepClone();
+                d["rpc"]["LargeBoss.reroll_equipment"] = notice.DeepClone();
+                d["rpc"]["LargeBoss.reroll_equipment"]["result_type"] = "reroll";
+                d["rpc"]["LargeBoss.reroll_equipment"]["equipment"]["attack"] = "150";
+                d["rpc"]["LargeBoss.get_equipment_notice"] = notice;
+            });
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossGateGrowPopupAction>();
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            Tap("rerollButton");
+            WaitFor<LargeBossRerollConfirmPopupAction>();
+            Assert.Contains("text_haveItemCount: 2", Game.Screen());
+            Tap("RerollConfirmButton");
+            FrameLoop.RunUntil(() => Server.WasCalled("LargeBoss.reroll_equipment"), 10);
+            WaitFor<LargeBossGateGrowPopupAction>();
+            Assert.Contains("texts_val0: 150", Game.Screen());
+            Assert.False(Server.WasCalled("ItemQuicklyShop.get_lineup"));
+        }
+
+        [Fact]
         public void ARerollWithoutItsItemOpensTheShopWhereMagicBuysThem()
         {
             Server.Edit(d =>
