@@ -45,6 +45,19 @@ namespace Brirezo.Tests
             Game.Settle();
         }
 
+        /// <summary>Starts as a new player up to the end of the name registration, where unfinished battles are offered.</summary>
+        void RegisterANewPlayer()
+        {
+            BootTo<TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+            WaitFor<RegistrationNameAction>();
+            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
+            Tap("confirmButton");
+            Tap("requestButton");
+        }
+
         QuestAction OpenQuests()
         {
             LoginToMypage();
@@ -109,6 +122,12 @@ namespace Brirezo.Tests
             Assert.Contains(Server.Requests, r => r.Command == "Quest.main_enter" && r.Args.ToJsonString() == "[2,12,0,false,{\"food\":30},null]");
 
             FrameLoop.RunUntil(() => Game.Screen().Contains("m_target: Bandits hold the mill"), 30);
+            // Cancelling the skip keeps the talk going.
+            Tap("scenarioSkipButton");
+            WaitFor<BattleScenarioSkipPopupAction>();
+            Tap("cancelButton");
+            Assert.DoesNotContain("BattleScenarioSkipPopupView", Game.Screen());
+            Assert.Contains("m_target: Bandits hold the mill", Game.Screen());
             Tap("m_clickableArea");
             WaitFor<BattleChoicesAction>();
             Tap("Sneak round the back");
@@ -182,7 +201,7 @@ namespace Brirezo.Tests
         }
 
         [Fact]
-        public void TheHundredthRoundAsksToGoOnAndWithdrawingGivesUp()
+        public void TheHundredthRoundAsksToGoOnAndGoesOnOrWithdrawingGivesUp()
         {
             Server.Edit(d =>
             {
@@ -190,6 +209,11 @@ namespace Brirezo.Tests
                 d["rpc"]["Quest.end_round"] = System.Text.Json.Nodes.JsonNode.Parse("{\"win\": null}");
             });
             EnterTheMillBattle();
+            WaitFor<BattleRoundConfirmPopupAction>(120);
+            // Going on plays the next round, which asks again.
+            Tap("cancelButton");
+            FrameLoop.RunUntil(() => Server.Requests.Count(r => r.Command == "Quest.start_round") == 2, 60);
+            Assert.Equal(2, Server.Requests.Count(r => r.Command == "Quest.start_round"));
             WaitFor<BattleRoundConfirmPopupAction>(120);
             Tap("withdrawalButton");
             WaitFor<MypageAction>();
@@ -215,20 +239,26 @@ namespace Brirezo.Tests
         public void AnUnfinishedQuestIsOfferedAtLoginAndResumesItsBattle()
         {
             Server.Edit(d => d["rpc"]["Quest.has_quest"] = true);
-            BootTo<TitleAction>();
-            Tap("clickArea");
-            Tap("WorldButtonObjs0(Clone)");
-            Tap("decisionButton");
-            WaitFor<RegistrationNameAction>();
-            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
-            Tap("confirmButton");
-            Tap("requestButton");
+            RegisterANewPlayer();
             WaitFor<QuestReopenPopupAction>();
             Tap("yesButton");
             WaitFor<BattleResultFirstPrizeAction>(120);
             Assert.True(Server.WasCalled("Quest.restore"));
             Assert.False(Server.WasCalled("Quest.battle"));
             Assert.True(Server.WasCalled("Quest.start_round"));
+        }
+
+        [Fact]
+        public void DecliningAnUnfinishedBossChallengeAtLoginFinishesItToTheResult()
+        {
+            Server.Edit(d => { d["rpc"]["Quest.has_quest"] = true; d["rpc"]["Quest.is_challenger"] = true; });
+            RegisterANewPlayer();
+            WaitFor<QuestReopenPopupAction>();
+            Tap("noButton");
+            WaitFor<BattleResultFirstPrizeAction>(60);
+            Assert.True(Server.WasCalled("Quest.finish"));
+            Assert.False(Server.WasCalled("Quest.give_up"));
+            Assert.Contains("m_titleUI: Bandits at the Mill", Game.Screen());
         }
 
         [Fact]
@@ -300,14 +330,7 @@ namespace Brirezo.Tests
         public void EscapingTheBattlefieldGivesUpAndAnUnfinishedOneIsOfferedAtLogin()
         {
             Server.Edit(d => d["rpc"]["Battlefield.exists"] = true);
-            BootTo<TitleAction>();
-            Tap("clickArea");
-            Tap("WorldButtonObjs0(Clone)");
-            Tap("decisionButton");
-            WaitFor<RegistrationNameAction>();
-            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
-            Tap("confirmButton");
-            Tap("requestButton");
+            RegisterANewPlayer();
             WaitFor<BattlefieldRestorePopupAction>();
             Tap("restartButton");
             WaitFor<BattlefieldMapAction>();
@@ -344,6 +367,9 @@ namespace Brirezo.Tests
             Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.enter" && r.Args.ToJsonString() == "[1,0,[]]");
             WaitFor<LargeBossResultAction>(120);
             Assert.True(Server.WasCalled("LargeBoss.end_round"));
+            // The first clear's prize comes before the records.
+            Assert.DoesNotContain("text_level", Game.Screen());
+            Tap("nextButton");
             screen = Game.Screen();
             Assert.Contains("text_level: 5", screen);
             Assert.Contains("text_round: 1", screen);
@@ -363,6 +389,22 @@ namespace Brirezo.Tests
             Tap("ButtonEnter");
             WaitFor<LargeBossReturnPopupAction>();
             Assert.False(Server.WasCalled("LargeBoss.enter"));
+            Tap("ConfirmButton");
+            WaitFor<MypageAction>();
+        }
+
+        [Fact]
+        public void AnEventsHowToButtonShowsItsHowToImageUntilClosed()
+        {
+            Server.Edit(d => { d["user"]["status"]["events"] = new System.Text.Json.Nodes.JsonArray("16102801"); d["user"]["status"]["event_swf"] = new System.Text.Json.Nodes.JsonObject { ["16102801"] = "16102801" }; });
+            LoginToMypage();
+            Tap("EventButtonPlayer(Clone)");
+            WaitFor<Event16102801Action>();
+            Tap("HowToButton");
+            // The close button answers once the event's how-to image is taken from the cache.
+            WaitFor<HowToPopupAction>();
+            Tap("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is HowToPopupAction);
         }
 
         [Fact]
@@ -386,7 +428,7 @@ namespace Brirezo.Tests
         }
 
         [Fact]
-        public void TheDungeonWalksToAMonsterFightsItAndClearsTheFloor()
+        public void TheDungeonWalksToAMonsterFightsItAndClearsTheFloorAndAMission()
         {
             LoginToMypage();
             TapMenu("Dungeon");
@@ -402,12 +444,16 @@ namespace Brirezo.Tests
             Assert.Contains(Server.Requests, r => r.Command == "Dungeon.enter" && r.Args.ToJsonString() == "[1101,1,0,2,0,false]");
             WaitFor<DungeonBattleAction>(120);
             Assert.Contains(Server.Requests, r => r.Command == "Dungeon.move" && r.Args.ToJsonString() == "[2]");
-            FrameLoop.RunUntil(() => Server.WasCalled("Dungeon.finish") && !Game.OpenActions().OfType<DungeonBattleAction>().Any(), 240);
+            WaitFor<DungeonMissionCompleteAction>(240);
             Assert.True(Server.WasCalled("Dungeon.end_round"));
             Assert.True(Server.WasCalled("Dungeon.finish"));
             Assert.DoesNotContain(Game.OpenActions(), a => a is DungeonBattleAction);
-            Game.Settle();
-            // The floor is read again once it is cleared.
+            // The newly attained mission is confirmed and its prize shown before the floor is read again.
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.confirm_mission" && r.Args.ToJsonString() == "[1101,1]");
+            Tap("buttonUI");
+            Assert.Contains("itemNameUI: Moss Lantern", Game.Screen());
+            Assert.Equal(1, Server.Requests.Count(r => r.Command == "Dungeon.get_floor"));
+            Tap("NextButton");
             Assert.Equal(2, Server.Requests.Count(r => r.Command == "Dungeon.get_floor"));
         }
 
@@ -415,14 +461,7 @@ namespace Brirezo.Tests
         public void TheDungeonHowToOpensAndAnUnfinishedDungeonCanBeGivenUpAtLogin()
         {
             Server.Edit(d => d["rpc"]["Dungeon.exists"] = true);
-            BootTo<TitleAction>();
-            Tap("clickArea");
-            Tap("WorldButtonObjs0(Clone)");
-            Tap("decisionButton");
-            WaitFor<RegistrationNameAction>();
-            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
-            Tap("confirmButton");
-            Tap("requestButton");
+            RegisterANewPlayer();
             WaitFor<DungeonReopenPopupAction>();
             Tap("noButton");
             WaitFor<MypageAction>();
@@ -467,17 +506,173 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void TheGateShowsItsSavedEquipmentAndAtLevelOneAsksAboutAnEmptySlot()
+        {
+            Server.Edit(d =>
+            {
+                d["rpc"]["LargeBoss.get"]["next_level"] = "1";
+                d["rpc"]["LargeBoss.get"]["temporarily_equipments"] = new System.Text.Json.Nodes.JsonArray(d["rpc"]["LargeBoss.get"]["equipments"][0].DeepClone());
+            });
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            FrameLoop.Run(30);
+            Tap("Fixed_On");
+            WaitFor<LargeBossGateFixedPopupAction>();
+            Assert.Contains("text_equipment_name: Night Blade", Game.Screen());
+            Assert.Contains("text_LV: Lv3", Game.Screen());
+            Tap("confirmButton");
+            Assert.DoesNotContain("LargeBossGateFixedPopupView", Game.Screen());
+
+            FrameLoop.Run(30);
+            Tap("ButtonEnter");
+            WaitFor<LargeBossGateNoSetCheckPopupAction>();
+            Tap("ConfirmButton");
+            WaitFor<QuestDeckPopupAction>();
+        }
+
+        [Fact]
+        public void AGrownEquipmentIsChosenAgainstTheSavedOneBeforeItIsSaved()
+        {
+            Server.Edit(d =>
+            {
+                var eq = d["rpc"]["LargeBoss.get"]["equipments"][0];
+                var notice = new System.Text.Json.Nodes.JsonObject { ["result_type"] = "level_up", ["equipment"] = eq.DeepClone(), ["temporarily_equipment"] = eq.DeepClone() };
+                notice["temporarily_equipment"]["equipment_level"] = "2";
+                d["rpc"]["LargeBoss.delete_equipment_notice"] = notice.DeepClone();
+                d["rpc"]["LargeBoss.get_equipment_notice"] = notice;
+            });
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossGateGrowPopupAction>();
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            Tap("confirmButton");
+            WaitFor<LargeBossChoiceEquipmentPopupAction>();
+            Assert.True(Server.WasCalled("LargeBoss.delete_equipment_notice"));
+            Assert.Contains("Lv_NowVal: 3", Game.Screen());
+            Assert.Contains("Lv_NowVal: 2", Game.Screen());
+            Tap("growthEqButton");
+            WaitFor<LargeBossChoicedPopupAction>();
+            Tap("DecideButton");
+            Tap("ConfirmButton");
+            Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.choice_equipment_save" && r.Args.ToJsonString() == "[true]");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is LargeBossGateGrowPopupAction);
+        }
+
+        [Fact]
+        public void ARerollWithItsItemsRerollsTheEquipmentAndShowsTheNewGrowth()
+        {
+            Server.Edit(d =>
+            {
+                var notice = System.Text.Json.Nodes.JsonNode.Parse("{\"result_type\": \"level_up\", \"reroll_data\": {\"need_item\": {\"item_id\": 70101, \"need_quantity\": \"1\"}, \"has_item\": {\"item_id\": 70101, \"quantity\": \"2\"}, \"can_reroll_count\": 3, \"reroll_count\": 1}}");
+                notice["equipment"] = d["rpc"]["LargeBoss.get"]["equipments"][0].DeepClone();
+                d["rpc"]["LargeBoss.reroll_equipment"] = notice.DeepClone();
+                d["rpc"]["LargeBoss.reroll_equipment"]["result_type"] = "reroll";
+                d["rpc"]["LargeBoss.reroll_equipment"]["equipment"]["attack"] = "150";
+                d["rpc"]["LargeBoss.get_equipment_notice"] = notice;
+            });
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossGateGrowPopupAction>();
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            Tap("rerollButton");
+            WaitFor<LargeBossRerollConfirmPopupAction>();
+            Assert.Contains("text_haveItemCount: 2", Game.Screen());
+            Tap("RerollConfirmButton");
+            FrameLoop.RunUntil(() => Server.WasCalled("LargeBoss.reroll_equipment"), 10);
+            WaitFor<LargeBossGateGrowPopupAction>();
+            Assert.Contains("texts_val0: 150", Game.Screen());
+            Assert.False(Server.WasCalled("ItemQuicklyShop.get_lineup"));
+        }
+
+        [Fact]
+        public void ARerollWithoutItsItemOpensTheShopWhereMagicBuysThem()
+        {
+            Server.Edit(d =>
+            {
+                d["rpc"]["LargeBoss.get_equipment_notice"] = System.Text.Json.Nodes.JsonNode.Parse("{\"result_type\": \"level_up\", \"reroll_data\": {\"need_item\": {\"item_id\": 70101, \"need_quantity\": \"1\"}, \"has_item\": false, \"can_reroll_count\": 3, \"reroll_count\": 1}}");
+                d["rpc"]["LargeBoss.get_equipment_notice"]["equipment"] = d["rpc"]["LargeBoss.get"]["equipments"][0].DeepClone();
+                d["new_user"]["resources"]["magic"] = 100;
+            });
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossGateGrowPopupAction>();
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            Assert.Contains("text_CanRerollCount: 2", Game.Screen());
+            Tap("rerollButton");
+            WaitFor<LargeBossRerollConfirmPopupAction>();
+            Assert.Contains("text_haveItemCount: 0", Game.Screen());
+            Tap("RerollConfirmButton");
+            WaitFor<LargeBossGateRerollShopAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "ItemQuicklyShop.get_lineup" && r.Args.ToJsonString() == "[70101]");
+            Assert.Contains("magicNeedCount: 20", Game.Screen());
+            Tap("plusButton");
+            Tap("replaceButton");
+            WaitFor<LargeBossGateRerollShopConfirmAction>();
+            Assert.Contains("txt_itemCount:  x5", Game.Screen());
+            Assert.Contains("needMagicCount: 90", Game.Screen());
+            // With enough magic the buy button buys them; the shop closes and the grow popup reads its notice again.
+            Tap("button");
+            Assert.Contains(Server.Requests, r => r.Command == "ItemQuicklyShop.buy" && r.Args.ToJsonString() == "[70101,5]");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is LargeBossGateRerollShopAction);
+            Assert.Equal(2, Server.Requests.Count(r => r.Command == "LargeBoss.get_equipment_notice"));
+        }
+
+        [Fact]
+        public void AClosedSeasonLetsThePlayerKeepTheSavedEquipmentAtMyPage()
+        {
+            Server.Edit(d =>
+            {
+                var eq = d["rpc"]["LargeBoss.get"]["equipments"][0];
+                d["rpc"]["LargeBoss.close_season"] = new System.Text.Json.Nodes.JsonObject { ["80001"] = new System.Text.Json.Nodes.JsonObject { ["current_equipment"] = eq.DeepClone(), ["temporarily_equipment"] = eq.DeepClone() } };
+                d["rpc"]["LargeBoss.close_season"]["80001"]["temporarily_equipment"]["equipment_level"] = "2";
+            });
+            LoginToMypage();
+            // The season's grown equipment and the saved one are offered side by side.
+            WaitFor<LargeBossCloseSeasonChoicePopupAction>();
+            Assert.Contains("text_LV: Lv3", Game.Screen());
+            Assert.Contains("text_LV: Lv2", Game.Screen());
+            Tap("savedEqButton");
+            WaitFor<LargeBossChoicedPopupAction>();
+            Tap("DecideButton");
+            WaitFor<LargeBossCloseSeasonPopupAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.choice_finish_equipment_save" && r.Args.ToJsonString() == "[80001,true]");
+            Assert.Contains("text_ItemLv:  Lv4", Game.Screen());
+            Server.Edit(d => d["rpc"]["LargeBoss.close_season"] = false);
+            Tap("ConfirmButton");
+            WaitFor<MypageAction>();
+            Assert.DoesNotContain("LargeBossCloseSeasonPopupView", Game.Screen());
+        }
+
+        [Fact]
+        public void AnUnfinishedLargeBossBattleResumesAtLoginToItsResult()
+        {
+            Server.Edit(d =>
+            {
+                d["rpc"]["LargeBoss.exists"] = true;
+                var restore = d["rpc"]["LargeBoss.restore"] = d["rpc"]["LargeBoss.enter"].DeepClone();
+                restore["deck_index"] = 0;
+                restore["is_battle"] = true;
+                restore["lose"] = false;
+            });
+            RegisterANewPlayer();
+            WaitFor<LargeBossReopenPopupAction>();
+            Tap("yesButton");
+            WaitFor<LargeBossResultAction>(120);
+            Assert.True(Server.WasCalled("LargeBoss.restore"));
+            Assert.False(Server.WasCalled("LargeBoss.enter"));
+            Assert.True(Server.WasCalled("LargeBoss.finish"));
+        }
+
+        [Fact]
         public void AnUnfinishedLargeBossBattleCanBeGivenUpAtLogin()
         {
             Server.Edit(d => d["rpc"]["LargeBoss.exists"] = true);
-            BootTo<TitleAction>();
-            Tap("clickArea");
-            Tap("WorldButtonObjs0(Clone)");
-            Tap("decisionButton");
-            WaitFor<RegistrationNameAction>();
-            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
-            Tap("confirmButton");
-            Tap("requestButton");
+            RegisterANewPlayer();
             WaitFor<LargeBossReopenPopupAction>();
             Tap("noButton");
             WaitFor<LargeBossGateAction>();
