@@ -493,6 +493,7 @@ namespace Brirezo.Tests
         [Fact]
         public void NoEventButtonWhileNoEventRuns()
         {
+            Server.Edit(d => d["user"]["status"]["events"] = new JsonArray());
             LoginToMypage();
             Assert.Equal(0, Game.Find("EventButtonPlayer(Clone)"));
         }
