@@ -16,12 +16,7 @@ namespace Brirezo.Tests
         /// <summary>Runs this event for the player, logs in and taps its button on my page.</summary>
         T OpenEvent<T>(string id, int magic = 0) where T : Core.Action
         {
-            Server.Edit(d =>
-            {
-                var status = (JsonObject)d["user"]["status"];
-                status["events"] = new JsonArray(id);
-                status["event_swf"] = new JsonObject { [id] = "sp_event_" + id };
-            });
+            Running(id);
             LoginToMypage();
             // The new account's resources are set on creation; the next answer carries these.
             Server.Edit(d => d["user"]["resources"]["magic"] = magic);
@@ -90,8 +85,7 @@ namespace Brirezo.Tests
             See("glassQuantity: 45");
             Tap("shortBowButton");
             // The target's button is the one under its image.
-            Assert.True(Game.Click(Game.Controls().IndexOf(shooting.view.centerImage.GetComponentInChildren<UnityEngine.UI.Button>().gameObject) + 1));
-            Game.Settle();
+            TapObject(shooting.view.centerImage.GetComponentInChildren<UnityEngine.UI.Button>().gameObject);
             Wait(() => Server.WasCalled("Event15073101.play"), "no shot was sent");
             Assert.Equal("[1,0]", Server.Requests.Single(r => r.Command == "Event15073101.play").Args.ToJsonString());
             WaitFor<ShootingSuccessAction>();
@@ -493,7 +487,7 @@ namespace Brirezo.Tests
         [Fact]
         public void NoEventButtonWhileNoEventRuns()
         {
-            Server.Edit(d => d["user"]["status"]["events"] = new JsonArray());
+            Running();
             LoginToMypage();
             Assert.Equal(0, Game.Find("EventButtonPlayer(Clone)"));
         }

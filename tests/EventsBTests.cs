@@ -12,19 +12,6 @@ namespace Brirezo.Tests
     {
         public EventsBTests(ServerFixture f) : base(f) { }
 
-        // Runs these events for the user (as the server's status says) before the login.
-        void Running(params string[] ids)
-        {
-            Server.Edit(d =>
-            {
-                var status = d["user"]["status"];
-                status["events"] = new JsonArray(ids.Select(i => (JsonNode)i).ToArray());
-                var swf = new JsonObject();
-                foreach (var i in ids) swf[i] = i;
-                status["event_swf"] = swf;
-            });
-        }
-
         void Answer(string command, string json) { Server.Edit(d => d["rpc"][command] = JsonNode.Parse(json)); }
 
         T Open<T>(string id) where T : Core.Action
@@ -36,15 +23,6 @@ namespace Brirezo.Tests
         }
 
         // Taps the n-th control (from 1) of this name.
-        static void TapNth(string name, int n)
-        {
-            var controls = Game.Controls();
-            int index = controls.Select((c, i) => new { c, i }).Where(x => x.c.name == name).Select(x => x.i + 1).ElementAtOrDefault(n - 1);
-            Assert.True(index > 0, name + " #" + n + " is not on the screen:\n" + Game.Screen());
-            Assert.True(Game.Click(index));
-            Game.Settle();
-        }
-
         static void Frames(int n) { FrameLoop.Run(n); Game.Settle(); }
 
         static void Shows(params string[] texts)
@@ -83,7 +61,7 @@ namespace Brirezo.Tests
             Tap("WomenButton");
             WaitFor<Event16102801WomenBathTopAction>();
             Shows("bathCount: 1/16", "unitNameUI: Dana", "入浴中 残り25分");
-            TapNth("button", 2);    // Alice, level 20 (the list is sorted by level)
+            TapNth("button", 1);    // Alice, level 20 (the list is sorted by level)
             Shows("bathCount: 2/16", "unitNameUI: Alice");
             Server.ClearRequests();
             Tap("bathInButton");
@@ -113,10 +91,10 @@ namespace Brirezo.Tests
 
             Tap("WomenButton");
             WaitFor<Event16102801WomenBathTopAction>();
-            TapNth("button", 3);    // Cora is resting
+            TapNth("button", 2);    // Cora is resting
             WaitFor<Event16102801WomenReturnAction>();
             Shows("time: 50分", "itemName: フルーツ牛乳", "itemCarryCount: 4");
-            TapNth("button", 2);
+            TapNth("button", 1);
             Tap("returnButton");
             WaitFor<Event16102801WomenReturnResultAction>();
             Sent("Event16102801.skip_break_time", "[[3]]");
@@ -138,7 +116,7 @@ namespace Brirezo.Tests
 
             Tap("WomenButton");
             WaitFor<Event16102801WomenBathTopAction>();
-            TapNth("button", 2);
+            TapNth("button", 1);
             Tap("bathInButton");
             Shows("入浴できる社員がいません");
             Assert.Contains(Game.OpenActions(), a => a is Event16102801WomenBathTopAction);
@@ -149,7 +127,7 @@ namespace Brirezo.Tests
         {
             Open<Event16120901Action>("16120901");
             Shows("Text_CounterValue: 0");
-            TapNth("myBt", 3);      // +10
+            TapNth("myBt", 2);      // +10
             Shows("Text_CounterValue: 10");
             Tap("EnterButton");
             Sent("Event16120901.hang_down_oil", "[10]");
@@ -177,7 +155,7 @@ namespace Brirezo.Tests
             Tap("AssignButton");
             WaitFor<Event16122801AssignPopupAction>();
             Shows("unitNameUI: Cora");
-            TapNth("button", 1);    // Dana
+            TapNth("button", 0);    // Dana
             Sent("Event16122801.assign", "[[3,4]]");
             Tap("closeButton");
             Tap("startButton");
@@ -201,7 +179,7 @@ namespace Brirezo.Tests
             WaitFor<Event16122801ResultDeckAction>();
             Shows("unitName: Cora");
             Frames(300);
-            TapNth("nextButton", 2);
+            TapNth("nextButton", 1);
             Assert.DoesNotContain(Game.OpenActions(), a => a is Event16122801ResultDeckAction);
             Assert.True(Server.WasCalled("Event16122801.finish_conquest"));
         }
@@ -237,11 +215,11 @@ namespace Brirezo.Tests
             Open<Event17010101Action>("17010101");
             Assert.True(Server.WasCalled("Event17010101.save_enter_log"));
             Shows("needCount: 30", "needCount: 20000");
-            TapNth("detailButton", 1);
+            TapNth("detailButton", 0);
             WaitFor<Event17010101LuckybagDetailAction>();
             Shows("・福袋の衣装 x1", "・魔法石 x5");
             Tap("closeButton");
-            TapNth("buyButton", 1);
+            TapNth("buyButton", 0);
             WaitFor<Event17010101LuckybagConfirmAction>();
             Tap("itemOrderButton");
             WaitFor<Event17010101LuckybagResultAction>();
@@ -265,14 +243,14 @@ namespace Brirezo.Tests
             Server.Edit(d => d["new_user"]["resources"]["magic"] = 20);
             Answer("Event17010101.buy", "{\"result\":true,\"error_code\":2}");
             Open<Event17010101Action>("17010101");
-            TapNth("buyButton", 3);     // sold out
+            TapNth("buyButton", 2);     // sold out
             Assert.DoesNotContain(Game.OpenActions(), a => a is Event17010101LuckybagConfirmAction);
-            TapNth("buyButton", 1);     // 30 stones, 20 held
+            TapNth("buyButton", 0);     // 30 stones, 20 held
             WaitFor<Event17010101LuckybagConfirmAction>();
             Shows("haveCount: 20");
             Assert.Contains("itemOrderButton (disabled)", Game.Screen());
             Tap("closeButton");
-            TapNth("buyButton", 2);     // 10 stones
+            TapNth("buyButton", 1);     // 10 stones
             Tap("itemOrderButton");
             Shows("購入エラー");
         }
@@ -283,12 +261,12 @@ namespace Brirezo.Tests
             Open<Event17022401Action>("17022401");
             Frames(700);
             Shows("EventResourceCount_text: 25", "txt_food: 100", "txt_money: 1,500");
-            TapNth("enterbutton", 2);   // page 2's bookmark
+            TapNth("enterbutton", 1);   // page 2's bookmark
             Frames(900);
             Shows("txt_food: 250", "txt_money: 1,200");
             Assert.DoesNotContain("txt_food: 100", Game.Screen());
 
-            TapNth("enterbutton", 3);   // the shop's bookmark
+            TapNth("enterbutton", 2);   // the shop's bookmark
             WaitFor<Event17022401ShopPopupAction>();
             Shows("goodsName: アリスのリボン", "eventPointCount: 25");
             Tap("orderButton");
@@ -302,7 +280,7 @@ namespace Brirezo.Tests
         {
             Open<Event17022401Action>("17022401");
             Frames(700);
-            TapNth("enterButton", 1);
+            TapNth("enterButton", 0);
             WaitFor<QuestDeckPopupAction>();
             Shows("titletext: 不思議の国の入口");
         }
@@ -329,7 +307,7 @@ namespace Brirezo.Tests
                                          new { n = 1, item = "goodsName: 雪の結晶", points = "eventPointCount: 18", cmd = "Event17113001.buy", args = "[1711300101,1,{\"40058001\":\"6\"}]" } })
             {
                 WaitFor<MypageAction>();
-                TapNth("EventButtonPlayer(Clone)", shop.n);
+                TapNth("EventButtonPlayer(Clone)", shop.n - 1);
                 Tap("ShopButton");
                 Shows(shop.item, shop.points);
                 Tap("orderButton");
@@ -365,7 +343,7 @@ namespace Brirezo.Tests
             WaitFor<Event17053101ShipmentPopupAction>();
             Shows("txt_Name: パン屋 様", "txt_need_drink: 200");
             Assert.Contains("ButtonEnter (disabled)", Game.Screen());   // 120 drinks, 200 needed
-            TapNth("ButtonDetail", 1);
+            TapNth("ButtonDetail", 0);
             Shows("txt_description: パン屋への出荷依頼", "txt_money: 800");
         }
 
@@ -396,22 +374,22 @@ namespace Brirezo.Tests
         {
             Open<Event17072801Action>("17072801");
             Shows("text_fuel_Count: 12", "text_BakeCounter: 0");
-            TapNth("bts0", 3);      // grill 3 is baked
+            TapNth("bts0", 2);      // grill 3 is baked
             WaitFor<Event17072801FinishPopupAction>();
             Shows("text_ItemName_Before: 小麦粉 x5", "text_ItemName_After: 焼きたてパン x2");
             Sent("Event16072901.finish_baked", "[3]");
             Tap("ItemConfirmButton");
 
-            TapNth("bts0", 1);      // grill 1 is empty
+            TapNth("bts0", 0);      // grill 1 is empty
             WaitFor<Event17072801ItemPopupAction>();
-            TapNth("button", 1);
+            TapNth("button", 0);
             Shows("text_have: 8", "text_need: 5");
             Tap("bakeButton");
             Tap("confirmButton");
             Sent("Event16072901.set_grill_item", "[1,17072811,8]");
             Frames(500);
 
-            TapNth("bts0", 2);      // grill 2 is baking
+            TapNth("bts0", 1);      // grill 2 is baking
             WaitFor<Event17072801SkipConfirmPopupAction>();
             Shows("needCount_Stone: 3", "haveCount_Item: 2");
             Tap("ItemConfirm");
@@ -424,9 +402,9 @@ namespace Brirezo.Tests
         {
             Server.Edit(d => d["new_user"]["resources"]["magic"] = 5);
             Open<Event17072801Action>("17072801");
-            TapNth("bts0", 5);      // grill 5 opens after 10 bakes
+            TapNth("bts0", 4);      // grill 5 opens after 10 bakes
             Shows("needCount: 10");
-            TapNth("bts0", 7);      // the stone grill
+            TapNth("bts0", 6);      // the stone grill
             WaitFor<Event17072801StoneBakeConfirmPopupAction>();
             Shows("text_haveCount: 5", "text_needCount: 1");
             Tap("confirmButton");

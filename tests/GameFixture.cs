@@ -62,17 +62,65 @@ namespace Brirezo.Tests
             Headless.Game.Settle();
         }
 
-        /// <summary>Starts as a new player, registers a name and waits for my page.</summary>
-        protected Views.MypageAction LoginToMypage()
+        /// <summary>Taps this object of the screen and lets the game settle.</summary>
+        protected static void TapObject(GameObject go)
+        {
+            int n = Headless.Game.Controls().IndexOf(go) + 1;
+            Assert.True(n > 0, go.name + " is not on the screen:\n" + Headless.Game.Screen());
+            Assert.True(Headless.Game.Click(n));
+            Headless.Game.Settle();
+        }
+
+        /// <summary>Taps the control of this name that comes nth (from 0) on the screen.</summary>
+        protected static void TapNth(string name, int nth)
+        {
+            var found = Headless.Game.Controls().Where(c => c.name == name).ToList();
+            Assert.True(nth < found.Count, name + " #" + nth + " is not on the screen:\n" + Headless.Game.Screen());
+            TapObject(found[nth]);
+        }
+
+        /// <summary>Taps the my page side menu button that opens this screen ("Deck", "AllUnit"...).</summary>
+        protected static void OpenFromMenu(string name)
+        {
+            TapNth("StandardButtonPlayer(Clone)", Array.IndexOf(UnityEngine.Object.FindObjectOfType<Views.Mypage.LeftMenu>().getLeftButtonList(), name));
+        }
+
+        // Runs these events for the user (as the server's status says) before the login.
+        protected void Running(params string[] ids)
+        {
+            Server.Edit(d =>
+            {
+                var status = d["user"]["status"];
+                status["events"] = new System.Text.Json.Nodes.JsonArray(ids.Select(i => (System.Text.Json.Nodes.JsonNode)i).ToArray());
+                var swf = new System.Text.Json.Nodes.JsonObject();
+                foreach (var i in ids) swf[i] = i;
+                status["event_swf"] = swf;
+            });
+        }
+
+        /// <summary>Starts as a new player (logged in as a guest) up to the name entry.</summary>
+        protected Views.RegistrationNameAction ReachNameEntry()
         {
             BootTo<Views.TitleAction>();
             Tap("clickArea");
             Tap("WorldButtonObjs0(Clone)");
             Tap("decisionButton");
-            WaitFor<Views.RegistrationNameAction>();
+            return WaitFor<Views.RegistrationNameAction>();
+        }
+
+        /// <summary>Starts as a new player up to the end of the name registration, where unfinished battles are offered.</summary>
+        protected void RegisterANewPlayer()
+        {
+            ReachNameEntry();
             Assert.True(Headless.Game.Type(Headless.Game.Find("nameField"), "たろう"));
             Tap("confirmButton");
             Tap("requestButton");
+        }
+
+        /// <summary>Starts as a new player, registers a name and waits for my page.</summary>
+        protected Views.MypageAction LoginToMypage()
+        {
+            RegisterANewPlayer();
             return WaitFor<Views.MypageAction>();
         }
 

@@ -14,16 +14,6 @@ namespace Brirezo.Tests
     {
         public HomeTests(ServerFixture f) : base(f) { }
 
-        /// <summary>Taps the k-th control (1-based) of this name, for lists of like rows.</summary>
-        static void TapNth(string name, int k)
-        {
-            var controls = Game.Controls();
-            int seen = 0;
-            for (int i = 0; i < controls.Count; i++)
-                if (controls[i].name == name && ++seen == k) { Assert.True(Game.Click(i + 1)); Game.Settle(); return; }
-            Assert.Fail(name + " #" + k + " is not on the screen:\n" + Game.Screen());
-        }
-
         [Fact]
         public void RegistrationSwitchesToTheOtherSaveData()
         {
@@ -153,10 +143,9 @@ namespace Brirezo.Tests
         [Fact]
         public void MyPageTakesTheEventsLooksAndOpensTheEvent()
         {
+            Running("17083101");
             Server.Edit(d =>
             {
-                d["user"]["status"]["events"] = System.Text.Json.Nodes.JsonNode.Parse("[\"17083101\"]");
-                d["user"]["status"]["event_swf"] = System.Text.Json.Nodes.JsonNode.Parse("{\"17083101\":\"sp_event_17083101\"}");
                 d["rpc"]["Event.get_looks"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"object_name\":\"backgroundImage\",\"replacement_name\":\"xmas\"},{\"object_name\":\"bgm\",\"replacement_name\":\"xmas\"}]");
                 d["asset_bundles"].AsArray().Add("LwfdatasEvent/17083101");
                 d["asset_bundles"].AsArray().Add("MypageBackground/bg_mypage_xmas_01");
@@ -176,10 +165,9 @@ namespace Brirezo.Tests
         public void BirthdayPopupCongratulatesThenHandsOverThePresent()
         {
             // The popup belongs to the third-anniversary event's screen, reached from my page.
+            Running("17083101");
             Server.Edit(d =>
             {
-                d["user"]["status"]["events"] = System.Text.Json.Nodes.JsonNode.Parse("[\"17083101\"]");
-                d["user"]["status"]["event_swf"] = System.Text.Json.Nodes.JsonNode.Parse("{\"17083101\":\"sp_event_17083101\"}");
                 d["rpc"]["Event17083101.get"] = System.Text.Json.Nodes.JsonNode.Parse("{\"bg_img_name\":\"bg_01\",\"count\":3,\"vote_type\":0,\"is_birth_day\":true}");
                 d["rpc"]["Event17083101.save_enter_log"] = null;
                 d["rpc"]["Event17083101.get_special_present"] = System.Text.Json.Nodes.JsonNode.Parse("{\"item_name\":\"Cake\",\"quantity\":1,\"image_id\":1}");
@@ -227,7 +215,7 @@ namespace Brirezo.Tests
             Assert.Contains("title: Login bonus", screen);
             Assert.Contains("period: 2018年01月15日 / 23:59:59", screen);
             Assert.Contains("title: Welcome gift", screen);
-            TapNth("confirmButton", 1);
+            TapNth("confirmButton", 0);
             WaitFor<MailDetailAction>();
             Assert.Contains("content: Thank you for playing. / Here is your gift.", Game.Screen());
             Assert.Contains(Server.Requests, r => r.Command == "MailBox.open" && r.Args[0].ToString() == "501");
@@ -269,7 +257,7 @@ namespace Brirezo.Tests
             Assert.True(Server.WasCalled("Achievement.get_all"));
             Tap("framechanege_btn_on0");
             Tap("SelectButton");
-            TapNth("SelectButton", 2);
+            TapNth("SelectButton", 1);
             var screen = Game.Screen();
             Assert.Contains("Name_txt: First Steps", screen);
             Assert.Contains("condition_txt: Do First Steps", screen);
@@ -290,8 +278,7 @@ namespace Brirezo.Tests
             Assert.True(Server.WasCalled("BgmPlayer.get_bgm_list"));
             Assert.Equal(3, Game.Controls().Count(c => c.name == "ButtonUI"));
             var xmas = Object.FindObjectsOfType<BgmPlayerItem>().First(i => i.getBgmFileName() == "xmas");
-            Assert.True(Game.Click(Game.Controls().IndexOf(xmas.GetComponentInChildren<Button>().gameObject) + 1));
-            Game.Settle();
+            TapObject(xmas.GetComponentInChildren<Button>().gameObject);
             Tap("closeButton");
             Assert.Contains(Server.Requests, r => r.Command == "BgmPlayer.update" && r.Args[0].ToString() == "xmas");
             Assert.Equal("xmas", Or.DI.Container.Get<Core.Engine>().user.status.bgm);
@@ -339,20 +326,20 @@ namespace Brirezo.Tests
             // Only the shelves the player has cards on are offered.
             Assert.True(Game.Find("collaboStaffButton") > 0);
             Assert.Equal(0, Game.Find("specialStaffButton"));
-            TapNth("button", 1);
+            TapNth("button", 0);
             WaitFor<CollectionDetailAction>();
             var screen = Game.Screen();
             Assert.Contains("cardName: Alice the Swordswoman", screen);
             Assert.Contains("voiceActor: Voice of Alice", screen);
-            TapNth("photoScaleButton", 2);
+            TapNth("photoScaleButton", 1);
             var photo = WaitFor<PhotoScalingAction>();
             Assert.Equal("full", photo.view.image.sprite.name);
             Tap("closeButton");
-            TapNth("signScaleButton", 2);
+            TapNth("signScaleButton", 1);
             WaitFor<SignScalingAction>();
             Assert.Contains("fullname: Alice the Swordswoman", Game.Screen());
             Tap("closeButton");
-            TapNth("giftButton", 2);
+            TapNth("giftButton", 1);
             WaitFor<CollectionGiftAction>();
             Tap("honmeiButton");
             WaitFor<CollectionGift15021402Action>();
@@ -482,8 +469,8 @@ namespace Brirezo.Tests
             LoginToMypage();
             Tap("collectionListButton");
             Tap("CollectionButton");
-            TapNth("button", 1);
-            TapNth("giftButton", 2);
+            TapNth("button", 0);
+            TapNth("giftButton", 1);
             WaitFor<CollectionGiftAction>();
             Tap("xmasPresent2016Button");
             WaitFor<TalkAction>();

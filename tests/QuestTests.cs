@@ -18,50 +18,16 @@ namespace Brirezo.Tests
             Server.Edit(d => { foreach (var flag in new[] { "is_battlefield_opened", "is_dungeon_opened", "is_large_boss_opened", "is_large_boss_available" }) d["user"]["status"][flag] = true; });
         }
 
-        // The my page side menu's buttons, in the order Views/Mypage/LeftMenu lists them.
-        static readonly string[] s_menu = { "Quest", "Deck", "Territory", "AllUnit", "Dungeon", "BattlefieldTop", "Compose" };
-
-        static void TapMenu(string name)
-        {
-            var buttons = Game.Controls().Where(c => c.name == "StandardButtonPlayer(Clone)").ToList();
-            Assert.True(Game.Click(Game.Controls().IndexOf(buttons[Array.IndexOf(s_menu, name)]) + 1));
-            Game.Settle();
-        }
-
         /// <summary>Taps a control that has no caption of its own: the button of the first open part of this kind.</summary>
         static void TapPart<T>(Func<T, Component> button, int nth = 0) where T : Component
         {
-            var part = UnityEngine.Object.FindObjectsOfType<T>().ElementAt(nth);
-            int n = Game.Controls().IndexOf(button(part).gameObject) + 1;
-            Assert.True(n > 0, typeof(T).Name + " has no control on the screen:\n" + Game.Screen());
-            Assert.True(Game.Click(n));
-            Game.Settle();
-        }
-
-        static void TapNth(string name, int nth)
-        {
-            var found = Game.Controls().Where(c => c.name == name).ElementAt(nth);
-            Assert.True(Game.Click(Game.Controls().IndexOf(found) + 1));
-            Game.Settle();
-        }
-
-        /// <summary>Starts as a new player up to the end of the name registration, where unfinished battles are offered.</summary>
-        void RegisterANewPlayer()
-        {
-            BootTo<TitleAction>();
-            Tap("clickArea");
-            Tap("WorldButtonObjs0(Clone)");
-            Tap("decisionButton");
-            WaitFor<RegistrationNameAction>();
-            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
-            Tap("confirmButton");
-            Tap("requestButton");
+            TapObject(button(UnityEngine.Object.FindObjectsOfType<T>().ElementAt(nth)).gameObject);
         }
 
         QuestAction OpenQuests()
         {
             LoginToMypage();
-            TapMenu("Quest");
+            OpenFromMenu("Quest");
             return WaitFor<QuestAction>();
         }
 
@@ -289,7 +255,7 @@ namespace Brirezo.Tests
         public void TheBattlefieldRunsFromTheTopThroughTheMapAndItsBattlesToTheResult()
         {
             LoginToMypage();
-            TapMenu("BattlefieldTop");
+            OpenFromMenu("BattlefieldTop");
             WaitFor<BattlefieldTopAction>();
             Assert.True(Server.WasCalled("Battlefield.get_areas"));
             TapPart<Views.BattlefieldTop.BattlefieldAreaButton>(b => (Button)typeof(Views.BattlefieldTop.BattlefieldAreaButton)
@@ -396,7 +362,7 @@ namespace Brirezo.Tests
         [Fact]
         public void AnEventsHowToButtonShowsItsHowToImageUntilClosed()
         {
-            Server.Edit(d => { d["user"]["status"]["events"] = new System.Text.Json.Nodes.JsonArray("16102801"); d["user"]["status"]["event_swf"] = new System.Text.Json.Nodes.JsonObject { ["16102801"] = "16102801" }; });
+            Running("16102801");
             LoginToMypage();
             Tap("EventButtonPlayer(Clone)");
             WaitFor<Event16102801Action>();
@@ -431,7 +397,7 @@ namespace Brirezo.Tests
         public void TheDungeonWalksToAMonsterFightsItAndClearsTheFloorAndAMission()
         {
             LoginToMypage();
-            TapMenu("Dungeon");
+            OpenFromMenu("Dungeon");
             WaitFor<DungeonAction>();
             Assert.True(Server.WasCalled("Dungeon.top"));
             Tap("AreaButton");
@@ -468,7 +434,7 @@ namespace Brirezo.Tests
             Assert.Contains(Server.Requests, r => r.Command == "Dungeon.give_up" && r.Args.ToJsonString() == "[-1]");
 
             Server.Edit(d => d["rpc"]["Dungeon.exists"] = false);
-            TapMenu("Dungeon");
+            OpenFromMenu("Dungeon");
             WaitFor<DungeonAction>();
             Tap("HowtoButton");
             WaitFor<DungeonHowToPopupAction>();

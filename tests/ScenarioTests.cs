@@ -15,14 +15,6 @@ namespace Brirezo.Tests
         public ScenarioTests(ServerFixture f) : base(f) { }
 
         // Taps this object (a blank list entry has no caption to find it by).
-        static void TapObject(GameObject go)
-        {
-            int n = Game.Controls().IndexOf(go) + 1;
-            Assert.True(n > 0, go.name + " is not on the screen:\n" + Game.Screen());
-            Assert.True(Game.Click(n));
-            Game.Settle();
-        }
-
         static void TapGui(string label)
         {
             Assert.True(Game.ClickGui(label), label + " is not drawn:\n" + Game.Screen());
@@ -184,7 +176,7 @@ namespace Brirezo.Tests
         {
             Server.Edit(d => d["user"]["status"]["is_dungeon_opened"] = true);
             LoginToMypage();
-            TapObject(Object.FindObjectsOfType<Brirezo.Views.Mypage.LeftMenuButton>().Select(b => b.GetComponent<UnityEngine.UI.Button>().gameObject).ElementAt(4));
+            OpenFromMenu("Dungeon");
             WaitFor<DungeonAction>();
             Tap("prologueButton");
             WaitFor<TalkAction>();
@@ -215,11 +207,7 @@ namespace Brirezo.Tests
         // need is the one the title keeps when a new player closes the name popup after logging in.
         void OpenDebugMenuLoggedIn()
         {
-            BootTo<TitleAction>();
-            Tap("clickArea");
-            Tap("WorldButtonObjs0(Clone)");
-            Tap("decisionButton");
-            WaitFor<RegistrationNameAction>();
+            ReachNameEntry();
             Tap("cancelButton");
             Tap("platformId");
             WaitFor<DebugMenuAction>();

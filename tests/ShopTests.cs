@@ -20,12 +20,6 @@ namespace Brirezo.Tests
             Game.Settle();
         }
 
-        static void Click(GameObject control)
-        {
-            Assert.True(Game.Click(Game.Controls().IndexOf(control) + 1));
-            Game.Settle();
-        }
-
         static GameObject[] Envelopes() { return Game.Controls().Where(c => c.name == "Envelope(Clone)").ToArray(); }
 
         // Starts again as the player the device remembers, up to the screen named.
@@ -59,10 +53,10 @@ namespace Brirezo.Tests
             Play(3f);
 
             var bella = Envelopes()[1];
-            Click(bella);
+            TapObject(bella);
             Assert.Contains("cardName: Bella", Game.Screen());
             Assert.Contains("jobName: Mage", Game.Screen());
-            Click(bella);
+            TapObject(bella);
             Play(2f);
             Assert.Contains("description: Bella joins the company.", Game.Screen());
             Tap("acceptButton");
@@ -83,12 +77,7 @@ namespace Brirezo.Tests
         public void AFreeDrawSkipsTheStonesAndAFullRosterStopsTheDraw()
         {
             Server.Edit(d => d["rpc"]["Gacha.can_draw_free"] = true);
-            BootTo<TitleAction>();
-            StartAgain();
-            WaitFor<RegistrationNameAction>();
-            Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
-            Tap("confirmButton");
-            Tap("requestButton");
+            RegisterANewPlayer();
             // A free draw on the first login opens the gacha before my page.
             WaitFor<GachaTopAction>();
             Play(10f);
@@ -154,17 +143,17 @@ namespace Brirezo.Tests
             Assert.Contains(Server.Requests, r => r.Command == "ItemShop.get_lineup" && r.Args[0].ToString() == "1");
 
             var rows = Game.Controls().Where(c => c.name == "plusButton").ToList();
-            Click(rows[1]);
+            TapObject(rows[1]);
             Assert.Contains("quantity: 2", Game.Screen());
-            Click(Game.Controls().Where(c => c.name == "orderButton").ToList()[1]);
+            TapNth("orderButton", 1);
             WaitFor<ShopOrderMoneyConfirmAction>();
             Assert.Contains("price: 6,000", Game.Screen());
             // 6,000 is more than the 5,000 a new player holds.
             Assert.Contains("orderButton (disabled)", Game.Screen());
             Tap("cancelButton");
 
-            Click(Game.Controls().Where(c => c.name == "minusButton").ToList()[1]);
-            Click(Game.Controls().Where(c => c.name == "orderButton").ToList()[1]);
+            TapNth("minusButton", 1);
+            TapNth("orderButton", 1);
             WaitFor<ShopOrderMoneyConfirmAction>();
             Server.ClearRequests();
             Tap("orderButton");
@@ -190,7 +179,7 @@ namespace Brirezo.Tests
             Assert.Contains("orderButton (disabled)", Game.Screen());
             Assert.Contains("quantity: 0", Game.Screen());
             // Stones are checked in the confirm: 50 is more than the 0 held.
-            Click(orders[0]);
+            TapObject(orders[0]);
             WaitFor<ShopOrderMagicConfirmAction>();
             Assert.Contains("orderButton (disabled)", Game.Screen());
             Tap("cancelButton");
@@ -199,7 +188,7 @@ namespace Brirezo.Tests
                 "[{\"item_shop_id\":104,\"name\":\"Festival Lantern\",\"type\":\"item\",\"image_id\":1003,\"description\":\"An event prize.\",\"price\":{\"5001\":12},\"new\":0,\"available_count\":4}]"));
             Server.ClearRequests();
             var tab = Game.Controls().Last(c => c.GetComponents<Component>().Any(x => x is UnityEngine.UI.Button) && c.transform.parent != null && c.transform.parent.GetComponent<Brirezo.View.Shop.ShopEventTab>() != null);
-            Click(tab);
+            TapObject(tab);
             Assert.Contains(Server.Requests, r => r.Command == "ItemShop.get_lineup" && r.Args[0].ToString() == "3");
             Assert.Contains("price: 12", Game.Screen());
             Tap("orderButton");
@@ -215,7 +204,7 @@ namespace Brirezo.Tests
             Tap("magicButton");
             WaitFor<MagicShopAction_Google>();
             Assert.Contains("price: ¥600", Game.Screen());
-            Click(Game.Controls().Where(c => c.name == "orderButton").ToList()[1]);
+            TapNth("orderButton", 1);
             Assert.Contains("購入データの確認ができませんでした", Game.Screen());
             Assert.False(Server.WasCalled("/paymentgoogleplayproxy/finish"));
             Assert.DoesNotContain(Game.OpenActions(), a => a is MagicShopResultAction_Google);
@@ -226,7 +215,7 @@ namespace Brirezo.Tests
             Tap("magicButton");
             WaitFor<MagicShopAction_Google>();
             StoreStandIn.ApproveNextPurchase();
-            Click(Game.Controls().Where(c => c.name == "orderButton").ToList()[1]);
+            TapNth("orderButton", 1);
             WaitFor<MagicShopResultAction_Google>();
             Assert.Contains("itemName: 50 Magic Stones", Game.Screen());
             Assert.Contains(Server.Requests, r => r.Path == "/paymentgoogleplayproxy/finish" && r.Form["payload_json"].Contains("magic_stone_050"));

@@ -29,14 +29,6 @@ namespace Brirezo.Tests
             Tap(button);
         }
 
-        static void TapObject(GameObject go)
-        {
-            int n = Game.Controls().IndexOf(go) + 1;
-            Assert.True(n > 0, go.name + " is not on the screen:\n" + Game.Screen());
-            Assert.True(Game.Click(n));
-            Game.Settle();
-        }
-
         string Args(string command)
         {
             var r = Server.Requests.LastOrDefault(q => q.Command == command);

@@ -30,22 +30,6 @@ namespace Brirezo.Tests
 
         // ---- helpers ---------------------------------------------------------------------
 
-        /// <summary>Taps this touchable object of the screen and lets the game settle.</summary>
-        static void TapObject(GameObject go)
-        {
-            int n = Game.Controls().IndexOf(go) + 1;
-            Assert.True(n > 0, go.name + " is not touchable:\n" + Game.Screen());
-            Assert.True(Game.Click(n));
-            Game.Settle();
-        }
-
-        /// <summary>Taps the my page side menu button that opens this screen ("Deck", "AllUnit"...).</summary>
-        static void OpenFromMenu(string name)
-        {
-            int i = Array.IndexOf(UnityEngine.Object.FindObjectOfType<LeftMenu>().getLeftButtonList(), name);
-            TapObject(Game.Controls().Where(g => g.name == "StandardButtonPlayer(Clone)").ElementAt(i));
-        }
-
         /// <summary>Taps the icon of this card in the card list on the screen.</summary>
         static void TapCard(string cardName)
         {
@@ -66,11 +50,6 @@ namespace Brirezo.Tests
         }
 
         /// <summary>Taps the n-th (from 0) touchable object with this name.</summary>
-        static void TapNth(string name, int n)
-        {
-            TapObject(Game.Controls().Where(g => g.name == name).ElementAt(n));
-        }
-
         static bool Disabled(string name)
         {
             var go = Game.Controls().First(g => g.name == name);
@@ -600,12 +579,6 @@ namespace Brirezo.Tests
             Assert.Contains("timer: 2017/12/01 10:00:00", screen);
             Tap("closeButton");
             Assert.Empty(Game.OpenActions().OfType<TimeLimitItemEffectAction>());
-        }
-
-        /// <summary>Runs this event from my page's event banner.</summary>
-        void Running(string id)
-        {
-            Server.Edit(d => { d["user"]["status"]["events"] = new JsonArray(id); d["user"]["status"]["event_swf"] = new JsonObject { [id] = id }; });
         }
 
         [Fact]
