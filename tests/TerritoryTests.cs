@@ -245,14 +245,14 @@ namespace Brirezo.Tests
             var screen = Game.Screen();
             Assert.Contains("unitNameUI: Bella", screen);
             var icons = resource.view.assign.cardBoxList.icons;
-            // Alice leads a deck and is not listed; Bella and Carol are already assigned.
-            Assert.Equal(new long[] { 2, 3, 5, 4 }, icons.Select(i => i.card.cardSeqId).ToArray());
+            // Alice and Bianca are in a deck and not listed; Bella and Carol are already assigned.
+            Assert.Equal(new long[] { 6, 7, 5, 4, 3 }, icons.Select(i => i.card.cardSeqId).ToArray());
             Assert.False(icons[0].button.interactable);
             TapObject(icons.First(i => i.card.cardName == "Dana").button.gameObject);
             Assert.Equal("[\"resource\",4,false,1]", Args("Territory.assign"));
 
             Tap("removeButton");
-            Assert.Equal("[\"resource\",2]", Args("Territory.unassign"));
+            Assert.Equal("[\"resource\",6]", Args("Territory.unassign"));
 
             Tap("lockButton");
             WaitFor<TerritoryAssignLimitReleaseAction>();

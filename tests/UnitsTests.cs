@@ -1,7 +1,6 @@
 // Units and items: all units (info, equipment, class-up tabs, costume, layoff), deck, compose,
 // class-up, transmigration, the item box and its popups, and the equipment expanders.
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Brirezo.Components;
@@ -16,17 +15,7 @@ namespace Brirezo.Tests
 {
     public class UnitsTests : GameTest
     {
-        public UnitsTests(ServerFixture f) : base(f)
-        {
-            // The territory's data (60-territory.json, merged later) answers the card box and the
-            // materials with its own, thinner lists; these screens read the units data's.
-            var units = JsonNode.Parse(File.ReadAllText(Path.Combine(Brirezo.ServerStandIn.Server.DefaultDataFile, "20-units.json")));
-            Server.Edit(d =>
-            {
-                foreach (var command in new[] { "CardBox.get_cards_all", "ItemBox.get_material_items_all" })
-                    d["rpc"][command] = units["rpc"][command].DeepClone();
-            });
-        }
+        public UnitsTests(ServerFixture f) : base(f) { }
 
         // ---- helpers ---------------------------------------------------------------------
 
