@@ -49,7 +49,11 @@ namespace Brirezo.ServerStandIn
     ///   "rpc_by_arg": command -> {first arg as text -> the "body"}, for a command whose answer
     ///     depends on what it asks for (e.g. one building of several); else "rpc" answers;
     ///   "rpc_status": command -> a status_code to answer instead (a wrong answer);
-    ///   "rpc_writes": command -> {"dotted.path.in.user": index of the arg written there, or {"value": v}};
+    ///   "rpc_writes": command -> {"dotted.path.in.user": what is written there: the index of an arg,
+    ///     {"value": v}, or {"arg": i, "pick": "/path/of/a/list", "by": "member"} (the entries of that list
+    ///     whose member equals a value of arg i, in the arg's order; none when the arg is null)}; a path
+    ///     that starts with "/" runs from the data's root with its names split by "/", e.g. a command's
+    ///     answer "/rpc/Event16122801.get/cards", so that a later answer holds what an earlier call sent;
     ///   "asset_bundles": bundle paths (or whole index entries) listed in the asset index;
     ///   "index_password": the password the index is encrypted with.
     /// "{server}" in any answer becomes this server's base URL. A path or command the data does not
@@ -317,25 +321,36 @@ namespace Brirezo.ServerStandIn
             return new JsonObject { ["bundles"] = bundles };
         }
 
-        // Writes the args named by "rpc_writes" into the user's state.
+        // Writes the args named by "rpc_writes" into the user's state (or the data).
         void Write(string command, JsonNode args)
         {
             if (!(m_data["rpc_writes"] is JsonObject writes) || !(writes[command] is JsonObject targets)) return;
-            if (!(m_data["user"] is JsonObject)) m_data["user"] = new JsonObject();
             foreach (var target in targets)
             {
                 // {"value": v} writes v itself (e.g. a stage the command completes).
-                if (target.Value is JsonObject fixedValue) { WriteAt(target.Key, fixedValue["value"]?.DeepClone()); continue; }
-                int index = target.Value.GetValue<int>();
+                if (target.Value is JsonObject fixedValue && fixedValue.ContainsKey("value")) { WriteAt(target.Key, fixedValue["value"]?.DeepClone()); continue; }
+                var pick = target.Value as JsonObject;
+                int index = (pick != null ? pick["arg"] : target.Value).GetValue<int>();
                 var value = args is JsonArray a && index >= 0 && index < a.Count ? a[index]?.DeepClone() : null;
+                // {"arg", "pick", "by"} writes the picked entries (e.g. the cards of the seq ids sent).
+                if (pick != null)
+                {
+                    var list = pick["pick"].ToString().Substring(1).Split('/').Aggregate((JsonNode)m_data, (n, name) => n?[name]) as JsonArray;
+                    string by = pick["by"].ToString();
+                    value = new JsonArray((value as JsonArray ?? new JsonArray())
+                        .Select(id => list?.FirstOrDefault(e => e?[by]?.ToJsonString() == id?.ToJsonString())?.DeepClone())
+                        .Where(e => e != null).ToArray());
+                }
                 WriteAt(target.Key, value);
             }
         }
 
         void WriteAt(string path, JsonNode value)
         {
-            var node = (JsonObject)m_data["user"];
-            var names = path.Split('.');
+            bool fromRoot = path.StartsWith("/");
+            if (!fromRoot && !(m_data["user"] is JsonObject)) m_data["user"] = new JsonObject();
+            var node = fromRoot ? m_data : (JsonObject)m_data["user"];
+            var names = fromRoot ? path.Substring(1).Split('/') : path.Split('.');
             for (int i = 0; i < names.Length - 1; i++)
             {
                 if (!(node[names[i]] is JsonObject next)) node[names[i]] = next = new JsonObject();
