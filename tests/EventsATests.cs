@@ -202,6 +202,18 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void NewYearLuckyBagDetailListsTheGoods()
+        {
+            OpenEvent<Event2016NewYearAction>("16010101");
+            Tap("detailButton");
+            WaitFor<Event2016NewYearLuckybackDetailAction>();
+            Assert.Equal("[1601]", Server.Requests.Single(r => r.Command == "Event16010101.get_lineup_goods_name_list").Args.ToJsonString());
+            See("itemName: Lucky Bag", "Omamori x2", "Lucky Arrow x1");
+            TapIn<Event2016NewYearLuckybackDetailAction>("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event2016NewYearLuckybackDetailAction);
+        }
+
+        [Fact]
         public void NewYearLuckyBagShortOfMagicOffersTheMagicShop()
         {
             OpenEvent<Event2016NewYearAction>("16010101", magic: 100);
@@ -387,22 +399,23 @@ namespace Brirezo.Tests
             var main = OpenEvent<Event16052701Action>("16052701");
             See("txt_Floor: 4", "txt_NeedFoods: 120");
             Tap("AssignButton");
-            WaitFor<Event16052701AssignPopupAction>();
+            var popup = WaitFor<Event16052701AssignPopupAction>();
             Assert.True(Server.WasCalled("CardBox.get_cards_all"));
-            var icon = Game.OpenActions().OfType<Event16052701AssignPopupAction>().Single().view.cardBoxList.icons.First(i => i.button.interactable);
+            // Dana (4) is assigned already; a free card of the box joins the team.
+            var icon = popup.view.cardBoxList.icons.First(i => i.button.interactable);
             var seq = icon.card.cardSeqId;
-            // The server now answers with the card assigned.
-            Server.Edit(d => d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"].AsArray().First(c => (long)c["card_seq_id"] == seq).DeepClone()));
-            Assert.True(Game.Click(Game.Controls().IndexOf(icon.button.gameObject) + 1));
-            Wait(() => main.view.startButton.interactable, "the assigned card did not reach the screen");
-            Assert.Equal("[[" + seq + "]]", Server.Requests.Single(r => r.Command == "Event16052701.assign").Args.ToJsonString());
+            TapObject(icon.button.gameObject);
+            Wait(() => popup.view.ac[1].card != null, "the assigned card did not fill a slot");
+            Assert.Equal(seq, popup.view.ac[1].card.cardSeqId);
+            Assert.Equal("[[4," + seq + "]]", Server.Requests.Single(r => r.Command == "Event16052701.assign").Args.ToJsonString());
             TapIn<Event16052701AssignPopupAction>("closeButton");
+            Assert.True(main.view.startButton.interactable);
             Tap("startButton");
             WaitFor<Event16052701EnterPopupAction>();
             See("text_FoodCount: 120");
             TapIn<Event16052701EnterPopupAction>("ConfirmButton");
             Wait(() => Server.WasCalled("Event16052701.enter_conquest"), "the ruins were not entered");
-            Assert.Equal("[[" + seq + "]]", Server.Requests.Single(r => r.Command == "Event16052701.enter_conquest").Args.ToJsonString());
+            Assert.Equal("[[4," + seq + "]]", Server.Requests.Single(r => r.Command == "Event16052701.enter_conquest").Args.ToJsonString());
         }
 
         [Fact]
@@ -418,7 +431,7 @@ namespace Brirezo.Tests
         [Fact]
         public void Event16052701ShortOfFoodBuysFoodBeforeEntering()
         {
-            Server.Edit(d => { d["rpc"]["Event16052701.get"]["food"] = 50; d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"][0].DeepClone()); });
+            Server.Edit(d => d["rpc"]["Event16052701.get"]["food"] = 50);
             OpenEvent<Event16052701Action>("16052701", magic: 100);
             Tap("startButton");
             WaitFor<Event16052701EnterPopupAction>();
@@ -436,7 +449,7 @@ namespace Brirezo.Tests
         [Fact]
         public void Event16052701SuspendsARunningSearch()
         {
-            Server.Edit(d => { d["rpc"]["Event16052701.get"]["conquest"] = new JsonObject { ["rest_time"] = 300, ["boxes"] = new JsonArray() }; d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"][0].DeepClone()); });
+            Server.Edit(d => d["rpc"]["Event16052701.get"]["conquest"] = new JsonObject { ["rest_time"] = 300, ["boxes"] = new JsonArray() });
             OpenEvent<Event16052701Action>("16052701");
             Tap("stopButton");
             WaitFor<Event16052701SuspendPopupAction>();
@@ -447,7 +460,7 @@ namespace Brirezo.Tests
         [Fact]
         public void Event16052701ShowsTheSearchResult()
         {
-            Server.Edit(d => { d["rpc"]["Event16052701.get"]["conquest"] = new JsonObject { ["rest_time"] = 0, ["boxes"] = new JsonArray() }; d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"][0].DeepClone()); });
+            Server.Edit(d => d["rpc"]["Event16052701.get"]["conquest"] = new JsonObject { ["rest_time"] = 0, ["boxes"] = new JsonArray() });
             OpenEvent<Event16052701Action>("16052701");
             Tap("resultButton");
             WaitFor<Event16052701ResultPrizeAction>();
@@ -457,7 +470,7 @@ namespace Brirezo.Tests
             TapIn<Event16052701ResultPrizeAction>("nextButton");
             if (!Game.OpenActions().Any(a => a is Event16052701ResultDeckAction)) TapIn<Event16052701ResultPrizeAction>("nextButton");
             WaitFor<Event16052701ResultDeckAction>();
-            See("unitName: Alice");
+            See("unitName: Dana");
             TapIn<Event16052701ResultDeckAction>("nextButton");
             if (Game.OpenActions().Any(a => a is Event16052701ResultDeckAction)) TapIn<Event16052701ResultDeckAction>("nextButton");
             Wait(() => !Game.OpenActions().Any(a => a is Event16052701ResultDeckAction || a is Event16052701ResultPrizeAction), "the result stayed open");

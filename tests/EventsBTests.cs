@@ -139,37 +139,28 @@ namespace Brirezo.Tests
         [Fact]
         public void RuinsSearchAssignsAndStarts()
         {
-            // The card box holds the assigned Cora and a free Dana.
-            Server.Edit(d =>
-            {
-                var cora = d["rpc"]["Event16122801.get"]["cards"][0];
-                var dana = cora.DeepClone();
-                dana["card_seq_id"] = 4;
-                dana["card_id"] = 10400101;
-                dana["card_name"] = "Dana";
-                dana["level"] = 20;
-                d["rpc"]["CardBox.get_cards_all"] = new JsonArray(cora.DeepClone(), dana);
-            });
             Open<Event16122801Action>("16122801");
             Shows("txt_Floor: 地下3階", "txt_NeedFoods: 500", "探索隊が地下1階に到達しました");
             Tap("AssignButton");
-            WaitFor<Event16122801AssignPopupAction>();
-            Shows("unitNameUI: Cora");
-            TapNth("button", 0);    // Dana
-            Sent("Event16122801.assign", "[[3,4]]");
+            var popup = WaitFor<Event16122801AssignPopupAction>();
+            Shows("unitNameUI: Dana");
+            var icon = popup.view.cardBoxList.icons.First(i => i.button.interactable);    // a free card of the box
+            var free = icon.card.cardSeqId;
+            TapObject(icon.button.gameObject);
+            Sent("Event16122801.assign", "[[4," + free + "]]");
+            Assert.Equal(free, popup.view.ac[1].card.cardSeqId);
             Tap("closeButton");
             Tap("startButton");
             WaitFor<Event16122801EnterPopupAction>();
             Shows("text_FoodCount: 500");
             Tap("ConfirmButton");
-            Sent("Event16122801.enter_conquest", "[[3]]");
+            Sent("Event16122801.enter_conquest", "[[4," + free + "]]");
         }
 
         [Fact]
         public void RuinsSearchResultShowsPrizesThenTheDeck()
         {
             Server.Edit(d => d["rpc"]["Event16122801.get"]["conquest"] = JsonNode.Parse("{\"rest_time\":0,\"boxes\":[{\"place\":3,\"rarity\":2}]}"));
-            Answer("Event16122801.finish_conquest", "{\"elevation\":\"地下4階\",\"prize\":{\"exp\":320,\"resource\":{\"money\":1500,\"food\":0,\"wood\":200,\"stone\":100,\"iron\":50}},\"boxes\":[{\"battle_coin\":30}],\"growth_cards\":[{\"card_seq_id\":3,\"exp\":120,\"level\":1}]}");
             Open<Event16122801Action>("16122801");
             Tap("resultButton");
             WaitFor<Event16122801ResultPrizeAction>();
@@ -177,7 +168,7 @@ namespace Brirezo.Tests
             Tap("nextButton");
             Tap("nextButton");
             WaitFor<Event16122801ResultDeckAction>();
-            Shows("unitName: Cora");
+            Shows("unitName: Dana");
             Frames(300);
             TapNth("nextButton", 1);
             Assert.DoesNotContain(Game.OpenActions(), a => a is Event16122801ResultDeckAction);
@@ -283,6 +274,8 @@ namespace Brirezo.Tests
             TapNth("enterButton", 0);
             WaitFor<QuestDeckPopupAction>();
             Shows("titletext: 不思議の国の入口");
+            Tap("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is QuestDeckPopupAction);
         }
 
         [Fact]
@@ -295,6 +288,12 @@ namespace Brirezo.Tests
             Tap("button_prologue");
             WaitFor<TalkAction>();
             Assert.True(Server.WasCalled("Event17022401.prologue_enter"));
+            Shows("m_characterName: アリス", "不思議の国へようこそ、社長。");
+            Tap("m_clickableArea");
+            FrameLoop.RunUntil(() => Server.WasCalled("Event17022401.prologue_finish"), 10);
+            Game.Settle();
+            Assert.DoesNotContain(Game.OpenActions(), a => a is TalkAction);
+            Assert.True(Server.WasCalled("Event17022401.prologue_finish"));
         }
 
         [Fact]
@@ -343,6 +342,10 @@ namespace Brirezo.Tests
             WaitFor<Event17053101ShipmentPopupAction>();
             Shows("txt_Name: パン屋 様", "txt_need_drink: 200");
             Assert.Contains("ButtonEnter (disabled)", Game.Screen());   // 120 drinks, 200 needed
+            TapNth("ButtonEnter", 0);   // 50 drinks needed
+            WaitFor<QuestDeckPopupAction>();
+            Tap("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is QuestDeckPopupAction);
             TapNth("ButtonDetail", 0);
             Shows("txt_description: パン屋への出荷依頼", "txt_money: 800");
         }
