@@ -108,19 +108,33 @@ namespace Brirezo.Tests
             return WaitFor<Views.RegistrationNameAction>();
         }
 
-        /// <summary>Starts as a new player up to the end of the name registration, where unfinished battles are offered.</summary>
-        protected void RegisterANewPlayer()
+        /// <summary>Starts as a new player, registers a name and taps through the new player's
+        /// tutorial, which ends on my page.</summary>
+        void RegisterAndTapThroughTheTutorial()
         {
             ReachNameEntry();
             Assert.True(Headless.Game.Type(Headless.Game.Find("nameField"), "たろう"));
             Tap("confirmButton");
             Tap("requestButton");
+            // The tutorial's guard, under the fairy's talk.
+            Tap("button");
         }
 
-        /// <summary>Starts as a new player, registers a name and waits for my page.</summary>
+        /// <summary>Registers a new player (through the tutorial) and starts again as that player, up to
+        /// where unfinished battles are offered.</summary>
+        protected void RegisterANewPlayer()
+        {
+            RegisterAndTapThroughTheTutorial();
+            BootTo<Views.TitleAction>();
+            Tap("clickArea");
+            Tap("WorldButtonObjs0(Clone)");
+            Tap("decisionButton");
+        }
+
+        /// <summary>Starts as a new player, registers a name, taps through the tutorial and waits for my page.</summary>
         protected Views.MypageAction LoginToMypage()
         {
-            RegisterANewPlayer();
+            RegisterAndTapThroughTheTutorial();
             return WaitFor<Views.MypageAction>();
         }
 

@@ -1,5 +1,6 @@
 // Home and account jobs: registration, debug menus, my page, menu and options, mail, missions and
-// achievements, the BGM player, library and collection, movie/photo/sign scaling, the tutorial.
+// achievements, the BGM player, library and collection, movie/photo/sign scaling
+// (the new player's tutorial is walked in StartTests).
 using System.Linq;
 using Brirezo.Services;
 using Brirezo.Views;
@@ -350,31 +351,6 @@ namespace Brirezo.Tests
             Tap("closeButton");
             Assert.Contains(Server.Requests, r => r.Command == "CardBook.reset_new" && r.Args.ToJsonString() == "[[10100101]]");
         }
-            [Fact]
-        public void TutorialTalksWaitsForTapsPlaysTheMovieAndCompletes()
-        {
-            Server.Edit(d => d["user"]["status"]["tutorial_stage"] = 3);
-            Handheld.playedMovies.Clear();
-            LoginToMypage();
-            Assert.True(Server.WasCalled("Tutorial.enter_sp"));
-            Assert.Contains("_message: Welcome, president!", Game.Screen());
-            Tap("button");
-            var tutorial = Object.FindObjectOfType<Tutorial.ModalTutorial>();
-            Assert.True(tutorial.image.gameObject.activeSelf);
-            Assert.True(tutorial.arrow.activeSelf);
-            Assert.Equal("tutorial_01", tutorial.imageSelector.selectedKey);
-            // The highlighted button is tapped through the guard's hole.
-            Tap("missionButton");
-            WaitFor<MypageAction>();
-            FrameLoop.RunUntil(() => Server.WasCalled("Tutorial.complete"), 30);
-            Game.Settle();
-            Assert.Contains(Server.Requests, r => r.Command == "Tutorial.click" && r.Args.ToJsonString() == "[3,2]");
-            Assert.Contains(Server.Requests, r => r.Command == "Tutorial.complete" && r.Args.ToJsonString() == "[3]");
-            Assert.Contains(Handheld.playedMovies, m => m.EndsWith("sp/movie/op.mp4"));
-            Assert.Null(Object.FindObjectOfType<Tutorial.ModalTutorial>());
-            Assert.Equal(1, Server.Requests.Count(r => r.Command == "Tutorial.enter_sp"));
-        }
-
         [Fact]
         public void DebugMenuSetsTheGuestAccountAndShowsTheLinkage()
         {

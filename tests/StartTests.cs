@@ -19,7 +19,7 @@ namespace Brirezo.Tests
         }
 
         [Fact]
-        public void NewPlayerRegistersANameAndReachesMyPage()
+        public void NewPlayerRegistersANameAndTheTutorialLeadsToMyPage()
         {
             BootTo<TitleAction>();
             Tap("clickArea");
@@ -32,8 +32,16 @@ namespace Brirezo.Tests
             Assert.True(Game.Type(Game.Find("nameField"), "たろう"));
             Tap("confirmButton");
             Tap("requestButton");
+            // A new account starts at the tutorial's first stage: the fairy talks until the guard is tapped.
+            Assert.Contains("_message: Welcome, president!", Game.Screen());
+            Assert.False(Server.WasCalled("Tutorial.complete"));
+            Tap("button");
             WaitFor<MypageAction>();
             Assert.Contains(Server.Requests, r => r.Command == "User.set_guest_name" && r.Args[0].ToString() == "たろう");
+            Assert.Contains(Server.Requests, r => r.Command == "Tutorial.complete" && r.Args.ToJsonString() == "[1]");
+            Assert.Null(Object.FindObjectOfType<Tutorial.ModalTutorial>());
+            // The tutorial over, my page is the ordinary one, with the event buttons.
+            Assert.Contains("EventButtonPlayer(Clone)", Game.Screen());
         }
 
         [Fact]
