@@ -34,6 +34,9 @@ namespace Brirezo.Battle.Commands {
         }
 
         protected override void OnUpdate() {
+            // A jump started by this chain's first command has already disposed the chain (it
+            // replaces the quest's commands), so there is nothing left to update.
+            if (m_activeCommands == null) return;
             // Updates every running command and removes and disposes those that have finished, in
             // the same pass.
             m_activeCommands.RemoveAll(i => {
