@@ -12,11 +12,7 @@ namespace Brirezo.Tests
 {
     public class QuestTests : GameTest
     {
-        // The quests' player has opened the battlefield, the dungeon and the large boss.
-        public QuestTests(ServerFixture f) : base(f)
-        {
-            Server.Edit(d => { foreach (var flag in new[] { "is_battlefield_opened", "is_dungeon_opened", "is_large_boss_opened", "is_large_boss_available" }) d["user"]["status"][flag] = true; });
-        }
+        public QuestTests(ServerFixture f) : base(f) { }
 
         /// <summary>Taps a control that has no caption of its own: the button of the first open part of this kind.</summary>
         static void TapPart<T>(Func<T, Component> button, int nth = 0) where T : Component
@@ -29,6 +25,20 @@ namespace Brirezo.Tests
             LoginToMypage();
             OpenFromMenu("Quest");
             return WaitFor<QuestAction>();
+        }
+
+        /// <summary>From the quest list to the large boss gate, whose equipment grew in the last battle,
+        /// past the season's how-to; with saveGrowth the grown equipment is saved and its popup closed.</summary>
+        void OpenGate(bool saveGrowth = true)
+        {
+            OpenQuests();
+            Tap("largeBossButton");
+            WaitFor<LargeBossGateGrowPopupAction>();
+            WaitFor<LargeBossHowToPopupAction>();
+            Tap("closeButton");
+            if (!saveGrowth) return;
+            Tap("confirmButton");
+            FrameLoop.Run(30);
         }
 
         /// <summary>From the quest list into the battle of the newest stage, past its talk and choice.</summary>
@@ -105,6 +115,22 @@ namespace Brirezo.Tests
             Assert.True(Server.WasCalled("Quest.start_round"));
             Assert.True(Server.WasCalled("Quest.end_round"));
             Assert.True(Server.WasCalled("Quest.finish"));
+        }
+
+        [Fact]
+        public void ChargingAfterASkippedTalkJumpsPastTheOtherBranchToTheBattle()
+        {
+            var logged = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) logged.Add(text + "\n" + stack); };
+            Application.logMessageReceived += log;
+            try
+            {
+                EnterTheMillBattle();
+                WaitFor<BattleResultFirstPrizeAction>(120);
+            }
+            finally { Application.logMessageReceived -= log; }
+            Assert.Empty(logged);
+            Assert.Contains(Server.Requests, r => r.Command == "Quest.battle" && r.Args.ToJsonString() == "[2]");
         }
 
         [Fact]
@@ -314,17 +340,12 @@ namespace Brirezo.Tests
         [Fact]
         public void TheLargeBossGateLeadsToTheBossBattleAndItsResult()
         {
-            OpenQuests();
-            Tap("largeBossButton");
-            WaitFor<LargeBossGateAction>();
             // The first visit of a season opens the how-to.
-            WaitFor<LargeBossHowToPopupAction>();
-            Tap("closeButton");
+            OpenGate();
             var screen = Game.Screen();
             Assert.Contains("text_KeyCount: x3", screen);
             Assert.Contains("text_BossLV: 4", screen);
             Assert.Contains("text_minRound: 12", screen);
-            FrameLoop.Run(30);
             Tap("ButtonEnter");
             WaitFor<QuestDeckPopupAction>();
             Assert.Contains("m_largeBoss_Operation_text: Attack", Game.Screen());
@@ -346,10 +367,7 @@ namespace Brirezo.Tests
         [Fact]
         public void AClosedLargeBossEventSendsThePlayerBackFromTheGate()
         {
-            OpenQuests();
-            Tap("largeBossButton");
-            WaitFor<LargeBossHowToPopupAction>();
-            Tap("closeButton");
+            OpenGate();
             Server.Edit(d => d["user"]["status"]["is_large_boss_available"] = false);
             FrameLoop.Run(30);
             Tap("ButtonEnter");
@@ -391,6 +409,31 @@ namespace Brirezo.Tests
             TapPart<Components.QuestBookContent>(c => c.button, UnityEngine.Object.FindObjectsOfType<Components.QuestBookContent>().ToList().FindIndex(c => c.stageInfo.ContainsKey("quest_id") && (int)c.stageInfo["quest_id"] == 1202));
             Assert.Contains("questDetail: Bandits have taken the old mill.", Game.Screen());
             Assert.True(Game.Find("readButton") > 0);
+        }
+
+        [Fact]
+        public void TheQuestBooksEventsTabListsYearsChaptersAndStagesAndUnlocksALockedOne()
+        {
+            LoginToMypage();
+            Tap("collectionListButton");
+            Tap("QuestBookButton");
+            WaitFor<QuestBookAction>();
+            Tap("tabButtons2");
+            Assert.True(Server.WasCalled("QuestBook.event_years"));
+            TapPart<Components.QuestBookPartContent>(p => p.button);
+            Assert.Contains(Server.Requests, r => r.Command == "QuestBook.get_event_chapters" && r.Args.ToJsonString() == "[2016]");
+            TapPart<Components.QuestBookContent>(c => c.button);
+            Assert.Contains(Server.Requests, r => r.Command == "QuestBook.get_event_stages" && r.Args.ToJsonString() == "[1601]");
+            Assert.Contains("title: 夜店の灯り", Game.Screen());
+            TapPart<Components.QuestBookContent>(c => c.button, UnityEngine.Object.FindObjectsOfType<Components.QuestBookContent>().ToList().FindIndex(c => c.stageInfo.ContainsKey("quest_id") && (int)c.stageInfo["quest_id"] == 160102));
+            Assert.Contains("questDetail: 花火を見上げて", Game.Screen());
+            Tap("openButton");
+            WaitFor<UnlockPopupAction>();
+            Assert.Contains("haveCount: 1", Game.Screen());
+            Tap("unlockButton");
+            Assert.Contains(Server.Requests, r => r.Command == "QuestBook.unlock" && r.Args.ToJsonString() == "[1601,[2]]");
+            Assert.True(Server.WasCalled("QuestBook.get_event_unlock_item"));
+            Assert.Equal(2, Server.Requests.Count(r => r.Command == "QuestBook.get_event_stages"));
         }
 
         [Fact]
@@ -443,47 +486,50 @@ namespace Brirezo.Tests
         }
 
         [Fact]
-        public void TheLargeBossGateShowsAWonEquipmentAndOffersItsGrowthTypes()
+        public void AnUnfinishedDungeonWalkResumesAtLoginIntoItsBattle()
         {
-            Server.Edit(d => d["rpc"]["LargeBoss.get_equipment_notice"] = new System.Text.Json.Nodes.JsonObject
-            {
-                ["result_type"] = "",
-                ["equipment"] = d["rpc"]["LargeBoss.get"]["equipments"][0].DeepClone(),
-            });
-            OpenQuests();
-            Tap("largeBossButton");
-            WaitFor<LargeBossGateGrowPopupAction>();
-            WaitFor<LargeBossHowToPopupAction>();
-            Tap("closeButton");
+            Server.Edit(d => d["rpc"]["Dungeon.exists"] = true);
+            RegisterANewPlayer();
+            WaitFor<DungeonReopenPopupAction>();
+            Tap("yesButton");
+            WaitFor<DungeonBattleAction>(120);
+            Assert.True(Server.WasCalled("Dungeon.restore"));
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.get_floor" && r.Args.ToJsonString() == "[1101,1]");
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.move" && r.Args.ToJsonString() == "[2]");
+            Assert.False(Server.WasCalled("Dungeon.enter"));
+        }
+
+        [Fact]
+        public void TheGateSavesTheGrownEquipmentAndSetsTheGrowthTypePicked()
+        {
+            OpenGate(false);
             var screen = Game.Screen();
             Assert.Contains("text_equipment_name: Night Blade", screen);
             Assert.Contains("texts_val0: 120", screen);
             Tap("confirmButton");
+            Assert.True(Server.WasCalled("LargeBoss.delete_equipment_notice"));
+            Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.choice_equipment_save" && r.Args.ToJsonString() == "[true]");
             Assert.DoesNotContain("LargeBossGateGrowPopupView", Game.Screen());
 
-            // With no equipment set, the boss equipment button offers the growth types to pick.
+            // With no equipment set, the boss equipment button offers the growth types to pick,
+            // under the saved equipment's popup.
             FrameLoop.Run(30);
             Tap("InnerButton");
+            WaitFor<LargeBossGateFixedPopupAction>();
+            Tap("confirmButton");
             WaitFor<LargeBossGateEqChangePopupAction>();
             Assert.Equal(2, Game.Controls().Count(c => c.name == "Bt"));
-            Assert.Contains("text_equipment_name: Night Blade", Game.Screen());
-            Tap("cancelButton");
-            Assert.DoesNotContain("LargeBossGateEqChangePopupView", Game.Screen());
+            TapNth("Bt", 0);
+            Tap("confirmButton");
+            Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.set_equipment" && r.Args.ToJsonString() == "[80001,1,6]");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is LargeBossGateEqChangePopupAction);
         }
 
         [Fact]
         public void TheGateShowsItsSavedEquipmentAndAtLevelOneAsksAboutAnEmptySlot()
         {
-            Server.Edit(d =>
-            {
-                d["rpc"]["LargeBoss.get"]["next_level"] = "1";
-                d["rpc"]["LargeBoss.get"]["temporarily_equipments"] = new System.Text.Json.Nodes.JsonArray(d["rpc"]["LargeBoss.get"]["equipments"][0].DeepClone());
-            });
-            OpenQuests();
-            Tap("largeBossButton");
-            WaitFor<LargeBossHowToPopupAction>();
-            Tap("closeButton");
-            FrameLoop.Run(30);
+            Server.Edit(d => d["rpc"]["LargeBoss.get"]["next_level"] = "1");
+            OpenGate();
             Tap("Fixed_On");
             WaitFor<LargeBossGateFixedPopupAction>();
             Assert.Contains("text_equipment_name: Night Blade", Game.Screen());
@@ -501,19 +547,15 @@ namespace Brirezo.Tests
         [Fact]
         public void AGrownEquipmentIsChosenAgainstTheSavedOneBeforeItIsSaved()
         {
+            // The notice holds the equipment saved before it grew, at level 2.
             Server.Edit(d =>
             {
-                var eq = d["rpc"]["LargeBoss.get"]["equipments"][0];
-                var notice = new System.Text.Json.Nodes.JsonObject { ["result_type"] = "level_up", ["equipment"] = eq.DeepClone(), ["temporarily_equipment"] = eq.DeepClone() };
+                var notice = d["rpc"]["LargeBoss.get_equipment_notice"];
+                notice["temporarily_equipment"] = notice["equipment"].DeepClone();
                 notice["temporarily_equipment"]["equipment_level"] = "2";
                 d["rpc"]["LargeBoss.delete_equipment_notice"] = notice.DeepClone();
-                d["rpc"]["LargeBoss.get_equipment_notice"] = notice;
             });
-            OpenQuests();
-            Tap("largeBossButton");
-            WaitFor<LargeBossGateGrowPopupAction>();
-            WaitFor<LargeBossHowToPopupAction>();
-            Tap("closeButton");
+            OpenGate(false);
             Tap("confirmButton");
             WaitFor<LargeBossChoiceEquipmentPopupAction>();
             Assert.True(Server.WasCalled("LargeBoss.delete_equipment_notice"));
@@ -530,20 +572,7 @@ namespace Brirezo.Tests
         [Fact]
         public void ARerollWithItsItemsRerollsTheEquipmentAndShowsTheNewGrowth()
         {
-            Server.Edit(d =>
-            {
-                var notice = System.Text.Json.Nodes.JsonNode.Parse("{\"result_type\": \"level_up\", \"reroll_data\": {\"need_item\": {\"item_id\": 70101, \"need_quantity\": \"1\"}, \"has_item\": {\"item_id\": 70101, \"quantity\": \"2\"}, \"can_reroll_count\": 3, \"reroll_count\": 1}}");
-                notice["equipment"] = d["rpc"]["LargeBoss.get"]["equipments"][0].DeepClone();
-                d["rpc"]["LargeBoss.reroll_equipment"] = notice.DeepClone();
-                d["rpc"]["LargeBoss.reroll_equipment"]["result_type"] = "reroll";
-                d["rpc"]["LargeBoss.reroll_equipment"]["equipment"]["attack"] = "150";
-                d["rpc"]["LargeBoss.get_equipment_notice"] = notice;
-            });
-            OpenQuests();
-            Tap("largeBossButton");
-            WaitFor<LargeBossGateGrowPopupAction>();
-            WaitFor<LargeBossHowToPopupAction>();
-            Tap("closeButton");
+            OpenGate(false);
             Tap("rerollButton");
             WaitFor<LargeBossRerollConfirmPopupAction>();
             Assert.Contains("text_haveItemCount: 2", Game.Screen());
@@ -559,15 +588,10 @@ namespace Brirezo.Tests
         {
             Server.Edit(d =>
             {
-                d["rpc"]["LargeBoss.get_equipment_notice"] = System.Text.Json.Nodes.JsonNode.Parse("{\"result_type\": \"level_up\", \"reroll_data\": {\"need_item\": {\"item_id\": 70101, \"need_quantity\": \"1\"}, \"has_item\": false, \"can_reroll_count\": 3, \"reroll_count\": 1}}");
-                d["rpc"]["LargeBoss.get_equipment_notice"]["equipment"] = d["rpc"]["LargeBoss.get"]["equipments"][0].DeepClone();
+                d["rpc"]["LargeBoss.get_equipment_notice"]["reroll_data"]["has_item"] = false;
                 d["new_user"]["resources"]["magic"] = 100;
             });
-            OpenQuests();
-            Tap("largeBossButton");
-            WaitFor<LargeBossGateGrowPopupAction>();
-            WaitFor<LargeBossHowToPopupAction>();
-            Tap("closeButton");
+            OpenGate(false);
             Assert.Contains("text_CanRerollCount: 2", Game.Screen());
             Tap("rerollButton");
             WaitFor<LargeBossRerollConfirmPopupAction>();
@@ -617,14 +641,7 @@ namespace Brirezo.Tests
         [Fact]
         public void AnUnfinishedLargeBossBattleResumesAtLoginToItsResult()
         {
-            Server.Edit(d =>
-            {
-                d["rpc"]["LargeBoss.exists"] = true;
-                var restore = d["rpc"]["LargeBoss.restore"] = d["rpc"]["LargeBoss.enter"].DeepClone();
-                restore["deck_index"] = 0;
-                restore["is_battle"] = true;
-                restore["lose"] = false;
-            });
+            Server.Edit(d => d["rpc"]["LargeBoss.exists"] = true);
             RegisterANewPlayer();
             WaitFor<LargeBossReopenPopupAction>();
             Tap("yesButton");

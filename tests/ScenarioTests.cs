@@ -158,6 +158,8 @@ namespace Brirezo.Tests
             Tap("recieveButton");
             WaitFor<QuestDeckPopupAction>();
             Assert.Contains("titletext: アリスの決意", Game.Screen());
+            Tap("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is QuestDeckPopupAction);
         }
 
         [Fact]
@@ -174,7 +176,6 @@ namespace Brirezo.Tests
         [Fact]
         public void TheDungeonPrologueTalkPlaysBothScenesAndReturns()
         {
-            Server.Edit(d => d["user"]["status"]["is_dungeon_opened"] = true);
             LoginToMypage();
             OpenFromMenu("Dungeon");
             WaitFor<DungeonAction>();
