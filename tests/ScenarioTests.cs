@@ -160,6 +160,14 @@ namespace Brirezo.Tests
             Assert.Contains("titletext: アリスの決意", Game.Screen());
             Tap("closeButton");
             Assert.DoesNotContain(Game.OpenActions(), a => a is QuestDeckPopupAction);
+
+            Tap("recieveButton");
+            WaitFor<QuestDeckPopupAction>();
+            Tap("charaStoryButton");
+            WaitFor<BattleAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "Quest.character_enter" && r.Args.ToJsonString() == "[10100101,1,0,false,{\"food\":5},null]");
+            WaitFor<BattleResultFirstPrizeAction>(120);
+            Assert.Contains("m_titleUI: アリスの決意", Game.Screen());
         }
 
         [Fact]
