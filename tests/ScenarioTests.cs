@@ -158,6 +158,16 @@ namespace Brirezo.Tests
             Tap("recieveButton");
             WaitFor<QuestDeckPopupAction>();
             Assert.Contains("titletext: アリスの決意", Game.Screen());
+            Tap("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is QuestDeckPopupAction);
+
+            Tap("recieveButton");
+            WaitFor<QuestDeckPopupAction>();
+            Tap("charaStoryButton");
+            WaitFor<BattleAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "Quest.character_enter" && r.Args.ToJsonString() == "[10100101,1,0,false,{\"food\":5},null]");
+            WaitFor<BattleResultFirstPrizeAction>(120);
+            Assert.Contains("m_titleUI: アリスの決意", Game.Screen());
         }
 
         [Fact]
@@ -174,7 +184,6 @@ namespace Brirezo.Tests
         [Fact]
         public void TheDungeonPrologueTalkPlaysBothScenesAndReturns()
         {
-            Server.Edit(d => d["user"]["status"]["is_dungeon_opened"] = true);
             LoginToMypage();
             OpenFromMenu("Dungeon");
             WaitFor<DungeonAction>();
