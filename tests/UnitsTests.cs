@@ -722,5 +722,18 @@ namespace Brirezo.Tests
             Tap("changeExpanderButton");
             Assert.True(Disabled("confirmButton"));
         }
+
+        [Fact]
+        public void DeckChoosingACardThenACellSetsTheCardThere()
+        {
+            LoginToMypage();
+            OpenFromMenu("Deck");
+            WaitFor<DeckAction>();
+            var controls = Game.Controls();
+            var icon = UnityEngine.Object.FindObjectsOfType<CardBoxIcon>().First(i => i.card != null && controls.Contains(i.button.gameObject));
+            TapObject(icon.button.gameObject);
+            Tap("cell1");
+            Assert.Equal("[0,1," + icon.card.cardSeqId + "]", Args("Deck.set_slot").ToJsonString());
+        }
     }
 }

@@ -188,17 +188,20 @@ namespace Headless
 
         static string Line(string s) { return s.Replace("\r", "").Replace("\n", " / "); }
 
-        /// <summary>Taps the control with this number: pointer down, up and click, as a finger
-        /// would. Returns false when there is no such control or input is off.</summary>
+        /// <summary>Taps the control with this number as a finger would on a device: pointer enter,
+        /// down, up, click and, as the finger lifts, exit. Returns false when there is no such
+        /// control or input is off.</summary>
         public static bool Click(int number)
         {
             var controls = Controls();
             if (number < 1 || number > controls.Count || EventSystem.current == null) return false;
             var go = controls[number - 1];
-            var data = new PointerEventData(EventSystem.current) { pointerPress = go };
+            var data = new PointerEventData(EventSystem.current) { pointerPress = go, pointerEnter = go };
+            ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
+            ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler);
             return true;
         }
 
