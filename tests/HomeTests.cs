@@ -481,5 +481,20 @@ namespace Brirezo.Tests
             Assert.DoesNotContain(Game.OpenActions(), a => a is TalkAction);
             Assert.Contains("CollectionGiftView", Game.Screen());
         }
+
+        [Fact]
+        public void DebugLinkageShowsTheResultOnceTheCallHasAnswered()
+        {
+            BootTo<TitleAction>();
+            Tap("platformId");
+            WaitFor<DebugMenuAction>();
+            Tap("linkageButton");
+            WaitFor<DebugLinkageAction>();
+            Assert.True(Game.Click(Game.Find("linkageButton")));
+            Assert.DoesNotContain("resultText", Game.Screen());
+            Game.Settle();
+            // The platform SDK (not signed in here) refuses the call, which leaves no result.
+            Assert.Contains("resultText: NG", Game.Screen());
+        }
     }
 }
