@@ -491,5 +491,21 @@ namespace Brirezo.Tests
             LoginToMypage();
             Assert.Equal(0, Game.Find("EventButtonPlayer(Clone)"));
         }
+
+        [Fact]
+        public void Event16052701ResultShowsAFoodBox()
+        {
+            Server.Edit(d =>
+            {
+                d["rpc"]["Event16052701.get"]["conquest"] = new JsonObject { ["rest_time"] = 0, ["boxes"] = new JsonArray() };
+                d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"][0].DeepClone());
+                d["rpc"]["Event16052701.finish_conquest"]["boxes"] = new JsonArray(new JsonObject { ["food"] = 500 });
+            });
+            OpenEvent<Event16052701Action>("16052701");
+            Tap("resultButton");
+            var result = WaitFor<Event16052701ResultPrizeAction>();
+            TapObject(result.view.content.GetComponentInChildren<Brirezo.Components.BattleResult.PrizeIcon>().buttonUI.gameObject);
+            See("食料 / ", ": 500");
+        }
     }
 }

@@ -32,18 +32,17 @@ namespace Brirezo.Models {
         /// Maps the resource keys "food", "wood", "stone" and "iron" to their display category
         /// names. InitializeResource looks names up here, so a key outside these four throws.
         /// </summary>
-        Dictionary<string, string> resourceNames;
-
-        public Prize(JsonDictionary raw)
-            : base(raw)
-        {
-            resourceNames = new Dictionary<string, string>
+        Dictionary<string, string> resourceNames = new Dictionary<string, string>
             {
                 { "food", "食料" },
                 { "wood", "木材" },
                 { "stone", "石材" },
                 { "iron", "鉄材" }
             };
+
+        public Prize(JsonDictionary raw)
+            : base(raw)
+        {
         }
 
         protected override void Initialize(JsonDictionary raw)
