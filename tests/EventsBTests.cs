@@ -434,5 +434,20 @@ namespace Brirezo.Tests
             Assert.NotNull(web);
             Assert.Contains("/vote?user_id=100001", web.url);
         }
+
+        [Fact]
+        public void AliceBookClosesWithOneTapEachTime()
+        {
+            Open<Event17022401Action>("17022401");
+            Frames(700);
+            Tap("BookCloseButton");
+            Frames(900);
+            Assert.Contains("BookCloseButton (disabled)", Game.Screen());
+            TapNth("enterbutton", 0);   // page 1's bookmark
+            Frames(900);
+            Tap("BookCloseButton");
+            Frames(900);
+            Assert.Contains("BookCloseButton (disabled)", Game.Screen());
+        }
     }
 }

@@ -91,7 +91,10 @@ namespace UnityEngine
             var m = Messages.Find(GetType(), methodName, value);
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
             var r = m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null) as IEnumerator;
-            return r == null ? null : StartCoroutine(r);
+            var c = r == null ? null : StartCoroutine(r);
+            // Named, so that StopCoroutine(methodName) stops it.
+            if (c != null) c.m_methodName = methodName;
+            return c;
         }
         [Obsolete] public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 
