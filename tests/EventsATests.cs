@@ -463,9 +463,12 @@ namespace Brirezo.Tests
             Server.Edit(d => d["rpc"]["Event16052701.get"]["conquest"] = new JsonObject { ["rest_time"] = 0, ["boxes"] = new JsonArray() });
             OpenEvent<Event16052701Action>("16052701");
             Tap("resultButton");
-            WaitFor<Event16052701ResultPrizeAction>();
+            var result = WaitFor<Event16052701ResultPrizeAction>();
             Assert.True(Server.WasCalled("Event16052701.finish_conquest"));
             See("txt_FloorCount: 3");
+            // A plain resource box (food) names its resource.
+            TapObject(result.view.content.GetComponentInChildren<Brirezo.Components.BattleResult.PrizeIcon>().buttonUI.gameObject);
+            See("食料 / ", ": 500");
             // The first tap skips the count-up if it still runs, the next one goes on.
             TapIn<Event16052701ResultPrizeAction>("nextButton");
             if (!Game.OpenActions().Any(a => a is Event16052701ResultDeckAction)) TapIn<Event16052701ResultPrizeAction>("nextButton");
@@ -503,22 +506,6 @@ namespace Brirezo.Tests
             Running();
             LoginToMypage();
             Assert.Equal(0, Game.Find("EventButtonPlayer(Clone)"));
-        }
-
-        [Fact]
-        public void Event16052701ResultShowsAFoodBox()
-        {
-            Server.Edit(d =>
-            {
-                d["rpc"]["Event16052701.get"]["conquest"] = new JsonObject { ["rest_time"] = 0, ["boxes"] = new JsonArray() };
-                d["rpc"]["Event16052701.get"]["cards"] = new JsonArray(d["rpc"]["CardBox.get_cards_all"][0].DeepClone());
-                d["rpc"]["Event16052701.finish_conquest"]["boxes"] = new JsonArray(new JsonObject { ["food"] = 500 });
-            });
-            OpenEvent<Event16052701Action>("16052701");
-            Tap("resultButton");
-            var result = WaitFor<Event16052701ResultPrizeAction>();
-            TapObject(result.view.content.GetComponentInChildren<Brirezo.Components.BattleResult.PrizeIcon>().buttonUI.gameObject);
-            See("食料 / ", ": 500");
         }
     }
 }

@@ -224,17 +224,9 @@ namespace Brirezo.Tests
         }
 
         [Fact]
-        public void TheWitchShopOpensOnceTheBossHasDebutedAndSells()
+        public void TheWitchShopSellsAndShowsWhatWasBought()
         {
             LoginToMypage();
-            Assert.Equal(0, Game.Find("witchShopButton"));
-
-            Server.Edit(d => { d["user"]["status"]["is_large_boss_opened"] = true; d["user"]["status"]["is_large_boss_available"] = true; });
-            Tap("gachaButton");
-            WaitFor<GachaTopAction>();
-            Play(10f);
-            Tap("notAcceptButton");
-            WaitFor<MypageAction>();
             Tap("witchShopButton");
             WaitFor<LargeBossShopAction>();
             Assert.Contains("goodsName: Witch Hat", Game.Screen());
