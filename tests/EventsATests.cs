@@ -491,5 +491,31 @@ namespace Brirezo.Tests
             LoginToMypage();
             Assert.Equal(0, Game.Find("EventButtonPlayer(Clone)"));
         }
+
+        [Theory]
+        [InlineData("15102301", "guideButton")]
+        [InlineData("15121101", "howToButton")]
+        [InlineData("16012901", "howtoButton")]
+        public void TheEventHowToClosesFromItsCloseButton(string id, string button)
+        {
+            Running(id);
+            LoginToMypage();
+            Tap("EventButtonPlayer(Clone)");
+            Wait(() => Game.Find(button) > 0, button + " did not show");
+            Tap(button);
+            var howTo = Game.OpenActions().Last();
+            Assert.Contains(howTo.GetType().Name, new[] { "Event2015HalloweenGuideAction", "Event2015XmasHowToAction", "Event2016ValentineHowToAction" });
+            TapObject(Game.Controls().First(c => c.name == "closeButton" && c.transform.IsChildOf(howTo.transform)));
+            Assert.DoesNotContain(howTo, Game.OpenActions());
+        }
+
+        [Fact]
+        public void ValentineShowsTheCacaoItCanSpend()
+        {
+            var valentine = OpenEvent<Event2016ValentineAction>("16012901");
+            // Ten steps of fuel are free but only 8 cacao are held.
+            var digits = valentine.view.press.bar.cacaoMaxConsumptionCount.numbers.Where(n => n.gameObject.activeSelf).Select(n => n.selectedKey);
+            Assert.Equal("8", string.Concat(digits));
+        }
     }
 }

@@ -481,5 +481,35 @@ namespace Brirezo.Tests
             Assert.DoesNotContain(Game.OpenActions(), a => a is TalkAction);
             Assert.Contains("CollectionGiftView", Game.Screen());
         }
+
+        [Fact]
+        public void OptionsMuteAndPowerSavePairsAreEachOneChoice()
+        {
+            LoginToMypage();
+            Tap("subMenuButton");
+            Tap("optionButton");
+            var option = WaitFor<OptionAction>().view;
+            var settings = Or.DI.Container.Get<UserSettingsService>();
+            Tap("muteOnToggle");
+            Assert.True(settings.mute);
+            Assert.False(option.muteOffToggle.isOn);
+            Tap("muteOffToggle");
+            Assert.False(settings.mute);
+            Assert.False(option.muteOnToggle.isOn);
+            Tap("powerSaveOnToggle");
+            Assert.False(option.powerSaveOffToggle.isOn);
+        }
+
+        [Fact]
+        public void MissionTabsShowOneCategoryAtATime()
+        {
+            LoginToMypage();
+            Tap("missionButton");
+            var mission = WaitFor<MissionAction>().view;
+            Tap("dailyButton");
+            Assert.False(mission.allButton.isOn);
+            // Only the All tab hides the deadline.
+            Assert.Contains("limitText: 受け取り期限は12/01", Game.Screen());
+        }
     }
 }

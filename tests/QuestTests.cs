@@ -244,7 +244,7 @@ namespace Brirezo.Tests
 
             // A stage whose food cost is beyond the food cap cannot be taken.
             Server.Edit(d => d["rpc"]["Quest.special_stages"][0]["need_resource"]["food"] = 6000);
-            Tap("specialTabButton");
+            Tap("backButton");      // the list came back on that chapter's stages
             TapPart<Views.Quest.SpecialChapter>(c => c.button);
             Tap("questRecieveButton");
             Assert.Contains("クエスト受注不可", Game.Screen());
@@ -644,6 +644,16 @@ namespace Brirezo.Tests
             WaitFor<LargeBossGateAction>();
             Assert.True(Server.WasCalled("LargeBoss.give_up"));
             Assert.False(Server.WasCalled("LargeBoss.restore"));
+        }
+
+        [Fact]
+        public void TheSpecialTabHidesTheMainStages()
+        {
+            OpenQuests();
+            Tap("specialTabButton");
+            Assert.DoesNotContain("title: Bandits at the Mill", Game.Screen());
+            Tap("mainTabButton");
+            Assert.Contains("title: Bandits at the Mill", Game.Screen());
         }
     }
 }

@@ -249,5 +249,18 @@ namespace Brirezo.Tests
             Assert.True(Server.WasCalled("LargeBossShop.get_lineup"));
             Assert.Contains("itemName: Witch Hat", Game.Screen());
         }
+
+        [Fact]
+        public void WithoutStonesTheUseWindowStaysHidden()
+        {
+            LoginToMypage();
+            OpenGachaTop();
+            Tap("adoptButton");
+            WaitFor<GachaMagicStonePopupAction>();
+            Assert.Equal(0, Game.Find("usePopupWindow_acceptButton"));
+            Assert.Equal(0, Game.Find("usePopupWindow_cancelButton"));
+            Tap("purchasePopupWindow_cancelButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is GachaMagicStonePopupAction);
+        }
     }
 }

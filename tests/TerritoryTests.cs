@@ -393,5 +393,20 @@ namespace Brirezo.Tests
             Tap("strong1Button");
             Assert.True(pages["strong2Page"].activeSelf);
         }
+
+        [Fact]
+        public void TooFewStonesOfferNoLevelUpOrRelease()
+        {
+            OpenTerritory();
+            OpenPanel("office", "nowlevelup");
+            var levelUp = WaitFor<TerritoryNowLevelUpAction>();
+            Assert.Equal(0, Game.Find("levelUpButton"));
+            TapObject(levelUp.view.closeButton.gameObject);
+            OpenPanel("office", "party");
+            Tap("entryPartyUpButton_google");
+            WaitFor<TerritoryUpperLimitReleaseAction>();
+            Assert.Contains("ngNeedMagicCount: 50", Game.Screen());
+            Assert.Equal(0, Game.Find("entryUpperLimitReleaseButton"));
+        }
     }
 }

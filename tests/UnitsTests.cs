@@ -722,5 +722,15 @@ namespace Brirezo.Tests
             Tap("changeExpanderButton");
             Assert.True(Disabled("confirmButton"));
         }
+
+        [Theory]
+        [InlineData("attach", "setExpanderButton")]
+        [InlineData("strong", "confirmButton")]
+        [InlineData("detach", "confirmButton")]
+        public void AtelierConfirmWaitsForAChoice(string type, string confirm)
+        {
+            OpenAtelier(type);
+            Assert.Equal(0, Game.Find(confirm));
+        }
     }
 }
