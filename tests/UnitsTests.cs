@@ -724,5 +724,15 @@ namespace Brirezo.Tests
             Tap("cell1");
             Assert.Equal("[0,1," + icon.card.cardSeqId + "]", Args("Deck.set_slot").ToJsonString());
         }
+
+        [Theory]
+        [InlineData("attach", "setExpanderButton")]
+        [InlineData("strong", "confirmButton")]
+        [InlineData("detach", "confirmButton")]
+        public void AtelierConfirmWaitsForAChoice(string type, string confirm)
+        {
+            OpenAtelier(type);
+            Assert.Equal(0, Game.Find(confirm));
+        }
     }
 }
