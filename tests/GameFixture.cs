@@ -116,8 +116,11 @@ namespace Brirezo.Tests
             Assert.True(Headless.Game.Type(Headless.Game.Find("nameField"), "たろう"));
             Tap("confirmButton");
             Tap("requestButton");
-            // The tutorial's guard, under the fairy's talk.
+            // The tutorial's guard, under the fairy's talk, on the start screen and on my page; then
+            // the mission button through the guard's hole, up to the tutorial's end on my page.
             Tap("button");
+            Tap("button");
+            Tap("missionButton");
         }
 
         /// <summary>Registers a new player (through the tutorial) and starts again as that player, up to

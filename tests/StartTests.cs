@@ -35,11 +35,29 @@ namespace Brirezo.Tests
             // A new account starts at the tutorial's first stage: the fairy talks until the guard is tapped.
             Assert.Contains("_message: Welcome, president!", Game.Screen());
             Assert.False(Server.WasCalled("Tutorial.complete"));
+            Handheld.playedMovies.Clear();
             Tap("button");
+            // On my page, once the secretary is in, the fairy goes on; then an image and an arrow
+            // point at the mission button, which is tapped through the guard's hole.
+            WaitFor<MypageAction>();
+            Assert.Contains("_message: This is your office.", Game.Screen());
+            Tap("button");
+            var tutorial = Object.FindObjectOfType<Tutorial.ModalTutorial>();
+            Assert.True(tutorial.image.gameObject.activeSelf);
+            Assert.True(tutorial.arrow.activeSelf);
+            Assert.Equal("tutorial_01", tutorial.imageSelector.selectedKey);
+            Assert.False(tutorial.rayguard.interactable);
+            Tap("missionButton");
+            // Stage 1 reports its third tap; the mission list opens and closes, the movie plays after
+            // the wait, the stage completes and my page opens again.
             WaitFor<MypageAction>();
             Assert.Contains(Server.Requests, r => r.Command == "User.set_guest_name" && r.Args[0].ToString() == "たろう");
+            Assert.Equal("[1,3]", Assert.Single(Server.Requests, r => r.Command == "Tutorial.click").Args.ToJsonString());
+            Assert.True(Server.WasCalled("GrowthMission.get_sheets_all"));
+            Assert.Contains(Handheld.playedMovies, m => m.EndsWith("sp/movie/op.mp4"));
             Assert.Contains(Server.Requests, r => r.Command == "Tutorial.complete" && r.Args.ToJsonString() == "[1]");
             Assert.Null(Object.FindObjectOfType<Tutorial.ModalTutorial>());
+            Assert.DoesNotContain("MissionView", Game.Screen());
             // The tutorial over, my page is the ordinary one, with the event buttons.
             Assert.Contains("EventButtonPlayer(Clone)", Game.Screen());
         }
