@@ -128,6 +128,13 @@ namespace Brirezo.Tests
         protected void RegisterANewPlayer()
         {
             RegisterAndTapThroughTheTutorial();
+            LoginAgain();
+        }
+
+        /// <summary>Starts the game again as the player already registered, up to where unfinished
+        /// battles are offered.</summary>
+        protected void LoginAgain()
+        {
             BootTo<Views.TitleAction>();
             Tap("clickArea");
             Tap("WorldButtonObjs0(Clone)");

@@ -118,6 +118,7 @@ namespace Brirezo.Tests
         [Fact]
         public void MyPageRaisesTheLevelShowsPosterMaintenanceAndCampaign()
         {
+            LoginToMypage();
             Server.Edit(d =>
             {
                 d["rpc"]["MagicShop.get_campaign"] = System.Text.Json.Nodes.JsonNode.Parse("{\"campaign_data\":{\"message\":\"Double magic stones until Sunday!\"},\"user_status\":{\"new\":true}}");
@@ -126,7 +127,8 @@ namespace Brirezo.Tests
                 d["rpc_writes"]["UserGrowth.try_grow"] = System.Text.Json.Nodes.JsonNode.Parse("{\"status.level\":{\"value\":13}}");
                 d["asset_bundles"].AsArray().Add("Poster_ios/5");
             });
-            var mypage = LoginToMypage();
+            LoginAgain();
+            var mypage = WaitFor<MypageAction>();
             var balloons = mypage.view.mypage_Alert.alert.GetComponentsInChildren<Text>(true).Select(t => t.text).ToList();
             Assert.Contains("社長レベルが13に上がりました", balloons);
             var screen = Game.Screen();
