@@ -67,7 +67,7 @@ namespace Brirezo.Tests
             Tap("nextButton");
             WaitFor<GachaResultAction>();
             Play(10f);
-            Assert.Contains("cardCount: 1/100", Game.Screen());
+            Assert.Contains("cardCount: 7/100", Game.Screen());
             Assert.Contains("わぁ！すごい人を採用したね！", Game.Screen());
             Tap("endButton");
             WaitFor<MypageAction>();

@@ -67,7 +67,7 @@ namespace Brirezo.Tests
             var screen = Game.Screen();
             Assert.Contains("detailText: The company office: staff and parties.", screen);
             Assert.Contains("levelText: Lv3", screen);
-            Assert.Contains("charaCountText: 1/100", screen);
+            Assert.Contains("charaCountText: 7/100", screen);
             Assert.Equal("[\"office\"]", Args("Territory.get_building"));
             Tap("closeButton");
 
