@@ -615,13 +615,14 @@ namespace Brirezo.Tests
         [Fact]
         public void AClosedSeasonLetsThePlayerKeepTheSavedEquipmentAtMyPage()
         {
+            LoginToMypage();
             Server.Edit(d =>
             {
                 var eq = d["rpc"]["LargeBoss.get"]["equipments"][0];
                 d["rpc"]["LargeBoss.close_season"] = new System.Text.Json.Nodes.JsonObject { ["80001"] = new System.Text.Json.Nodes.JsonObject { ["current_equipment"] = eq.DeepClone(), ["temporarily_equipment"] = eq.DeepClone() } };
                 d["rpc"]["LargeBoss.close_season"]["80001"]["temporarily_equipment"]["equipment_level"] = "2";
             });
-            LoginToMypage();
+            LoginAgain();
             // The season's grown equipment and the saved one are offered side by side.
             WaitFor<LargeBossCloseSeasonChoicePopupAction>();
             Assert.Contains("text_LV: Lv3", Game.Screen());
