@@ -26,6 +26,10 @@ namespace Brirezo.Tests
     {
         protected readonly Server Server;
         readonly string m_data;
+        // What the game and the server write to stderr while the test runs (up to the teardown).
+        readonly TextWriter m_stderr = Console.Error;
+        readonly StringWriter m_logged = new StringWriter();
+        readonly System.Collections.Generic.List<string> m_expected = new System.Collections.Generic.List<string>();
 
         protected GameTest(ServerFixture fixture)
         {
@@ -35,12 +39,22 @@ namespace Brirezo.Tests
             m_data = Path.Combine(Path.GetTempPath(), "brirezo-test-" + Guid.NewGuid().ToString("N"));
             Player.DataPath = m_data;
             FrameLoop.Speed = 8f;
+            Console.SetError(TextWriter.Synchronized(m_logged));
         }
+
+        /// <summary>Lets an [Exception]/[Error]/[server] line holding this text stand: for a test that
+        /// provokes that error on purpose.</summary>
+        protected void ExpectLogged(string text) { m_expected.Add(text); }
 
         public void Dispose()
         {
+            Console.SetError(m_stderr);
+            string logged = m_logged.ToString();
+            m_stderr.Write(logged);
             FrameLoop.Reset();
             try { Directory.Delete(m_data, true); } catch (IOException) { }
+            Assert.False(logged.Split('\n').Any(l => (l.StartsWith("[Exception]") || l.StartsWith("[Error]") || l.StartsWith("[server]"))
+                && !m_expected.Any(l.Contains)), "logged during the test:\n" + logged);
         }
 
         /// <summary>Boots the game as a fresh start of the player and runs it until the screen of
