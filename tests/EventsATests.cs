@@ -389,7 +389,9 @@ namespace Brirezo.Tests
             Server.Edit(d => d["rpc"]["Event16042201.get"]["complete"] = new JsonObject { ["item_name"] = "Crystal Wand", ["description"] = "The school is repaired.", ["quantity"] = 1, ["image_id"] = 4202 });
             OpenEvent<Event16042201Action>("16042201");
             // The tap area answers once the effect's text has run.
-            Wait(() => Game.OpenActions().Any(a => a is Event16042201ClearResultPopupAction) || !Game.Click(Game.Find("tapArea")), "no clear reward");
+            Wait(() => Game.Screen().Contains("よろしくお願いいたします！"), "the effect's text");
+            Tap("tapArea");
+            WaitFor<Event16042201ClearResultPopupAction>();
             See("itemName: Crystal Wand", "description_text: The school is repaired.");
         }
 
