@@ -40,10 +40,12 @@ namespace Brirezo.Tests
             Player.DataPath = m_data;
             FrameLoop.Speed = 8f;
             Console.SetError(TextWriter.Synchronized(m_logged));
+            // The platform SDK is set up once per process (a static); a test's player is a new one.
+            typeof(TORVATRA.Unity.OlgId.Client).GetField("initialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         }
 
-        /// <summary>Lets an [Exception]/[Error]/[server] line holding this text stand: for a test that
-        /// provokes that error on purpose.</summary>
+        /// <summary>Lets an [Exception]/[Error]/[server] entry (line and stack) holding this text stand:
+        /// for a test that provokes that error on purpose.</summary>
         protected void ExpectLogged(string text) { m_expected.Add(text); }
 
         public void Dispose()
@@ -53,8 +55,9 @@ namespace Brirezo.Tests
             m_stderr.Write(logged);
             FrameLoop.Reset();
             try { Directory.Delete(m_data, true); } catch (IOException) { }
-            Assert.False(logged.Split('\n').Any(l => (l.StartsWith("[Exception]") || l.StartsWith("[Error]") || l.StartsWith("[server]"))
-                && !m_expected.Any(l.Contains)), "logged during the test:\n" + logged);
+            // Each entry: its [..] line with the stack lines under it.
+            Assert.False(System.Text.RegularExpressions.Regex.Split(logged, "\n(?=\\[)").Any(l => (l.StartsWith("[Exception]") || l.StartsWith("[Error]")
+                || l.StartsWith("[server]")) && !m_expected.Any(l.Contains)), "logged during the test:\n" + logged);
         }
 
         /// <summary>Boots the game as a fresh start of the player and runs it until the screen of

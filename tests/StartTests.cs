@@ -70,6 +70,9 @@ namespace Brirezo.Tests
         public void AWrongAnswerShowsTheGamesAlertAndGoesBackToTheTitle()
         {
             Server.Edit(d => d["rpc_status"]["General.app_init"] = 1001);
+            // Going back to the title destroys the title screen before the login popup, whose
+            // closing then calls into the destroyed title (so on a device too).
+            ExpectLogged("at Brirezo.Views.TitleAction.");
             BootTo<TitleAction>();
             Tap("clickArea");
             WaitFor<RegistrationWorldSelectAction>();

@@ -181,11 +181,16 @@ namespace UnityEngine
             else obj.m_destroyed = true;
         }
 
+        // The objects of a tree being destroyed: as in Unity, the whole tree hears OnDestroy
+        // before any part of it is gone.
+        static readonly HashSet<GameObject> s_dying = new HashSet<GameObject>();
+
         static void DestroyGameObject(GameObject go)
         {
-            if (go.m_destroyed) return;
+            if (go.m_destroyed || s_dying.Contains(go)) return;
             bool active = go.activeInHierarchy;
             var all = go.Descendants(true).ToList();
+            s_dying.UnionWith(all);
             if (active && !go.m_isAsset)
                 foreach (var g in go.Descendants(false).ToList())
                     foreach (var c in g.m_components.ToList())
@@ -195,7 +200,12 @@ namespace UnityEngine
                     }
             foreach (var g in all)
                 foreach (var c in g.m_components.ToList()) DestroyComponent(c, false);
-            foreach (var g in all) g.m_destroyed = true;
+            foreach (var g in all)
+            {
+                foreach (var c in g.m_components) { c.m_destroyed = true; s_components.Remove(c); }
+                g.m_destroyed = true;
+                s_dying.Remove(g);
+            }
             if (go.m_transform.m_parent != null) go.m_transform.m_parent.m_children.Remove(go.m_transform);
             s_roots.Remove(go);
             FrameLoop.ForgetInvokes(all);
@@ -203,14 +213,15 @@ namespace UnityEngine
 
         static void DestroyComponent(Component c, bool single)
         {
-            if (c.m_destroyed) return;
+            if (c.m_destroyed || (single && s_dying.Contains(c.m_gameObject))) return;
             if (single && c is Transform) { DestroyGameObject(c.m_gameObject); return; }
             if (c is MonoBehaviour m) foreach (var co in m.m_coroutines.ToArray()) co.Stop();
             if (single && c.m_awoken && c is Behaviour b && b.enabled && c.m_gameObject.activeInHierarchy) Messages.Call(c, "OnDisable");
             if (c.m_awoken && !c.m_isAsset) Messages.Call(c, "OnDestroy");
+            if (!single) return;
             c.m_destroyed = true;
             s_components.Remove(c);
-            if (single) c.m_gameObject.m_components.Remove(c);
+            c.m_gameObject.m_components.Remove(c);
         }
     }
 
