@@ -165,7 +165,7 @@ namespace Brirezo.Tests
             Tap("resultButton");
             WaitFor<Event16122801ResultPrizeAction>();
             Shows("txt_FloorCount: 地下4階", "valueMoneyUI: 1,500", "quantityUI: ×30");
-            Tap("nextButton");
+            // The counters have run: one tap moves on.
             Tap("nextButton");
             WaitFor<Event16122801ResultDeckAction>();
             Shows("unitName: Dana");

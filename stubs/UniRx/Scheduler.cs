@@ -88,8 +88,10 @@ namespace UniRx
         internal static IDisposable Add(float seconds, Action action)
         {
             var e = new Entry { due = Time.time + seconds, frame = Time.frameCount, action = action };
-            lock (s_entries) s_entries.Add(e);
-            if (s_runner == null) FrameLoop.Post(EnsureRunner);
+            // Without a runner (as while the scene is torn down) the work waits on the frame loop
+            // with the runner's making, so a teardown (FrameLoop.Reset) drops both.
+            if (s_runner == null) FrameLoop.Post(() => { EnsureRunner(); lock (s_entries) s_entries.Add(e); });
+            else lock (s_entries) s_entries.Add(e);
             return e;
         }
 
