@@ -221,7 +221,12 @@ namespace Brirezo.Tests
             WaitFor<Event2016NewYearLuckybackConfirmAction>();
             See("haveCount: 100");
             Assert.Equal(0, Game.Find("itemOrderButton"));
-            Assert.True(Game.Find("spOrderButton") > 0);
+            // The platform's stone shop opens and closes back onto the confirm.
+            Tap("spOrderButton");
+            WaitFor<MagicShopAction_Google>();
+            TapIn<MagicShopAction_Google>("closeButton");
+            Assert.IsType<Event2016NewYearLuckybackConfirmAction>(Game.OpenActions().Last());
+            See("haveCount: 100");
         }
 
         [Fact]

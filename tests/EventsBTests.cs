@@ -405,6 +405,10 @@ namespace Brirezo.Tests
         {
             Server.Edit(d => d["new_user"]["resources"]["magic"] = 5);
             Open<Event17072801Action>("17072801");
+            Tap("HowToButton");     // the how-to image is in the event-image cache
+            WaitFor<HowToPopupAction>();
+            Tap("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is HowToPopupAction);
             TapNth("bts0", 4);      // grill 5 opens after 10 bakes
             Shows("needCount: 10");
             TapNth("bts0", 6);      // the stone grill

@@ -407,6 +407,13 @@ namespace Brirezo.Tests
             WaitFor<TerritoryUpperLimitReleaseAction>();
             Assert.Contains("ngNeedMagicCount: 50", Game.Screen());
             Assert.Equal(0, Game.Find("entryUpperLimitReleaseButton"));
+            Tap("closeButton");
+            Tap("closeButton");
+            OpenPanel("resource", "assign");
+            Tap("lockButton");
+            WaitFor<TerritoryAssignLimitReleaseAction>();
+            Assert.Contains("ngNeedCount: 40", Game.Screen());
+            Assert.Equal(0, Game.Find("releaseButton"));
         }
     }
 }

@@ -46,6 +46,7 @@ namespace Brirezo.Views
 
 			string titlePath = ImageHelper.GetEventImagePath(m_event_id, "title", ImageHelper.EventImageTypes.PNG);
 			view.titleImage.Load(titlePath);
+			setHowtoSprite();
 
 			//イベント情報取得
 			yield return StartCoroutine(Get());
@@ -77,6 +78,14 @@ namespace Brirezo.Views
 			req.LoadBundleAsync(_path, null, false);
 			req.Request();
 			while (!req.isDone) yield return null;
+		}
+
+		//遊び方の画像はキャッシュに置くだけ (HowToPopupAction がキャッシュから表示する)
+		private void setHowtoSprite()
+		{
+			string pathName = ImageHelper.GetEventImagePath(m_event_id, "howto", ImageHelper.EventImageTypes.JPG);
+			Sprite sprite = Container.Get<AssetLoadService>().LoadBundleAsset<Sprite>(pathName);
+			Container.Get<SpriteCacheService>().EventImageCache(pathName, sprite);
 		}
 
 		private void FirstAccess()

@@ -106,7 +106,10 @@ namespace Brirezo.Views
     private void OnClickMagicStoneButton()
     {
       //魔法石作る画面
-      dispatcher.AddPopupAction<AppleShopAction>(null,null, _ => StartCoroutine(SetItemInfo()));
+      if (engine.config.general.SERVICE_PLATFORM == Brirezo.Types.ServicePlatform.APPSTORE)
+        dispatcher.AddPopupAction<AppleShopAction>(null,null, _ => StartCoroutine(SetItemInfo()));
+      else
+        dispatcher.AddPopupAction<MagicShopAction>(null,null, _ => StartCoroutine(SetItemInfo()));
     }
   }
 }
