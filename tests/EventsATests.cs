@@ -418,6 +418,22 @@ namespace Brirezo.Tests
             TapIn<Event16052701EnterPopupAction>("ConfirmButton");
             Wait(() => Server.WasCalled("Event16052701.enter_conquest"), "the ruins were not entered");
             Assert.Equal("[[4," + seq + "]]", Server.Requests.Single(r => r.Command == "Event16052701.enter_conquest").Args.ToJsonString());
+            Wait(() => main.view.stopButton.gameObject.activeSelf, "no search runs");
+            // About half the time is left: the boxes of the two places passed are drawn, the third is not yet.
+            var boxes = main.view.Iprogress.BoxesObjs;
+            Assert.True(boxes[0].activeSelf && boxes[1].activeSelf && !boxes[2].activeSelf);
+            Assert.Equal(1f, boxes[1].GetComponent<UnityEngine.UI.Image>().color.a);
+
+            Tap("stopButton");
+            WaitFor<Event16052701SuspendPopupAction>();
+            TapIn<Event16052701SuspendPopupAction>("ConfirmButton");
+            Wait(() => main.view.startButton.gameObject.activeSelf, "the search was not suspended");
+            Assert.True(Server.WasCalled("Event16052701.suspend_conquest"));
+            Assert.False(boxes[0].activeSelf);
+            Tap("startButton");
+            WaitFor<Event16052701EnterPopupAction>();
+            TapIn<Event16052701EnterPopupAction>("ConfirmButton");
+            Wait(() => main.view.stopButton.gameObject.activeSelf, "the search did not run again");
         }
 
         [Fact]
@@ -449,21 +465,17 @@ namespace Brirezo.Tests
         }
 
         [Fact]
-        public void Event16052701SuspendsARunningSearch()
+        public void Event16052701SearchRunsOutAndShowsTheResult()
         {
-            Server.Edit(d => d["rpc"]["Event16052701.get"]["conquest"] = new JsonObject { ["rest_time"] = 300, ["boxes"] = new JsonArray() });
-            OpenEvent<Event16052701Action>("16052701");
-            Tap("stopButton");
-            WaitFor<Event16052701SuspendPopupAction>();
-            TapIn<Event16052701SuspendPopupAction>("ConfirmButton");
-            Wait(() => Server.WasCalled("Event16052701.suspend_conquest"), "the search was not suspended");
-        }
-
-        [Fact]
-        public void Event16052701ShowsTheSearchResult()
-        {
-            Server.Edit(d => d["rpc"]["Event16052701.get"]["conquest"] = new JsonObject { ["rest_time"] = 0, ["boxes"] = new JsonArray() });
-            OpenEvent<Event16052701Action>("16052701");
+            var main = OpenEvent<Event16052701Action>("16052701");
+            Tap("startButton");
+            WaitFor<Event16052701EnterPopupAction>();
+            TapIn<Event16052701EnterPopupAction>("ConfirmButton");
+            // The screen asks again each minute and finds the search further on, over by the third minute.
+            FrameLoop.Speed = 60f;
+            FrameLoop.RunUntil(() => main.view.resultButton.gameObject.activeSelf, 600f);
+            FrameLoop.Speed = 8f;
+            Assert.True(main.view.resultButton.gameObject.activeSelf, "the search did not end:\n" + Game.Screen());
             Tap("resultButton");
             var result = WaitFor<Event16052701ResultPrizeAction>();
             Assert.True(Server.WasCalled("Event16052701.finish_conquest"));
@@ -479,6 +491,7 @@ namespace Brirezo.Tests
             TapIn<Event16052701ResultDeckAction>("nextButton");
             if (Game.OpenActions().Any(a => a is Event16052701ResultDeckAction)) TapIn<Event16052701ResultDeckAction>("nextButton");
             Wait(() => !Game.OpenActions().Any(a => a is Event16052701ResultDeckAction || a is Event16052701ResultPrizeAction), "the result stayed open");
+            Wait(() => main.view.startButton.gameObject.activeSelf, "the finished search still shows");
         }
 
         [Fact]
