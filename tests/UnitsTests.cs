@@ -73,6 +73,16 @@ namespace Brirezo.Tests
 
             Tap("lockButton");
             Assert.Equal("[[3]]", Args("CardBox.lock").ToJsonString());
+            // The shipped user holds the secretary item (effect 5).
+            Tap("secretaryButton");
+            Assert.Equal("[3]", Args("CardBox.set_main").ToJsonString());
+
+            Tap("filterButton");
+            WaitFor<CardFilterPopupAction>();
+            Tap("cardSeqIdSort");
+            Tap("decideButton");
+            var list = UnityEngine.Object.FindObjectOfType<AllUnitView>().allMode.cardBoxList;
+            Assert.Equal("Carol", list.icons.First().card.cardName);
         }
 
         [Fact]
@@ -135,6 +145,7 @@ namespace Brirezo.Tests
             WaitFor<AllUnitAction>();
             Tap("bulkLayoffButton");
             WaitFor<AllUnitBulkLayoffAction>();
+            Assert.True(Disabled("filterButton"));
             // Alice (main card, deck) and Bianca (deck, level 40) cannot be picked.
             Tap("AutoSelectButton");
             Tap("confirmButton");
@@ -223,6 +234,10 @@ namespace Brirezo.Tests
             Assert.True(buttons[0].button.interactable);
             Assert.False(buttons[1].button.interactable);
 
+            TapObject(buttons[0].button.gameObject);
+            WaitFor<AllUnitClassupConfirmAction>();
+            Tap("closeButton");
+            Assert.Empty(Game.OpenActions().OfType<AllUnitClassupConfirmAction>());
             TapObject(buttons[0].button.gameObject);
             WaitFor<AllUnitClassupConfirmAction>();
             Assert.Contains("needGoldValue: 1200", Game.Screen());
@@ -344,9 +359,14 @@ namespace Brirezo.Tests
             LoginToMypage();
             OpenFromMenu("Compose");
             WaitFor<ComposeAction>();
-            TapCard("Alice");
+            TapCard("Erin");
             TapCard("Dana");
-            Assert.Equal("[1,[4]]", Args("Synthesis.simulate").ToJsonString());
+            Assert.Equal("[5,[4]]", Args("Synthesis.simulate").ToJsonString());
+            // The material sits in the first slot; a tap there takes it out.
+            Tap("sackChara0");
+            Assert.Equal("[5,[]]", Args("Synthesis.simulate").ToJsonString());
+            Assert.True(Disabled("sackChara0"));
+            TapCard("Dana");
             var screen = Game.Screen();
             Assert.Contains("coinCount: 300", screen);
             Assert.Contains("expText: 240", screen);
@@ -356,8 +376,8 @@ namespace Brirezo.Tests
             Assert.Contains("cost: 300", Game.Screen());
             Tap("composeButton");
             WaitFor<ComposeAnimationAction>();
-            Assert.Equal("[1,[4]]", Args("Synthesis.synthesize").ToJsonString());
-            Assert.Contains("message: Alice grew stronger!", Game.Screen());
+            Assert.Equal("[5,[4]]", Args("Synthesis.synthesize").ToJsonString());
+            Assert.Contains("message: Erin grew stronger!", Game.Screen());
             var animation = UnityEngine.Object.FindObjectOfType<ComposeAnimationView>();
             RunUntil(() => !animation.materialPlayer.gameObject.activeSelf, "the materials are taken in");
             FrameLoop.Run(300);
@@ -365,7 +385,7 @@ namespace Brirezo.Tests
             Tap("button");
             WaitFor<ComposeResultAction>();
             screen = Game.Screen();
-            Assert.Contains("m_lvText: 22", screen);
+            Assert.Contains("m_lvText: 9", screen);
             Assert.Contains("bonusStatus: +6", screen);
             Tap("nextButton");
             WaitFor<ComposeAction>();
