@@ -71,6 +71,8 @@ namespace Brirezo.Tests
             Assert.Contains(Server.Requests, r => r.Command == "Quest.main_stages" && r.Args.ToJsonString() == "[2]");
 
             Tap("specialTabButton");
+            // No labyrinth in the data: the chapter list hides its entry, button and all.
+            Assert.Equal(0, Game.Find("labyrinthButton"));
             TapPart<Views.Quest.SpecialChapter>(c => c.button);
             Assert.Contains(Server.Requests, r => r.Command == "Quest.special_stages" && r.Args.ToJsonString() == "[7]");
             screen = Game.Screen();
@@ -409,6 +411,9 @@ namespace Brirezo.Tests
             TapPart<Components.QuestBookContent>(c => c.button, UnityEngine.Object.FindObjectsOfType<Components.QuestBookContent>().ToList().FindIndex(c => c.stageInfo.ContainsKey("quest_id") && (int)c.stageInfo["quest_id"] == 1202));
             Assert.Contains("questDetail: Bandits have taken the old mill.", Game.Screen());
             Assert.True(Game.Find("readButton") > 0);
+            // The events tab lists years only: the main tab's chapters and stages go with their areas.
+            Tap("tabButtons2");
+            Assert.DoesNotContain("title: Road to the Mill", Game.Screen());
         }
 
         [Fact]
@@ -417,9 +422,12 @@ namespace Brirezo.Tests
             LoginToMypage();
             Tap("collectionListButton");
             Tap("QuestBookButton");
-            WaitFor<QuestBookAction>();
+            var book = WaitFor<QuestBookAction>();
             Tap("tabButtons2");
             Assert.True(Server.WasCalled("QuestBook.event_years"));
+            // One tab is on; a tap on it leaves it on.
+            Tap("tabButtons2");
+            Assert.Equal(new[] { false, false, true }, book.view.tabButtons.Select(t => t.isOn));
             TapPart<Components.QuestBookPartContent>(p => p.button);
             Assert.Contains(Server.Requests, r => r.Command == "QuestBook.get_event_chapters" && r.Args.ToJsonString() == "[2016]");
             TapPart<Components.QuestBookContent>(c => c.button);
