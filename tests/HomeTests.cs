@@ -218,7 +218,10 @@ namespace Brirezo.Tests
             Assert.Contains("title: Login bonus", screen);
             Assert.Contains("period: 2018年01月15日 / 23:59:59", screen);
             Assert.Contains("title: Welcome gift", screen);
-            TapNth("confirmButton", 0);
+            // The first mail's detail loads under the loading overlay, which takes a tap on the second.
+            var mails = Game.Controls().Where(c => c.name == "confirmButton").ToList();
+            Assert.True(Game.Click(Game.Controls().IndexOf(mails[0]) + 1));
+            Assert.DoesNotContain(mails[1], Game.Controls());
             WaitFor<MailDetailAction>();
             Assert.Contains("content: Thank you for playing. / Here is your gift.", Game.Screen());
             Assert.Contains(Server.Requests, r => r.Command == "MailBox.open" && r.Args[0].ToString() == "501");
@@ -246,8 +249,9 @@ namespace Brirezo.Tests
             Tap("confirmButton");
             screen = Game.Screen();
             Assert.DoesNotContain("RewardPopupView", screen);
-            Assert.DoesNotContain("Log in today", screen);
             Assert.Equal(0, Game.Find("getButton") > 0 && Game.Controls()[Game.Find("getButton") - 1].GetComponent<Button>().interactable ? 1 : 0);
+            Tap("dailyButton");
+            Assert.Contains("missionNameText: Log in today", Game.Screen());
         }
 
         [Fact]
@@ -260,14 +264,19 @@ namespace Brirezo.Tests
             Assert.True(Server.WasCalled("Achievement.get_all"));
             Tap("framechanege_btn_on0");
             Tap("SelectButton");
-            TapNth("SelectButton", 1);
+            // The memorials' box holds both attained memorials, First Steps and then Summer Memory.
+            TapNth("SelectButton", 2);
             var screen = Game.Screen();
-            Assert.Contains("Name_txt: First Steps", screen);
-            Assert.Contains("condition_txt: Do First Steps", screen);
+            Assert.Contains("Name_txt: Summer Memory", screen);
+            Assert.Contains("condition_txt: Do Summer Memory", screen);
             Assert.Contains("attained_at_date_txt: 2017-11-30 10:00:00", screen);
             Tap("closeButton");
             Tap("ListModeButton");
+            Assert.DoesNotContain("Summer Memory", Game.Screen());
+            Tap("button_memorial");
             Assert.Contains("Name_txt: Summer Memory", Game.Screen());
+            Tap("button_sortNotAttained");
+            Assert.DoesNotContain("Summer Memory", Game.Screen());
         }
 
         [Fact]

@@ -162,6 +162,12 @@ namespace Brirezo.Tests
             Assert.True(Server.WasCalled("ItemShop.get_lineup"));
             Assert.Contains("itemName: Training Sword", Game.Screen());
             Assert.Contains("quantity: 2", Game.Screen());
+            Tap("confirmButton");
+            // The second tab shows its own category's goods.
+            TapObject(Object.FindObjectsOfType<Brirezo.View.Shop.ShopEventTab>().First(t => t.category == 2).button.gameObject);
+            Assert.Contains(Server.Requests, r => r.Command == "ItemShop.get_lineup" && r.Args[0].ToString() == "2");
+            Assert.Contains("goodsName: Iron Shield", Game.Screen());
+            Assert.DoesNotContain("Training Sword", Game.Screen());
         }
 
         [Fact]
@@ -184,7 +190,7 @@ namespace Brirezo.Tests
             Assert.Contains("orderButton (disabled)", Game.Screen());
             Tap("cancelButton");
 
-            Server.Edit(d => d["rpc"]["ItemShop.get_lineup"] = System.Text.Json.Nodes.JsonNode.Parse(
+            Server.Edit(d => d["rpc_by_arg"]["ItemShop.get_lineup"]["3"] = System.Text.Json.Nodes.JsonNode.Parse(
                 "[{\"item_shop_id\":104,\"name\":\"Festival Lantern\",\"type\":\"item\",\"image_id\":1003,\"description\":\"An event prize.\",\"price\":{\"5001\":12},\"new\":0,\"available_count\":4}]"));
             Server.ClearRequests();
             var tab = Game.Controls().Last(c => c.GetComponents<Component>().Any(x => x is UnityEngine.UI.Button) && c.transform.parent != null && c.transform.parent.GetComponent<Brirezo.View.Shop.ShopEventTab>() != null);

@@ -115,10 +115,13 @@ namespace Headless
             return list;
         }
 
-        // A view lying below the overlay that ModalService puts under the top popup.
+        // A view lying below the overlay that ModalService puts under the top popup, or below its
+        // loading overlay (which lies over every view and over the modal parts opened before it).
         static bool Covered(Component section)
         {
             var parent = section.transform.parent;
+            var loading = UnityEngine.Object.FindObjectOfType<Brirezo.Components.UI.ModalLoading>();
+            if (loading != null && parent != null && (parent.name == "Views" || parent == loading.transform.parent && section.transform.GetSiblingIndex() < loading.transform.GetSiblingIndex())) return true;
             if (parent == null || parent.name != "Views") return false;
             for (int i = section.transform.GetSiblingIndex() + 1; i < parent.childCount; i++)
             {
