@@ -153,20 +153,27 @@ namespace Brirezo.Tests
             LoginToMypage();
             OpenFromMenu("AllUnit");
             WaitFor<AllUnitAction>();
-            TapCard("Bianca");
+            TapCard("Alice");
             Tap("tabButtons1");
             WaitFor<AllUnitEquipTabActoin>();
-            Assert.Equal("[2]", Args("EquipmentBox.get_available_equipments").ToJsonString());
+            Assert.Equal("[1]", Args("EquipmentBox.get_available_equipments").ToJsonString());
 
             var slots = UnityEngine.Object.FindObjectsOfType<EquipBoxIcon>().Where(i => i.transform.parent.name == "EquipBoxIconRoot").ToList();
             TapObject(slots[0].button.gameObject);
-            Assert.Contains("equipName: Oak Staff", Game.Screen());
+            Assert.Contains("equipName: Long Sword", Game.Screen());
             var spare = UnityEngine.Object.FindObjectsOfType<EquipBoxIcon>().First(i => i.equipmentInfo != null && (string)i.equipmentInfo["equipment_name"] == "Iron Sword");
             TapObject(spare.button.gameObject);
             Assert.Contains("equipName: Iron Sword", Game.Screen());
 
             Tap("changeButton");
-            Assert.Equal("[2,[201]]", Args("CardBox.equip").ToJsonString());
+            Assert.Equal("[1,[201]]", Args("CardBox.equip").ToJsonString());
+            // The answer is Alice's own card with the sword.
+            Tap("tabButtons0");
+            var screen = Game.Screen();
+            Assert.Contains("nameText: Alice", screen);
+            Assert.Contains("className: Swordsman", screen);
+            Assert.Contains("atkText: 125", screen);
+            Assert.Contains("frontSkillText: Cleave", screen);
         }
 
         [Fact]
@@ -442,6 +449,12 @@ namespace Brirezo.Tests
             WaitFor<ItemAction>();
             Tap("weaponTab");
             Assert.Equal("[0,true,true]", Args("EquipmentBox.get_equipments_at_part").ToJsonString());
+            // Before a choice the detail's buttons are hidden with it. The count holds the two
+            // listed and the seven the cards wear.
+            Assert.Equal(0, Game.Find("sellButton"));
+            Assert.Equal(0, Game.Find("lockButton"));
+            var count = UnityEngine.Object.FindObjectOfType<ItemBoxQuantity>().quantity;
+            Assert.Equal(9, count.number);
             TapItem("Iron Sword");
             var screen = Game.Screen();
             Assert.Contains("equipmentName: Iron Sword", screen);
@@ -454,13 +467,29 @@ namespace Brirezo.Tests
             Tap("sellButton");
             Assert.Equal("[[201]]", Args("EquipmentBox.sale").ToJsonString());
 
+            // Each equipment tab lists its own part, and its count agrees.
+            var tabs = new[] { "weaponTab", "armorTab", "accessoryTab", "hengenTab" };
+            for (int part = 1; part < tabs.Length; part++)
+            {
+                Tap(tabs[part]);
+                var listed = UnityEngine.Object.FindObjectsOfType<ListItem>().Select(i => i.getItemJson()).ToList();
+                Assert.NotEmpty(listed);
+                Assert.All(listed, e => Assert.Equal(part, (int)e["part"]));
+                Assert.Equal(listed.Count, count.number);
+                TapObject(UnityEngine.Object.FindObjectOfType<ListItem>().button.gameObject);
+                Assert.Equal(1, Game.Controls().Count(c => c.name == "sellButton"));
+            }
+
             Tap("materialTab");
+            Assert.Equal(0, Game.Find("sellButton"));
             TapItem("Mage Emblem");
             Assert.Contains("uniPrice: 50", Game.Screen());
             Tap("expanderTab");
+            Assert.Equal(0, Game.Find("sellButton"));
             TapItem("Guard Gem");
             Assert.Contains("usedCost: 1", Game.Screen());
             Tap("runeTab");
+            Assert.Equal(0, Game.Find("sellButton"));
             TapItem("Flame Rune");
             Assert.Contains("costText: 1 〜 2", Game.Screen());
         }
@@ -484,6 +513,7 @@ namespace Brirezo.Tests
             LoginToMypage();
             Tap("itemButton");
             Tap("supplyTab");
+            Assert.Equal(0, Game.Find("useButton"));
             TapItem("Food Crate");
             Assert.Contains("description: Food Crate.", Game.Screen());
             Tap("useButton");
@@ -514,8 +544,9 @@ namespace Brirezo.Tests
             WaitFor<ItemWeaponSortFilterAction>();
             Tap("equipedFilter");
             Tap("acceptButton");
-            var names = UnityEngine.Object.FindObjectsOfType<ListItem>().Select(i => (string)i.getItemJson()["equipment_name"]).ToList();
-            Assert.Equal(new[] { "Long Sword" }, names);
+            // The weapon each of the seven cards wears.
+            var names = UnityEngine.Object.FindObjectsOfType<ListItem>().Select(i => (string)i.getItemJson()["equipment_name"]).OrderBy(n => n).ToList();
+            Assert.Equal(new[] { "Knife", "Long Sword", "Oak Staff", "Oak Staff", "Oak Staff", "Short Bow", "Short Bow" }, names);
         }
 
         [Fact]
@@ -607,7 +638,7 @@ namespace Brirezo.Tests
             Running("17072801");
             Server.Edit(d =>
             {
-                d["rpc"]["Event16072901.get_bake_equipments_at_part"] = d["rpc"]["EquipmentBox.get_equipments_at_part"].DeepClone();
+                d["rpc"]["Event16072901.get_bake_equipments_at_part"] = d["rpc_by_arg"]["EquipmentBox.get_equipments_at_part"]["0"].DeepClone();
                 d["rpc"]["Event16072901.check_bake_equipment"] = JsonNode.Parse("{\"is_bake\": true}");
             });
             LoginToMypage();
