@@ -481,6 +481,7 @@ namespace Brirezo.Tests
             FrameLoop.RunUntil(() => main.view.resultButton.gameObject.activeSelf, 600f);
             FrameLoop.Speed = 8f;
             Assert.True(main.view.resultButton.gameObject.activeSelf, "the search did not end:\n" + Game.Screen());
+            Game.Settle();
             Tap("resultButton");
             var result = WaitFor<Event16052701ResultPrizeAction>();
             Assert.True(Server.WasCalled("Event16052701.finish_conquest"));
