@@ -681,5 +681,22 @@ namespace Brirezo.Tests
             Tap("mainTabButton");
             Assert.Contains("title: Bandits at the Mill", Game.Screen());
         }
+
+        [Fact]
+        public void TheQuestsOpenAgainOnTheStageWhoseDeckPopupWasClosed()
+        {
+            OpenQuests();
+            TapPart<Views.Quest.MainStage>(s => s.button, Array.FindIndex(UnityEngine.Object.FindObjectsOfType<Views.Quest.MainStage>(), s => s.title.text == "Road to the Mill"));
+            Tap("questRecieveButton");
+            WaitFor<QuestDeckPopupAction>();
+            Tap("closeButton");
+            Tap("backButton");      // to the chapters, the parts, then home
+            Tap("backButton");
+            Tap("homeButton");
+            WaitFor<MypageAction>();
+            OpenFromMenu("Quest");
+            WaitFor<QuestAction>();
+            Assert.Contains("recieveText: 20", Game.Screen());
+        }
     }
 }

@@ -249,7 +249,7 @@ namespace Brirezo.Views
 
             // The selected stage is matched against the stage components already created by
             // AddMainStages, comparing stage_id values.
-            var selectedMainStage = view.main.mainStagesContent.gameObject.GetComponentsInChildren<MainStage>()
+            var selectedMainStage = view.main.mainStagesContent.gameObject.GetComponentsInChildren<MainStage>(true)
                 .Where(i => i.stageInfo["stage_id"] == m_selectMainStage["stage_id"])
                 .FirstOrDefault();
 
