@@ -137,9 +137,9 @@ namespace Brirezo.Tests
         }
 
         [Fact]
-        public void RuinsSearchAssignsAndStarts()
+        public void RuinsSearchAssignsStartsAndStops()
         {
-            Open<Event16122801Action>("16122801");
+            var main = Open<Event16122801Action>("16122801");
             Shows("txt_Floor: 地下3階", "txt_NeedFoods: 500", "探索隊が地下1階に到達しました");
             Tap("AssignButton");
             var popup = WaitFor<Event16122801AssignPopupAction>();
@@ -155,13 +155,34 @@ namespace Brirezo.Tests
             Shows("text_FoodCount: 500");
             Tap("ConfirmButton");
             Sent("Event16122801.enter_conquest", "[[4," + free + "]]");
+            FrameLoop.RunUntil(() => main.view.stopButton.gameObject.activeSelf, 30f);
+            Assert.True(main.view.stopButton.gameObject.activeSelf, "no search runs:\n" + Game.Screen());
+            // 25 of the 60 minutes are left: the boxes of places 2 and 5 are passed and drawn, that of 9 not yet.
+            var boxes = main.view.Iprogress.BoxesObjs;
+            Assert.True(boxes[1].activeSelf && boxes[4].activeSelf && !boxes[8].activeSelf);
+
+            Tap("stopButton");
+            WaitFor<Event16122801SuspendPopupAction>();
+            Tap("ConfirmButton");
+            FrameLoop.RunUntil(() => main.view.startButton.gameObject.activeSelf, 30f);
+            Assert.True(main.view.startButton.gameObject.activeSelf, "the search was not suspended:\n" + Game.Screen());
+            Assert.True(Server.WasCalled("Event16122801.suspend_conquest"));
+            Assert.False(boxes[1].activeSelf);
         }
 
         [Fact]
-        public void RuinsSearchResultShowsPrizesThenTheDeck()
+        public void RuinsSearchRunsOutAndShowsPrizesThenTheDeck()
         {
-            Server.Edit(d => d["rpc"]["Event16122801.get"]["conquest"] = JsonNode.Parse("{\"rest_time\":0,\"boxes\":[{\"place\":3,\"rarity\":2}]}"));
-            Open<Event16122801Action>("16122801");
+            var main = Open<Event16122801Action>("16122801");
+            Tap("startButton");
+            WaitFor<Event16122801EnterPopupAction>();
+            Tap("ConfirmButton");
+            // The screen asks again each minute and finds the search further on, over by the fourth minute.
+            FrameLoop.Speed = 60f;
+            FrameLoop.RunUntil(() => main.view.resultButton.gameObject.activeSelf, 600f);
+            FrameLoop.Speed = 8f;
+            Assert.True(main.view.resultButton.gameObject.activeSelf, "the search did not end:\n" + Game.Screen());
+            Game.Settle();
             Tap("resultButton");
             WaitFor<Event16122801ResultPrizeAction>();
             Shows("txt_FloorCount: 地下4階", "valueMoneyUI: 1,500", "quantityUI: ×30");
@@ -173,6 +194,10 @@ namespace Brirezo.Tests
             TapNth("nextButton", 1);
             Assert.DoesNotContain(Game.OpenActions(), a => a is Event16122801ResultDeckAction);
             Assert.True(Server.WasCalled("Event16122801.finish_conquest"));
+            // Start again, on the floor the search reached.
+            FrameLoop.RunUntil(() => main.view.startButton.gameObject.activeSelf, 30f);
+            Assert.True(main.view.startButton.gameObject.activeSelf, "the finished search still shows:\n" + Game.Screen());
+            Shows("txt_Floor: 地下4階");
         }
 
         [Fact]
