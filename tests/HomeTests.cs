@@ -513,5 +513,17 @@ namespace Brirezo.Tests
             // Only the All tab hides the deadline.
             Assert.Contains("limitText: 受け取り期限は12/01", Game.Screen());
         }
+
+        [Fact]
+        public void TheMenuShowsNoMenuButtonOfItsOwnAndOpensTheOptions()
+        {
+            LoginToMypage();
+            Tap("subMenuButton");
+            WaitFor<MenuAction>();
+            // The menu is the side menu: its header has no menu button to open it again.
+            Assert.Equal(0, Game.Find("menuButton"));
+            Tap("optionButton");
+            WaitFor<OptionAction>();
+        }
     }
 }
