@@ -53,8 +53,8 @@ namespace Headless
         }
 
         /// <summary>Runs frames until the screen has stayed the same for a second and a half of
-        /// game time with no request in flight and no screen change under way, or until the time
-        /// runs out. A clock counting down (h:mm:ss) does not count as a change.</summary>
+        /// game time with no request in flight, no screen change under way and no loading overlay
+        /// open, or until the time runs out. A clock counting down (h:mm:ss) does not count as a change.</summary>
         public static void Settle(float seconds = 30f)
         {
             string last = null;
@@ -73,7 +73,8 @@ namespace Headless
             {
                 var http = Or.Net.HttpRequester.instance;
                 var dispatcher = Or.DI.Container.Get<Brirezo.Core.Dispatcher>();
-                return (http != null && http.requestCount > 0) || (dispatcher != null && dispatcher.reserved);
+                return (http != null && http.requestCount > 0) || (dispatcher != null && dispatcher.reserved)
+                    || UnityEngine.Object.FindObjectOfType<Brirezo.Components.UI.ModalLoading>() != null;
             }
         }
 
