@@ -262,21 +262,22 @@ namespace Brirezo.Tests
             Tap("AchievementButton");
             WaitFor<AchievementAction>();
             Assert.True(Server.WasCalled("Achievement.get_all"));
-            Tap("framechanege_btn_on0");
+            // The frames open on the collection, whose box holds its one attained piece, Summer Memory.
             Tap("SelectButton");
-            // The memorials' box holds both attained memorials, First Steps and then Summer Memory.
-            TapNth("SelectButton", 2);
+            TapNth("SelectButton", 1);
             var screen = Game.Screen();
             Assert.Contains("Name_txt: Summer Memory", screen);
             Assert.Contains("condition_txt: Do Summer Memory", screen);
             Assert.Contains("attained_at_date_txt: 2017-11-30 10:00:00", screen);
             Tap("closeButton");
             Tap("ListModeButton");
-            Assert.DoesNotContain("Summer Memory", Game.Screen());
-            Tap("button_memorial");
             Assert.Contains("Name_txt: Summer Memory", Game.Screen());
-            Tap("button_sortNotAttained");
+            Assert.DoesNotContain("First Steps", Game.Screen());
+            Tap("button_memorial");
+            Assert.Contains("Name_txt: First Steps", Game.Screen());
             Assert.DoesNotContain("Summer Memory", Game.Screen());
+            Tap("button_sortNotAttained");
+            Assert.DoesNotContain("First Steps", Game.Screen());
         }
 
         [Fact]

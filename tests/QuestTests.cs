@@ -403,6 +403,7 @@ namespace Brirezo.Tests
             WaitFor<QuestBookAction>();
             Assert.True(Server.WasCalled("QuestBook.top"));
             TapPart<Components.QuestBookPartContent>(p => p.button);
+            Assert.Contains("title: 第2章 The Old Mill", Game.Screen());
             TapPart<Components.QuestBookContent>(c => c.button, UnityEngine.Object.FindObjectsOfType<Components.QuestBookContent>().ToList().FindIndex(c => (int)c.stageInfo["chapter_id"] == 2));
             Assert.Contains(Server.Requests, r => r.Command == "QuestBook.get_main_stages" && r.Args.ToJsonString() == "[2]");
             var screen = Game.Screen();

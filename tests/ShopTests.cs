@@ -161,13 +161,19 @@ namespace Brirezo.Tests
             Assert.Contains(Server.Requests, r => r.Command == "ItemShop.buy" && r.Args.ToJsonString() == "[102,1,{\"money\":\"3000\"}]");
             Assert.True(Server.WasCalled("ItemShop.get_lineup"));
             Assert.Contains("itemName: Training Sword", Game.Screen());
-            Assert.Contains("quantity: 2", Game.Screen());
+            Assert.Contains("quantity: 1", Game.Screen());
             Tap("confirmButton");
             // The second tab shows its own category's goods.
             TapObject(Object.FindObjectsOfType<Brirezo.View.Shop.ShopEventTab>().First(t => t.category == 2).button.gameObject);
             Assert.Contains(Server.Requests, r => r.Command == "ItemShop.get_lineup" && r.Args[0].ToString() == "2");
             Assert.Contains("goodsName: Iron Shield", Game.Screen());
             Assert.DoesNotContain("Training Sword", Game.Screen());
+            // Another good's order comes back with that good.
+            Tap("orderButton");
+            WaitFor<ShopOrderMoneyConfirmAction>();
+            Tap("orderButton");
+            WaitFor<ShopOrderResultAction>();
+            Assert.Contains("itemName: Iron Shield", Game.Screen());
         }
 
         [Fact]
