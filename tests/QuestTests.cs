@@ -681,5 +681,16 @@ namespace Brirezo.Tests
             Tap("mainTabButton");
             Assert.Contains("title: Bandits at the Mill", Game.Screen());
         }
+
+        [Fact]
+        public void TheGatesItemButtonsWaitForAChosenItem()
+        {
+            OpenGate();
+            var screen = Game.Screen();
+            Assert.Contains("ItemChange (disabled)", screen);
+            Assert.Contains("ItemRemove (disabled)", screen);
+            Tap("ItemRemove");
+            Tap("ItemChange");
+        }
     }
 }
