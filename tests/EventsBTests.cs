@@ -456,5 +456,17 @@ namespace Brirezo.Tests
             Frames(900);
             Assert.Contains("BookCloseButton (disabled)", Game.Screen());
         }
+
+        [Fact]
+        public void BakeEventItemFinishShowsOnlyTheItemWindowsButton()
+        {
+            Open<Event17072801Action>("17072801");
+            TapNth("bts0", 2);      // grill 3 is baked
+            WaitFor<Event17072801FinishPopupAction>();
+            Assert.Equal(0, Game.Find("confirmButton"));
+            Assert.Equal(0, Game.Find("StoneConfirmButton"));
+            Tap("ItemConfirmButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event17072801FinishPopupAction);
+        }
     }
 }
