@@ -785,5 +785,32 @@ namespace Brirezo.Tests
             OpenAtelier(type);
             Assert.Equal(0, Game.Find(confirm));
         }
+
+        [Fact]
+        public void TheItemBoxShowsNoDetailLeftFromAnEarlierChoice()
+        {
+            LoginToMypage();
+            Tap("itemButton");
+            Tap("weaponTab");
+            TapItem("Iron Sword");
+            Tap("armorTab");
+            Assert.DoesNotContain("Iron Sword", Game.Screen());
+            var chosen = new[] { new[] { "materialTab", "Mage Emblem" }, new[] { "supplyTab", "Food Crate" }, new[] { "expanderTab", "Guard Gem" }, new[] { "runeTab", "Flame Rune" } };
+            foreach (var c in chosen) { Tap(c[0]); TapItem(c[1]); }
+            foreach (var c in chosen) { Tap(c[0]); Assert.DoesNotContain(c[1], Game.Screen()); }
+        }
+
+        [Fact]
+        public void AllUnitsShowsHomeAgainAfterTheBulkLayoff()
+        {
+            LoginToMypage();
+            OpenFromMenu("AllUnit");
+            WaitFor<AllUnitAction>();
+            Tap("bulkLayoffButton");
+            WaitFor<AllUnitBulkLayoffAction>();
+            Tap("backButton");
+            Tap("homeButton");
+            WaitFor<MypageAction>();
+        }
     }
 }

@@ -530,7 +530,7 @@ namespace Brirezo.Views {
             }
 
             m_showBulkLayoff = show;
-            menu.header.ChangeLeftButton(show ? PopupHeader.LeftButton.BACK : PopupHeader.LeftButton.NONE);
+            menu.header.ChangeLeftButton(show ? PopupHeader.LeftButton.BACK : PopupHeader.LeftButton.HOME);
 
             view.allMode.Simplemode_footer.SetActive(!show);
             view.allMode.filterButton.interactable = !show;
