@@ -699,5 +699,16 @@ namespace Brirezo.Tests
             WaitFor<QuestAction>();
             Assert.Contains("recieveText: 20", Game.Screen());
         }
+
+        [Fact]
+        public void TheGatesItemButtonsWaitForAChosenItem()
+        {
+            OpenGate();
+            var screen = Game.Screen();
+            Assert.Contains("ItemChange (disabled)", screen);
+            Assert.Contains("ItemRemove (disabled)", screen);
+            Tap("ItemRemove");
+            Tap("ItemChange");
+        }
     }
 }
