@@ -348,6 +348,11 @@ namespace Brirezo.Tests
             Assert.Contains("text_KeyCount: x3", screen);
             Assert.Contains("text_BossLV: 4", screen);
             Assert.Contains("text_minRound: 12", screen);
+            // The item buttons wait for a chosen item: a tap before one does nothing.
+            Assert.Contains("ItemChange (disabled)", screen);
+            Assert.Contains("ItemRemove (disabled)", screen);
+            Tap("ItemRemove");
+            Tap("ItemChange");
             Tap("ButtonEnter");
             WaitFor<QuestDeckPopupAction>();
             Assert.Contains("m_largeBoss_Operation_text: Attack", Game.Screen());
@@ -698,17 +703,6 @@ namespace Brirezo.Tests
             OpenFromMenu("Quest");
             WaitFor<QuestAction>();
             Assert.Contains("recieveText: 20", Game.Screen());
-        }
-
-        [Fact]
-        public void TheGatesItemButtonsWaitForAChosenItem()
-        {
-            OpenGate();
-            var screen = Game.Screen();
-            Assert.Contains("ItemChange (disabled)", screen);
-            Assert.Contains("ItemRemove (disabled)", screen);
-            Tap("ItemRemove");
-            Tap("ItemChange");
         }
     }
 }
