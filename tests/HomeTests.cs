@@ -230,6 +230,9 @@ namespace Brirezo.Tests
             Tap("closeButton");
             Assert.True(Server.WasCalled("MailBox.get_subjects"));
             Assert.DoesNotContain("MailDetailView", Game.Screen());
+            TapNth("confirmButton", 1);
+            WaitFor<MailDetailAction>();
+            Assert.Contains("content: Welcome to the game! / Have fun.", Game.Screen());
         }
 
         [Fact]
@@ -276,6 +279,10 @@ namespace Brirezo.Tests
             Tap("button_memorial");
             Assert.Contains("Name_txt: First Steps", Game.Screen());
             Assert.DoesNotContain("Summer Memory", Game.Screen());
+            // A second detail of the visit fills its hidden item before showing it.
+            Tap("SelectButton");
+            Assert.Contains("message_txt: First Steps description", Game.Screen());
+            Tap("closeButton");
             Tap("button_sortNotAttained");
             Assert.DoesNotContain("First Steps", Game.Screen());
         }

@@ -85,7 +85,8 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            return Descendants(includeInactive).SelectMany(g => g.m_components).FirstOrDefault(c => !c.m_destroyed && type.IsInstanceOfType(c))
+            // Its own components first, whether active or not (as Unity); the children only where active unless asked.
+            return m_components.Concat(Descendants(includeInactive).Skip(1).SelectMany(g => g.m_components)).FirstOrDefault(c => !c.m_destroyed && type.IsInstanceOfType(c))
                 ?? (!m_destroyed && Blank.IsShapeless(this) && (includeInactive || activeInHierarchy) ? Blank.ShapeInChildren(this, type) : null);
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
