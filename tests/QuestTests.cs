@@ -68,6 +68,10 @@ namespace Brirezo.Tests
             Assert.Contains("title: Road to the Mill", screen);
             Assert.Contains("recieveText: 30", screen);
             Assert.Contains("rewardText1: 1200", screen);
+            // The description and a rare drop's name show only in their panels.
+            Assert.DoesNotContain("detailText", screen);
+            Tap("rareItemObj(Clone)");
+            Assert.Contains("Mill Key", Game.Screen());
             Assert.Contains(Server.Requests, r => r.Command == "Quest.main_stages" && r.Args.ToJsonString() == "[2]");
 
             Tap("specialTabButton");
@@ -78,6 +82,7 @@ namespace Brirezo.Tests
             screen = Game.Screen();
             Assert.Contains("title: Ruins Gate", screen);
             Assert.Contains("rewardText2: 300", screen);
+            Assert.DoesNotContain("Mill Key", screen);
 
             Tap("questRecieveButton");
             WaitFor<QuestDeckPopupAction>();
@@ -348,6 +353,7 @@ namespace Brirezo.Tests
             Assert.Contains("text_KeyCount: x3", screen);
             Assert.Contains("text_BossLV: 4", screen);
             Assert.Contains("text_minRound: 12", screen);
+            Assert.Equal(0, Game.Find("MenuButton"));
             // The item buttons wait for a chosen item: a tap before one does nothing.
             Assert.Contains("ItemChange (disabled)", screen);
             Assert.Contains("ItemRemove (disabled)", screen);
@@ -417,9 +423,13 @@ namespace Brirezo.Tests
             TapPart<Components.QuestBookContent>(c => c.button, UnityEngine.Object.FindObjectsOfType<Components.QuestBookContent>().ToList().FindIndex(c => c.stageInfo.ContainsKey("quest_id") && (int)c.stageInfo["quest_id"] == 1202));
             Assert.Contains("questDetail: Bandits have taken the old mill.", Game.Screen());
             Assert.True(Game.Find("readButton") > 0);
+            // Back to the chapters: the stage's line and read button go with the stages.
+            TapObject(UnityEngine.Object.FindObjectOfType<QuestBookView>().backButton.gameObject);
+            Assert.DoesNotContain("readButton", Game.Screen());
+            Assert.DoesNotContain("questDetail", Game.Screen());
             // The events tab lists years only: the main tab's chapters and stages go with their areas.
             Tap("tabButtons2");
-            Assert.DoesNotContain("title: Road to the Mill", Game.Screen());
+            Assert.DoesNotContain("title: 第2章 The Old Mill", Game.Screen());
         }
 
         [Fact]

@@ -147,6 +147,7 @@ namespace Brirezo.Tests
         {
             OpenCharaStory();
             Assert.Contains("charaNumber: 社員番号001", Game.Screen());
+            Assert.Equal(0, Game.Find("recieveButton"));
             Assert.Contains("button charaNoButtonPrefab(Clone) \"？？？\" (disabled)", Game.Screen());
 
             Tap("アリス");
@@ -154,6 +155,7 @@ namespace Brirezo.Tests
             Assert.Contains("titleText: 剣士アリス 社員番号1", Game.Screen());
             Assert.Contains("stageName: アリスの約束", Game.Screen());
             Assert.Contains("recieveText: 5", Game.Screen());
+            Assert.Contains("rewardText1: 50", Game.Screen());
 
             Tap("recieveButton");
             WaitFor<QuestDeckPopupAction>();
