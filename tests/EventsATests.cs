@@ -74,6 +74,9 @@ namespace Brirezo.Tests
             WaitFor<SummerFes2015HowtoAction>();
             TapIn<SummerFes2015HowtoAction>("closeButton");
             Assert.DoesNotContain(Game.OpenActions(), a => a is SummerFes2015HowtoAction);
+            // The header's home button is the top's home button: it leads to my page.
+            TapObject(Object.FindObjectOfType<SummerFes2015View>().header.homeButton.gameObject);
+            WaitFor<MypageAction>(5f);
         }
 
         [Fact]
@@ -415,6 +418,16 @@ namespace Brirezo.Tests
             Wait(() => popup.view.ac[1].card != null, "the assigned card did not fill a slot");
             Assert.Equal(seq, popup.view.ac[1].card.cardSeqId);
             Assert.Equal("[[4," + seq + "]]", Server.Requests.Single(r => r.Command == "Event16052701.assign").Args.ToJsonString());
+            // A remove empties the slot: the card's name, level, icon and badge leave with it.
+            Wait(() => !popup.m_isButtonClick, "the popup stayed locked");
+            TapObject(popup.view.ac[1].removeButton.gameObject);
+            Wait(() => popup.view.ac[1].empty, "the slot was not emptied");
+            // Erin Lv7 was the card taken out.
+            Assert.False(Game.Screen().Contains("unitNameUI: Erin") || Game.Screen().Contains("m_lvText: 7"), Game.Screen());
+            Assert.DoesNotContain(new[] { popup.view.ac[1].status.gameObject, popup.view.ac[1].charaIcon.gameObject, popup.view.ac[1].badgeIcon }, g => g.activeInHierarchy);
+            Wait(() => !popup.m_isButtonClick, "the popup stayed locked");
+            TapObject(icon.button.gameObject);
+            Wait(() => popup.view.ac[1].card != null, "the card did not fill the slot again");
             TapIn<Event16052701AssignPopupAction>("closeButton");
             Assert.True(main.view.startButton.interactable);
             Tap("startButton");

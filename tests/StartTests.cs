@@ -41,6 +41,8 @@ namespace Brirezo.Tests
             // point at the mission button, which is tapped through the guard's hole.
             WaitFor<MypageAction>();
             Assert.Contains("_message: This is your office.", Game.Screen());
+            // No poster during the tutorial: neither its close button nor the poster's own.
+            Assert.False(Game.Screen().Contains("closeButton") || Game.Screen().Contains("PosterButton"), Game.Screen());
             Tap("button");
             var tutorial = Object.FindObjectOfType<Tutorial.ModalTutorial>();
             Assert.True(tutorial.image.gameObject.activeSelf);
