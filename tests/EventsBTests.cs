@@ -381,7 +381,6 @@ namespace Brirezo.Tests
             Server.Edit(d =>
             {
                 var get = d["rpc"]["Event17052601.get"];
-                get["notice_card_data"] = JsonNode.Parse("{\"card_id\":10100101}");
                 get["shipment_result"] = JsonNode.Parse("{\"prize_data\":{\"items\":[{\"item_id\":17053113,\"item_name\":\"特製ハーブティー\",\"usable_type\":0,\"image_id\":17053113,\"quantity\":2}]}}");
             });
             Open<Event17053101Action>("17053101");
@@ -398,10 +397,23 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void HerbMachineFairyWalksAndBringsAnItem()
+        {
+            Server.Edit(d => d["rpc"]["Event17052601.get"]["is_ruka"] = true);
+            Open<Event17053101Action>("17053101");
+            Frames(200);
+            TapNth("ClickButton", Game.Controls().Count(c => c.name == "ClickButton") - 1);   // the fairy's fields (FLY_1, FLY_2) come after the slimes'
+            WaitFor<Event17053101ItemGetAction>();
+            Shows("itemName: 妖精の粉");
+        }
+
+        [Fact]
         public void BakeEventFinishesBakesAndSkips()
         {
             Open<Event17072801Action>("17072801");
             Shows("text_fuel_Count: 12", "text_BakeCounter: 0");
+            Tap("BaloonMessageButton");
+            Assert.Matches("messageText: (炭を足すと早く焼けるよ|焼き上がったら受け取ってね)", Game.Screen());
             TapNth("bts0", 2);      // grill 3 is baked
             WaitFor<Event17072801FinishPopupAction>();
             Shows("text_ItemName_Before: 小麦粉 x5", "text_ItemName_After: 焼きたてパン x2");
