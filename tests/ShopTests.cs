@@ -243,15 +243,17 @@ namespace Brirezo.Tests
             WaitFor<LargeBossShopAction>();
             Assert.Contains("goodsName: Witch Hat", Game.Screen());
             Assert.Contains("price: 2,000", Game.Screen());
+            Tap("plusButton");
             Tap("orderButton");
             WaitFor<LargeBossShopOrderMoneyConfirmAction>();
             Assert.Contains("poor_currentPrice: 5,000", Game.Screen());
             Server.ClearRequests();
             Tap("orderButton");
-            WaitFor<LargeBossShopOrderResultAction>();
-            Assert.Contains(Server.Requests, r => r.Command == "LargeBossShop.buy" && r.Args.ToJsonString() == "[201,1,{\"money\":\"2000\"}]");
+            var result = WaitFor<LargeBossShopOrderResultAction>();
+            Assert.Contains(Server.Requests, r => r.Command == "LargeBossShop.buy" && r.Args.ToJsonString() == "[201,2,{\"money\":\"4000\"}]");
             Assert.True(Server.WasCalled("LargeBossShop.get_lineup"));
             Assert.Contains("itemName: Witch Hat", Game.Screen());
+            Assert.Equal(2, result.view.quantity.number);
         }
 
         [Fact]

@@ -305,7 +305,7 @@ namespace Brirezo.Tests
         [Fact]
         public void WorkshopRulesShortMaterialsAndTheProductionErrorPopup()
         {
-            Server.Edit(d => d["rpc"]["Territory.produce"] = -1);
+            Server.Edit(d => d["rpc_by_arg"]["Territory.produce"]["102"] = -1);
             OpenTerritory();
             OpenPanel("product", "make");
             var product = WaitFor<ProductBuildingAction>();

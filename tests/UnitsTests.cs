@@ -596,6 +596,7 @@ namespace Brirezo.Tests
             WaitFor<ItemRenameConfirmAction>();
             Tap("confirmButton");
             Assert.Equal("[80006,\"t100001\"]", Args("ItemBox.use").ToJsonString());
+            Assert.Contains("companyName: ねこ", Game.Screen());
         }
 
         [Fact]
@@ -726,7 +727,7 @@ namespace Brirezo.Tests
             Assert.Contains("lowItemCurrentText: 1", Game.Screen());
             Tap("confirmButton");
             Assert.Equal("[302,[401],0]", Args("EquipmentExpanderBox.attach_runes").ToJsonString());
-            WaitFor<ExpanderStrongResultAction>();
+            Assert.Equal("Guard Gem", WaitFor<ExpanderStrongResultAction>().view.expander.name.text);
             Assert.Contains("_valueText: +9", Game.Screen());
             Tap("confirmButton");
         }

@@ -49,11 +49,14 @@ namespace Brirezo.ServerStandIn
     ///   "rpc_by_arg": command -> {first arg as text -> the "body"}, for a command whose answer
     ///     depends on what it asks for (e.g. one building of several); else "rpc" answers;
     ///   "rpc_status": command -> a status_code to answer instead (a wrong answer);
-    ///   "rpc_writes": command -> {"dotted.path.in.user": what is written there: the index of an arg,
+    ///   "rpc_writes": command, or command and first arg as text (e.g. "ItemBox.use 80006", written only
+    ///     for that arg) -> {"dotted.path.in.user": what is written there: the index of an arg,
     ///     {"value": v}, or {"arg": i, "pick": "/path/of/a/list", "by": "member"} (the entries of that list
     ///     whose member equals a value of arg i, in the arg's order; none when the arg is null)}; a path
     ///     that starts with "/" runs from the data's root with its names split by "/", e.g. a command's
     ///     answer "/rpc/Event16122801.get/cards", so that a later answer holds what an earlier call sent;
+    ///     a list is stepped into by the index after its name (".../items/0/quantity"); the writes are made
+    ///     before the answer is taken, so that an answer can also hold what its own call sent;
     ///   "asset_bundles": bundle paths (or whole index entries) listed in the asset index;
     ///   "index_password": the password the index is encrypted with.
     /// "{server}" in any answer becomes this server's base URL. A path or command the data does not
@@ -243,20 +246,22 @@ namespace Brirezo.ServerStandIn
             lock (m_lock)
             {
                 var rpc = m_data["rpc"] as JsonObject;
+                string key = command;
                 string arg = request.Args is JsonArray list && list.Count > 0 && list[0] is JsonValue first ? first.ToString() : null;
                 if (command != null && arg != null && m_data["rpc_by_arg"] is JsonObject byArg && byArg[command] is JsonObject answers && answers.ContainsKey(arg))
-                    rpc = new JsonObject { [command] = answers[arg]?.DeepClone() };
+                { rpc = answers; key = arg; }
                 int code = 200;
                 if (command != null && m_data["rpc_status"] is JsonObject codes && codes[command] is JsonValue c) code = c.GetValue<int>();
-                else if (command == null || rpc == null || !rpc.ContainsKey(command)) { code = 404; missing = true; }
+                else if (command == null || rpc == null || !rpc.ContainsKey(key)) { code = 404; missing = true; }
 
                 if (code == 200)
                 {
                     Write(command, request.Args);
+                    if (arg != null) Write(command + " " + arg, request.Args);
                     answer = new JsonObject
                     {
                         ["status_code"] = 200,
-                        ["body"] = rpc != null && command != null && rpc.ContainsKey(command) ? rpc[command]?.DeepClone() : null,
+                        ["body"] = rpc != null && command != null && rpc.ContainsKey(key) ? rpc[key]?.DeepClone() : null,
                     };
                     if (m_data["user"] is JsonObject user) answer["user"] = user.DeepClone();
                 }
@@ -353,6 +358,7 @@ namespace Brirezo.ServerStandIn
             var names = fromRoot ? path.Substring(1).Split('/') : path.Split('.');
             for (int i = 0; i < names.Length - 1; i++)
             {
+                if (node[names[i]] is JsonArray list) { node = (JsonObject)list[int.Parse(names[++i])]; continue; }
                 if (!(node[names[i]] is JsonObject next)) node[names[i]] = next = new JsonObject();
                 node = next;
             }
