@@ -136,6 +136,7 @@ namespace Brirezo.Tests
             Assert.Contains("timeText:", screen);
             Assert.True(mypage.view.PosterObj.activeSelf);
             Assert.Equal("5", mypage.view.posterImage.sprite.name);
+            Assert.False(mypage.view.PosterButton.gameObject.activeSelf);
             // The notices wait for the poster; the campaign balloon waits for the notices.
             Tap("closeButton");
             Assert.False(mypage.view.PosterObj.activeSelf);
@@ -354,6 +355,13 @@ namespace Brirezo.Tests
             TapNth("photoScaleButton", 1);
             var photo = WaitFor<PhotoScalingAction>();
             Assert.Equal("full", photo.view.image.sprite.name);
+            Tap("closeButton");
+            // The second photo is the card's collection picture.
+            TapNth("photoChangeButton", 1);
+            TapNth("photoScaleButton", 1);
+            photo = WaitFor<PhotoScalingAction>();
+            Assert.Equal("collection", photo.view.image.sprite.name);
+            Assert.DoesNotContain("通信に失敗しました", Game.Screen());
             Tap("closeButton");
             TapNth("signScaleButton", 1);
             WaitFor<SignScalingAction>();
