@@ -272,6 +272,15 @@ namespace Brirezo.Tests
             Assert.Contains("Name_txt: Summer Memory", screen);
             Assert.Contains("condition_txt: Do Summer Memory", screen);
             Assert.Contains("attained_at_date_txt: 2017-11-30 10:00:00", screen);
+            // Before any zoom no zoom close button shows; the zoom hides the texts and shows one.
+            Assert.DoesNotContain("ZoomCloseButton", screen);
+            Tap("ZoomButton");
+            screen = Game.Screen();
+            Assert.DoesNotContain("Name_txt", screen);
+            Assert.DoesNotContain("message_txt", screen);
+            Assert.DoesNotContain("condition_txt", screen);
+            Assert.DoesNotContain("attained_at_date_txt", screen);
+            TapObject(Assert.Single(Game.Controls(), c => c.name.StartsWith("ZoomCloseButton")));
             Tap("closeButton");
             Tap("ListModeButton");
             Assert.Contains("Name_txt: Summer Memory", Game.Screen());
