@@ -373,6 +373,13 @@ namespace Brirezo.Tests
             Assert.DoesNotContain(Game.OpenActions(), a => a is QuestDeckPopupAction);
             TapNth("ButtonDetail", 0);
             Shows("txt_description: パン屋への出荷依頼", "txt_money: 800");
+            Assert.DoesNotContain("txt_Name: ", Game.Screen());     // the list's rows are hidden under the detail
+            Assert.DoesNotContain("ButtonDetail", Game.Screen());
+            Tap("closeButton");                                     // back to the list
+            Shows("txt_Name: パン屋 様", "txt_drink: 120");
+            Assert.DoesNotContain("txt_name: ", Game.Screen());     // the detail's texts and prize rows are gone
+            Assert.DoesNotContain("txt_money: 800", Game.Screen());
+            Assert.DoesNotContain("txt_description: ", Game.Screen());
         }
 
         [Fact]
