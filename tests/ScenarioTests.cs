@@ -156,6 +156,14 @@ namespace Brirezo.Tests
             Assert.Contains("stageName: アリスの約束", Game.Screen());
             Assert.Contains("recieveText: 5", Game.Screen());
             Assert.Contains("rewardText1: 50", Game.Screen());
+            Assert.Equal(0, Game.Find("charaButtonPrefab(Clone)"));
+
+            // Back to the list: the book's name and the stages go with the stage view.
+            Tap("backButton");
+            Assert.DoesNotContain("charaText:", Game.Screen());
+            Assert.Equal(0, Game.Find("stageButtonPrefab(Clone)"));
+            Assert.Contains("charaNumber: 社員番号001", Game.Screen());
+            Tap("アリス");
 
             Tap("recieveButton");
             WaitFor<QuestDeckPopupAction>();
