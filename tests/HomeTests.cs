@@ -268,6 +268,8 @@ namespace Brirezo.Tests
             Assert.True(Server.WasCalled("Achievement.get_all"));
             // The frames open on the collection, whose box holds its one attained piece, Summer Memory.
             Tap("SelectButton");
+            // The frame of the only box offers no arrow to another.
+            Assert.DoesNotContain("ButtonArrow", Game.Screen());
             TapNth("SelectButton", 1);
             var screen = Game.Screen();
             Assert.Contains("Name_txt: Summer Memory", screen);
@@ -386,6 +388,12 @@ namespace Brirezo.Tests
             Tap("closeButton");
             Tap("closeButton");
             Assert.Contains(Server.Requests, r => r.Command == "CardBook.reset_new" && r.Args.ToJsonString() == "[[10100101]]");
+            // The collabo shelf shows its cards without numbers.
+            Assert.Contains("cardNumber: 1", Game.Screen());
+            Tap("collaboStaffButton");
+            Assert.Contains(Server.Requests, r => r.Command == "CardBook.get_cards" && r.Args.ToJsonString() == "[1,9,3]");
+            Assert.Contains("cardName: Alice", Game.Screen());
+            Assert.DoesNotContain("cardNumber", Game.Screen());
         }
         [Fact]
         public void DebugMenuSetsTheGuestAccountAndShowsTheLinkage()
@@ -472,6 +480,13 @@ namespace Brirezo.Tests
             WaitFor<RuleAction>();
             Tap("closeButton");
             Assert.DoesNotContain("RuleView", Game.Screen());
+            // A web view lies over the menu until its page sends the message that closes it.
+            Tap("faqButton");
+            Assert.Equal(0, Game.Find("guideButton"));
+            Assert.True(Game.FromPage("OnCloseWebView"));
+            Game.Settle();
+            Tap("guideButton");
+            Assert.EndsWith("/guide/", UnityEngine.Object.FindObjectOfType<WebViewObject>().url);
         }
 
         [Fact]
@@ -537,6 +552,10 @@ namespace Brirezo.Tests
             Assert.False(mission.allButton.isOn);
             // Only the All tab hides the deadline.
             Assert.Contains("limitText: 受け取り期限は12/01", Game.Screen());
+            // The event tab (where an event's mission button opens the list) holds the event's sheet.
+            Tap("eventButton");
+            Assert.Contains("missionNameText: Clear an event quest", Game.Screen());
+            Assert.DoesNotContain("Log in today", Game.Screen());
         }
 
         [Fact]

@@ -116,10 +116,12 @@ namespace Headless
             return list;
         }
 
-        // A view lying below the overlay that ModalService puts under the top popup, or below its
-        // loading overlay (which lies over every view and over the modal parts opened before it).
+        // A view lying below the open web view (which fills the screen), below the overlay that
+        // ModalService puts under the top popup, or below its loading overlay (which lies over every
+        // view and over the modal parts opened before it).
         static bool Covered(Component section)
         {
+            if (UnityEngine.Object.FindObjectOfType<WebViewObject>() != null) return true;
             var parent = section.transform.parent;
             var loading = UnityEngine.Object.FindObjectOfType<Brirezo.Components.UI.ModalLoading>();
             if (loading != null && parent != null && (parent.name == "Views" || parent == loading.transform.parent && section.transform.GetSiblingIndex() < loading.transform.GetSiblingIndex())) return true;
@@ -156,7 +158,7 @@ namespace Headless
             {
                 var action = Part<Brirezo.Core.Action>(s.gameObject);
                 bool covered = Covered(s);
-                sb.Append("== ").Append(s.name).Append(action != null ? " (" + action.GetType().Name + ")" : "").Append(covered ? " (behind a popup)" : "").Append('\n');
+                sb.Append("== ").Append(s.name).Append(action != null ? " (" + action.GetType().Name + ")" : "").Append(covered ? (UnityEngine.Object.FindObjectOfType<WebViewObject>() != null ? " (behind the web view)" : " (behind a popup)") : "").Append('\n');
                 foreach (var go in Walk(s.gameObject))
                 {
                     var text = Part<Text>(go);
@@ -185,6 +187,9 @@ namespace Headless
                 sb.Append("== GUI\n");
                 foreach (var label in GUI.drawn) sb.Append("  [gui] ").Append(label).Append('\n');
             }
+            // The page of the open web view is not drawn; its messages are sent with FromPage.
+            var web = UnityEngine.Object.FindObjectOfType<WebViewObject>();
+            if (web != null) sb.Append("== WebView ").Append(web.url).Append('\n');
             var engine = Or.DI.Container.Get<Brirezo.Core.Engine>();
             if (engine != null && EventSystem.current == null) sb.Append("(input is off)\n");
             return sb.ToString();
@@ -226,6 +231,16 @@ namespace Headless
         {
             if (!GUI.drawn.Contains(label)) return false;
             GUI.Click(label);
+            return true;
+        }
+
+        /// <summary>Sends this message from the open web view's page to the game, as the page does when
+        /// it calls into it (e.g. "OnCloseWebView" closes the web view). Returns false when none is open.</summary>
+        public static bool FromPage(string message)
+        {
+            var web = UnityEngine.Object.FindObjectOfType<WebViewObject>();
+            if (web == null) return false;
+            web.CallFromPage(message);
             return true;
         }
 

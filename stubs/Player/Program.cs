@@ -2,6 +2,7 @@
 //   click N | N      tap the button or toggle numbered N on the screen
 //   type N text      type text into the field numbered N
 //   gui LABEL        click the OnGUI button or toggle with this label (listed under "== GUI")
+//   page MESSAGE     send this message from the open web view's page (page OnCloseWebView closes it)
 //   wait [F]         run F frames (default 60), then settle
 //   quit | q         leave
 // Options: --speed X (game seconds per real second), --data DIR (player data folder), --verbose.
@@ -44,11 +45,14 @@ namespace Headless
                     case "gui":
                         if (!Game.ClickGui(line.Trim().Substring(3).Trim())) Console.WriteLine("no such GUI control");
                         break;
+                    case "page":
+                        if (parts.Length < 2 || !Game.FromPage(line.Trim().Substring(4).Trim())) Console.WriteLine("no web view open");
+                        break;
                     case "click":
                         if (parts.Length < 2 || !int.TryParse(parts[1], out n) || !Game.Click(n)) Console.WriteLine("no such button");
                         break;
                     default:
-                        if (!int.TryParse(parts[0], out n) || !Game.Click(n)) Console.WriteLine("commands: click N | N | type N text | gui LABEL | wait [frames] | quit");
+                        if (!int.TryParse(parts[0], out n) || !Game.Click(n)) Console.WriteLine("commands: click N | N | type N text | gui LABEL | page MESSAGE | wait [frames] | quit");
                         break;
                 }
             }
