@@ -305,12 +305,14 @@ namespace Brirezo.Tests
             WaitFor<BattlefieldMapAction>();
             Assert.Contains(Server.Requests, r => r.Command == "Battlefield.enter" && r.Args.ToJsonString() == "[1,2,0]");
             Assert.Contains("areaName: Wolf Plains", Game.Screen());
+            Assert.Equal(0, Game.Find("cellStartPrefab"));   // the cells' prefabs are not on the map
 
             // Walking to the boss passes the box and meets the wolf on the way; after that battle
             // the walk goes on to the boss.
             Tap("cellBossPrefab(Clone)");
             WaitFor<BattlefieldBattleAction>(60);
             Assert.Contains(Server.Requests, r => r.Command == "Battlefield.move" && r.Args.ToJsonString() == "[2]");
+            Assert.Equal(0, Game.Find("giveupButton"));      // the battlefield escapes instead
             WaitFor<BattlefieldResultPrizeAction>(240);
             Assert.Contains(Server.Requests, r => r.Command == "Battlefield.move" && r.Args.ToJsonString() == "[3]");
             Assert.Equal(2, Server.Requests.Count(r => r.Command == "Battlefield.start_round"));
@@ -336,6 +338,15 @@ namespace Brirezo.Tests
             Assert.True(Server.WasCalled("Battlefield.restore"));
             Assert.Contains("m_prizeBronzeText: ×1", Game.Screen());
 
+            // The second deck's leader becomes the unit on the map.
+            Tap("changeDeckButton");
+            TapNth("buttonUI", 1);
+            Assert.Contains("unitNameUI: Carla", Game.Screen());
+            Tap("changeDeckButton");
+            FrameLoop.RunUntil(() => Game.Find("buttonUI") == 0, 10);
+            Assert.Contains(Server.Requests, r => r.Command == "Battlefield.change_deck" && r.Args.ToJsonString() == "[1]");
+            Assert.Equal(0, Game.Find("buttonUI"));
+
             Tap("escapeButton");
             WaitFor<BattlefieldEscapePopupAction>();
             Tap("giveupButton");
@@ -347,6 +358,7 @@ namespace Brirezo.Tests
         [Fact]
         public void TheLargeBossGateLeadsToTheBossBattleAndItsResult()
         {
+            Server.Edit(d => d["new_user"]["resources"]["magic"] = 100);   // enough to recover the power
             // The first visit of a season opens the how-to.
             OpenGate();
             var screen = Game.Screen();
@@ -362,17 +374,36 @@ namespace Brirezo.Tests
             Tap("ButtonEnter");
             WaitFor<QuestDeckPopupAction>();
             Assert.Contains("m_largeBoss_Operation_text: Attack", Game.Screen());
+            Server.Edit(d => d["rpc"]["LargeBoss.end_round"]["win"] = false);   // the first round is lost
             Tap("LargeBossEnterButton");
             WaitFor<LargeBossBattleAction>();
             Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.enter" && r.Args.ToJsonString() == "[1,0,[]]");
+            // Meteor costs more than the power: its popup recovers the power, and then it is used.
+            FrameLoop.RunUntil(() => Game.Find("playerSkillButton") > 0 && Game.Controls()[Game.Find("playerSkillButton") - 1].GetComponent<Button>().interactable, 30);
+            Tap("playerSkillButton");
+            TapNth("buttonUI", 1);
+            Assert.Contains("infoCostUI: 60", Game.Screen());
+            TapNth("buttonUI", 1);
+            WaitFor<BattlePlayerPowerPopupAction>();
+            Tap("recoveryButton");
+            Assert.True(Server.WasCalled("LargeBoss.recover_vitality"));
+            TapNth("buttonUI", 1);
+            FrameLoop.RunUntil(() => Server.WasCalled("LargeBoss.player_skill"), 10);
+            Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.player_skill" && r.Args.ToJsonString().StartsWith("[2,"));
+            // After the lost round another deck is chosen for the next.
+            FrameLoop.RunUntil(() => Game.Find("decideDeckButton") > 0, 60);
+            Server.Edit(d => d["rpc"]["LargeBoss.end_round"]["win"] = true);
+            Tap("decideDeckButton");
+            Assert.Equal(0, Game.Find("decideDeckButton"));
             WaitFor<LargeBossResultAction>(120);
-            Assert.True(Server.WasCalled("LargeBoss.end_round"));
+            Assert.Equal(2, Server.Requests.Count(r => r.Command == "LargeBoss.start_round"));
             // The first clear's prize comes before the records.
             Assert.DoesNotContain("text_level", Game.Screen());
             Tap("nextButton");
             screen = Game.Screen();
             Assert.Contains("text_level: 5", screen);
             Assert.Contains("text_round: 1", screen);
+            Assert.Equal(1, Game.Controls().Count(c => c.name == "buttonUI"));   // the box's icon, not the first prize's
             Tap("nextButton");
             WaitFor<LargeBossGateAction>();
         }
@@ -543,6 +574,7 @@ namespace Brirezo.Tests
             Tap("confirmButton");
             WaitFor<LargeBossGateEqChangePopupAction>();
             Assert.Equal(2, Game.Controls().Count(c => c.name == "Bt"));
+            Assert.Equal(0, Game.Find("ResetConfirmButton"));   // it lies in the hidden reset confirmation
             TapNth("Bt", 0);
             Tap("confirmButton");
             Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.set_equipment" && r.Args.ToJsonString() == "[80001,1,6]");
