@@ -297,9 +297,14 @@ namespace Brirezo.Tests
         {
             OpenDebugMenu();
             Tap("testPaymentButton");
-            WaitFor<TestPaymentAction>();
+            var payment = WaitFor<TestPaymentAction>();
+            // The items show once the store's plug-in sends the product list.
+            Assert.Equal(0, Game.Find("itemButtons1"));
+            payment.SendMessage("ReciveProductItems", "[{title:Stones,price:120}]");
+            Game.Settle();
+            Assert.Contains("itemNames0: Stones", Game.Screen());
             Tap("itemButtons1");
-            Assert.Contains("message: 1", Game.Screen());
+            Assert.Equal("1\ntitle-Stones\nprice-120", payment.view.message.text);
             Assert.DoesNotContain(Server.Requests, r => r.Path.Contains("payment") || r.Path.Contains("appstore"));
         }
 

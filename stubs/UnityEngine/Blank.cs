@@ -197,7 +197,7 @@ namespace UnityEngine
                     foreach (var e in p.Value.EnumerateArray())
                     {
                         var part = elem.IsValueType ? Struct(elem, c, chain) : BlankValue(elem, f.Name + i++, c, Math.Min(depth, 1), chain);
-                        if (e.ValueKind == JsonValueKind.Object) part = Describe(part, c, e, depth, chain);
+                        if (e.ValueKind == JsonValueKind.Object) { part = Describe(part, c, e, depth, chain); Reparent(target, c, fields, part, e); }
                         parts.Add(part);
                     }
                     var list = (IList)(t.IsArray ? Array.CreateInstance(elem, parts.Count) : Activator.CreateInstance(t));
