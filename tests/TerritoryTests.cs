@@ -167,6 +167,8 @@ namespace Brirezo.Tests
             OpenPanel("resource", "info");
             var screen = Game.Screen();
             Assert.Contains("detail: The fields and mines: food, wood, stone and iron.", screen);
+            // Only the staff panel offers to remove everyone.
+            Assert.Equal(0, Game.Find("allRemoveButton"));
             Assert.Contains("food: 120", screen);
             Assert.Contains("iron: 30", screen);
             Assert.True(Server.WasCalled("Territory.get_resource_status"));
@@ -185,6 +187,7 @@ namespace Brirezo.Tests
             // The publicity office needs level 1 and less than the company holds.
             OpenPanel("publicity", "levelup");
             Assert.Contains("button levelUpButton\n", Game.Screen());
+            Assert.Equal(0, Game.Find("allRemoveButton"));
             Tap("levelUpButton");
             Assert.Equal("[\"publicity\",2]", Args("Territory.upgrade_building"));
             WaitFor<TerritoryAction>();
@@ -272,6 +275,7 @@ namespace Brirezo.Tests
             OpenPanel("product", "make");
             var screen = Game.Screen();
             Assert.Contains("equipName: Iron Sword", screen);
+            Assert.Equal(0, Game.Find("allRemoveButton"));
             Assert.Contains("front: Slash", screen);
             Assert.Contains("attack: +25", screen);
             Assert.Contains("itemCount: ×2", screen);
@@ -387,11 +391,17 @@ namespace Brirezo.Tests
             var atelier = WaitFor<AtelierBuildingAction>();
             var pages = atelier.view.atelierInfo.transform.Cast<Transform>().Where(t => t.name.EndsWith("Page")).ToDictionary(t => t.name, t => t.gameObject);
             Assert.True(pages["expanderPage"].activeSelf);
+            // Each correction page carries the button to the other one.
+            Assert.Equal(0, Game.Find("strong1Button"));
             Tap("strongButton");
             Assert.True(pages["strong1Page"].activeSelf);
             Assert.False(pages["expanderPage"].activeSelf);
+            Assert.Equal(0, Game.Find("strong2Button"));
             Tap("strong1Button");
             Assert.True(pages["strong2Page"].activeSelf);
+            Assert.Equal(0, Game.Find("strong1Button"));
+            Tap("strong2Button");
+            Assert.True(pages["strong1Page"].activeSelf);
         }
 
         [Fact]

@@ -83,6 +83,16 @@ namespace Brirezo.Tests
             Tap("decideButton");
             var list = UnityEngine.Object.FindObjectOfType<AllUnitView>().allMode.cardBoxList;
             Assert.Equal("Carol", list.icons.First().card.cardName);
+
+            // No ronin: the old card's status and buttons go, and the simple list has no filter button.
+            Tap("filterButton");
+            Tap("ronin");
+            Tap("decideButton");
+            Assert.DoesNotContain("atkText", Game.Screen());
+            Assert.Equal(0, Game.Find("synthesisButton"));
+            Assert.Equal(0, Game.Find("layoffButton"));
+            Tap("simpleButton");
+            Assert.Equal(0, Game.Find("buttonUI"));
         }
 
         [Fact]
@@ -694,7 +704,18 @@ namespace Brirezo.Tests
         public void ExpanderSetPutsAGemInTheFreeSlot()
         {
             OpenAtelier("attach");
+            // The sort popup takes the worn weapons in too and closes.
+            Tap("_button");
+            WaitFor<AtelierEquipFilterPopupAction>();
+            Tap("allFilter");
+            Tap("entryButton");
+            Assert.Empty(Game.OpenActions().OfType<AtelierEquipFilterPopupAction>());
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<ListItem>(), i => i.getItemJson() != null && (string)i.getItemJson()["equipment_name"] == "Long Sword");
             TapItem("Steel Sword");
+            // The sword's gem shows in its expander popup only.
+            Assert.DoesNotContain("Power Gem", Game.Screen());
+            Tap("expanderButton");
+            Assert.Contains("name: Power Gem", Game.Screen());
             Tap("changeEquipButton");
             Assert.Contains("expanderLimitText: 1", Game.Screen());
             TapItem("Guard Gem");
@@ -708,6 +729,7 @@ namespace Brirezo.Tests
             Tap("confirmButton");
             Assert.Equal("[205,[302]]", Args("EquipmentExpanderBox.attach_expander_to_equipment").ToJsonString());
             WaitFor<ExpanderSetResultAction>();
+            Tap("expanderButton");
             Assert.Contains("name: Guard Gem", Game.Screen());
             Tap("confirmButton");
             Assert.Empty(Game.OpenActions().OfType<ExpanderSetResultAction>());
