@@ -34,7 +34,6 @@ namespace Brirezo.Tests
         {
             Tap("gachaButton");
             WaitFor<GachaTopAction>();
-            Play(10f);
         }
 
         [Fact]
@@ -51,6 +50,7 @@ namespace Brirezo.Tests
             WaitFor<GachaSelectAction>();
             Assert.True(Server.WasCalled("Gacha.draw"));
             Play(3f);
+            Assert.DoesNotContain("acceptButton", Game.Screen());   // no envelope confirmed yet
 
             var bella = Envelopes()[1];
             TapObject(bella);
@@ -66,7 +66,6 @@ namespace Brirezo.Tests
 
             Tap("nextButton");
             WaitFor<GachaResultAction>();
-            Play(10f);
             Assert.Contains("cardCount: 7/100", Game.Screen());
             Assert.Contains("わぁ！すごい人を採用したね！", Game.Screen());
             Tap("endButton");
@@ -123,6 +122,7 @@ namespace Brirezo.Tests
             Play(10f);
             Assert.DoesNotContain(Game.OpenActions(), a => a is EndressGacha_EF1_PopupAction);
             Assert.Equal(3, Envelopes().Length);
+            Assert.DoesNotContain("fairyScreenButton", Game.Screen());
             Server.ClearRequests();
             Tap("redrawButton");
             Play(5f);

@@ -93,8 +93,8 @@ namespace LWF
             return stringId < 0 || stringId >= strings.Length ? null : SearchMovieInstance(strings[stringId]);
         }
 
-        /// <summary>The frame an event sits on: in a blank timeline every event is one frame before
-        /// the end.</summary>
+        /// <summary>The frame an event sits on: in a blank timeline every event is on the second
+        /// frame (see Movie).</summary>
         public int GetEventFrame(string eventName)
         {
             data.StringId(eventName);

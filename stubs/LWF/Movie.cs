@@ -11,7 +11,8 @@ namespace LWF
     /// A movie clip on a blank timeline of totalFrames frames (1 for the root). It starts playing at
     /// frame 1 and stops on its last frame (it is still playing on the tick that reaches it). Every
     /// label asked for marks frame 1; the current label is the one last gone to. An attached movie
-    /// raises the user events (those registered on its LWF or on it) one frame before its end.
+    /// raises the user events (those registered on its LWF or on it) on its second frame: a blank
+    /// movie shows nothing, so the effect an event marks the end of is over as soon as it plays.
     /// Events: "load" on attach, "postLoad" on the first tick, "enterFrame" and "update" on every
     /// tick, "render" on every render, "unload" when detached or destroyed.
     /// </summary>
@@ -114,8 +115,9 @@ namespace LWF
             foreach (var m in Children().ToList()) m.Render();
         }
 
-        /// <summary>The frame that holds the user events of a blank timeline: one before its end.</summary>
-        internal static int EventFrame(int frames) { return Math.Max(1, frames - 1); }
+        /// <summary>The frame that holds the user events of a blank timeline: the first the playhead
+        /// moves to (the one after the start).</summary>
+        internal static int EventFrame(int frames) { return Math.Min(2, frames); }
 
         void RaiseUserEvents()
         {
