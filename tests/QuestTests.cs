@@ -68,6 +68,9 @@ namespace Brirezo.Tests
             Assert.Contains("title: Road to the Mill", screen);
             Assert.Contains("recieveText: 30", screen);
             Assert.Contains("rewardText1: 1200", screen);
+            // A stage with neither helper nor rule shows no helper button; no labyrinth lights.
+            Assert.Equal(0, Game.Find("HelperButton"));
+            Assert.Equal(0, Game.Find("blackLightImg"));
             // The description and a rare drop's name show only in their panels.
             Assert.DoesNotContain("detailText", screen);
             Tap("rareItemObj(Clone)");
@@ -75,8 +78,10 @@ namespace Brirezo.Tests
             Assert.Contains(Server.Requests, r => r.Command == "Quest.main_stages" && r.Args.ToJsonString() == "[2]");
 
             Tap("specialTabButton");
-            // No labyrinth in the data: the chapter list hides its entry, button and all.
+            // No labyrinth in the data: the chapter list hides its entry, button and all; the
+            // chapter list has no stage to take.
             Assert.Equal(0, Game.Find("labyrinthButton"));
+            Assert.Equal(0, Game.Find("questRecieveButton"));
             TapPart<Views.Quest.SpecialChapter>(c => c.button);
             Assert.Contains(Server.Requests, r => r.Command == "Quest.special_stages" && r.Args.ToJsonString() == "[7]");
             screen = Game.Screen();
@@ -90,6 +95,10 @@ namespace Brirezo.Tests
             Assert.Contains("titletext: Ruins Gate", screen);
             Assert.Contains("costCount: 40", screen);
             Assert.Contains("unitNameUI: Carla", screen);
+            // A quest's popup: no large boss or deck-only start, no skip for a stage that can't skip.
+            Assert.Equal(0, Game.Find("LargeBossEnterButton"));
+            Assert.Equal(0, Game.Find("DeckSelectOnlyButton"));
+            Assert.Equal(0, Game.Find("onSkipButton") + Game.Find("offSkipButton"));
             Tap("closeButton");
             Assert.DoesNotContain("QuestDeckPopupView", Game.Screen());
         }
@@ -113,6 +122,7 @@ namespace Brirezo.Tests
             Assert.Contains("m_target: Bandits hold the mill", Game.Screen());
             Tap("m_clickableArea");
             WaitFor<BattleChoicesAction>();
+            Assert.Equal(0, Game.Find("choiceEasyPrefab") + Game.Find("choiceHardPrefab"));
             Tap("Sneak round the back");
             FrameLoop.RunUntil(() => Game.Screen().Contains("m_target: Quietly, then."), 30);
             Tap("m_clickableArea");
@@ -146,8 +156,11 @@ namespace Brirezo.Tests
             EnterTheMillBattle();
             WaitFor<BattleResultFirstPrizeAction>(120);
             Assert.Contains("m_titleUI: Bandits at the Mill", Game.Screen());
+            // One icon for each prize, none for the icons' template.
+            Assert.Equal(2, Game.Controls().Count(c => c.name == "buttonUI"));
             Tap("nextButton");
             WaitFor<BattleResultPrizeAction>();
+            Assert.Equal(1, Game.Controls().Count(c => c.name == "buttonUI"));
             var screen = Game.Screen();
             Assert.Contains("valueExpUI: 120", screen);
             Assert.Contains("valueMoneyUI: 1,200", screen);
@@ -232,6 +245,9 @@ namespace Brirezo.Tests
             Tap("cancelButton");
             Assert.DoesNotContain("BattlePlayerPowerPopupView", Game.Screen());
             Assert.False(Server.WasCalled("Quest.player_skill"));
+            // Clearing the selection takes the skill's name, cost and text away with its popup.
+            Tap("clickableArea");
+            Assert.DoesNotContain("infoSkillNameUI", Game.Screen());
         }
 
         [Fact]
@@ -460,6 +476,12 @@ namespace Brirezo.Tests
             Assert.Equal(2, Server.Requests.Count(r => r.Command == "QuestBook.get_event_stages"));
         }
 
+        /// <summary>A private serialized field of a part (the dungeon's widgets keep theirs private).</summary>
+        static T Private<T>(object part, string field)
+        {
+            return (T)part.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(part);
+        }
+
         [Fact]
         public void TheDungeonWalksToAMonsterFightsItAndClearsTheFloorAndAMission()
         {
@@ -467,16 +489,18 @@ namespace Brirezo.Tests
             OpenFromMenu("Dungeon");
             WaitFor<DungeonAction>();
             Assert.True(Server.WasCalled("Dungeon.top"));
+            // No fairy and no alert yet.
+            Assert.Equal(0, Game.Find("UI_FAIRY_BUTTON"));
+            Assert.Equal(0, Game.Find("AlertEnterButton"));
             Tap("AreaButton");
             Assert.Contains(Server.Requests, r => r.Command == "Dungeon.get_floor" && r.Args.ToJsonString() == "[1101,1]");
             Assert.Contains("testText: 第1層", Game.Screen());
             Tap("UImodeChange_forQuest");
-            Tap("hit_2");
-            TapPart<DungeonEnterButton>(b => (Button)typeof(DungeonEnterButton)
-                .GetField("EnterButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b));
-            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.enter" && r.Args.ToJsonString() == "[1101,1,0,2,0,false]");
+            Tap("hit_4");
+            TapPart<DungeonEnterButton>(b => Private<Button>(b, "EnterButton"));
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.enter" && r.Args.ToJsonString() == "[1101,1,0,4,0,false]");
             WaitFor<DungeonBattleAction>(120);
-            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.move" && r.Args.ToJsonString() == "[2]");
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.move" && r.Args.ToJsonString() == "[4]");
             WaitFor<DungeonMissionCompleteAction>(240);
             Assert.True(Server.WasCalled("Dungeon.end_round"));
             Assert.True(Server.WasCalled("Dungeon.finish"));
@@ -491,7 +515,7 @@ namespace Brirezo.Tests
         }
 
         [Fact]
-        public void TheDungeonHowToOpensAndAnUnfinishedDungeonCanBeGivenUpAtLogin()
+        public void TheDungeonHowToOpensAndAnUnfinishedDungeonOrAWalkIsGivenUp()
         {
             Server.Edit(d => d["rpc"]["Dungeon.exists"] = true);
             RegisterANewPlayer();
@@ -507,6 +531,22 @@ namespace Brirezo.Tests
             WaitFor<DungeonHowToPopupAction>();
             Tap("closeButton");
             Assert.DoesNotContain("DungeonHowToPopupView", Game.Screen());
+
+            // A walk given up halfway, before its monster, reads the floor again, whose list opens.
+            Tap("AreaButton");
+            Tap("UImodeChange_forQuest");
+            Tap("hit_4");
+            TapPart<DungeonEnterButton>(b => Private<Button>(b, "EnterButton"));
+            var map = UnityEngine.Object.FindObjectOfType<Brirezo.Components.DungeonMapController>();
+            FrameLoop.RunUntil(() => Private<int>(map, "m_EnterIndex") >= 2, 60);
+            Tap("giveupButton");
+            var giveup = UnityEngine.Object.FindObjectOfType<Brirezo.Components.DungeonGiveUpPopup>();
+            FrameLoop.RunUntil(() => Private<GameObject>(giveup, "PopupBase").activeSelf, 60);
+            TapObject(Private<Button>(giveup, "EnterButton").gameObject);
+            Assert.Equal(2, Server.Requests.Count(r => r.Command == "Dungeon.give_up"));
+            Assert.False(Server.WasCalled("Dungeon.move"));
+            Tap("FloorSelectButton");
+            Assert.Contains("testText: 第2層", Game.Screen());
         }
 
         [Fact]
@@ -519,7 +559,7 @@ namespace Brirezo.Tests
             WaitFor<DungeonBattleAction>(120);
             Assert.True(Server.WasCalled("Dungeon.restore"));
             Assert.Contains(Server.Requests, r => r.Command == "Dungeon.get_floor" && r.Args.ToJsonString() == "[1101,1]");
-            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.move" && r.Args.ToJsonString() == "[2]");
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.move" && r.Args.ToJsonString() == "[4]");
             Assert.False(Server.WasCalled("Dungeon.enter"));
         }
 

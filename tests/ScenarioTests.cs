@@ -55,6 +55,7 @@ namespace Brirezo.Tests
 
             Tap("m_clickableArea");
             WaitFor<ScenarioChoicesAction>();
+            Assert.Equal(0, Game.Find("choiceEasyPrefab") + Game.Find("choiceHardPrefab"));
             Assert.Contains("町で休む", Game.Screen());
             Tap("森を調べる");
             Assert.DoesNotContain("町で休む", Game.Screen());
