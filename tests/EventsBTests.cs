@@ -359,9 +359,17 @@ namespace Brirezo.Tests
             Tap("ChargeLvUpButton");
             WaitFor<Event17053101LvUpPopupAction>();
             Shows("txt_before: 2", "txt_after: 3", "txt_needDrink: 100");
+            Assert.DoesNotContain("returnButton", Game.Screen());   // the complete step's button
+            var lvUp = Object.FindObjectOfType<Event17053101LvUpPopupView>();
+            Assert.False(lvUp.cautionText.activeSelf || lvUp.titles[1].activeSelf);   // enough drinks; the supply title only
             Tap("EnterButton");
             Sent("Event17052601.levelup", "[2]");
+            Assert.DoesNotContain("EnterButton", Game.Screen());    // the confirm step is gone
             Tap("returnButton");
+            Tap("ProductLvUpButton");
+            WaitFor<Event17053101LvUpPopupAction>();
+            Shows("txt_before: 3", "txt_after: 4");                 // product_level 3
+            Tap("CancelButton");
 
             Tap("QuestEnterButton");
             WaitFor<Event17053101ShipmentPopupAction>();
@@ -380,6 +388,13 @@ namespace Brirezo.Tests
             Assert.DoesNotContain("txt_name: ", Game.Screen());     // the detail's texts and prize rows are gone
             Assert.DoesNotContain("txt_money: 800", Game.Screen());
             Assert.DoesNotContain("txt_description: ", Game.Screen());
+
+            TapNth("ButtonEnter", 0);
+            WaitFor<QuestDeckPopupAction>();
+            Tap("questButton");
+            WaitFor<BattleAction>();
+            Sent("Event17052601.shipment_quest_enter", "[17053101,1705310101,0,false,{\"food\":100},null]");
+            WaitFor<BattleResultFirstPrizeAction>(120);
         }
 
         [Fact]

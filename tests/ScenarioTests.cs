@@ -157,6 +157,9 @@ namespace Brirezo.Tests
             Assert.Contains("recieveText: 5", Game.Screen());
             Assert.Contains("rewardText1: 50", Game.Screen());
             Assert.Equal(0, Game.Find("charaButtonPrefab(Clone)"));
+            Assert.Equal(0, Game.Find("stageButton"));                  // each stage is one button
+            Tap("アリスの約束");                                           // the second stage
+            Assert.Contains("recieveText: 8", Game.Screen());
 
             // Back to the list: the book's name and the stages go with the stage view.
             Tap("backButton");
