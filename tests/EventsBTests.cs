@@ -61,8 +61,14 @@ namespace Brirezo.Tests
             Tap("WomenButton");
             WaitFor<Event16102801WomenBathTopAction>();
             Shows("bathCount: 1/16", "unitNameUI: Dana", "入浴中 残り25分");
+            var lines = Game.Screen().Split('\n');
+            Assert.Equal(1, lines.Count(l => l.Contains("removeButton")));   // the empty slots' parts are hidden
+            Assert.Equal(3, lines.Count(l => l.TrimEnd().EndsWith("button button")));  // three staff, no blank row
             TapNth("button", 1);    // Alice, level 20 (the list is sorted by level)
             Shows("bathCount: 2/16", "unitNameUI: Alice");
+            Tap("allRemoveButton");
+            Assert.DoesNotContain("unitNameUI: Alice", Game.Screen());
+            TapNth("button", 1);
             Server.ClearRequests();
             Tap("bathInButton");
             Sent("Event16102801.bathing_start", "[[1]]");
