@@ -180,8 +180,12 @@ namespace Brirezo.Tests
         {
             OpenEvent<Event2015XmasAction>("15121101");
             Tap("girlPresentButton");
-            WaitFor<Event2015XmasGirlPresentAction>();
+            var girls = WaitFor<Event2015XmasGirlPresentAction>();
             See("presentCount: 2", "charaName: Alice");
+            Tap("buttonUI");                  // the filter; deciding writes the choice back on the one filter button
+            WaitFor<CardFilterPopupAction>();
+            Tap("decideButton");
+            Assert.Same(girls.view.cardBoxList.filterButtonUI, Assert.Single(girls.view.cardBoxList.GetComponentsInChildren<Components.FilterButton>(true)));
             Tap("presentButton");
             var confirm = WaitFor<Event2015XmasGirlPresentConfirmAction>();
             Assert.True(Game.Click(Game.Controls().IndexOf(confirm.view.button.gameObject) + 1));
@@ -411,6 +415,7 @@ namespace Brirezo.Tests
             Tap("AssignButton");
             var popup = WaitFor<Event16052701AssignPopupAction>();
             Assert.True(Server.WasCalled("CardBox.get_cards_all"));
+            Assert.NotEqual(0, Game.Find("buttonUI"));     // the list's filter button
             // Dana (4) is assigned already; a free card of the box joins the team.
             var icon = popup.view.cardBoxList.icons.First(i => i.button.interactable);
             var seq = icon.card.cardSeqId;

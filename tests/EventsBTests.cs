@@ -150,6 +150,7 @@ namespace Brirezo.Tests
             Tap("AssignButton");
             var popup = WaitFor<Event16122801AssignPopupAction>();
             Shows("unitNameUI: Dana");
+            Assert.NotEqual(0, Game.Find("buttonUI"));     // the list's filter button
             var icon = popup.view.cardBoxList.icons.First(i => i.button.interactable);    // a free card of the box
             var free = icon.card.cardSeqId;
             TapObject(icon.button.gameObject);
