@@ -352,6 +352,7 @@ namespace Brirezo.Tests
             OpenEvent<Event16042201Action>("16042201");
             Assert.True(Server.WasCalled("Event16042201.save_enter_log"));
             See("eventPointCount: 330");
+            Assert.Equal(0, Game.Find("tapArea"));    // the clear popup waits for the event's end
             Tap("ShopButton");
             WaitFor<Event16042201ShopPopupAction>();
             Assert.True(Server.WasCalled("Event16042201.get_lineup"));

@@ -133,6 +133,7 @@ namespace Brirezo.Tests
         {
             Open<Event16120901Action>("16120901");
             Shows("Text_CounterValue: 0");
+            Assert.Equal(0, Game.Find("ClickArea"));   // the chat window waits for a prologue or epilogue
             TapNth("myBt", 2);      // +10
             Shows("Text_CounterValue: 10");
             Tap("EnterButton");
@@ -477,6 +478,8 @@ namespace Brirezo.Tests
             Assert.DoesNotContain(Game.OpenActions(), a => a is HowToPopupAction);
             TapNth("bts0", 4);      // grill 5 opens after 10 bakes
             Shows("needCount: 10");
+            TapNth("bts0", 4);      // again: the hint closes
+            Assert.DoesNotContain("needCount:", Game.Screen());
             TapNth("bts0", 6);      // the stone grill
             WaitFor<Event17072801StoneBakeConfirmPopupAction>();
             Shows("text_haveCount: 5", "text_needCount: 1");
