@@ -61,8 +61,14 @@ namespace Brirezo.Tests
             Tap("WomenButton");
             WaitFor<Event16102801WomenBathTopAction>();
             Shows("bathCount: 1/16", "unitNameUI: Dana", "入浴中 残り25分");
+            var lines = Game.Screen().Split('\n');
+            Assert.Equal(1, lines.Count(l => l.Contains("removeButton")));   // the empty slots' parts are hidden
+            Assert.Equal(3, lines.Count(l => l.TrimEnd().EndsWith("button button")));  // three staff, no blank row
             TapNth("button", 1);    // Alice, level 20 (the list is sorted by level)
             Shows("bathCount: 2/16", "unitNameUI: Alice");
+            Tap("allRemoveButton");
+            Assert.DoesNotContain("unitNameUI: Alice", Game.Screen());
+            TapNth("button", 1);
             Server.ClearRequests();
             Tap("bathInButton");
             Sent("Event16102801.bathing_start", "[[1]]");
@@ -127,6 +133,7 @@ namespace Brirezo.Tests
         {
             Open<Event16120901Action>("16120901");
             Shows("Text_CounterValue: 0");
+            Assert.Equal(0, Game.Find("ClickArea"));   // the chat window waits for a prologue or epilogue
             TapNth("myBt", 2);      // +10
             Shows("Text_CounterValue: 10");
             Tap("EnterButton");
@@ -144,6 +151,7 @@ namespace Brirezo.Tests
             Tap("AssignButton");
             var popup = WaitFor<Event16122801AssignPopupAction>();
             Shows("unitNameUI: Dana");
+            Assert.NotEqual(0, Game.Find("buttonUI"));     // the list's filter button
             var icon = popup.view.cardBoxList.icons.First(i => i.button.interactable);    // a free card of the box
             var free = icon.card.cardSeqId;
             TapObject(icon.button.gameObject);
@@ -359,9 +367,17 @@ namespace Brirezo.Tests
             Tap("ChargeLvUpButton");
             WaitFor<Event17053101LvUpPopupAction>();
             Shows("txt_before: 2", "txt_after: 3", "txt_needDrink: 100");
+            Assert.DoesNotContain("returnButton", Game.Screen());   // the complete step's button
+            var lvUp = Object.FindObjectOfType<Event17053101LvUpPopupView>();
+            Assert.False(lvUp.cautionText.activeSelf || lvUp.titles[1].activeSelf);   // enough drinks; the supply title only
             Tap("EnterButton");
             Sent("Event17052601.levelup", "[2]");
+            Assert.DoesNotContain("EnterButton", Game.Screen());    // the confirm step is gone
             Tap("returnButton");
+            Tap("ProductLvUpButton");
+            WaitFor<Event17053101LvUpPopupAction>();
+            Shows("txt_before: 3", "txt_after: 4");                 // product_level 3
+            Tap("CancelButton");
 
             Tap("QuestEnterButton");
             WaitFor<Event17053101ShipmentPopupAction>();
@@ -380,6 +396,13 @@ namespace Brirezo.Tests
             Assert.DoesNotContain("txt_name: ", Game.Screen());     // the detail's texts and prize rows are gone
             Assert.DoesNotContain("txt_money: 800", Game.Screen());
             Assert.DoesNotContain("txt_description: ", Game.Screen());
+
+            TapNth("ButtonEnter", 0);
+            WaitFor<QuestDeckPopupAction>();
+            Tap("questButton");
+            WaitFor<BattleAction>();
+            Sent("Event17052601.shipment_quest_enter", "[17053101,1705310101,0,false,{\"food\":100},null]");
+            WaitFor<BattleResultFirstPrizeAction>(120);
         }
 
         [Fact]
@@ -455,6 +478,8 @@ namespace Brirezo.Tests
             Assert.DoesNotContain(Game.OpenActions(), a => a is HowToPopupAction);
             TapNth("bts0", 4);      // grill 5 opens after 10 bakes
             Shows("needCount: 10");
+            TapNth("bts0", 4);      // again: the hint closes
+            Assert.DoesNotContain("needCount:", Game.Screen());
             TapNth("bts0", 6);      // the stone grill
             WaitFor<Event17072801StoneBakeConfirmPopupAction>();
             Shows("text_haveCount: 5", "text_needCount: 1");
