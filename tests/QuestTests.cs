@@ -323,11 +323,21 @@ namespace Brirezo.Tests
             Assert.Contains("areaName: Wolf Plains", Game.Screen());
             Assert.Equal(0, Game.Find("cellStartPrefab"));   // the cells' prefabs are not on the map
 
+            // The second deck's leader becomes the unit on the map, and the battles take that deck.
+            Tap("changeDeckButton");
+            TapNth("buttonUI", 1);
+            Assert.Contains("unitNameUI: Carla", Game.Screen());
+            Tap("changeDeckButton");
+            FrameLoop.RunUntil(() => Game.Find("buttonUI") == 0, 10);
+            Assert.Contains(Server.Requests, r => r.Command == "Battlefield.change_deck" && r.Args.ToJsonString() == "[1]");
+            Assert.Equal(0, Game.Find("buttonUI"));
+
             // Walking to the boss passes the box and meets the wolf on the way; after that battle
             // the walk goes on to the boss.
             Tap("cellBossPrefab(Clone)");
             WaitFor<BattlefieldBattleAction>(60);
             Assert.Contains(Server.Requests, r => r.Command == "Battlefield.move" && r.Args.ToJsonString() == "[2]");
+            Assert.Contains(Server.Requests, r => r.Command == "Deck.get" && r.Args.ToJsonString() == "[1]");
             Assert.Equal(0, Game.Find("giveupButton"));      // the battlefield escapes instead
             WaitFor<BattlefieldResultPrizeAction>(240);
             Assert.Contains(Server.Requests, r => r.Command == "Battlefield.move" && r.Args.ToJsonString() == "[3]");
@@ -353,15 +363,6 @@ namespace Brirezo.Tests
             WaitFor<BattlefieldMapAction>();
             Assert.True(Server.WasCalled("Battlefield.restore"));
             Assert.Contains("m_prizeBronzeText: ×1", Game.Screen());
-
-            // The second deck's leader becomes the unit on the map.
-            Tap("changeDeckButton");
-            TapNth("buttonUI", 1);
-            Assert.Contains("unitNameUI: Carla", Game.Screen());
-            Tap("changeDeckButton");
-            FrameLoop.RunUntil(() => Game.Find("buttonUI") == 0, 10);
-            Assert.Contains(Server.Requests, r => r.Command == "Battlefield.change_deck" && r.Args.ToJsonString() == "[1]");
-            Assert.Equal(0, Game.Find("buttonUI"));
 
             Tap("escapeButton");
             WaitFor<BattlefieldEscapePopupAction>();
@@ -532,6 +533,13 @@ namespace Brirezo.Tests
             Assert.Contains(Server.Requests, r => r.Command == "Dungeon.enter" && r.Args.ToJsonString() == "[1101,1,0,4,0,false]");
             WaitFor<DungeonBattleAction>(120);
             Assert.Contains(Server.Requests, r => r.Command == "Dungeon.move" && r.Args.ToJsonString() == "[4]");
+            // A skill in a dungeon battle is the dungeon's, and the battle goes on from its turns.
+            FrameLoop.RunUntil(() => Game.Find("playerSkillButton") > 0 && Game.Controls()[Game.Find("playerSkillButton") - 1].GetComponent<Button>().interactable, 30);
+            Tap("playerSkillButton");
+            TapNth("buttonUI", 0);
+            TapNth("buttonUI", 0);
+            FrameLoop.RunUntil(() => Server.WasCalled("Dungeon.player_skill"), 30);
+            Assert.True(Server.WasCalled("Dungeon.player_skill"));
             WaitFor<DungeonMissionCompleteAction>(240);
             Assert.True(Server.WasCalled("Dungeon.end_round"));
             Assert.True(Server.WasCalled("Dungeon.finish"));

@@ -297,7 +297,7 @@ namespace Brirezo.Tests
             TapCard("Cecil");
             Assert.Equal("[0,1,3]", Args("Deck.set_slot").ToJsonString());
 
-            // The second flag shows the second deck, which is empty.
+            // The second flag shows the second deck.
             TapObject(UnityEngine.Object.FindObjectsOfType<DeckFlag>().First(f => f.index == 1).buttonUI.gameObject);
             Assert.Equal("[1]", Args("Deck.get").ToJsonString());
             Assert.Contains("deckIndexText: 第２部隊", Game.Screen());

@@ -459,7 +459,7 @@ namespace Brirezo.Views
 			}
 
 			view.playerSkillUI.ClosePlayerSkillList(true);
-			battleEngine.InvokePlayerSkill(playerSkill);
+			battleEngine.InvokeDungeonPlayerSkill(playerSkill);
 			battleEngine.giveupButton.Reset();
 			// Outside the tutorial the battle restarts through Play, not Resume.
 			if (gmt.already)
