@@ -398,6 +398,7 @@ namespace Brirezo.Tests
             // Meteor costs more than the power: its popup recovers the power, and then it is used.
             FrameLoop.RunUntil(() => Game.Find("playerSkillButton") > 0 && Game.Controls()[Game.Find("playerSkillButton") - 1].GetComponent<Button>().interactable, 30);
             Tap("playerSkillButton");
+            FrameLoop.RunUntil(() => Game.Find("playerSkillButton") > 0 && Game.Controls()[Game.Find("playerSkillButton") - 1].GetComponent<Button>().interactable, 30);   // the list is open
             TapNth("buttonUI", 1);
             Assert.Contains("infoCostUI: 60", Game.Screen());
             TapNth("buttonUI", 1);
@@ -536,6 +537,7 @@ namespace Brirezo.Tests
             // A skill in a dungeon battle is the dungeon's, and the battle goes on from its turns.
             FrameLoop.RunUntil(() => Game.Find("playerSkillButton") > 0 && Game.Controls()[Game.Find("playerSkillButton") - 1].GetComponent<Button>().interactable, 30);
             Tap("playerSkillButton");
+            FrameLoop.RunUntil(() => Game.Find("playerSkillButton") > 0 && Game.Controls()[Game.Find("playerSkillButton") - 1].GetComponent<Button>().interactable, 30);   // the list is open
             TapNth("buttonUI", 0);
             TapNth("buttonUI", 0);
             FrameLoop.RunUntil(() => Server.WasCalled("Dungeon.player_skill"), 30);

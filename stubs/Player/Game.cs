@@ -74,7 +74,8 @@ namespace Headless
                 var http = Or.Net.HttpRequester.instance;
                 var dispatcher = Or.DI.Container.Get<Brirezo.Core.Dispatcher>();
                 return (http != null && http.requestCount > 0) || (dispatcher != null && dispatcher.reserved)
-                    || UnityEngine.Object.FindObjectOfType<Brirezo.Components.UI.ModalLoading>() != null;
+                    || UnityEngine.Object.FindObjectOfType<Brirezo.Components.UI.ModalLoading>() != null
+                    || (Or.DI.Container.Get<Brirezo.Core.Engine>() != null && EventSystem.current == null);
             }
         }
 

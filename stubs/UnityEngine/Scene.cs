@@ -118,7 +118,7 @@ namespace UnityEngine
         {
             if (root.m_isAsset) return;
             var objects = root.Descendants(false).ToList();
-            if (!active) objects = AllBelow(root).Where(g => g.m_activeSelf).ToList();
+            if (!active) objects = AllBelow(root).ToList();
             foreach (var g in objects)
             {
                 foreach (var c in g.m_components.ToList())
