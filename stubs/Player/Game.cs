@@ -75,9 +75,12 @@ namespace Headless
                 var dispatcher = Or.DI.Container.Get<Brirezo.Core.Dispatcher>();
                 return (http != null && http.requestCount > 0) || (dispatcher != null && dispatcher.reserved)
                     || UnityEngine.Object.FindObjectOfType<Brirezo.Components.UI.ModalLoading>() != null
-                    || (Or.DI.Container.Get<Brirezo.Core.Engine>() != null && EventSystem.current == null);
+                    || InputOff;
             }
         }
+
+        // The game has turned input off (the EventSystem is disabled) once it has started.
+        static bool InputOff { get { return Or.DI.Container.Get<Brirezo.Core.Engine>() != null && EventSystem.current == null; } }
 
         // Looks at an object's components without asking for one (a blank object would take on
         // any component it is asked for).
@@ -110,8 +113,9 @@ namespace Headless
         public static List<GameObject> Controls()
         {
             var list = new List<GameObject>();
+            var web = UnityEngine.Object.FindObjectOfType<WebViewObject>();
             foreach (var s in Sections())
-                if (!Covered(s))
+                if (!Covered(s, web))
                     foreach (var go in Walk(s.gameObject))
                         if (IsControl(go)) list.Add(go);
             return list;
@@ -120,9 +124,9 @@ namespace Headless
         // A view lying below the open web view (which fills the screen), below the overlay that
         // ModalService puts under the top popup, or below its loading overlay (which lies over every
         // view and over the modal parts opened before it).
-        static bool Covered(Component section)
+        static bool Covered(Component section, WebViewObject web)
         {
-            if (UnityEngine.Object.FindObjectOfType<WebViewObject>() != null) return true;
+            if (web != null) return true;
             var parent = section.transform.parent;
             var loading = UnityEngine.Object.FindObjectOfType<Brirezo.Components.UI.ModalLoading>();
             if (loading != null && parent != null && (parent.name == "Views" || parent == loading.transform.parent && section.transform.GetSiblingIndex() < loading.transform.GetSiblingIndex())) return true;
@@ -155,11 +159,12 @@ namespace Headless
         {
             var sb = new StringBuilder();
             int n = 0;
+            var web = UnityEngine.Object.FindObjectOfType<WebViewObject>();
             foreach (var s in Sections())
             {
                 var action = Part<Brirezo.Core.Action>(s.gameObject);
-                bool covered = Covered(s);
-                sb.Append("== ").Append(s.name).Append(action != null ? " (" + action.GetType().Name + ")" : "").Append(covered ? (UnityEngine.Object.FindObjectOfType<WebViewObject>() != null ? " (behind the web view)" : " (behind a popup)") : "").Append('\n');
+                bool covered = Covered(s, web);
+                sb.Append("== ").Append(s.name).Append(action != null ? " (" + action.GetType().Name + ")" : "").Append(covered ? (web != null ? " (behind the web view)" : " (behind a popup)") : "").Append('\n');
                 foreach (var go in Walk(s.gameObject))
                 {
                     var text = Part<Text>(go);
@@ -189,10 +194,8 @@ namespace Headless
                 foreach (var label in GUI.drawn) sb.Append("  [gui] ").Append(label).Append('\n');
             }
             // The page of the open web view is not drawn; its messages are sent with FromPage.
-            var web = UnityEngine.Object.FindObjectOfType<WebViewObject>();
             if (web != null) sb.Append("== WebView ").Append(web.url).Append('\n');
-            var engine = Or.DI.Container.Get<Brirezo.Core.Engine>();
-            if (engine != null && EventSystem.current == null) sb.Append("(input is off)\n");
+            if (InputOff) sb.Append("(input is off)\n");
             return sb.ToString();
         }
 
