@@ -91,6 +91,10 @@ namespace Brirezo.Tests
             Assert.DoesNotContain("atkText", Game.Screen());
             Assert.Equal(0, Game.Find("synthesisButton"));
             Assert.Equal(0, Game.Find("layoffButton"));
+            // The class-up tab with no card hides its item buttons with the rest of its parts.
+            Tap("tabButtons2");
+            var buttons = UnityEngine.Object.FindObjectOfType<AllUnitClassupTabView>().buttons;
+            Assert.DoesNotContain(buttons[0].button.gameObject, Game.Controls());
             Tap("simpleButton");
             Assert.Equal(0, Game.Find("buttonUI"));
         }
@@ -746,12 +750,20 @@ namespace Brirezo.Tests
             Assert.Contains("totalMaxCostText: 2", Game.Screen());
             Tap("confirmButton");
             WaitFor<ExpanderStrongConfirmAction>();
+            // The protection items are in the popup that the item use button opens.
+            Assert.Equal(0, Game.Find("lowItemButton"));
+            Tap("itemUseButton");
             Assert.Contains("lowItemCurrentText: 1", Game.Screen());
             Tap("confirmButton");
             Assert.Equal("[302,[401],0]", Args("EquipmentExpanderBox.attach_runes").ToJsonString());
             Assert.Equal("Guard Gem", WaitFor<ExpanderStrongResultAction>().view.expander.name.text);
             Assert.Contains("_valueText: +9", Game.Screen());
             Tap("confirmButton");
+            // Back at the first step: the rune set, its add icons and its costs are hidden with their panels.
+            var runes = UnityEngine.Object.FindObjectOfType<Views.Territory.ExpanderStrong>().selectRuneList;
+            Assert.DoesNotContain(runes.icons[0].button.gameObject, Game.Controls());
+            Assert.Equal(0, Game.Find("addButton"));
+            Assert.DoesNotContain("totalMaxCostText", Game.Screen());
         }
 
         [Fact]
