@@ -325,6 +325,7 @@ namespace Brirezo.Tests
             TapIn<FirstAnniversaryAction>("orderButton");
             WaitFor<FirstAnniversaryOrderMagicConfirmAction>();
             See("purchaseNeedMagicCount: 50");
+            Assert.DoesNotContain("poorNeedMagicCount", Game.Screen());     // the magic is enough
             TapIn<FirstAnniversaryOrderMagicConfirmAction>("orderButton");
             WaitFor<FirstAnniversaryOrderResultAction>();
             var buy = Server.Requests.Single(r => r.Command == "Event15090101.buy");
@@ -360,6 +361,7 @@ namespace Brirezo.Tests
             TapIn<Event16042201ShopPopupAction>("orderButton");
             WaitFor<Event16042201ShopOrderEventPointConfirmAction>();
             See("price: 100");
+            Assert.DoesNotContain("poor_price", Game.Screen());     // the points are enough
             TapIn<Event16042201ShopOrderEventPointConfirmAction>("orderButton");
             WaitFor<Event16042201ShopOrderResultAction>();
             var buy = Server.Requests.Single(r => r.Command == "Event16042201.buy");
@@ -406,6 +408,8 @@ namespace Brirezo.Tests
             Tap("tapArea");
             WaitFor<Event16042201ClearResultPopupAction>();
             See("itemName: Crystal Wand", "description_text: The school is repaired.");
+            TapIn<Event16042201ClearResultPopupAction>("confirmButton");
+            Assert.DoesNotContain("よろしくお願いいたします！", Game.Screen());    // the effect's text went with it
         }
 
         [Fact]

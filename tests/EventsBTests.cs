@@ -89,6 +89,7 @@ namespace Brirezo.Tests
             Tap("orderButton");
             WaitFor<Event16102801ShopOrderEventPointConfirmAction>();
             Shows("price: 6");
+            Assert.DoesNotContain("poor_price", Game.Screen());     // the points are enough
             Tap("orderButton");
             WaitFor<Event16102801ShopOrderResultAction>();
             Sent("Event16102801.buy", "[1610280101,2,{\"40061002\":\"6\"}]");
@@ -154,9 +155,15 @@ namespace Brirezo.Tests
             Assert.NotEqual(0, Game.Find("buttonUI"));     // the list's filter button
             var icon = popup.view.cardBoxList.icons.First(i => i.button.interactable);    // a free card of the box
             var free = icon.card.cardSeqId;
+            // Another card first, taken off the middle slot once both are in.
+            TapObject(popup.view.cardBoxList.icons.Last(i => i.button.interactable).button.gameObject);
+            Frames(60);     // the popup takes taps again after 0.8 s
             TapObject(icon.button.gameObject);
+            Frames(60);
+            TapObject(popup.view.ac[1].removeButton.gameObject);
             Sent("Event16122801.assign", "[[4," + free + "]]");
             Assert.Equal(free, popup.view.ac[1].card.cardSeqId);
+            Assert.Equal(2, Game.Screen().Split("unitNameUI: ").Length - 1);    // the emptied last slot shows no name
             Tap("closeButton");
             Tap("startButton");
             WaitFor<Event16122801EnterPopupAction>();
@@ -294,6 +301,7 @@ namespace Brirezo.Tests
             WaitFor<Event17022401ShopPopupAction>();
             Shows("goodsName: アリスのリボン", "eventPointCount: 25");
             Tap("orderButton");
+            Assert.DoesNotContain("poor_price", Game.Screen());     // the points are enough
             Tap("orderButton");
             WaitFor<Event17022401ShopOrderResultAction>();
             Sent("Event17022401.buy", "[1702240101,1,{\"40070001\":\"10\"}]");
@@ -343,6 +351,7 @@ namespace Brirezo.Tests
                 Tap("ShopButton");
                 Shows(shop.item, shop.points);
                 Tap("orderButton");
+                Assert.DoesNotContain("poor_price", Game.Screen());     // the points are enough
                 Tap("orderButton");
                 Sent(shop.cmd, shop.args);
                 Tap("confirmButton");
