@@ -68,8 +68,13 @@ namespace Brirezo.Tests
             Assert.Contains("title: Road to the Mill", screen);
             Assert.Contains("recieveText: 30", screen);
             Assert.Contains("rewardText1: 1200", screen);
-            // A stage with neither helper nor rule shows no helper button; no labyrinth lights.
+            // A stage with neither helper nor rule shows no helper button nor helper; no labyrinth lights.
             Assert.Equal(0, Game.Find("HelperButton"));
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<Components.CardBoxIcon>());
+            // The main tab shows no special chapter; its only unlabeled buttons are the two stages
+            // (each tab's button is its own tab button).
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<Views.Quest.SpecialChapter>());
+            Assert.Equal(2, Game.Controls().Count(c => c.name == "button"));
             Assert.Equal(0, Game.Find("blackLightImg"));
             // The description and a rare drop's name show only in their panels.
             Assert.DoesNotContain("detailText", screen);
@@ -581,13 +586,19 @@ namespace Brirezo.Tests
             var map = UnityEngine.Object.FindObjectOfType<Brirezo.Components.DungeonMapController>();
             FrameLoop.RunUntil(() => Private<int>(map, "m_EnterIndex") >= 2, 60);
             Tap("giveupButton");
-            var giveup = UnityEngine.Object.FindObjectOfType<Brirezo.Components.DungeonGiveUpPopup>();
-            FrameLoop.RunUntil(() => Private<GameObject>(giveup, "PopupBase").activeSelf, 60);
-            TapObject(Private<Button>(giveup, "EnterButton").gameObject);
+            FrameLoop.RunUntil(() => Game.Find("CancelButton") > 0, 60);   // the give-up popup is open
+            Tap("EnterButton");
             Assert.Equal(2, Server.Requests.Count(r => r.Command == "Dungeon.give_up"));
             Assert.False(Server.WasCalled("Dungeon.move"));
+            Assert.Equal(0, Game.Find("CancelButton"));
             Tap("FloorSelectButton");
             Assert.Contains("testText: 第2層", Game.Screen());
+            // Closed, the floor list takes its floors and buttons with it; the area list, never opened, shows none.
+            var floors = UnityEngine.Object.FindObjectOfType<DungeonFloorListPopup>();
+            Tap("CloseButton");
+            Assert.DoesNotContain("testText: 第2層", Game.Screen());
+            Assert.DoesNotContain(Private<Button>(floors, "EnterButton").gameObject, Game.Controls());
+            Assert.Equal(0, Game.Find("ListNextButton"));
         }
 
         [Fact]
