@@ -81,6 +81,12 @@ namespace Brirezo.Tests
             Tap("rareItemObj(Clone)");
             Assert.Contains("Mill Key", Game.Screen());
             Assert.Contains(Server.Requests, r => r.Command == "Quest.main_stages" && r.Args.ToJsonString() == "[2]");
+            // A stage with a helper shows it, and なし for the rule it doesn't have, behind the helper button.
+            TapPart<Views.Quest.MainStage>(s => s.button, Array.FindIndex(UnityEngine.Object.FindObjectsOfType<Views.Quest.MainStage>(), s => s.title.text == "Road to the Mill"));
+            Tap("HelperButton");
+            screen = Game.Screen();
+            Assert.Contains("HelperText: Brave Greta", screen);
+            Assert.Contains("WinConditionText: なし", screen);
 
             Tap("specialTabButton");
             // No labyrinth in the data: the chapter list hides its entry, button and all; the
@@ -93,6 +99,10 @@ namespace Brirezo.Tests
             Assert.Contains("title: Ruins Gate", screen);
             Assert.Contains("rewardText2: 300", screen);
             Assert.DoesNotContain("Mill Key", screen);
+            // A stage with a rule and no helper shows the rule and not the last stage's helper.
+            Tap("HelperButton");
+            Assert.Contains("WinConditionText: Defeat the ghost lord", Game.Screen());
+            Assert.DoesNotContain("HelperText", Game.Screen());
 
             Tap("questRecieveButton");
             WaitFor<QuestDeckPopupAction>();
@@ -351,6 +361,7 @@ namespace Brirezo.Tests
             screen = Game.Screen();
             Assert.Contains("m_titleUI: Normal", screen);
             Assert.Contains("valueExpUI: 340", screen);
+            Assert.Equal(1, Game.Controls().Count(c => c.name == "buttonUI"));   // the box's icon only
             Tap("nextButton");
             if (!Game.OpenActions().OfType<BattlefieldResultDeckAction>().Any()) Tap("nextButton");
             WaitFor<BattlefieldResultDeckAction>();
@@ -375,6 +386,7 @@ namespace Brirezo.Tests
             WaitFor<BattlefieldResultPrizeAction>(60);
             Assert.True(Server.WasCalled("Battlefield.give_up"));
             Assert.Contains("valueExpUI: 0", Game.Screen());
+            Assert.Equal(0, Game.Find("buttonUI"));   // no prize, no icon
         }
 
         [Fact]
@@ -412,6 +424,7 @@ namespace Brirezo.Tests
             Assert.True(Server.WasCalled("LargeBoss.recover_vitality"));
             TapNth("buttonUI", 1);
             FrameLoop.RunUntil(() => Server.WasCalled("LargeBoss.player_skill"), 10);
+            Assert.DoesNotContain("infoCostUI", Game.Screen());   // the list closed with its info
             Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.player_skill" && r.Args.ToJsonString().StartsWith("[2,"));
             // After the lost round another deck is chosen for the next.
             FrameLoop.RunUntil(() => Game.Find("decideDeckButton") > 0, 60);
