@@ -43,6 +43,10 @@ namespace Brirezo.Tests
             Server.Edit(d => d["user"]["resources"]["magic"] = 500);
             OpenGachaTop();
             Assert.Contains("Winter recruiting is open!", Game.Screen());
+            Tap("postButton");
+            WaitFor<ItemAction>();
+            Assert.Contains(Object.FindObjectsOfType<Brirezo.Views.Item.ListItem>(), i => (string)i.getItemJson()["item_name"] == "Letter Paper");
+            Tap("closeButton");
             Tap("adoptButton");
             WaitFor<GachaMagicStonePopupAction>();
             Assert.Contains("usePopupWindow_quantity: 250", Game.Screen());
@@ -68,6 +72,10 @@ namespace Brirezo.Tests
             WaitFor<GachaResultAction>();
             Assert.Contains("cardCount: 7/100", Game.Screen());
             Assert.Contains("わぁ！すごい人を採用したね！", Game.Screen());
+            Tap("itemAdoptButton");
+            WaitFor<ItemAction>();
+            Assert.Contains(Object.FindObjectsOfType<Brirezo.Views.Item.ListItem>(), i => (string)i.getItemJson()["item_name"] == "Recruit Ticket");
+            Tap("closeButton");
             Tap("endButton");
             WaitFor<MypageAction>();
         }
@@ -155,6 +163,7 @@ namespace Brirezo.Tests
             TapNth("minusButton", 1);
             TapNth("orderButton", 1);
             WaitFor<ShopOrderMoneyConfirmAction>();
+            Assert.DoesNotContain("poor_", Game.Screen());
             Server.ClearRequests();
             Tap("orderButton");
             WaitFor<ShopOrderResultAction>();
@@ -179,11 +188,6 @@ namespace Brirezo.Tests
         [Fact]
         public void ShopRulesSoldOutStonesShortAndTheEventTab()
         {
-            Server.Edit(d =>
-            {
-                var shops = d["rpc"]["ItemShop.get_shops"].AsArray();
-                shops.Add(System.Text.Json.Nodes.JsonNode.Parse("{\"category\":3,\"item\":{\"item_id\":5001,\"image_id\":5001,\"quantity\":30}}"));
-            });
             LoginToMypage();
             Tap("shopButton");
             WaitFor<ShopAction>();
@@ -194,19 +198,19 @@ namespace Brirezo.Tests
             TapObject(orders[0]);
             WaitFor<ShopOrderMagicConfirmAction>();
             Assert.Contains("orderButton (disabled)", Game.Screen());
+            Assert.DoesNotContain("purchase_magic", Game.Screen());
             Tap("cancelButton");
 
-            Server.Edit(d => d["rpc_by_arg"]["ItemShop.get_lineup"]["3"] = System.Text.Json.Nodes.JsonNode.Parse(
-                "[{\"item_shop_id\":104,\"name\":\"Festival Lantern\",\"type\":\"item\",\"image_id\":1003,\"description\":\"An event prize.\",\"price\":{\"5001\":12},\"new\":0,\"available_count\":4}]"));
             Server.ClearRequests();
             var tab = Game.Controls().Last(c => c.GetComponents<Component>().Any(x => x is UnityEngine.UI.Button) && c.transform.parent != null && c.transform.parent.GetComponent<Brirezo.View.Shop.ShopEventTab>() != null);
             TapObject(tab);
             Assert.Contains(Server.Requests, r => r.Command == "ItemShop.get_lineup" && r.Args[0].ToString() == "3");
-            Assert.Contains("price: 12", Game.Screen());
+            Assert.Contains("goodsName: Festival Lantern", Game.Screen());
+            // The event shop's price is its event item: 3 of the 5 Iron Ore held.
             Tap("orderButton");
             WaitFor<ShopOrderItemConfirmAction>();
-            Assert.Contains("price: 12", Game.Screen());
-            Assert.Contains("poor_currentPrice: 30", Game.Screen());
+            Assert.Contains("price: 3", Game.Screen());
+            Assert.DoesNotContain("poor_", Game.Screen());
         }
 
         [Fact]
