@@ -250,7 +250,7 @@ namespace Brirezo.Tests
             Tap("plusButton");
             Tap("orderButton");
             WaitFor<LargeBossShopOrderMoneyConfirmAction>();
-            Assert.Contains("poor_currentPrice: 5,000", Game.Screen());
+            Assert.DoesNotContain("poor_", Game.Screen());   // enough gold: no shortage numbers
             Server.ClearRequests();
             Tap("orderButton");
             var result = WaitFor<LargeBossShopOrderResultAction>();
