@@ -322,15 +322,13 @@ namespace Brirezo.Tests
             OpenFromMenu("BattlefieldTop");
             WaitFor<BattlefieldTopAction>();
             Assert.True(Server.WasCalled("Battlefield.get_areas"));
-            TapPart<Views.BattlefieldTop.BattlefieldAreaButton>(b => (Button)typeof(Views.BattlefieldTop.BattlefieldAreaButton)
-                .GetField("_button", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b), 0);
+            TapPart<Views.BattlefieldTop.BattlefieldAreaButton>(b => Private<Button>(b, "_button"), 0);
             WaitFor<BattlefieldAreaDetailAction>();
             var screen = Game.Screen();
             Assert.Contains("roundCount: 5", screen);
             Assert.Contains("level: 25", screen);         // the highest open level is chosen
             Assert.Contains("maxBattleCount: 5", screen);
-            TapPart<Views.BattlefieldTop.BattlefieldEnterButton>(b => (Button)typeof(Views.BattlefieldTop.BattlefieldEnterButton)
-                .GetField("_button", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b));
+            TapPart<Views.BattlefieldTop.BattlefieldEnterButton>(b => Private<Button>(b, "_button"));
             WaitFor<BattlefieldEnterConfirmAction>();
             Tap("enterButton");
             WaitFor<BattlefieldMapAction>();
@@ -527,7 +525,7 @@ namespace Brirezo.Tests
             Assert.Equal(2, Server.Requests.Count(r => r.Command == "QuestBook.get_event_stages"));
         }
 
-        /// <summary>A private serialized field of a part (the dungeon's widgets keep theirs private).</summary>
+        /// <summary>A private serialized field of a part (the dungeon's and battlefield's widgets keep theirs private).</summary>
         static T Private<T>(object part, string field)
         {
             return (T)part.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(part);
