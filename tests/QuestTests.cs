@@ -251,7 +251,7 @@ namespace Brirezo.Tests
         public void APlayerSkillCostingMoreThanTheVitalityOpensThePowerPopup()
         {
             EnterTheMillBattle();
-            FrameLoop.RunUntil(() => Game.Find("playerSkillButton") > 0 && Game.Controls()[Game.Find("playerSkillButton") - 1].GetComponent<Button>().interactable, 30);
+            WaitForSkillButton();
             Tap("playerSkillButton");
             TapNth("buttonUI", 1);
             Assert.Contains("infoSkillNameUI: Meteor", Game.Screen());
@@ -411,9 +411,9 @@ namespace Brirezo.Tests
             WaitFor<LargeBossBattleAction>();
             Assert.Contains(Server.Requests, r => r.Command == "LargeBoss.enter" && r.Args.ToJsonString() == "[1,0,[]]");
             // Meteor costs more than the power: its popup recovers the power, and then it is used.
-            FrameLoop.RunUntil(() => Game.Find("playerSkillButton") > 0 && Game.Controls()[Game.Find("playerSkillButton") - 1].GetComponent<Button>().interactable, 30);
+            WaitForSkillButton();
             Tap("playerSkillButton");
-            FrameLoop.RunUntil(() => Game.Find("playerSkillButton") > 0 && Game.Controls()[Game.Find("playerSkillButton") - 1].GetComponent<Button>().interactable, 30);   // the list is open
+            WaitForSkillButton();   // the list is open
             TapNth("buttonUI", 1);
             Assert.Contains("infoCostUI: 60", Game.Screen());
             TapNth("buttonUI", 1);
@@ -525,6 +525,12 @@ namespace Brirezo.Tests
             Assert.Equal(2, Server.Requests.Count(r => r.Command == "QuestBook.get_event_stages"));
         }
 
+        /// <summary>Runs frames until the battle's player skill button can be tapped.</summary>
+        static void WaitForSkillButton()
+        {
+            FrameLoop.RunUntil(() => Game.Find("playerSkillButton") > 0 && Game.Controls()[Game.Find("playerSkillButton") - 1].GetComponent<Button>().interactable, 30);
+        }
+
         /// <summary>A private serialized field of a part (the dungeon's and battlefield's widgets keep theirs private).</summary>
         static T Private<T>(object part, string field)
         {
@@ -551,9 +557,9 @@ namespace Brirezo.Tests
             WaitFor<DungeonBattleAction>(120);
             Assert.Contains(Server.Requests, r => r.Command == "Dungeon.move" && r.Args.ToJsonString() == "[4]");
             // A skill in a dungeon battle is the dungeon's, and the battle goes on from its turns.
-            FrameLoop.RunUntil(() => Game.Find("playerSkillButton") > 0 && Game.Controls()[Game.Find("playerSkillButton") - 1].GetComponent<Button>().interactable, 30);
+            WaitForSkillButton();
             Tap("playerSkillButton");
-            FrameLoop.RunUntil(() => Game.Find("playerSkillButton") > 0 && Game.Controls()[Game.Find("playerSkillButton") - 1].GetComponent<Button>().interactable, 30);   // the list is open
+            WaitForSkillButton();   // the list is open
             TapNth("buttonUI", 0);
             TapNth("buttonUI", 0);
             FrameLoop.RunUntil(() => Server.WasCalled("Dungeon.player_skill"), 30);

@@ -114,8 +114,9 @@ namespace Headless
         {
             var list = new List<GameObject>();
             var web = UnityEngine.Object.FindObjectOfType<WebViewObject>();
+            var loading = UnityEngine.Object.FindObjectOfType<Brirezo.Components.UI.ModalLoading>();
             foreach (var s in Sections())
-                if (!Covered(s, web))
+                if (!Covered(s, web, loading))
                     foreach (var go in Walk(s.gameObject))
                         if (IsControl(go)) list.Add(go);
             return list;
@@ -124,11 +125,10 @@ namespace Headless
         // A view lying below the open web view (which fills the screen), below the overlay that
         // ModalService puts under the top popup, or below its loading overlay (which lies over every
         // view and over the modal parts opened before it).
-        static bool Covered(Component section, WebViewObject web)
+        static bool Covered(Component section, WebViewObject web, Brirezo.Components.UI.ModalLoading loading)
         {
             if (web != null) return true;
             var parent = section.transform.parent;
-            var loading = UnityEngine.Object.FindObjectOfType<Brirezo.Components.UI.ModalLoading>();
             if (loading != null && parent != null && (parent.name == "Views" || parent == loading.transform.parent && section.transform.GetSiblingIndex() < loading.transform.GetSiblingIndex())) return true;
             if (parent == null || parent.name != "Views") return false;
             for (int i = section.transform.GetSiblingIndex() + 1; i < parent.childCount; i++)
@@ -160,10 +160,11 @@ namespace Headless
             var sb = new StringBuilder();
             int n = 0;
             var web = UnityEngine.Object.FindObjectOfType<WebViewObject>();
+            var loading = UnityEngine.Object.FindObjectOfType<Brirezo.Components.UI.ModalLoading>();
             foreach (var s in Sections())
             {
                 var action = Part<Brirezo.Core.Action>(s.gameObject);
-                bool covered = Covered(s, web);
+                bool covered = Covered(s, web, loading);
                 sb.Append("== ").Append(s.name).Append(action != null ? " (" + action.GetType().Name + ")" : "").Append(covered ? (web != null ? " (behind the web view)" : " (behind a popup)") : "").Append('\n');
                 foreach (var go in Walk(s.gameObject))
                 {
