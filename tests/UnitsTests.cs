@@ -748,6 +748,10 @@ namespace Brirezo.Tests
             TapItem("Flame Rune");
             Tap("changeRuneButton");
             Assert.Contains("totalMaxCostText: 2", Game.Screen());
+            // The set's rune is marked for removal before the confirm; the set stays as it is.
+            var runes = UnityEngine.Object.FindObjectOfType<Views.Territory.ExpanderStrong>().selectRuneList;
+            TapObject(runes.icons[0].button.gameObject);
+            Assert.False(Disabled("removeRuneButton"));
             Tap("confirmButton");
             WaitFor<ExpanderStrongConfirmAction>();
             // The protection items are in the popup that the item use button opens.
@@ -759,9 +763,10 @@ namespace Brirezo.Tests
             Assert.Equal("Guard Gem", WaitFor<ExpanderStrongResultAction>().view.expander.name.text);
             Assert.Contains("_valueText: +9", Game.Screen());
             Tap("confirmButton");
-            // Back at the first step: the rune set, its add icons and its costs are hidden with their panels.
-            var runes = UnityEngine.Object.FindObjectOfType<Views.Territory.ExpanderStrong>().selectRuneList;
+            // Back at the first step: the rune set, its add icons, its rune buttons and its costs are hidden with their panels.
             Assert.DoesNotContain(runes.icons[0].button.gameObject, Game.Controls());
+            Assert.Equal(0, Game.Find("removeRuneButton"));
+            Assert.Equal(0, Game.Find("changeRuneButton"));
             Assert.Equal(0, Game.Find("addButton"));
             Assert.DoesNotContain("totalMaxCostText", Game.Screen());
         }
