@@ -597,6 +597,7 @@ namespace Brirezo.Tests
 
             // A walk given up halfway, before its monster, reads the floor again, whose list opens.
             Tap("AreaButton");
+            Assert.Equal(0, Game.Find("giveupButton"));   // map-select mode shows no give-up; it lies in the quest panel
             Tap("UImodeChange_forQuest");
             Tap("hit_4");
             TapPart<DungeonEnterButton>(b => Private<Button>(b, "EnterButton"));
