@@ -82,7 +82,7 @@ namespace Brirezo.Tests
             Assert.Contains("Mill Key", Game.Screen());
             Assert.Contains(Server.Requests, r => r.Command == "Quest.main_stages" && r.Args.ToJsonString() == "[2]");
             // A stage with a helper shows it, and なし for the rule it doesn't have, behind the helper button.
-            TapPart<Views.Quest.MainStage>(s => s.button, Array.FindIndex(UnityEngine.Object.FindObjectsOfType<Views.Quest.MainStage>(), s => s.title.text == "Road to the Mill"));
+            TapObject(UnityEngine.Object.FindObjectsOfType<Views.Quest.MainStage>().First(s => s.title.text == "Road to the Mill").button.gameObject);
             Tap("HelperButton");
             screen = Game.Screen();
             Assert.Contains("HelperText: Brave Greta", screen);
@@ -813,7 +813,7 @@ namespace Brirezo.Tests
         public void TheQuestsOpenAgainOnTheStageWhoseDeckPopupWasClosed()
         {
             OpenQuests();
-            TapPart<Views.Quest.MainStage>(s => s.button, Array.FindIndex(UnityEngine.Object.FindObjectsOfType<Views.Quest.MainStage>(), s => s.title.text == "Road to the Mill"));
+            TapObject(UnityEngine.Object.FindObjectsOfType<Views.Quest.MainStage>().First(s => s.title.text == "Road to the Mill").button.gameObject);
             Tap("questRecieveButton");
             WaitFor<QuestDeckPopupAction>();
             Tap("closeButton");
