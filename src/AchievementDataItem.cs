@@ -156,7 +156,7 @@ public class AchievementDataItem : AchievementUIbase
 				this.OnZoomCloseButton();
 			});
 
-			// Cached once from the drag area's own rect; OnDrag clamps the drag object's world
+			// Cached once from the drag area's own rect; OnDrag clamps the drag object's local
 			// position to this rect, so a later resize of that area is not picked up.
 			this._viewRect = this.FigureDragObj.gameObject.GetComponent<RectTransform>().rect;
 			this.FigureDragObj.DragEvent += this.OnDrag;
@@ -421,12 +421,14 @@ public class AchievementDataItem : AchievementUIbase
             return;
         }
 
-        var pos = this.FigureDragObj.gameObject.transform.position;
+        // The delta is in world units, so the moved point is taken into the parent's local space.
+        var t = this.FigureDragObj.gameObject.transform;
+        var pos = t.parent.InverseTransformPoint(t.position + (Vector3)delta);
         // Each axis is clamped to [x, x + width] and [y, y + height]; with a rect at x = -100,
         // width 200, a drag to x = 150 stops at 100.
-        pos.x = Mathf.Clamp(pos.x + delta.x, this._viewRect.x, this._viewRect.x + this._viewRect.width);
-        pos.y = Mathf.Clamp(pos.y + delta.y, this._viewRect.y, this._viewRect.y + this._viewRect.height);
-        this.FigureDragObj.gameObject.transform.position = pos;
+        pos.x = Mathf.Clamp(pos.x, this._viewRect.x, this._viewRect.x + this._viewRect.width);
+        pos.y = Mathf.Clamp(pos.y, this._viewRect.y, this._viewRect.y + this._viewRect.height);
+        t.localPosition = pos;
 
     }
 
