@@ -50,7 +50,7 @@ public class BaloonHintMessage : MonoBehaviour
                 // 取得リスト.
                 JsonCollection api_m_product_set_list = (JsonCollection)_event["hint_message"];
 
-                // An empty list gives count 0, and BaloonMessage would then index an empty array.
+                // An empty list gives count 0; nothing is then shown and taps are ignored.
                 m_BaloonMessageCount = api_m_product_set_list.Count;
                 // 初期化
                 if (m_BaloonHintMessage != null)
@@ -73,7 +73,7 @@ public class BaloonHintMessage : MonoBehaviour
                 // Starts at a random message; Range with int bounds excludes the upper value, so 5
                 // messages give 0..4.
                 m_NowBaloonMessageIndex = UnityEngine.Random.Range(0, m_BaloonMessageCount);
-                if (_isRefresh)
+                if (_isRefresh && m_BaloonMessageCount > 0)
                 {
                     // When not refreshing, the list is replaced but nothing is shown until
                     // BaloonMessage is called.
@@ -117,7 +117,7 @@ public class BaloonHintMessage : MonoBehaviour
 	public void OnBaloonMessageNext()
 	{
 		/* 入力受付 */
-		if (m_isMessageChange)
+		if (m_isMessageChange || m_BaloonMessageCount <= 0)
 		{
 			// Drops taps while the balloon is still shrinking or growing.
 			return;
