@@ -27,10 +27,15 @@ public class BaloonLoader : MonoBehaviour {
 
     public void Init(string _id)
     {
-        // Only drops the reference; a balloon already spawned stays in the scene and is no longer
-        // destroyed here.
+        // Detaches and destroys a balloon already spawned before loading the new one.
         if (baloonObj != null)
         {
+            var oldBl = baloonObj.GetComponent<MessageBaloon>();
+            if (oldBl != null)
+            {
+                oldBl.FinalizeEvent -= OnBaloonFinalize;
+            }
+            GameObject.Destroy(baloonObj);
             baloonObj = null;
         }
         m_updateid = _id;
