@@ -395,7 +395,10 @@ public class BathChatUI : MonoBehaviour
 		// Every balloon shown so far is moved, not only the new one.
 		for (int i=0;i<=NowTalkPage;i++)
 		{
-			Baloons[i].GetComponent<BathTalkBaloon>().Move();
+			if(Baloons[i] != null)
+			{
+				Baloons[i].GetComponent<BathTalkBaloon>().Move();
+			}
 		}
     }
 
@@ -777,7 +780,7 @@ public class BathChatUI : MonoBehaviour
 		NoListenImage.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 		// A new enumerator is passed, so this stops nothing that is already running.
 		StopCoroutine(NoListenFadeIn());
-		StartCoroutine(NoListenFadeOut());
+		StartCoroutine("NoListenFadeOut");
 	}
 
 	private IEnumerator NoListenFadeOut()
@@ -821,7 +824,7 @@ public class BathChatUI : MonoBehaviour
 		// The button stays unclickable until the fade-in completes.
 		NoListenButton.interactable = false;
 		NoListenImage.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
-		StopCoroutine(NoListenFadeOut());
+		StopCoroutine("NoListenFadeOut");
 		StartCoroutine(NoListenFadeIn());
 	}
 
