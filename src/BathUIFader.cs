@@ -69,7 +69,10 @@ public class BathUIFader : MonoBehaviour {
 			yield return null;
 		}
 
-		FadeInFinalize();
+		if(m_alpha >= 1.0f)
+		{
+			FadeInFinalize();
+		}
 	}
 
 	void FadeInFinalize()
@@ -119,7 +122,10 @@ public class BathUIFader : MonoBehaviour {
 			yield return null;
 		}
 
-		FadeOutFinalize ();
+		if(m_alpha <= 0.0f)
+		{
+			FadeOutFinalize ();
+		}
 	}
 
 	void FadeOutFinalize()
