@@ -135,6 +135,7 @@ namespace Brirezo.AS
             {
                 m_visible = value;
                 this.OnSetVisible(value);
+                if (value) this.OnSetColor(m_color);
                 // GetComponentsInChildren includes this object, hence the skip. Each child then
                 // repeats the walk over its own subtree, so deeper nodes are set more than once.
                 System.Array.ForEach(GetComponentsInChildren<DisplayObject>(), i =>
@@ -219,7 +220,7 @@ namespace Brirezo.AS
         protected virtual void OnSetAlpha(float alpha)
         {
             // While hidden, the renderers are left untouched, but m_color is already stored.
-            // Showing the object again does not reapply it.
+            // Showing the object again reapplies it.
             if (!this.visible) return;
 
             System.Array.ForEach(GetComponentsInChildren<SpriteRenderer>(), i =>
