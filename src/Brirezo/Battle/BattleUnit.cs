@@ -170,7 +170,7 @@ namespace Brirezo.Battle
             Vector3 vec = BattleGridLayout.SlotToGrid(model.side, (int)model.slot);
             defaultGridPosition = vec;
             Move(vec);
-            m_defaultPosition = calculatedPosition3;
+            m_defaultPosition = calculatedPosition3 - offset;
         }
 
         public void Reset()
