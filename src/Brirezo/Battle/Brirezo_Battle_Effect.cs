@@ -254,10 +254,8 @@ namespace Brirezo.Battle
 
 		private void PlayByCountUp()
 		{
-			// Because m_currentFrame grows by fractions, the modulo test is hit only when it lands
-			// exactly on a multiple of 3; at frame rates above 30 a digit can come late or not
-			// start.
-			if (m_currentFrame == 0 || m_currentFrame % m_playFrame == 0)
+			// Each digit starts once m_currentFrame reaches its index times m_playFrame.
+			if (m_currentFrame >= m_nextIndex * m_playFrame)
 			{
 				var clip = m_movieclips[m_nextIndex];
 				clip.GotoAndPlay(2);
