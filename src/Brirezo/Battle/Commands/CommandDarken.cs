@@ -56,7 +56,7 @@ namespace Brirezo.Battle.Commands {
         protected override void OnUpdate() {
             var current = 0f;
             if (ratio <= 0f) {
-                current = m_value;
+                current = engine.background.color.r;
             } else {
                 // Eases from the background's current red value, so every step moves a fraction
                 // closer each frame instead of following a straight line.
