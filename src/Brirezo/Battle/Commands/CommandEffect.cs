@@ -103,7 +103,7 @@ namespace Brirezo.Battle.Commands {
                 if (m_breakType != BREAKTYPE_MANUAL && m_effect.isFinish) {
                     Finish();
                 } else {
-                    if (m_follow) {
+                    if (m_follow && m_unit != null) {
                         // Uses the followed unit, which is null when "to" was missing or not a
                         // plain index.
                         m_effect.SetPosition(m_unit.footPosition);
