@@ -64,7 +64,7 @@ namespace Brirezo.Battle.Extensions
             List<T> result = self.Skip(startIndex - 1).Take(deleteCount).ToList();
             if (value != null)
             {
-                result.Insert(startIndex - 1, value);
+                result.Insert(Math.Min(startIndex - 1, result.Count), value);
             }
 
             return result;
