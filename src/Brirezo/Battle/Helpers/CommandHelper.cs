@@ -40,8 +40,8 @@ namespace Brirezo.Battle.Helpers
             commandRaw.Add("value", raw["value"]);
             commandRaw.Add("chara", raw["chara"]);
             commandRaw.Add("to", raw["chara"]);
-            // "critical" is set from the chara value, not a flag.
-            commandRaw.Add("critical", raw["chara"]);
+            // "critical" is set from the computed flag.
+            commandRaw.Add("critical", critical);
             commandRaw.Add("number_type", kind);
             // "reduce" carries the protector when there is one, and null otherwise.
             commandRaw.Add("reduce", raw.ContainsKey("protector") ? raw["protector"] : null);
