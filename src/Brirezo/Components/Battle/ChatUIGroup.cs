@@ -244,7 +244,7 @@ namespace Brirezo.Components.Battle
 
 			// fade
 			iTween.ValueTo(gameObject,
-				iTween.Hash("from", 0.0, "to", 1.0, "time", m_fadeTime, "easetype", iTween.EaseType.easeOutQuint,
+				iTween.Hash("from", 0f, "to", 1f, "time", m_fadeTime, "easetype", iTween.EaseType.easeOutQuint,
 					"onupdate", "OnUpdateShowCharacter"));
 		}
 
