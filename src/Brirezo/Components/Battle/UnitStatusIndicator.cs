@@ -187,6 +187,7 @@ namespace Brirezo.Components.Battle
     void Revive()
     {
       m_deathImage.enabled = false;
+      m_EscapeImage.SetActive(false);
       m_faceIcon.color = Color.white;
       m_frame.color = Color.white;
     }
