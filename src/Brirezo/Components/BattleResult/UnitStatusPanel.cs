@@ -128,10 +128,11 @@ namespace Brirezo.Components.BattleResult
                 float expGaugeSec = m_expGaugeTo;
                 if(m_levelupCount > 0)
                 { 
-                    // Durations are counted in gauge fills, one second per fill: the rest of the
-                    // first level, each full level-up, then the final fraction.
+                    // The text duration is counted in gauge fills, one second per fill: the rest of
+                    // the first level, each full level-up, then the final fraction. The gauge
+                    // target counts whole fills, which PlayGauge caps at 1.
                     expTextSec = 1f - m_expGaugeFrom + m_levelupCount - 2f + m_expGaugeTo;
-                    expGaugeSec = m_levelupCount + m_expGaugeTo - m_expGaugeFrom;
+                    expGaugeSec = m_levelupCount + m_expGaugeTo;
                 }
 
                 expText.Play(m_expFrom, m_expTo, expTextSec);
