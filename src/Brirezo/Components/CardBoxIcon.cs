@@ -77,7 +77,10 @@ namespace Brirezo.Components
 
         private void HideFrame()
         {
-            Badge.Visible(false);
+            if (Badge != null)
+            {
+                Badge.Visible(false);
+            }
             normalFrame.SetActive(false);
             classUpFrame.SetActive(false);
             careerUpFrame.SetActive(false);
