@@ -84,7 +84,7 @@ namespace Brirezo.Components
         {
             Array.ForEach(m_deckFlags, i => i.selected = false);
             deckFlag.selected = true;
-            selectedIndex = deckFlag.index;
+            m_selectedIndex = deckFlag.index;
         }
 
         void OnClickDeckFlag(DeckFlag deckFlag)
