@@ -56,6 +56,9 @@ namespace Brirezo.Components
 
 		private bool isSetDeckIndicator = false;
 
+		// Number of empty decks skipped in the current flick
+		private int m_skippedDecks = 0;
+
 		/// <summary>
 		/// デッキの数だけ再生成
 		/// </summary>
@@ -119,20 +122,21 @@ namespace Brirezo.Components
 			JsonCollection cards = null;
 			// A deck may arrive either as an object with a "cards" list or as a bare list of
 			// cards; anything else shows no units.
-			if (deck.IsDictionary && ((JsonDictionary)deck).ContainsKey("cards"))
+			if (deck != null && deck.IsDictionary && ((JsonDictionary)deck).ContainsKey("cards"))
 			{
 				cards = (JsonCollection)deck["cards"];
 			}
-			else if (deck.IsCollection)
+			else if (deck != null && deck.IsCollection)
 			{
 				cards = (JsonCollection)deck;
 			}
 			if (cards != null)
 			{
-				// After a flick an empty deck is skipped in the same direction; if every deck is
-				// empty this keeps recursing without end.
-				if (_FlickStatus != 0 && cards.Count == 0)
+				// After a flick an empty deck is skipped in the same direction, at most once per
+				// deck.
+				if (_FlickStatus != 0 && cards.Count == 0 && m_skippedDecks < m_decksJson.Count)
 				{
+					m_skippedDecks++;
 					// 滑った時にデータが無かった場合、次のデータを取るように再実行
 					this.reSelect(deckNumber, _FlickStatus);
 					return;
@@ -160,6 +164,7 @@ namespace Brirezo.Components
 					}
 				});
 			}
+			m_skippedDecks = 0;
 			// デッキ番号に応じて施策の文言を変更する
 			setOperation(deckNumber);
 
