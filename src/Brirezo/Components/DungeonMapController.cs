@@ -845,7 +845,7 @@ namespace Brirezo.Components
         private DungeonSymbol startSymbol = null;
         private DungeonSymbol campSymbol = null;
         private DungeonSymbol flagSymbol = null;
-        private List<GameObject> DungeonSymbols = null;
+        private List<GameObject> DungeonSymbols = new List<GameObject>();
 
         private void SymbolClear()
         {
