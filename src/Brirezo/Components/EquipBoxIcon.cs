@@ -13,6 +13,7 @@ namespace Brirezo.Components
         public GameObject lockIcon;
         public GameObject selectedGrow;
         private int equipmentPart;
+        private bool isInteractableSet;
         public GameObject[] OptionalPanelList;
         public enum OptionalPanelListParams
         {
@@ -34,6 +35,7 @@ namespace Brirezo.Components
         /// <param name="_isInterractable">TRUE:ボタンが有効。FALSE：ボタンが無効</param>
         public void setButtonInteractable(bool _isInterractable)
         {
+            this.isInteractableSet = true;
             this.button.interactable = _isInterractable;
         }
 
@@ -52,7 +54,10 @@ namespace Brirezo.Components
             {
                 this.image = GetComponent<Image>();
             }
-            this.button.interactable = true;
+            if (!this.isInteractableSet)
+            {
+                this.button.interactable = true;
+            }
         }
 
         /// <summary>
