@@ -17,8 +17,11 @@ namespace Brirezo.Components
 		public GameObject nonActive;
 		public GameObject extended;
 
+		private bool isInteractable = true;
+
 		public void setButtonInteractable(bool _isInterractable)
 		{
+			isInteractable = _isInterractable;
 			button.interactable = _isInterractable;
 		}
 		private void Start()
@@ -26,7 +29,7 @@ namespace Brirezo.Components
 			if(null==image){
 				image = GetComponent<Image>();
 			}
-			button.interactable=true;
+			button.interactable=isInteractable;
 		}
 		public void setOnClickListener(bool _isInterractable){
 			button.onClick.AddListener(OnClick);
