@@ -17,6 +17,7 @@ namespace Brirezo.Components
 			if (expanderIconId != 0)
 			{
 				//フレーム情報のセット
+				icon.gameObject.SetActive(true);
 				icon.Load(Brirezo.Helpers.ImageHelper.GetExpanderIconPath(expanderIconId),-1,false);
 			}
 			else
