@@ -393,9 +393,10 @@ namespace Brirezo.Components {
 			if (!m_isSecretaryVoice)
 				return;
 			if (m_isVoiceUpdate) {
+				float prevTimer = m_VoiceUpdateTimer;
 				m_VoiceUpdateTimer += Time.deltaTime;
 				//3分おきにボイス圧勝
-				if (m_VoiceUpdateTimer >= ( VOICE_TIME - 2f )&& (m_VoiceUpdateTimer % VOICE_TIME) >= 0 && (m_VoiceUpdateTimer % VOICE_TIME) <= 0.05f) {
+				if (Mathf.Floor (m_VoiceUpdateTimer / VOICE_TIME) > Mathf.Floor (prevTimer / VOICE_TIME)) {
 					// Sets the base for the 120 s follow-up voice.
 					m_threeTimer = m_VoiceUpdateTimer;
 					Container.Get<SoundService>().Voice.Stop();
@@ -408,7 +409,7 @@ namespace Brirezo.Components {
 					}
 					Engine engine = Container.Get<Engine>();
 					engine.rpc.CallWait(Achievement.OnWaitingVoice());
-				} else if (m_threeTimer != 0f && (m_VoiceUpdateTimer - m_threeTimer) >= ( THREE_VOICE_TIME - 2f ) && ((m_VoiceUpdateTimer - m_threeTimer) % THREE_VOICE_TIME) >= 0 && ((m_VoiceUpdateTimer - m_threeTimer) % THREE_VOICE_TIME) <= 0.05f) {
+				} else if (m_threeTimer != 0f && Mathf.Floor ((m_VoiceUpdateTimer - m_threeTimer) / THREE_VOICE_TIME) > Mathf.Floor ((prevTimer - m_threeTimer) / THREE_VOICE_TIME)) {
 					Container.Get<SoundService>().Voice.Stop();
 					Container.Get<SoundService>().Voice.Play (getSecretaryVoiceCardId(),"v021",true);
 				}
