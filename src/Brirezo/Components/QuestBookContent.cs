@@ -102,7 +102,8 @@ namespace Brirezo.Components
 
             button.OnClickAsObservable().Subscribe(_ =>
             {
-                ClickMainStageEvent.Invoke(this);
+                if (ClickMainStageEvent != null)
+                    ClickMainStageEvent(this);
             });
         }
 
