@@ -99,9 +99,10 @@ namespace Brirezo.Components.UI
 			
 			if(m_callback != null)
 			{
-				m_callback();
-				// Cleared after the call so a later Skip does not invoke it twice.
+				Action callback = m_callback;
+				// Cleared before the call so a later Skip does not invoke it twice.
 				this.m_callback = null;
+				callback();
 			}
 		}
 		
