@@ -11,6 +11,8 @@ namespace Brirezo.Components.UI
   {
     UnityEngine.UI.Slider m_target;
 
+    Action m_callback;
+
     public UnityEngine.UI.Slider target
     {
       get {
@@ -30,11 +32,13 @@ namespace Brirezo.Components.UI
     }
 
     /// <summary>
-    /// The callback is added and never removed, so each Play adds a handler that also fires on
-    /// later completions.
+    /// The callback of the previous Play is removed, so only the latest callback fires on
+    /// completion.
     /// </summary>
     public void Play(float from, float to, float time = 1.0f, Action callback = null)
     {
+      this.CompleteEvent -= m_callback;
+      m_callback = callback;
       if (callback != null) {
         this.CompleteEvent += callback;
       }
