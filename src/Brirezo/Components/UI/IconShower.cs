@@ -42,7 +42,7 @@ namespace Brirezo.Components.UI
       m_icon.selectedKey = key;
       var rt = m_icon.GetComponent<RectTransform>();
       // Reparented on each call; a zero sizeDelta makes it fill an anchor-stretched parent.
-      rt.SetParent(transform);
+      rt.SetParent(transform, false);
       rt.localPosition = Vector2.zero;
       rt.sizeDelta = Vector2.zero;
     }
