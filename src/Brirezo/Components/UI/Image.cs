@@ -45,7 +45,9 @@ namespace Brirezo.Components.UI
         // again right after.
         collider.enabled = true;
 
-        Vector3 p = eventCamera.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 0));
+        Vector3 p = eventCamera
+          ? eventCamera.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 0))
+          : new Vector3(screenPoint.x, screenPoint.y, 0);
         bool result = collider.OverlapPoint(new Vector2(p.x, p.y));
 
         collider.enabled = false;
