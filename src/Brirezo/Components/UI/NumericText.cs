@@ -43,7 +43,7 @@ namespace Brirezo.Components.UI
 
       if (_zeroFillDigits > 0) {
         // Zero fill comes before the commas, so 42 with 5 digits shows as 00,042.
-        allNumber = allNumber.PadLeft(_zeroFillDigits, '0');
+        allNumber = value.ToString("D" + _zeroFillDigits);
       }
 
       if (_allowThousands) {
