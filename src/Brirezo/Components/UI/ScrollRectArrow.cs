@@ -30,7 +30,7 @@ namespace Brirezo.Components.UI
         if (ContentRectT.sizeDelta.y > BaseSize * 0.95f)
         {
           // Hides the arrow within 30 units of the bottom of the scroll range.
-          if ((ContentRectT.anchoredPosition3D.y - 30) >= (contentSizeY - BaseSize)) ArrowHide(false);
+          if ((ContentRectT.anchoredPosition3D.y + 30) >= (contentSizeY - BaseSize)) ArrowHide(false);
           else ArrowHide(true);
         }
         else
