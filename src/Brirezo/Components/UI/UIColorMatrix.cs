@@ -20,9 +20,11 @@ namespace Brirezo.Components.UI
 		
 		public ColorMatrixPreset colorMatrixPreset { set { colorMatrix = ColorMatrix.Preset(value); } }
 		
-		public Matrix4x4 colorMatrix { get { return _colorMatrix; } set { _colorMatrix = value; } }
+		public Matrix4x4 colorMatrix { get { return _colorMatrix; } set { _colorMatrix = value; _colorMatrixSet = true; } }
 		
 		private Matrix4x4 _colorMatrix = ColorMatrix.normal;
+		
+		private bool _colorMatrixSet;
 		
 		#endregion
 		
@@ -34,6 +36,8 @@ namespace Brirezo.Components.UI
 		
 		protected virtual void Awake()
 		{
+			// A matrix set by code before Awake is kept; otherwise the serialized preset applies.
+			if (!_colorMatrixSet) colorMatrixPreset = _preset;
 			// Each instance gets its own material, so setting the matrix on one graphic does not
 			// tint others.
 			var mat = new Material(colorMatrixShader);
@@ -47,8 +51,8 @@ namespace Brirezo.Components.UI
 		}
 		protected virtual void OnValidate()
 		{
-			// Applies the inspector preset in the editor; at runtime the matrix starts as
-			// ColorMatrix.normal unless colorMatrix or colorMatrixPreset is set.
+			// Applies the inspector preset in the editor; at runtime Awake applies it unless
+			// colorMatrix or colorMatrixPreset was set first, and either may change it afterwards.
 			colorMatrixPreset = _preset;
 		}
 		
