@@ -200,10 +200,10 @@ namespace Brirezo.Components.UI
 			//ロックされているかどうかのフラグが存在しなければ、ボタンを表示しない
 			if (equipment.ContainsKey("locked")){
 				// The StateImage state is the text form of the "locked" value.
+				lockButton.SetActive(true);
 				lockButton.GetComponent<StateImage>().state = equipment["locked"].ToString();
 			} else {
-				// The button is hidden here but never shown again in this method, so a later item
-				// with "locked" keeps it hidden.
+				// The button is hidden here and shown again for a later item with "locked".
 				lockButton.SetActive(false);
 			}
 			#endregion
