@@ -46,8 +46,8 @@ namespace Brirezo.Core
         /// </summary>
         void OnViewLoadStart(ViewLoadEvent eventData)
         {
-            // Starts OnViewLoad directly, so this path does not touch isLoaded.
-            StartCoroutine(OnViewLoad(eventData));
+            // Starts OnViewLoading, which clears isLoaded and sets it once OnViewLoad completes.
+            StartCoroutine(OnViewLoading(eventData));
         }
 
         /// <summary>
