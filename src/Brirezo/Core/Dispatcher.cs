@@ -193,7 +193,11 @@ namespace Brirezo.Core
             Action action = null;
             r.LoadView(c.viewName, (p, v) => { view = v.GetComponent<View>(); });
             yield return r.RequestWait();
-            if (null == view) throw new Exception("Viewの読み込みに失敗しました: " + c.viewName);
+            if (null == view)
+            {
+                m_addContexts.Remove(c);
+                throw new Exception("Viewの読み込みに失敗しました: " + c.viewName);
+            }
             view.gameObject.SetActive(true);
             // The view is kept hidden while its action loads and is shown only after isLoaded
             // becomes true, so half-initialised screens are never drawn.
@@ -234,10 +238,11 @@ namespace Brirezo.Core
 
             if (null == c.instance)
             {
+                m_addContexts.Remove(c);
                 throw new Exception("Viewの読み込みに失敗しました: " + c.viewName);
             }
 
-            // The context leaves m_addContexts only after a successful load, so the same view name
+            // The context leaves m_addContexts only when its load ends, so the same view name
             // stays blocked from being added twice while it loads.
             m_addContexts.Remove(c);
 
@@ -502,10 +507,27 @@ namespace Brirezo.Core
             c.onRemoveAction = onRemovedAction;
             c.showLoading = showLoading;
             c.overlayColor = overlayColor;
-            // The loading indicator opened here is closed in the added-callback, so it stays up
-            // for the whole view load.
+            // The loading indicator opened here is closed in the added-callback, or when the load
+            // fails, so it stays up for the whole view load.
             if (c.showLoading) Container.Get<ModalService>().OpenLoading(null);
-            return AddAction<TAction>(actionArgs, MakeAddedActionDelegate(c));
+            IProgress p;
+            try
+            {
+                p = AddAction<TAction>(actionArgs, MakeAddedActionDelegate(c));
+            }
+            catch
+            {
+                if (c.showLoading) Container.Get<ModalService>().CloseLoading();
+                throw;
+            }
+            if (c.showLoading) StartCoroutine(CloseLoadingOnFailure(p as LoadViewContext));
+            return p;
+        }
+
+        private IEnumerator CloseLoadingOnFailure(LoadViewContext c)
+        {
+            while (m_addContexts.Contains(c)) yield return null;
+            if (!c.isDone) Container.Get<ModalService>().CloseLoading();
         }
 
         private class LoadPopupActionContext
