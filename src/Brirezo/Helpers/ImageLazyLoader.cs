@@ -202,6 +202,7 @@ namespace Brirezo.Helpers
         {
             // A new load cancels the previous one so an older callback cannot overwrite the new
             // sprite.
+            StopAllCoroutines ();
             if (m_isLoading) {
                 Stop ();
             }
@@ -277,6 +278,9 @@ namespace Brirezo.Helpers
         {
             // m_image is null after Stop or Release, so late results are dropped.
             if (null == m_image) {
+                return;
+            }
+            if (assetPath != m_assetPath) {
                 return;
             }
             if (null == sprite) {
