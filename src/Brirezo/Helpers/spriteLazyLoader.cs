@@ -103,8 +103,8 @@ namespace Brirezo.Helpers
         /// </summary>
         private IEnumerator FadeRelease()
         {
-            // Uses m_spriteRender every frame, so Stop must not run while this loop is still
-            // going.
+            // Uses m_spriteRender every frame, so Stop ends this loop before clearing the
+            // renderer.
             bool isFadeIn = true;
             float bannerAlpha = 0f;
             while (isFadeIn)
@@ -129,6 +129,7 @@ namespace Brirezo.Helpers
         /// リクエストキャンセル
         /// </summary>
         public void Stop() {
+            base.StopAllCoroutines();
             if(null != this.m_loading) {
 				GameObject.Destroy(this.m_loading);
             }
