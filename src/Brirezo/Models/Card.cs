@@ -139,6 +139,8 @@ namespace Brirezo.Models {
 			jobId                = converter.Get( "job_id"                 , 0L                   );
 			policyType           = converter.Get( "policy_type"            , 0L                   );
 			vsBossPolicyType     = converter.Get( "vs_boss_policy_type"    , 0L                   );
+			m_policyName         = null;
+			m_BossPolicyName     = null;
 			baseJobRank          = converter.Get( "base_job_rank"          , 0L                   );
 			maxJobRank           = converter.Get( "max_job_rank"           , 0L                   );
 			description          = converter.Get( "description"           , string.Empty         );
@@ -334,8 +336,7 @@ namespace Brirezo.Models {
         {
             get 
             {
-                // Cached on first read; a later Update that changes policyType does not refresh
-                // it.
+                // Cached on first read; Update clears the cache so it follows a new policyType.
                 if (m_policyName == null)
                 {
                     var policyType = Container.Get<MasterService>().Get<PolicyTypes>().rows.Find(i => i.policyType == this.policyType);
