@@ -52,9 +52,9 @@ namespace Brirezo.Models {
                     this.platinum += 1;
                     break;
             }
-            // NotifyEvent has no default handler, so at least one listener must be subscribed
-            // before Add or SetCount is called.
-            NotifyEvent(this);
+            // NotifyEvent has no default handler, so it is only raised when at least one listener
+            // is subscribed.
+            if (NotifyEvent != null) NotifyEvent(this);
         }
         /// <summary>
         /// Overwrites one rarity's count rather than adding to it, then notifies listeners, as Add
@@ -77,7 +77,7 @@ namespace Brirezo.Models {
                     this.platinum = _count;
                     break;
             }
-            NotifyEvent(this);
+            if (NotifyEvent != null) NotifyEvent(this);
         }
     }
 }
