@@ -42,6 +42,10 @@ namespace Brirezo.Scenario.Commands
 
         protected override void OnDispose()
         {
+            if (m_unit != null)
+            {
+                m_unit.CompleteAnimationEvent -= OnCompleteAnimation;
+            }
             m_unit = null;
         }
 
