@@ -136,7 +136,7 @@ namespace Brirezo.Scenario.Commands
                 {
                     Finish();
                 }
-                else if (m_follow)
+                else if (m_follow && m_unit != null)
                 {
                     m_effect.SetPosition(m_unit.footPosition);
                 }
