@@ -94,9 +94,9 @@ namespace Brirezo.Scenario
 
 		private void PlayByCountUp ()
 		{
-			// In count-up mode a digit starts on frame 0 and then whenever the float frame count
-			// lands exactly on a multiple of 3.
-			if (m_currentFrame == 0 || m_currentFrame % m_playFrame == 0) {
+			// In count-up mode a digit starts on frame 0 and then each time the float frame count
+			// reaches the next multiple of 3.
+			if (m_currentFrame >= m_nextIndex * m_playFrame) {
 				var clip = m_movieclips [m_nextIndex];
 				clip.GotoAndPlay (2);
 				m_nextIndex++;
