@@ -77,18 +77,18 @@ namespace Brirezo.Scenario
       if ((int)baseJson["current"] >= 1) {
         var isLose = restoreJson.ContainsKey("lose") && (bool)restoreJson["lose"];
         // The condition reduces to isBattle or not lost, so only a lost non-battle scene replays
-        // from the start. FindIndex returns -1 when there is no "battle" entry, and that start
-        // index would fail on the first read.
+        // from the start. FindIndex returns -1 when there is no "battle" entry, and that case
+        // starts from index 0.
         if (isBattle || (!isBattle && !isLose)) {
-          currentIndex = commandsJson.FindIndex(i => (string)i["command_type"] == "battle");
+          currentIndex = Math.Max(0, commandsJson.FindIndex(i => (string)i["command_type"] == "battle"));
         }
         // The state is restored even when replay starts from index 0 after a loss.
         CreateRestoreCommand(commandsJson, targetCommands);
       }
       
-      if (!isBattle) {        
-        // Outside battle, the first "bgm" in the list is queued. After a restore, this can come
-        // after the most recent bgm from CreateRestoreCommand.
+      if (!isBattle && (int)baseJson["current"] < 1) {        
+        // Outside battle with no restore, the first "bgm" in the list is queued. A restore already
+        // queues the most recent bgm from CreateRestoreCommand.
         CreateRestoreBgmCommand(commandsJson, targetCommands);
       }
 
