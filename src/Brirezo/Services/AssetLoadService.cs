@@ -463,6 +463,7 @@ namespace Brirezo.Services
 			protected List<HttpAssetRequest> m_requests = new List<HttpAssetRequest>();
 			protected List<AssetBundle> m_bundles = new List<AssetBundle>();
 			protected bool m_isDone;
+			protected int m_partCount;
 
 			public BundleDownloadRequest(string bundlePath)
 			{
@@ -529,7 +530,7 @@ namespace Brirezo.Services
 				{
 					// Success means every part yielded a bundle. It is also true when the index
 					// listed no parts, because 0 == 0.
-					return m_requests.Count == m_bundles.Count;
+					return m_partCount == m_bundles.Count;
 				}
 			}
 
@@ -551,9 +552,9 @@ namespace Brirezo.Services
 						request.Stop();
 					}
 				}
-				// Requests are cleared here, so after OnEnd the counts no longer match and success
-				// is only true if no bundles loaded either. BundleLoadRequest reads success after
-				// isDone.
+				// Requests are cleared here. success compares against the part count recorded when
+				// the parts were created, so it stays valid after OnEnd. BundleLoadRequest reads
+				// success after isDone.
 				m_requests.Clear();
 
 				m_isDone = true;
@@ -571,6 +572,7 @@ namespace Brirezo.Services
 						// both success and failure.
 						m_requests.Add(HttpAssetRequest.Create(info.url, info.hash, OnDoneRequest, OnDoneRequest));
 					}
+					m_partCount = m_requests.Count;
 
 					foreach(HttpAssetRequest request in m_requests)
 					{
@@ -888,6 +890,8 @@ namespace Brirezo.Services
 		{
             Brirezo.Core.Engine engine = DI.Container.Get<Brirezo.Core.Engine>();
             
+			m_isEditor = Application.isEditor;
+
 			// Bundles are off only in the editor, unless FORCE_ASSET_BUNDLES is set.
 			if(m_isEditor && !engine.config.general.FORCE_ASSET_BUNDLES)
 			{
