@@ -39,7 +39,7 @@ namespace Brirezo.Services
 
             // The render target width follows the camera aspect, not size.x; a 100x100 request on
             // a 16:9 camera renders 177x100 with a 24-bit depth buffer.
-            RenderTexture texture = new RenderTexture((int)(size.y * camera.aspect), (int)size.y, 24);
+            RenderTexture texture = new RenderTexture(Mathf.Max((int)(size.y * camera.aspect), Mathf.CeilToInt(size.x)), (int)size.y, 24);
             Texture2D result = new Texture2D((int)size.x, (int)size.y, format, false);
             // Target is assigned only for this one Render call and cleared right after so the
             // camera does not keep drawing into a texture that is about to be destroyed.
@@ -84,7 +84,7 @@ namespace Brirezo.Services
             Texture2D result = Render(m_camera, size);
             // The camera goes back to disabled even though Render already cleared its target.
             m_camera.enabled = false;
-            Destroy(target);
+            DestroyImmediate(target);
 
             return result;
         }
@@ -108,7 +108,7 @@ namespace Brirezo.Services
             // The requested size is the sprite rect in pixels; sprites made with 1 pixel per unit
             // match that in world units.
             Texture2D result = GetTexture(target, new Vector2(sprite.rect.width, sprite.rect.height));
-            Destroy(target);
+            DestroyImmediate(target);
             return result;
         }
 
