@@ -129,13 +129,14 @@ namespace Brirezo.Services
 			}
 
             //WAITで追加
-            if (CheckWaitList(command.command, tmpCode.ToString()))
+            bool isListed404 = CheckWaitList(command.command, tmpCode.ToString());
+            if (isListed404)
             {
                 isReleaseWait = true;
             }
 
             //WAITで条件変更  通信WAITがOFFの場合は実行されないようにする
-            if (isReleaseWait == false)
+            if (isListed404 == false)
             {
 				if (ConfigService.instance.general.OUTPUT_NETWORK_RESPONSE)
 				{
@@ -165,10 +166,10 @@ namespace Brirezo.Services
                 }
 
                 //通信待ちなら、失敗処理を実行しない。通信を切る瞬間の404のすり抜けがあるので。
-                if (isReleaseWait == false)
+                if (isListed404 == false)
                 {
-					// Failure handling runs only when the wait has not been released, so a listed
-					// command's 404 never reaches ErrorService.
+					// Failure handling is skipped only for the response that releases the wait, so
+					// a listed command's 404 never reaches ErrorService.
 					Container.Get<ErrorService>().RpcFailed(tmpCode);
                 }
 
