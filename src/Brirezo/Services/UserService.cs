@@ -436,22 +436,17 @@ namespace Brirezo.Services
 						this.infoAccessToken = (string)json["info_access_token"];
 					}
 				}
-				else
-				{
-					this.Logout();
-				}
 			};
 
 			HttpResponseDelegate onError = delegate (Or.Net.HttpRequest req, HttpResponse res)
 			{
 				Debug.LogWarning(res.error);
 				this.loginStatusCode = 500;
-				this.Logout();
 			};
 
 			Brirezo.Net.HttpRequest request = new Brirezo.Net.HttpRequest();
-			// The callbacks set the state; the loop below only waits so the loading modal can be
-			// closed.
+			// The callbacks set the state; the loop below waits so the loading modal can be
+			// closed before a failed login logs out.
 			request.Get(url, null, null, onSuccess, onError).Request();
 
 			while (request.isDone == false)
@@ -459,6 +454,10 @@ namespace Brirezo.Services
 				yield return null;
 			}
 			Container.Get<ModalService>().CloseLoading();
+			if (this.loginStatusCode != 200)
+			{
+				this.Logout();
+			}
 			yield break;
 		}
 
