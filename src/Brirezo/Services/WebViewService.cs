@@ -198,9 +198,9 @@ namespace Brirezo.Services
                         m_webview.SetKeyString(input[i].ToString());
                     }
                 }
-                // GetKey is true on every frame while Escape is held, so holding it calls
-                // history.back() once per frame.
-                if (Input.GetKey(KeyCode.Escape))
+                // GetKeyDown is true only on the frame Escape is pressed, so holding it calls
+                // history.back() once.
+                if (Input.GetKeyDown(KeyCode.Escape))
                 {
                     m_webview.EvaluateJS(@"history.back();");
                 }
