@@ -64,6 +64,7 @@ namespace Brirezo.Sound
             // Stop clears m_playingTarget, so it must run before the new target is assigned.
             Stop();
             m_playingTarget = m_loader.sounds[paths[0]];
+            if (m_duckingCount > 0) m_playingTarget.DuckVolume = 0.75F;
             m_playingTarget.Play(false, 0F, 0F);
         }
 
@@ -95,6 +96,7 @@ namespace Brirezo.Sound
             }
             Stop();
             m_playingTarget = m_loader.sounds[paths[0]];
+            if (m_duckingCount > 0) m_playingTarget.DuckVolume = 0.75F;
             m_playingTarget.Play(once, fadeInTime, fadeOutTime);
         }
         /// <summary>
@@ -134,6 +136,7 @@ namespace Brirezo.Sound
         public void Stop()
         {
             ApplyToBgm(sound => sound.Stop(0F));
+            if (null != m_playingTarget) m_playingTarget.DuckVolume = 1F;
             m_playingTarget = null;
         }
         /// <summary>
