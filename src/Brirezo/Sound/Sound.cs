@@ -225,15 +225,14 @@ namespace Brirezo.Sound
 
 		public void LoadFairyVoiceAll(System.Action callback = null)
 		{
-			// Slot 0 gets "v00" + 0 from the else branch as "v00", so the fairy list covers v00
-			// and v001..v019, not v020.
+			// The fairy list covers v001..v020.
 			string[] paths = new string[m_maxVoiceCount];
 			// 妖精レーダー関係で使う妖精ボイス格納
-			for (int j = 0; j < m_maxVoiceCount; ++j) {
+			for (int j = 1; j <= m_maxVoiceCount; ++j) {
 				if (j >= 1 && j < 10) {
-					paths[j] = SoundHelper.GetCharaVoicePath("fairy", "v00" + j);
+					paths[j - 1] = SoundHelper.GetCharaVoicePath("fairy", "v00" + j);
 				} else {
-					paths[j] = SoundHelper.GetCharaVoicePath("fairy", "v0" + j);
+					paths[j - 1] = SoundHelper.GetCharaVoicePath("fairy", "v0" + j);
 				}
 			}
 			// The callback argument is ignored here.
@@ -244,11 +243,11 @@ namespace Brirezo.Sound
 		{
 			string[] paths = new string[m_maxVoiceCount];
 			// 妖精レーダー関係で使う妖精ボイス格納
-			for (int j = 0; j < m_maxVoiceCount; ++j) {
+			for (int j = 1; j <= m_maxVoiceCount; ++j) {
 				if (j >= 1 && j < 10) {
-					paths[j] = SoundHelper.GetCharaVoicePath("fairy", "v00" + j);
+					paths[j - 1] = SoundHelper.GetCharaVoicePath("fairy", "v00" + j);
 				} else {
-					paths[j] = SoundHelper.GetCharaVoicePath("fairy", "v0" + j);
+					paths[j - 1] = SoundHelper.GetCharaVoicePath("fairy", "v0" + j);
 				}
 			}
 			return m_loader.LoadWait(paths);
