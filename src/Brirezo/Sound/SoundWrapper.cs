@@ -26,6 +26,7 @@ namespace Brirezo.Sound
 		private State m_state = State.Idle;
 		private float m_playingTime = 0.0f;
 		private float m_fadeInTime = 0.0f;
+		private float m_fadeInStart = 0.0f;
 		private float m_fadeOutTime = 0.0f;
 		private float m_fadeVolume = 1.0f;
 
@@ -76,6 +77,7 @@ namespace Brirezo.Sound
 					// Looping clips restart the counter from the source's own position to keep the
 					// fade window aligned.
 					m_playingTime = GetComponent<AudioSource>().time;
+					m_fadeInStart = 0f;
 				}
 				else if(m_onFinish != null)
 				{
@@ -84,10 +86,10 @@ namespace Brirezo.Sound
 					m_onFinish = null;
 				}
 			}
-			else if(m_playingTime < m_fadeInTime)
+			else if(m_playingTime >= m_fadeInStart && m_playingTime < m_fadeInStart + m_fadeInTime)
 			{
-				// Fade-in of 2 s gives 0.25 at 0.5 s into the clip.
-				m_fadeVolume = m_playingTime / m_fadeInTime;
+				// Fade-in of 2 s gives 0.25 at 0.5 s into the clip (or after the resume point).
+				m_fadeVolume = (m_playingTime - m_fadeInStart) / m_fadeInTime;
 			}
 			else if(m_playingTime > GetComponent<AudioSource>().clip.length - m_fadeOutTime)
 			{
@@ -138,6 +140,7 @@ namespace Brirezo.Sound
 		{
 			m_state = State.Play;
 			m_playingTime = 0f;
+			m_fadeInStart = 0f;
 			m_fadeInTime = fadeInTime;
 			m_fadeOutTime = fadeOutTime;
 			m_onFinish = onFinish;
@@ -151,9 +154,10 @@ namespace Brirezo.Sound
 		private void ToResume(float fadeInTime = 0f)
 		{
 			m_state = State.Play;
-			// The counter restarts at zero even though the source resumes mid-clip, so fades are
-			// measured from the resume point.
-			m_playingTime = 0f;
+			// The counter restarts from the source's own position so it keeps matching the clip;
+			// the fade-in is measured from that resume point.
+			m_playingTime = GetComponent<AudioSource>().time;
+			m_fadeInStart = m_playingTime;
 			m_fadeInTime = fadeInTime;
 
 			GetComponent<AudioSource>().Play();
@@ -161,8 +165,8 @@ namespace Brirezo.Sound
 
 
 		/// <summary>
-		/// With a fade, the pause only happens when the counter reaches the clip length, so a long
-		/// clip keeps playing until its end.
+		/// With a fade, the counter is moved to the start of the fade-out window, so the fade begins
+		/// at once and the pause happens when it ends.
 		/// </summary>
 		private void ToPause(float fadeOutTime = 0f)
 		{
@@ -170,6 +174,7 @@ namespace Brirezo.Sound
 			{
 				m_state = State.ToPause;
 				m_fadeOutTime = fadeOutTime;
+				m_playingTime = GetComponent<AudioSource>().clip.length - fadeOutTime;
 			}
 			else
 			{
@@ -184,6 +189,7 @@ namespace Brirezo.Sound
 			{
 				m_state = State.ToStop;
 				m_fadeOutTime = fadeOutTime;
+				m_playingTime = GetComponent<AudioSource>().clip.length - fadeOutTime;
 			}
 			else
 			{
