@@ -48,7 +48,7 @@ namespace Brirezo.Talk.Extensions
         }
 
         /// <summary>
-        /// The insert uses startIndex - 1 into the copied items, not the source list.
+        /// The insert uses startIndex - 1, capped at their count, into the copied items, not the source list.
         /// </summary>
         public static List<T> Splice<T>(this List<T> self, int startIndex, int deleteCount, T value)
         {
@@ -57,7 +57,7 @@ namespace Brirezo.Talk.Extensions
             // A null value is not inserted.
             if (value != null)
             {
-                items.Insert(startIndex - 1, value);
+                items.Insert(startIndex - 1 > items.Count ? items.Count : startIndex - 1, value);
             }
 
             return items;
