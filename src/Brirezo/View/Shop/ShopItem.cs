@@ -66,9 +66,9 @@ namespace Brirezo.View.Shop {
 		
 		public void SetItem(JsonDictionary item, JsonDictionary ShopDic = null)
 		{
-			// Without shop data the row is left as it was and _item is not set.
+			// Without shop data the row has no shop.
 			if(ShopDic == null){
-				return;
+				m_Shop = null;
 			}
 			goodsName.text = (string)item["name"];
 			categorySelector.selectedKey = (string)item["type"];
