@@ -78,6 +78,7 @@ namespace Brirezo.Views
 		
 		public void OnClickCloseButton(){
 			if(isDataMode){
+				StopCoroutine("OnInitDataModeLoad");
 				view.dataMode.close();
 				view.dataMode.gameObject.SetActive(false);
 				isDataMode = false;
