@@ -59,9 +59,10 @@ namespace Brirezo.Views.AllUnit
 			RemoveMaterials();
 			RemoveSprite();
 			this.m_texture2D = texture;
-			// The loaded material asset itself is changed here, so every user of that asset sees
-			// the new texture.
-			Material material = Resources.Load<Material>("materials/PaletteSpriteCostumeMaterial");
+			this.m_paletteImageTexture = null;
+			// A copy of the loaded material asset is changed here, so other users of that asset
+			// keep their own texture.
+			Material material = new Material(Resources.Load<Material>("materials/PaletteSpriteCostumeMaterial"));
 			material.mainTexture = texture;
 			material.SetMatrix("_ColorMatrix", this.m_colorMatrix);
 			this.spriteRenderer.material = material;
