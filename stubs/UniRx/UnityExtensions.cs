@@ -1,7 +1,8 @@
 // Stand-in for UniRx's Unity bindings that src/ calls: UnityEvent and UI events as observables,
-// AddTo (dispose when a component's object is destroyed) and its destroy trigger, and
-// HttpWebRequest's asynchronous calls as observables.
+// AddTo (dispose when a component's object is destroyed, or with a CompositeDisposable) and its
+// destroy trigger, and HttpWebRequest's asynchronous calls as observables.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using UniRx.Operators;
@@ -55,6 +56,31 @@ namespace UniRx
         }
     }
 
+    /// <summary>Subscriptions held together: Clear disposes and forgets them, Dispose also disposes later ones.</summary>
+    public sealed class CompositeDisposable : IDisposable
+    {
+        readonly List<IDisposable> m_items = new List<IDisposable>();
+        bool m_disposed;
+
+        public void Add(IDisposable item)
+        {
+            if (m_disposed) item.Dispose(); else m_items.Add(item);
+        }
+
+        public void Clear()
+        {
+            var items = m_items.ToArray();
+            m_items.Clear();
+            foreach (var item in items) item.Dispose();
+        }
+
+        public void Dispose()
+        {
+            m_disposed = true;
+            Clear();
+        }
+    }
+
     public static class DisposableExtensions
     {
         /// <summary>Disposes the subscription when the component's GameObject is destroyed.</summary>
@@ -64,6 +90,13 @@ namespace UniRx
             var go = gameObjectComponent.gameObject;
             var trigger = go.GetComponent<DisposeOnDestroyTrigger>() ?? go.AddComponent<DisposeOnDestroyTrigger>();
             trigger.AddDisposableOnDestroy(disposable);
+            return disposable;
+        }
+
+        /// <summary>Adds the subscription to a group that disposes it with the others.</summary>
+        public static T AddTo<T>(this T disposable, CompositeDisposable container) where T : IDisposable
+        {
+            container.Add(disposable);
             return disposable;
         }
     }

@@ -29,6 +29,8 @@ namespace Brirezo.Views
 
         private EquipBoxIcon[] m_currentIcons = null;
 
+        private CompositeDisposable m_buttonSubscriptions = new CompositeDisposable();
+
         public event AllUnitAction.OnRemovedCardsDelegate RemovedCardsEvent;
         public event AllUnitAction.OnUpdatedCardDelegate UpdatedCardEvent;
 
@@ -42,6 +44,7 @@ namespace Brirezo.Views
         }
         void OnViewAdd()
         {
+            this.view.changeList.ClickIconEvent -= OnClickChangeListIcon;
             this.view.changeList.ClickIconEvent += OnClickChangeListIcon;
             if (m_currentIcons == null)
             {
@@ -60,14 +63,15 @@ namespace Brirezo.Views
 
                 }
             }
+            m_buttonSubscriptions.Clear();
             this.view.changeButton.OnClickAsObservable().Subscribe(_ =>
                     {
                         this.OnClickChangeButton();
-                    });
+                    }).AddTo(m_buttonSubscriptions);
             this.view.removeButton.OnClickAsObservable().Subscribe(_ =>
                     {
                         this.OnClickRemoveButton();
-                    });
+                    }).AddTo(m_buttonSubscriptions);
         }
         public void OnEquipBoxIconSelect(int _id)
         {
@@ -77,6 +81,7 @@ namespace Brirezo.Views
         {
             if (card == null)
             {
+                m_card = null;
                 view.changeList.gameObject.SetActive(false);
                 this.view.changeButton.gameObject.SetActive(false);
                 this.view.removeButton.gameObject.SetActive(false);
@@ -330,7 +335,9 @@ namespace Brirezo.Views
 
         void OnGlobalEquipmentLock()
         {
+            var card = m_card;
             m_card = null;
+            SetCard(card);
             UpdateButtonState();
             if (null == m_selectedCurrentIcon)
             {
@@ -342,7 +349,9 @@ namespace Brirezo.Views
 
         void OnGlobalEquipmentUnlock()
         {
+            var card = m_card;
             m_card = null;
+            SetCard(card);
             UpdateButtonState();
             if (null == m_selectedCurrentIcon)
             {
