@@ -141,9 +141,9 @@ namespace Brirezo.Views
             modal.OpenLoading();
             engine.rpc.Call(command, (JsonObject r) =>
                     {
-                        // This refresh passes BEFORE_EVENT rather than m_LargeBossState, unlike
+                        // This refresh passes m_LargeBossState, like
                         // the secretary refresh.
-                        view.SetCard(m_card,AllUnitInfoTabView.LargeBossType.BEFORE_EVENT
+                        view.SetCard(m_card, m_LargeBossState
                             );
                         if (UpdatedCardEvent != null)
                         {
