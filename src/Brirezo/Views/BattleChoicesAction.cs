@@ -45,7 +45,7 @@ namespace Brirezo.Views
 				choice.ClickEvent += OnClickChoice;
 				// The choice is parented after Instantiate, so it is created at the root and then
 				// moved under the layout.
-				choice.transform.SetParent(view.choicesUI.transform);
+				choice.transform.SetParent(view.choicesUI.transform, false);
 			});
 			yield break;
 		}
