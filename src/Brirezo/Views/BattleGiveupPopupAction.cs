@@ -60,9 +60,9 @@ namespace Brirezo.Views
                 view.WinCondition.text = args.winCondition;
                 view.LoseCondition.text = args.loseCondition;
 
-                // Reads the world position but writes localPosition, lowering the buttons by 120
+                // Reads and writes localPosition, lowering the buttons by 120
                 // to clear the rule text.
-                var pos = view.Buttons.transform.position;
+                var pos = view.Buttons.transform.localPosition;
                 view.Buttons.transform.localPosition = new Vector3(pos.x, pos.y - 120, pos.z);
             }
             else
