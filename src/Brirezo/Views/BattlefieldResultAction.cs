@@ -34,16 +34,18 @@ namespace Brirezo.Views {
 
 			var args = (BattlefieldResultAction.Args)eventData.args;
 
-			ShowPrizeView(args);
+
 
 			// fetch decks
 			var response = engine.rpc.ObtainResponse ();
 			
-			// Decks load after the prize view is added, so m_decksJson stays null until this call
-			// returns; ShowDeckView depends on it being set.
+			// Decks load before the prize view is added, so m_decksJson is set by the time
+			// ShowDeckView can run; ShowDeckView depends on it being set.
 			yield return engine.rpc.CallWait (Commands.Deck.GetAll(), response);
 			
 			m_decksJson = (JsonCollection)response.result;
+
+			ShowPrizeView(args);
 		}
 		
 		private void OnViewMoved() {
@@ -71,6 +73,11 @@ namespace Brirezo.Views {
 		private void ShowDeckView(BattlefieldResultAction.Args args) {
 			
 			// The current deck is always element 0; finished decks are removed from the front.
+			var firstCardsJson = GetCardsByDeck(m_decksJson);
+			if (firstCardsJson == null || firstCardsJson.Count == 0) {
+				Finish();
+				return;
+			}
 			var deckArgs = new BattlefieldResultDeckAction.Args(args.resultJson, (JsonDictionary)m_decksJson[0]);
 			
 			dispatcher.AddAction<BattlefieldResultDeckAction>(deckArgs, _ => {
