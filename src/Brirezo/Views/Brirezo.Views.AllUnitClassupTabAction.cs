@@ -230,6 +230,10 @@ namespace Brirezo.Views
 		/// </summary>
 		private void OnGlobalItemBought()
 		{
+			if (this.m_card == null || this.m_card.jobRank >= this.m_card.maxJobRank)
+			{
+				return;
+			}
 			Brirezo.Services.ModalService modal = Or.DI.Container.Get<Brirezo.Services.ModalService>(null);
 			modal.OpenLoading(null);
 			this.engine.rpc.Call(Brirezo.Commands.Classup.GetCost(this.m_card.cardSeqId), delegate (Or.Serialization.JsonObject r)
@@ -241,6 +245,10 @@ namespace Brirezo.Views
 
 		private void OnGlobalItemSold()
 		{
+			if (this.m_card == null || this.m_card.jobRank >= this.m_card.maxJobRank)
+			{
+				return;
+			}
 			Brirezo.Services.ModalService modal = Or.DI.Container.Get<Brirezo.Services.ModalService>(null);
 			modal.OpenLoading(null);
 			this.engine.rpc.Call(Brirezo.Commands.Classup.GetCost(this.m_card.cardSeqId), delegate (Or.Serialization.JsonObject r)
