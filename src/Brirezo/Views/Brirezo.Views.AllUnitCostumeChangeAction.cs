@@ -131,9 +131,8 @@ namespace Brirezo.Views
 			Or.DI.Container.Get<Brirezo.Services.ModalService>(null).OpenLoading(null);
 			
 			Brirezo.Services.ParallelRequest req = new Brirezo.Services.ParallelRequest();
-			// This reads common_imaged without the ContainsKey check used above, so the key must
-			// be present here.
-			bool commonImaged = (((int)m_args.costumeInfo["common_imaged"] == 1) ? true : false) != false;
+			// This reads common_imaged with the same ContainsKey check used above.
+			bool commonImaged = m_args.costumeInfo.ContainsKey("common_imaged") && (int)m_args.costumeInfo["common_imaged"] == 1;
 			
 			System.Action<Brirezo.Views.AllUnit.AllUnit3DChara> action = delegate (Brirezo.Views.AllUnit.AllUnit3DChara u)
 			{
