@@ -114,9 +114,9 @@ namespace Brirezo.Views.CharaStory
                 "a", 0,
                 "time", 0.25f));
 
-            // Only fades honorText when the member has an honor, since it is otherwise hidden;
-            // this check also tolerates a missing key.
-            if (data.ContainsKey("honor_name") && !String.IsNullOrEmpty((string)data["honor_name"]))
+            // Only fades honorText when the shown member has an honor, since it is otherwise hidden;
+            // this check does not read the new data at all.
+            if (honorText.gameObject.activeInHierarchy)
             {
                 iTween.ColorTo(honorText.gameObject, iTween.Hash(
                     "a", 0,
