@@ -68,10 +68,9 @@ namespace Brirezo.Views.CharaStory
 
             if (stageInfo .ContainsKey("need_resource"))
             {
-                // A null key, when neither cost is positive, makes the lookup below throw, so
-                // need_resource must hold a positive money or food.
+                // A null key, when neither cost is positive, shows a cost of 0.
                 key = this.GetNeedResourceKey((JsonDictionary)stageInfo["need_resource"]);
-                recieveText.text = stageInfo["need_resource"].dictionary[key].ToString();
+                recieveText.text = key != null ? stageInfo["need_resource"].dictionary[key].ToString() : "0";
             }
             else
             {
