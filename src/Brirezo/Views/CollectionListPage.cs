@@ -64,7 +64,7 @@ namespace Brirezo.Views
 		public void ResetNew(int cardNo)
 		{
             var cards = _items.Select(a => a.GetComponent<CollectionListItem>());
-            var target = cards.First(
+            var target = cards.FirstOrDefault(
                 a => a != null && a.cardNumber.number == cardNo
             );
             if (target != null)
