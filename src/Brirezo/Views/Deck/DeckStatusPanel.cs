@@ -81,15 +81,17 @@ backSkillUI.text = card.GetBackSkillName();
 // number.
 var frontSkillAttribute = (int)card.weapon["front_skill"]["attribute"];
 if (frontSkillAttribute > 0) {
+	frontSkillIcon.gameObject.SetActive(true);
 	frontSkillIcon.Refresh(frontSkillAttribute.ToString());
 }else{
-	// Once hidden here, nothing in this method shows the icon again, so a later card with an
-	// attribute keeps it hidden.
+	// Once hidden here, the branch above shows the icon again for a later card with an
+	// attribute.
 	frontSkillIcon.gameObject.SetActive(false);
 }
 
 var backSkillAttribute = (int)card.weapon["back_skill"]["attribute"];
 if (backSkillAttribute > 0) {
+	backSkillIcon.gameObject.SetActive(true);
 	backSkillIcon.Refresh(backSkillAttribute.ToString());
 }else{
 	backSkillIcon.gameObject.SetActive(false);
