@@ -66,6 +66,8 @@ namespace Brirezo.Views {
 
     List<Unit> m_units = new List<Unit>();
 
+    int m_layoutSerial = 0;
+
     Dictionary<string, PaletteImageTexture> m_textures = new Dictionary<string, PaletteImageTexture>();
 
     bool m_isFront = false;
@@ -976,15 +978,17 @@ namespace Brirezo.Views {
     void LayoutCharacter(Card[] deckCards, bool isFront = false) {
       // 事前準備として、使う可能性がある全画像をロードしておきたい。
       var req = new ParallelRequest();
+      var serial = ++m_layoutSerial;
+      var requested = new HashSet<string>();
 
       // 使うカードは.
       Array.ForEach(deckCards, model => {
         var url = GetImageURL(model, isFront);
 
-        // A null entry is reserved before loading, so a URL shared by several cards, or seen again
-        // on a later layout, is requested only once.
-        if (!m_textures.ContainsKey(url)) {
-          m_textures.Add(url, null);
+        // A null entry is reserved before loading, so a URL shared by several cards is requested
+        // only once per layout, and a loaded URL seen again on a later layout is not requested.
+        if ((!m_textures.ContainsKey(url) || m_textures[url] == null) && requested.Add(url)) {
+          m_textures[url] = null;
 
           // 使いそうなカードだけ先に読んでおく。
           req.LoadExternal<PaletteImageTexture>(
@@ -996,6 +1000,9 @@ namespace Brirezo.Views {
 
       // 全部読み終わったらめいんKAI
       req.RequestWait(() => {
+        if (serial != m_layoutSerial) {
+          return;
+        }
         // ユニットが残ってたら消す
         m_units.ForEach(unit => Destroy(unit.gameObject));
         m_units.Clear();
