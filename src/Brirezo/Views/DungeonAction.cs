@@ -177,6 +177,10 @@ namespace Brirezo.Views
 					m_selected_floorIndex = (int)m_Restore["restore"]["base"]["floor_index"];
 					OnClickAreaButton(m_selected_dungeonID, true);
 				}
+				else
+				{
+					m_Restore = null;
+				}
 			}
 			else
 			{
@@ -930,8 +934,8 @@ namespace Brirezo.Views
 
 			Or.DI.Container.Get<Brirezo.Services.ModalService>().OpenLoading();
 
-			// Only a response that contains scenes opens the talk popup. The loading overlay
-			// opened above stays open otherwise.
+			// Only a response that contains scenes opens the talk popup. Otherwise the loading
+			// overlay opened above is closed and the field BGM starts.
 			if(Scenario.ContainsKey("scenes"))
 			{
 				view.DungeonMap_Controller.RootSetActive(false);
@@ -949,6 +953,11 @@ namespace Brirezo.Views
 						FinishScenarioInit(_isViewed);
 					}, true, new Color(0f, 0f, 0f, 0f)
 				);
+			}
+			else
+			{
+				Or.DI.Container.Get<Brirezo.Services.ModalService>().CloseLoading();
+				PlayFieldBGM();
 			}
 		}
 
