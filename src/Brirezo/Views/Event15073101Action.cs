@@ -31,15 +31,15 @@ namespace Brirezo.Views
 
       // An event_level of 0 means the explanation is still unread; the level-up call marks it as
       // read.
-      if ((int)m_lineup["event_level"] == 0) //eventイベント説明未読
+      if (!m_lineup.ContainsKey("error") && (int)m_lineup["event_level"] == 0) //eventイベント説明未読
       {
         // The same response object is reused, but m_lineup still refers to the lineup result taken
         // before this call.
         yield return engine.rpc.CallWait(Event15090101.Levelup(), response);
       }
 
-      // The error check runs after the level-up call, so a lineup error still sends that call when
-      // event_level is 0.
+      // The error check runs after the level-up call, which is skipped when the lineup returned an
+      // error.
       if (m_lineup.ContainsKey("error"))
       {
         dispatcher.MoveAction<MypageAction>();
