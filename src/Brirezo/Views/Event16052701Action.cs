@@ -263,8 +263,8 @@ namespace Brirezo.Views
 		/// <summary>一定時間ごとの表示更新</summary>
 		private void RefreshTimerInit()
 		{
-			StopCoroutine(RefreshTimer());
-			StartCoroutine(RefreshTimer());
+			StopCoroutine("RefreshTimer");
+			StartCoroutine("RefreshTimer");
 		}
 
 		/// <summary>一定時間ごとの表示更新処理</summary>
