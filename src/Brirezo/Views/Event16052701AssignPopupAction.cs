@@ -182,11 +182,13 @@ namespace Brirezo.Views
             setIsButtonClick();
 
             var ac = button.GetComponent<Event16052701AssignCharacter>();
+            if (m_assigns == null || ac.getIndex() >= m_assigns.Length || ac.card == null
+                || m_assigns[ac.getIndex()] != ac.card.cardSeqId)
+                return;
             ac.removeButton.interactable = false;
             ac.card.assigned = false;
             ac.card.isEventAssign = false;
-            // The ID is read through the slot index before the null check, so the slot must map to
-            // an existing entry in m_assigns.
+            // The slot was checked above to map to this card's entry in m_assigns.
             m_removeSeqID = m_assigns[ac.getIndex()];
             if (m_assigns != null)
             {
