@@ -42,10 +42,18 @@ namespace Brirezo.Views
             string path = ImageHelper.GetEventImagePath(16052701, "howto", ImageHelper.EventImageTypes.PNG);
             ((Component)view.howToImage).GetComponent<ImageLazyLoader>().Load(path);
 
+            view.header.closeButton.OnClickAsObservable().Subscribe(_ => OnClose());
+            // The view stays hidden until this load ends, so the wait for the image runs on its
+            // own; a failed load does not keep the popup hidden and unclosable.
+            StartCoroutine(FitImage());
+            yield break;
+        }
+
+        private IEnumerator FitImage()
+        {
             bool isLoading = true;
 
-            // Waits one frame at a time until the lazy loader assigns a sprite. Close is not wired
-            // up until then, so a failed load keeps the popup open.
+            // Waits one frame at a time until the lazy loader assigns a sprite.
             while (isLoading)
             {
                 if (view.howToImage.sprite != null)
@@ -56,7 +64,6 @@ namespace Brirezo.Views
                 }
                 yield return null;
             }
-            view.header.closeButton.OnClickAsObservable().Subscribe(_ => OnClose());
             yield break;
         }
 
