@@ -49,6 +49,8 @@ namespace Brirezo.Views.Event16102801
 			removeButton.interactable = false;
 
 			if(bathingCard == null) {
+				m_timer = 0.0f;
+				m_startTime = 0.0f;
 				cardObj.SetActive(false);
 				return null;
 			}
@@ -122,6 +124,8 @@ namespace Brirezo.Views.Event16102801
 		public void RemoveBathCard()
 		{
 			m_bathingCard = null;
+			m_timer = 0.0f;
+			m_startTime = 0.0f;
 			initialized = false;
 			removeButton.interactable = false;
 
