@@ -69,6 +69,7 @@ namespace Brirezo.Views.Event16102801
 			// The normal frame is always shown, layered under any upgrade frame.
 			normalFrame.SetActive(true);
 			
+			m_timer = 0f;
 			if (this.card.ContainsKey("break_rest_time_sec") && (int)this.card["break_rest_time_sec"] > 0)
 			{
 				Option.OptionPanelEnable(CardBoxIconOption.PanelOptionsParams.EventBreakSet);
@@ -92,7 +93,10 @@ namespace Brirezo.Views.Event16102801
 
 		private void HideFrame()
 		{
-			Badge.Visible(false);
+			if (Badge != null)
+			{
+				Badge.Visible(false);
+			}
 			normalFrame.SetActive(false);
 			classUpFrame.SetActive(false);
 			careerUpFrame.SetActive(false);
