@@ -120,7 +120,7 @@ namespace Brirezo.Views.Event16102801
                 if (m_levelupCount > 0) {
                     // The text animation span: the rest of the first level, plus the full levels
                     // in between, plus the final fraction.
-                    to = 1f - m_expGaugeFrom + m_levelupCount - 1f - 1f + m_expGaugeTo;
+                    to = 1f - m_expGaugeFrom + m_levelupCount - 1f + m_expGaugeTo;
                     // Total gauge distance across levels, e.g. from 0.6 with 2 level-ups to 0.3
                     // gives 1.7.
                     plusTo = m_levelupCount + m_expGaugeTo - m_expGaugeFrom;
@@ -128,6 +128,7 @@ namespace Brirezo.Views.Event16102801
                 expText.Play (m_expFrom, m_expTo, to, null);
                 // The gauge steps one level at a time; each completion calls back to advance or
                 // finish.
+                expGauge.CompleteEvent -= OnCompleteGauge;
                 expGauge.CompleteEvent += OnCompleteGauge;
                 PlayGauge (m_expGaugeFrom, plusTo);
                 return true;
