@@ -467,10 +467,13 @@ namespace Brirezo.Views
 							{
 								//アイテム獲得描画
 								var args = new Event16102801MenBathItemGetPopupAction.Args(finish_result, m_talkMode);
-								// The finalize step runs only when the popup closes. When the
-								// result is non-null but has no item_data, no finalize is started
-								// at all.
+								// The finalize step runs when the popup closes. When the
+								// result has no item_data, it is started directly.
 								dispatcher.AddPopupAction<Event16102801MenBathItemGetPopupAction>(args, null, r => { StartCoroutine(RivalFinishFinalize()); }, true, null);
+							}
+							else
+							{
+								StartCoroutine(RivalFinishFinalize());
 							}
 						}
 						else
@@ -498,6 +501,10 @@ namespace Brirezo.Views
 								//アイテム獲得描画
 								var args = new Event16102801MenBathItemGetPopupAction.Args(finish_result, m_talkMode);
 								dispatcher.AddPopupAction<Event16102801MenBathItemGetPopupAction>(args, null, r => { StartCoroutine(MonsterFinishFinalize()); }, true, null);
+							}
+							else
+							{
+								StartCoroutine(MonsterFinishFinalize());
 							}
 						}
 						else
@@ -527,6 +534,10 @@ namespace Brirezo.Views
 								//アイテム獲得描画
 								var args = new Event16102801MenBathItemGetPopupAction.Args(finish_result, m_talkMode);
 								dispatcher.AddPopupAction<Event16102801MenBathItemGetPopupAction>(args, null, r => { StartCoroutine(StaffFinishFinalize()); }, true, null);
+							}
+							else
+							{
+								StartCoroutine(StaffFinishFinalize());
 							}
 						}
 						else
