@@ -427,6 +427,7 @@ namespace Brirezo.Views
 				if (m_refreshed)
 				{
 					m_icons = view.cardBoxList.placeHolder.GetComponentsInChildren<Event16102801CardBoxIcon>().ToList();
+					m_timer = UnityEngine.Time.deltaTime;
 					// When the bath is already full at load, the limit notice is shown at once.
 					if (m_bathingList.Count >= 16)
 					{
