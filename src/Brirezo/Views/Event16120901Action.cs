@@ -400,10 +400,10 @@ namespace Brirezo.Views
 		{
 			JsonCollection items = null;
 			if (m_HangDownOil != null) {
-				if (m_HangDownOil.ContainsKey ("items") && m_HangDownOil ["items"].collection.Count > 0) {
+				if (m_HangDownOil.ContainsKey ("items") && m_HangDownOil ["items"] != null && m_HangDownOil ["items"].collection.Count > 0) {
 					items = m_HangDownOil ["items"].collection;
 				}
-				if (m_HangDownOil.ContainsKey ("equipments") && m_HangDownOil ["equipments"].collection.Count > 0) {
+				if (m_HangDownOil.ContainsKey ("equipments") && m_HangDownOil ["equipments"] != null && m_HangDownOil ["equipments"].collection.Count > 0) {
 					items = m_HangDownOil ["equipments"].collection;
 				}
 			} else {
