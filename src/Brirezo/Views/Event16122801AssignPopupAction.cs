@@ -204,6 +204,9 @@ namespace Brirezo.Views
             setIsButtonClick();
 
             Event16122801AssignCharacter icon = button.GetComponent<Event16122801AssignCharacter>();
+            if (m_assigns == null || icon.getIndex() >= m_assigns.Length || m_assigns[icon.getIndex()] != icon.card.cardSeqId) {
+                return;
+            }
             icon.removeButton.interactable = false;
             icon.card.assigned = false;
             icon.card.isEventAssign = false;
