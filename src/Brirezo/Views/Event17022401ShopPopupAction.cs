@@ -131,6 +131,10 @@ namespace Brirezo.Views
             {
                 OnOrderEventPoint(item, quantity);
             }
+            else
+            {
+                this.OrderPopupFinish();
+            }
         }
 
         private void OnOrderEventPoint(JsonDictionary item, int quantity)
