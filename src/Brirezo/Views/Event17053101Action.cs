@@ -1097,6 +1097,10 @@ namespace Brirezo.Views
                         OnItemGet();
                         },true);
                     }
+                    else
+                    {
+                        OnItemGet();
+                    }
                 }
             }
         }
