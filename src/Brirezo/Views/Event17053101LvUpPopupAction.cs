@@ -61,6 +61,7 @@ namespace Brirezo.Views
 
 		Args m_args;
 		int afterLv;
+		bool m_lvupRequesting;
 
 		public Event17053101LvUpPopupAction() : base()
 		{
@@ -118,8 +119,9 @@ namespace Brirezo.Views
 
 		void OnEnter()
 		{
-			// Restarting by name stops a level-up request already in flight before a new one
-			// begins on repeated clicks.
+			// Repeated clicks are ignored while a level-up request is in flight.
+			if(m_lvupRequesting) return;
+			m_lvupRequesting = true;
 			StopCoroutine("Lvup");
 			StartCoroutine("Lvup");    //コルーチン
 		}
@@ -128,6 +130,7 @@ namespace Brirezo.Views
 		{
 			var response2 = engine.rpc.ObtainResponse();
             yield return engine.rpc.CallWait(Event17052601.Levelup((int)m_args.Category), response2);
+			m_lvupRequesting = false;
 			var result = (JsonDictionary)response2.result;
 			// On a false result nothing changes and the confirm panel stays open.
 			if((bool)result["result"])
