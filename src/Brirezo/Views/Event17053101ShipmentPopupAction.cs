@@ -890,7 +890,7 @@ namespace Brirezo.Views
                 return;
             }
 
-            isQuestMode = true;
+            isQuestMode = _questinfo != null && _questinfo.ContainsKey("stage_id");
 
 
 
