@@ -149,9 +149,12 @@ namespace Brirezo.Views
             }
 
 
-            MessageWindowActive(true);
+            if (TalkPages > 0)
+            {
+                MessageWindowActive(true);
 
-            PlayText((string)TalkDict[0]["message"]);
+                PlayText((string)TalkDict[0]["message"]);
+            }
 
             isTalkInit = true;
         }
