@@ -19,6 +19,7 @@ namespace Brirezo.Views
     {
         private Event17072801BakeConfirmPopupAction.Args m_Args;
         private JsonDictionary m_setGrillRes;
+        private bool m_isBaking;
 
         private enum GrillType{
             Item = 0,
@@ -110,9 +111,11 @@ namespace Brirezo.Views
         }
 
         /// <summary>
-        /// Stopping by name first keeps a second press from running two grill requests at once.
+        /// Ignoring presses once a grill request has started keeps a second press from sending it again.
         /// </summary>
         private void BakeInit(){
+            if (m_isBaking) return;
+            m_isBaking = true;
             base.StopCoroutine("Bake");
             base.StartCoroutine("Bake");
         }
