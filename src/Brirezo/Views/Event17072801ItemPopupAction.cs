@@ -145,10 +145,11 @@ namespace Brirezo.Views
 	    }
 		private void OnClickMaterial()
 		{
-			if(!isItemTypeMaterial) {
+			if(!isItemTypeMaterial && m_Args.grill_type == (int)GrillType.Item) {
 				// Switching lists drops the selection so a check made for the old list cannot
 				// enable baking.
 				_selectedItem = null;
+				StopCoroutine("BakeCheck");
 				view.bakeButton_dis.gameObject.SetActive(true);		
 				view.bakeButton.gameObject.SetActive(false);
 				//Material
@@ -168,8 +169,9 @@ namespace Brirezo.Views
 		}
 	    private void OnClickSupply() 
 	    {
-	    	if( isItemTypeMaterial ) {
+	    	if( isItemTypeMaterial && m_Args.grill_type == (int)GrillType.Item ) {
 				_selectedItem = null;
+				StopCoroutine("BakeCheck");
 				view.bakeButton_dis.gameObject.SetActive(true);		
 				view.bakeButton.gameObject.SetActive(false);
 	    		//Supply
