@@ -196,6 +196,8 @@ namespace Brirezo.Views
 	        		view.ItemConfirm.interactable = false;
 	        		view.StoneConfirm.interactable = false;
 	        		view.text_timeCount.text = "---";
+	        	} else {
+	        		view.text_timeCount.text = m_Args.gItem.getBakeCount().ToString();
 	        	}
 		        yield return null;
 	        }
