@@ -161,7 +161,7 @@ namespace Brirezo.Views
                 {
 
                     // A "talk" entry that is present but null leaves memoryParam null and TalkDict
-                    // unset, and then reading page 0 below fails.
+                    // unset, so no page is played below.
                     memoryParam = (JsonCollection)_talks["talk"];
 
                     isRivalTalk = true;
@@ -188,9 +188,9 @@ namespace Brirezo.Views
             
             MessageWindowActive(true);
 
-            // Page 0 plays straight away, so at least one message is required; an empty list
-            // throws here.
-            PlayText((string)TalkDict[0]["message"]);
+            // Page 0 plays straight away when messages were loaded.
+            if (TalkPages > 0)
+                PlayText((string)TalkDict[0]["message"]);
             
             // Set only after the first page has started, so taps before this are ignored.
             isTalkInit = true;
