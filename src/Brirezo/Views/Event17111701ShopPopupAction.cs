@@ -139,7 +139,7 @@ namespace Brirezo.Views
           OnOrderEventPoint(item, quantity);
         }
       }
-      else if (price.ContainsKey("magic"))
+      else if (price.ContainsKey("magic") && (int)price["magic"] > 0)
       {
         OnOrderEventPoint(item, quantity);
       }
