@@ -23,6 +23,7 @@ namespace Brirezo.Views
         private UILWFObject m_targetEffect;
         private int m_enterFrameEventId;
         private bool m_canSkip;
+        private bool m_completed;
 
         protected override IEnumerator OnViewLoad(ViewLoadEvent eventData)
         {
@@ -72,7 +73,12 @@ namespace Brirezo.Views
                 engine.sound.Se.Play(SE_ID_BAT);
                 engine.sound.Se.Play(SE_ID_SUCCESS);
 
-                m_targetEffect.PlayOnce(1, () => CompleteEvent());
+                m_targetEffect.PlayOnce(1, () =>
+                {
+                    if (m_completed) return;
+                    m_completed = true;
+                    CompleteEvent();
+                });
             }
             else if (frame < 108 && (frame + 4) % 16 == 0)
             {
@@ -88,10 +94,10 @@ namespace Brirezo.Views
 
         private void Update()
         {
-            if (m_canSkip && Input.GetMouseButtonUp(0))
+            if (!m_completed && m_canSkip && Input.GetMouseButtonUp(0))
             {
-                // CompleteEvent can fire here and then again when the movie ends, since nothing
-                // clears m_canSkip.
+                // CompleteEvent fires only once, whether from a tap here or when the movie ends.
+                m_completed = true;
                 CompleteEvent();
                 engine.sound.Se.Stop(SE_ID_CONE);
             }
