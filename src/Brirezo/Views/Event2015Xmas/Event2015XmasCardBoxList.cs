@@ -48,7 +48,7 @@ namespace Brirezo.Views.Event2015Xmas
                 // Any inactive pooled icon is reused; a new one is created only when the pool has
                 // none free.
                 AlreadyGift gift = this.m_icons.Find(delegate (AlreadyGift i) {
-                    return !i.gameObject.activeInHierarchy;
+                    return !i.gameObject.activeSelf;
                 });
                 if (gift == null)
                 {
