@@ -89,7 +89,8 @@ namespace Brirezo.Views
                 }
                 else
                 {
-                    engine.interactable = true;
+                    view.backImg.SetActive(false);
+                    dispatcher.AddPopupAction<Event2016NewYearDedicationResultAction>(new Event2016NewYearDedicationResultAction.Args(result.dictionary), a => { engine.interactable = true; RemoveSelf();});
                 }
             }
 
