@@ -65,9 +65,12 @@ namespace Brirezo.Views
 
 		private JsonDictionary CalcEquipment()
 		{
-			// This is the same dictionary as selectEquipment, not a copy, so the "after" stats
-			// also change the caller's data.
-			var result = m_args.selectEquipment;
+			// A shallow copy of selectEquipment, so the "after" stats leave the caller's data as is.
+			var result = new JsonDictionary(null);
+			foreach (var pair in m_args.selectEquipment)
+			{
+				result.Add(pair.Key, pair.Value);
+			}
 
 			var shareKeys = new string[]{ "attack", "defence", "mattack", "mdefence", "accuracy",
 				"evasion", "critical" };
@@ -104,8 +107,9 @@ namespace Brirezo.Views
 
 				foreach (var special in expanderSpecial)
 				{
-					// Matches are looked up in a fixed copy so the list being changed is not the
-					// one being enumerated.
+					// Matches are looked up in a copy taken for each special so the list being
+					// changed is not the one being enumerated.
+					copySpecial = new List<JsonDictionary>(before);
 					foreach (var before_param in copySpecial)
 					{
 						if (before_param["param_type_name"].ToString() == special["param_type_name"].ToString())
