@@ -48,11 +48,12 @@ namespace Brirezo.Views {
 			_modelTexture = modelTexture;
 
 			view.icon.sprite = iconSprite;
-			// The honor name is optional; when it is missing or empty the text object is left in
-			// whatever active state the prefab gave it.
+			// The honor name is optional; when it is missing or empty the text object is hidden.
 			if (envelope.dictionary.ContainsKey("honor_name") && !string.IsNullOrEmpty((string)envelope["honor_name"])) {
 				view.honorName.text = (string)envelope["honor_name"];
 				view.honorName.gameObject.SetActive(true);
+			} else {
+				view.honorName.gameObject.SetActive(false);
 			}
 			view.cardName.text = (string)envelope["card_name"];
 			view.hp.number = (int)envelope["max_hp"];
