@@ -81,9 +81,9 @@ namespace Brirezo.Views {
 			// View側へ参照を渡す
 			view.howToImage.sprite = cacheHowtospr;
 
-			bool isLoading = true;
-			// If every lookup missed, the sprite stays null and this loop waits until something
-			// else assigns one; the close button is not wired until then.
+			bool isLoading = cacheHowtospr != null;
+			// If every lookup missed, the sprite stays null and the wait is skipped so the close
+			// button is still wired.
 			while(isLoading){
 				if (view.howToImage.sprite != null) {
 					isLoading = false;
