@@ -1093,6 +1093,9 @@ namespace Brirezo.Views
 				return;
 			}
 			
+			// The last selected item was removed, so the panel falls back to the new last one.
+			view.currentDetailPanel.SetItem(_selectedItems[_selectedItems.Count - 1]);
+			
 			if (_selectedItems.Where(i => i.ContainsKey("locked") && (int)i["locked"] == 1).FirstOrDefault() == null)
 			{
 				if (_selectedItems.Where(i => i.ContainsKey("card_seq_id") && i["card_seq_id"] != null).FirstOrDefault() == null)
@@ -1102,11 +1105,6 @@ namespace Brirezo.Views
 				}
 			}
 			view.equipmentDetailPanel.sellButton.interactable = false;
-			
-			// The last selected item was removed, so the panel falls back to the new last one.
-			// This line is reached only when something selected is locked or equipped, because the
-			// enabling branch above returns first.
-			view.currentDetailPanel.SetItem(_selectedItems[_selectedItems.Count - 1]);
 		}
 		
 		private void OnViewAdd()
