@@ -1126,8 +1126,8 @@ namespace Brirezo.Views
 
 
 			// Only the first entry of the equipment list becomes the selectable equipment, so an
-			// empty list throws here; no list objects are created, only old ones destroyed.
-			m_selectedEquipmentItem = items[0];
+			// empty list leaves none selected; no list objects are created, only old ones destroyed.
+			m_selectedEquipmentItem = items.Count > 0 ? items[0] : null;
 		}
 
 		//右上ウィンドウの操作
@@ -1327,10 +1327,10 @@ namespace Brirezo.Views
 				ChangeEquipment();
 			}
 
-			// This runs in both branches after the popup above and is guarded by m_equipment_popup
-			// and m_temporarily_equipments; it indexes element 0, so an empty temporary-equipment
-			// list throws here.
-			OnFixedItem(_temporarily_equipment[0], LargeBossGateFixedPopupAction.Panels.Saved);
+			// This runs in both branches after the popup above when temporary equipment exists,
+			// and is guarded by m_equipment_popup and m_temporarily_equipments.
+			if (_temporarily_equipment != null && _temporarily_equipment.Count > 0)
+				OnFixedItem(_temporarily_equipment[0], LargeBossGateFixedPopupAction.Panels.Saved);
 		}
 
 		//装備を変更するための設定部分
@@ -1338,6 +1338,7 @@ namespace Brirezo.Views
 		{
 			int id = 0;
 			int value = 0;
+			if (m_selectedEquipmentItem == null) return;
 			id = (int)m_selectedEquipmentItem["equipment_id"];
 			value = m_NextLevel;
 
