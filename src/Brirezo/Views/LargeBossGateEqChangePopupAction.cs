@@ -122,6 +122,7 @@ namespace Brirezo.Views
             var isButtonOn = m_TypeSelectButtons[_index].getIsButtonOn();
             for (int i = 0; i < m_growthTypeCount; i++)
             {
+                if (m_TypeSelectButtons[i] == null) continue;
                 m_TypeSelectButtons[i].setButtonOff();
             }
 
