@@ -61,12 +61,12 @@ namespace Brirezo.Views {
       yield return new WaitForSeconds(0.5f);
       Container.Get<SoundService>().Bgm.Play("quest_result", true);
 
-      // This must run before the m_isFirstResult check, because only this call sets that flag.
+      // This must run before the m_isFirstResultActive check, because only this call sets that flag.
       FirstPrize_ResultInit(m_args);
 
-      // m_isFirstResult is set only by a resource entry. A first-prize list with just items or
-      // equipment therefore also opens the record popup here, under the first-prize popup.
-      if(!m_isFirstResult){
+      // m_isFirstResultActive is set only when a first-prize icon is made. Without one, the
+      // record popup opens here.
+      if(!m_isFirstResultActive){
         ResultInit(m_args);
       }
     }
