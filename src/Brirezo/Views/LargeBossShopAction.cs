@@ -147,12 +147,12 @@ namespace Brirezo.Views {
 
       string priceType = string.Empty;
 
-      // The magic key must exist or this cast fails. Money is checked second, so it wins when both
+      // Either key may be missing. Money is checked second, so it wins when both
       // are positive.
-      if ((int)price["magic"] > 0) {
+      if (price.ContainsKey("magic") && (int)price["magic"] > 0) {
         priceType = "magic";
       }
-      if ((int)price["money"] > 0) {
+      if (price.ContainsKey("money") && (int)price["money"] > 0) {
         priceType = "money";
       }
 
