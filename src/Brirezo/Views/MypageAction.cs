@@ -84,6 +84,7 @@ namespace Brirezo.Views
         private JsonCollection m_postersInfo;
         private int m_posterCount = 0;
 	    private string[] m_poster_image_paths;
+        private IDisposable m_posterButtonSubscription;
         private class GachaCheckResult
         {
             public bool exists;
@@ -409,7 +410,7 @@ namespace Brirezo.Views
 
         private void EvaluationOpen() {
             //ポスターがあった時は、評価画面はポスターを閉じてからにする
-            if (m_postersInfo.Count == 0 && engine.user.evaluationOpen && engine.config.general.IS_EVALUATIONABLE) {
+            if (!m_isPosterPopupOpen && engine.user.evaluationOpen && engine.config.general.IS_EVALUATIONABLE) {
                 m_isEvaluationPopupOpen = true;
                 // Clearing the poster flag hands the wait in NoticeMoveWait over to the evaluation
                 // flag.
@@ -471,9 +472,8 @@ namespace Brirezo.Views
                 // One image path per poster entry, indexed in the same order as m_postersInfo so
                 // PosterOpen can read the path for m_posterCount.
                 m_poster_image_paths = new string[result.Count];
-		        // The loop advances only when the poster_id is above -1; an entry with a lower id
-		        // never increments posterCount, so the loop would spin forever, yielding one frame
-		        // per pass.
+		        // A bundle is loaded only when the poster_id is above -1; every entry increments
+		        // posterCount, and the loop yields one frame per pass.
 		        var isLoading = true;
 		        while(isLoading)
 		        {
@@ -501,10 +501,10 @@ namespace Brirezo.Views
                             yield return null;
                         }
 		                m_poster_image_paths[posterCount] = image_path;
-		                posterCount++;
-		                if(posterCount >= result.Count){
-		                    isLoading = false;
-		                }
+		            }
+		            posterCount++;
+		            if(posterCount >= result.Count){
+		                isLoading = false;
 		            }
 		            // Yields once per loop pass even after a bundle finishes, so a full load of N
 		            // posters spans at least N extra frames.
@@ -528,13 +528,18 @@ namespace Brirezo.Views
 					posterID = (int)result[m_posterCount].dictionary["poster_id"];
 	                m_Image_path = m_poster_image_paths[m_posterCount];
 
+					if(m_posterButtonSubscription != null){
+						m_posterButtonSubscription.Dispose();
+						m_posterButtonSubscription = null;
+					}
+					view.PosterButton.gameObject.SetActive(false);
 					if(result[m_posterCount].dictionary.ContainsKey("url")){
 						if((string)result[m_posterCount].dictionary["url"] != string.Empty){
 							view.PosterButton.gameObject.SetActive(true);
-							// A new subscription is added each time a poster with a url is opened
-							// and none is disposed; the handler reads m_posterCount at click time,
+							// The previous subscription is disposed before a new one is added;
+							// the handler reads m_posterCount at click time,
 							// so it opens the url of whichever poster is current then.
-							view.PosterButton.OnClickAsObservable().Subscribe(_ => {
+							m_posterButtonSubscription = view.PosterButton.OnClickAsObservable().Subscribe(_ => {
 								Application.OpenURL((string)result[m_posterCount].dictionary["url"]);
 							});
 						}
@@ -575,6 +580,7 @@ namespace Brirezo.Views
                     view.secretary.setVoiceWait(false);
                     m_isPosterPopupOpen = false;
                 } else {
+                    m_isPosterPopupOpen = false;
 			        EvaluationOpen();
 				}
             }
