@@ -64,11 +64,11 @@ namespace Brirezo.Views
 
 		private void OnDrag(Vector2 delta)
 		{
-			var pos = view.image.transform.position;
+			var pos = view.transform.InverseTransformPoint(view.image.transform.position + (Vector3)delta);
 			// The new position is clamped to the popup rect on each axis.
-			pos.x = Mathf.Clamp(pos.x + delta.x, _viewRect.x, _viewRect.x + _viewRect.width);
-			pos.y = Mathf.Clamp(pos.y + delta.y, _viewRect.y, _viewRect.y + _viewRect.height);
-			view.image.transform.position = pos;
+			pos.x = Mathf.Clamp(pos.x, _viewRect.x, _viewRect.x + _viewRect.width);
+			pos.y = Mathf.Clamp(pos.y, _viewRect.y, _viewRect.y + _viewRect.height);
+			view.image.transform.position = view.transform.TransformPoint(pos);
 		}
 	}
 }
