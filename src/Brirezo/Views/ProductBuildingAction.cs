@@ -149,7 +149,7 @@ namespace Brirezo.Views
 			// 初期化して非表示にしておく
             view.DisableObj();
 
-			// An unknown type never sets m_loaded, so OnViewLoad keeps waiting.
+			// An unknown type keeps the emptied view and sets m_loaded directly.
 			switch(m_args.type)
 			{
 				case "info":
@@ -178,6 +178,9 @@ namespace Brirezo.Views
 					TerritoryGetProducts();
 					break;
 
+				default:
+					m_loaded = true;
+					break;
 			}
 		}
 
@@ -651,7 +654,7 @@ namespace Brirezo.Views
 
 			// Reloads building, materials and products in sequence with one shared response
 			// object, so each result is read before the next call reuses it.
-			yield return engine.rpc.CallWait(Brirezo.Commands.Territory.GetBuilding("product"), response);
+			yield return engine.rpc.CallWait(Brirezo.Commands.Territory.GetBuilding((string)m_args.productInfo["current"]["building_id"]), response);
 			
 			m_productInfo = (JsonDictionary)response.result;
 			
