@@ -213,10 +213,10 @@ namespace Brirezo.Views
 		private void SetEquipHistory(string equipHistory, int selectEquipId){
 
 			// History is a comma-terminated id list with the most recent first, e.g. "7,12," plus
-			// a craft of 12 gives "12,7,". The Replace matches text, so removing "2," from "12,"
-			// would also alter other ids.
+			// a craft of 12 gives "12,7,". The Replace matches whole ids by their surrounding
+			// commas, so other ids are left as they are.
 			if(equipHistory.Length > 0){
-				equipHistory = equipHistory.Replace(selectEquipId + ",", String.Empty);
+				equipHistory = ("," + equipHistory).Replace("," + selectEquipId + ",", ",").Substring(1);
 				equipHistory = equipHistory.Insert(0, selectEquipId + ",");
 			} else {
 				equipHistory = equipHistory.Insert(0, selectEquipId + ",");
