@@ -137,7 +137,7 @@ namespace Brirezo.Views.Quest
                 needResourceKey = GetNeedResourceKey((JsonDictionary)stageInfo["need_resource"]);
                 // Shows the amount under the key GetNeedResourceKey picked; that call also sets
                 // the cost icon.
-                recieveText.text = stageInfo["need_resource"].dictionary[needResourceKey].ToString();
+                recieveText.text = needResourceKey != null ? stageInfo["need_resource"].dictionary[needResourceKey].ToString() : "0";
             }
             else
             {
