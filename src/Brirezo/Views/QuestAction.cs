@@ -986,6 +986,7 @@ namespace Brirezo.Views
             if(m_currentQuestTab == "labyrinth")
             {
                 OnClickLabyrinthBlackLight();
+                m_currentQuestTab = m_questTabMode;
 
                 if(m_questTabMode == "main")
                 {
@@ -1189,17 +1190,17 @@ namespace Brirezo.Views
                 yield break;
             }
 
-            if(m_mainQuestListMode == "stage")
+            if(m_mainQuestListMode == "stage" && m_currentQuestTab == "main")
             {
                 yield return StartCoroutine(SetMainStage(m_selectMainChapter));
             }
 
-            if(m_specialQuestListMode == "stage")
+            if(m_specialQuestListMode == "stage" && m_currentQuestTab == "special")
             {
                 yield return StartCoroutine(SetSpecialStage(m_selectSpecialChapter));
             }
 
-            // Cannot be reached, because the method returns above unless a list is in stage mode.
+            // Runs only when a list is in stage mode, because the method returns above otherwise.
             // When it does run, it recomputes whether the player has enough money.
             if(m_currentQuestTab == "labyrinth")
             {
