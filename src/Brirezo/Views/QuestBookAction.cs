@@ -226,6 +226,8 @@ namespace Brirezo.Views {
 			// A zero part or chapter id means nothing deeper than the tab was chosen, so the rest
 			// of the restore is skipped.
 			if (m_selectPartId == 0 || m_selectChapterId == 0) {
+				view.modalObject.SetActive(false);
+				Container.Get<ModalService>().CloseLoading(false);
 				yield break;
 			}
 
