@@ -80,6 +80,10 @@ namespace Brirezo.Views
 
 			//所持出来るリソースを超えた物を上から消してリストにする
 			m_foodShop = foodLineup.Where (i => (int)i ["food"] <= restFoodCount ).ToList ();
+			if(m_selectIndex >= m_foodShop.Count)
+			{
+				m_selectIndex = m_foodShop.Count - 1;
+			}
 
 			// Assumes at least one pack remains; an empty list throws here.
 			m_selectFoodShop = (JsonDictionary)m_foodShop [m_selectIndex];
