@@ -26,9 +26,10 @@ namespace Brirezo.Views.Territory
 		public void SetAssignCharaButton (JsonDictionary selectBuildingInfo, JsonDictionary cardInfo)
 		{
 			this.cardInfo = cardInfo;
-			// The failure mark is reset first, so a reused button does not keep the previous
-			// card's state.
+			// The failure mark and interactable state are reset first, so a reused button does
+			// not keep the previous card's state.
 			failImg.SetActive (false);
+			charaButton.interactable = true;
 
 			//編成済み
 			if (cardInfo.ContainsKey ("deck_index")) {
