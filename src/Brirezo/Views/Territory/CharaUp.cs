@@ -105,7 +105,7 @@ namespace Brirezo.Views.Territory {
 				button[i].transform.SetParent(this.content);
 
 				//最大レベルまで現在のレベルが行ってなかったらnotMulberry_level1を表示する
-				if (currentLevel >= i) {
+				if (currentLevel > i) {
 					button[i].GetComponent<Image>().sprite = button[i].GetComponent<UpperLimitReleaseButton>().onSprite;
 				} else {
 					button[i].GetComponent<Image>().sprite = button[i].GetComponent<UpperLimitReleaseButton>().offSprite;
