@@ -52,6 +52,8 @@ namespace Brirezo.Views.Territory {
 
     SkillButton InfoSkillButton;
 
+    Coroutine m_skillDetailCoroutine;
+
     void Start() {
       removeButton.interactable = false;
       changeButton.interactable = false;
@@ -214,7 +216,7 @@ namespace Brirezo.Views.Territory {
     void OnLongPressing(SkillButton skillButton) {
       isLongPressed = true;
       InfoSkillButton = skillButton;
-      StartCoroutine(SetSkillDetail());
+      m_skillDetailCoroutine = StartCoroutine(SetSkillDetail());
     }
     IEnumerator SetSkillDetail() {
       isLongPressed = true;
@@ -228,6 +230,7 @@ namespace Brirezo.Views.Territory {
     ///効果詳細を非表示
     /// </summary>
     void OnLongPressed() {
+      if (m_skillDetailCoroutine != null) StopCoroutine(m_skillDetailCoroutine);
       skillDetail.gameObject.SetActive(false);
     }
 
