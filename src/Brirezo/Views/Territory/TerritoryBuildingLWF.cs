@@ -123,7 +123,11 @@ namespace Brirezo.Views.Territory {
      }
      buildingGroup.timer = 0; // 初期化
       Movie playBuildingMovie = buildingGroup.player.AttachMovie((string)selectBuildingInfo["current"]["building_id"], null);
-      playBuildingMovie.GotoAndStop("rank0" + (string)selectBuildingInfo["current"]["prev_rank"] + "_upgrading");
+      if (((JsonDictionary)selectBuildingInfo["current"]).ContainsKey("prev_rank")) {
+        playBuildingMovie.GotoAndStop("rank0" + (string)selectBuildingInfo["current"]["prev_rank"] + "_upgrading");
+      } else {
+        playBuildingMovie.GotoAndStop("rank0" + (string)selectBuildingInfo["current"]["rank"] + "_upgrading");
+      }
      // レベル取得
      buildingGroup.level.text = "Lv:" + ((int)selectBuildingInfo["current"]["level"] - 1);
     }
