@@ -346,7 +346,7 @@ namespace Brirezo.Views
 				Container.Get<SoundService>().Voice.PlayFairy("v014",true);
 
 			} else if ((int)this.m_args.resultInfo ["plus"] >= 3) {
-				if (this.m_secretary.ContainsKey ("main_card") &&(bool)this.m_secretary ["main_card"] && this.m_isSecretaryVoice) {
+				if (this.m_secretary != null && this.m_secretary.ContainsKey ("main_card") &&(bool)this.m_secretary ["main_card"] && this.m_isSecretaryVoice) {
 					//秘書
 					Container.Get<SoundService>().Voice.Play(getSecretaryVoiceCardId(),"v017",true);
 				} else {
