@@ -71,7 +71,7 @@ namespace Brirezo.Views
 			for(int i = 0; i < array.Length; i++) {
 				string name = Enum.GetName(typeof(TestViewKeys), array.GetValue(i));
 				// Every enum value gets a button in the same column, including LargeBoss, which
-				// the popup switch does nothing with.
+				// opens no popup.
 				if(GUI.Button(new Rect(200 * x, 50 * i, 200, 50), name)) {
 					OnClickPopupButton((TestViewKeys)array.GetValue(i));
 				}
@@ -121,6 +121,7 @@ namespace Brirezo.Views
 			case TestViewKeys.Deck: dispatcher.MoveAction<DeckAction>(null); break;
 			// Jumps to the battlefield map with fixed arguments.
 			case TestViewKeys.Battlefield: dispatcher.MoveAction<BattlefieldMapAction>(new BattlefieldMapAction.Args(1, 1, 0)); break;
+			case TestViewKeys.LargeBoss: m_showDebug = true; break;
 			}
 		}
 
