@@ -58,7 +58,10 @@ namespace Brirezo.Views
 			view.items.SetActive (true);
 			string[] items =
 				message.Split (new string[]{ "[", "{", "]", "}" }, System.StringSplitOptions.RemoveEmptyEntries);
+			int n = 0;
 			for (int i = 0; i < items.Length; i++) {
+				if (items [i].Trim () == ",")
+					continue;
 				var d = new Dictionary<string,string> ();
 				string[] value =
 					items [i].Split (new string[]{ "," }, System.StringSplitOptions.RemoveEmptyEntries);
@@ -66,13 +69,14 @@ namespace Brirezo.Views
 				{
 					string[] txt =s.Split (new string[]{ ":" }, System.StringSplitOptions.RemoveEmptyEntries);
 					if (txt [0] == "title") {
-						view.itemNames[i].text = txt[1];
+						view.itemNames[n].text = txt[1];
 					} 
 					// A repeated key within one entry makes Dictionary.Add throw.
 					d.Add (txt [0], txt [1]);
 				}
 				
 				m_itemList.Add (d);
+				n++;
 			}
 		}
 		
