@@ -131,9 +131,12 @@ namespace Brirezo.Views {
 			}
 			setIsButtonClick ();
 
-			// If no card matches, such as when the id is -1, card is null and reaches the confirm
-			// popup unchecked.
+			// If no card matches, such as when the id is -1, card is null and no confirm popup is
+			// opened.
 			var card = (JsonDictionary)m_rawCards.Find (i => (long)i ["card_seq_id"] == m_currentCardSeqId);
+			if (card == null) {
+				return;
+			}
 			var arg = new TransmigrationConfirmAction.Args ((JsonDictionary)card);
 			dispatcher.AddPopupAction<TransmigrationConfirmAction> (arg, _ => {
 				var confirmAction = dispatcher.GetAction<TransmigrationConfirmAction> ();
