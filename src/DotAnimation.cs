@@ -44,7 +44,8 @@ public class DotAnimation : MonoBehaviour {
 
 	IEnumerator LoopAnimation(){
 		isAnimation = true;
-		AnimationFrameLimit = AnimationPack [AnimationIndex].spriteImages.Length;
+		int packIndex = AnimationIndex;
+		AnimationFrameLimit = AnimationPack [packIndex].spriteImages.Length;
 		int AnimationFrame = 0;
 		float waitTimer = 0.0f;
 
@@ -53,7 +54,7 @@ public class DotAnimation : MonoBehaviour {
 
 			// Checked per frame, so the frame time cannot be shorter than one render frame.
 			if(waitTimer >= AnimationWait){
-				myImg.sprite = AnimationPack [AnimationIndex].spriteImages[AnimationFrame];
+				myImg.sprite = AnimationPack [packIndex].spriteImages[AnimationFrame];
 				AnimationFrame++;
 				if(AnimationFrame >= AnimationFrameLimit){
 					AnimationFrame = 0;
