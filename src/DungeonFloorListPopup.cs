@@ -56,6 +56,8 @@ public class DungeonFloorListPopup :MonoBehaviour
   private GameObject m_listItem_root_obj = null;
   private GameObject[] m_itemObjs = null;
   private JsonCollection m_floors = null;
+  private int m_dungeon_id = 0;
+  private JsonDictionary m_campinfo = null;
 
   public event Action PopupCloseEvent;
   public event Action<int> EnterEvent;
@@ -104,6 +106,8 @@ public class DungeonFloorListPopup :MonoBehaviour
         m_floors = null;
       }
       m_floors = _floors;
+      m_dungeon_id = _dungeon_id;
+      m_campinfo = _campinfo;
       ArrowSprite_Back.SetActive(false);
       ArrowSprite_Next.SetActive(false);
     }
@@ -117,10 +121,10 @@ public class DungeonFloorListPopup :MonoBehaviour
     m_listPageMax = 0;
     if (_floors.Count >= 1) {
       if ( _floors.Count > m_listItemLimit) {
-        // Integer division runs before CeilToInt, so this is floor(Count / 6). m_listPageMax is a
-        // zero-based last page index, so 13 floors gives 2 (pages 0..2) and 12 floors also gives
-        // 2, which leaves the last page empty.
-        m_listPageMax = Mathf.CeilToInt (_floors.Count / m_listItemLimit);
+        // Integer division runs before CeilToInt, so this is floor((Count - 1) / 6). m_listPageMax is a
+        // zero-based last page index, so 13 floors gives 2 (pages 0..2) and 12 floors gives
+        // 1 (pages 0..1).
+        m_listPageMax = Mathf.CeilToInt ((_floors.Count - 1) / m_listItemLimit);
       }
       Page_text.text = (m_current_listPage + 1).ToString()  + "/" + (m_listPageMax + 1).ToString();
       PageChangeButtonActive();
@@ -340,7 +344,7 @@ public class DungeonFloorListPopup :MonoBehaviour
       m_current_listPage = 0;
     }
     if (currentPage != m_current_listPage) {
-      setFloorItems (m_floors, true);
+      setFloorItems (m_floors, true, m_dungeon_id, m_campinfo);
       Container.Get<SoundService> ().Se.Play (SystemSoundType.Codes.CLICK, true);
     }
   }
@@ -353,7 +357,7 @@ public class DungeonFloorListPopup :MonoBehaviour
       m_current_listPage = m_listPageMax;
     }
     if (currentPage != m_current_listPage) {
-      setFloorItems (m_floors, true);
+      setFloorItems (m_floors, true, m_dungeon_id, m_campinfo);
       Container.Get<SoundService> ().Se.Play (SystemSoundType.Codes.CLICK, true);
     }
   }
