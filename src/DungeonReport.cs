@@ -164,8 +164,8 @@ public class DungeonReport : MonoBehaviour {
             RootCanvas.alpha = alpha;
             yield return 0;
         }
-        // Cleared only after the fade in finishes; if this coroutine is stopped early the flag
-        // stays set and NextTextInit ignores every later call.
+        // Cleared after the fade in finishes, or in OnDisable if the object is deactivated
+        // while this coroutine is running.
         isMessageAction = false;
     }
 
@@ -175,6 +175,12 @@ public class DungeonReport : MonoBehaviour {
         {
             Destroy(child.gameObject);
         }
+    }
+
+    void OnDisable()
+    {
+        isMessageAction = false;
+        RootCanvas.alpha = 1f;
     }
 
 
