@@ -62,8 +62,9 @@ public class EquipmentWindow : MonoBehaviour {
 		isDescription = false;
 		text_description.text = string.Empty;
 		descriptionWindow.SetActive(false);
-		// Adds a listener on every call, so repeated clears make one tap toggle the description
-		// several times; an even count cancels out.
+		// Replaces the listener on every call, so repeated clears still make one tap toggle the
+		// description once.
+		descriptionButton.onClick.RemoveListener(OnclickDescriptionButton);
 		descriptionButton.onClick.AddListener(OnclickDescriptionButton);
 		descriptionButton.gameObject.SetActive(false);
     }
