@@ -77,7 +77,8 @@ public class Event16122801DotAnimation : MonoBehaviour {
 	{
 		isAnimation = true;
 
-		AnimationFrameLimit = AnimationPack[AnimationIndex].spriteImages.Length;
+		int packIndex = AnimationIndex;
+		AnimationFrameLimit = AnimationPack[packIndex].spriteImages.Length;
 
 		int AnimationFrame = 0;
 
@@ -88,7 +89,7 @@ public class Event16122801DotAnimation : MonoBehaviour {
 			// The timer resets to 0 instead of subtracting the wait, so leftover time is dropped
 			// and frames never catch up.
 			if (waitTimer >= AnimationWait) {
-				myImg.sprite = AnimationPack [AnimationIndex].spriteImages [AnimationFrame];
+				myImg.sprite = AnimationPack [packIndex].spriteImages [AnimationFrame];
 
 				//再生フレームをカウントアップ
 				AnimationFrame++;
