@@ -46,7 +46,7 @@ public class Event17022401_QuestUIController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Four entries per shown page, filled in quest order with the time-limited quest last; the
+	/// Four entries per shown page, filled in quest order with the time-limited quest in SPECIAL; the
 	/// enter buttons index it by slot.
 	/// </summary>
 	private JsonDictionary[] m_questItems;
@@ -411,7 +411,7 @@ public class Event17022401_QuestUIController : MonoBehaviour {
 						if(pageItems.ContainsKey("time_limit_quest"))
 						{
 							JsonDictionary timeLimitItem = (JsonDictionary)pageItems ["time_limit_quest"];
-							m_questItems[count] = timeLimitItem;
+							m_questItems[(int)QuestUIPartsNames.SPECIAL] = timeLimitItem;
 						}
 					}
 				}
