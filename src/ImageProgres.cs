@@ -152,9 +152,9 @@ public class ImageProgres : MonoBehaviour
 			Vector3 nextPoint = this.PointRectT[m_blockPoint].anchoredPosition3D;
 			
 			float percent = 0f;
-			// For example, with nowTime 1000, blockTime 900 and m_blockPoint 1, percent is about
+			// For example, with nowTime 1000, blockTime 900 and m_blockPoint 2, percent is about
 			// 11.1.
-			percent = ((nowTime - blockTime*m_blockPoint)/blockTime)*100;
+			percent = ((nowTime - blockTime*(m_blockPoint-1))/blockTime)*100;
 			
 			float increasedX = (nextPoint.x-firstPoint.x)*(percent*0.01f);
 			
