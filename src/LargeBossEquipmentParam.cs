@@ -132,9 +132,17 @@ public class LargeBossEquipmentParam : MonoBehaviour {
 	public void upArrowLWF(Or.Serialization.JsonDictionary _equipment,bool _isUpEffect)
 	{
 		//ステータスUP効果
-		if(m_isEffects && _equipment["effects"] != null)
+		if(m_isEffects && _equipment.ContainsKey("effects") && _equipment["effects"] != null)
 		{
 			Or.Serialization.JsonDictionary effect = (Or.Serialization.JsonDictionary)_equipment["effects"];
+			if(efTex != null)
+			{
+				foreach(GameObject oldTex in efTex)
+				{
+					if(oldTex != null)
+					Destroy(oldTex);
+				}
+			}
 			efTex = new GameObject[m_effectCountLimit];
 
             if (effect != null)
@@ -334,7 +342,7 @@ public class LargeBossEquipmentParam : MonoBehaviour {
 				if(m_effectCount > 0)
 				foreach(efTextVal tet in eft)
 				{
-					if(tet.getIsGrowth() == true)
+					if(tet != null && tet.getIsGrowth() == true)
 					{
 					tet.UpArrowEnable(ArrowEnable);
 					tet.ColorValueChange(Val_alpha,upVal_alpha);
