@@ -63,11 +63,12 @@ public class maintenanceTimer : MonoBehaviour {
 			if (timerTime >= 1f) {
 				timerTime = 0f;
 				time -= 1;
-				if (m_sec > 0) {
+				if (time > 0) {
 					int min = (int)time / 60;
-					timeText.text = (min % 60).ToString ();
+					timeText.text = min.ToString ();
 				} else {
 					timeText.text = "00";
+					m_isTimerStart = false;
 				}
 			}
 			
