@@ -88,9 +88,9 @@ public class MapImageController : MonoBehaviour {
 			// chip size 48 gives division 20.
 			int division = Mathf.RoundToInt ((float)(tex.height / DungeonMap_Controller.getChipSize ()));
 
-			// Width left over beyond the chip grid, passed on as a vertical origin offset.
-			// Example: width 1000, chip 48, division 20 gives 1000 - 960 = 40.
-			int base_offset_height = (tex.width - (DungeonMap_Controller.getChipSize () * division));
+			// Height left over beyond the chip grid, passed on as a vertical origin offset.
+			// Example: height 1000, chip 48, division 20 gives 1000 - 960 = 40.
+			int base_offset_height = (tex.height - (DungeonMap_Controller.getChipSize () * division));
 
 			//チップテクスチャをコピー
 			Color[] co = tex.GetPixels (0, 0, tex.width, tex.height);
@@ -606,10 +606,15 @@ public class MapImageController : MonoBehaviour {
 
 		Color[] co = null;
 
-		co = getClearTexture2().GetPixels (0, 0, size*3, size*3);
+		int clear_x = Mathf.Max (0, start_x - size);
+		int clear_y = Mathf.Max (0, start_y - size);
+		int clear_w = Mathf.Min (width, start_x + size*2) - clear_x;
+		int clear_h = Mathf.Min (heigt, start_y + size*2) - clear_y;
+
+		co = getClearTexture2().GetPixels (0, 0, clear_w, clear_h);
 		// The clear block is centred on the player tile and reaches one chip past it on each side.
 		// It must stay inside the texture bounds at the map edges.
-		m_masktexture.SetPixels (start_x - size , start_y - size , size*3, size*3, co, 0);
+		m_masktexture.SetPixels (clear_x , clear_y , clear_w, clear_h, co, 0);
 
 		m_masktexture.Apply ();
 	}
