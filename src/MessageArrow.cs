@@ -105,5 +105,5 @@ public class MessageArrow : MonoBehaviour
     StopCoroutine(IconMove());
   }
 
-  public void Move() { IconMoveInit(); }
+  public void Move() { isAnimation = true; IconMoveInit(); }
 }
