@@ -79,6 +79,7 @@ public class MessageWindow : MonoBehaviour {
         m_returnParam = getReturnStr(_StrID);
 
         m_updateid = _id;
+        isFinish = true;
         StopCoroutine("gettext");
         StartCoroutine("gettext");
     }
