@@ -393,6 +393,9 @@ namespace MimeTia
             // Last() above throws on an empty stack, so Interrupt needs a screen already shown.
             current.SendMessage(EVENT_CONTROLLER_DEACTIVATE, SendMessageOptions.DontRequireReceiver);
 
+            // 画面遷移開始演出
+            yield return StartCoroutine(StartTransition(m_interruptTransition));
+
             // 次のControllerをロード
             yield return StartCoroutine(InternalLoad(next));
 
