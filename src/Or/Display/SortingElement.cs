@@ -126,6 +126,7 @@ namespace Or.Display
 			s_sortingElements.Clear();
 			foreach(SortingElement element in elements)
 			{
+				s_sortingElements.Add(element);
 				// Start re-reads the interface and marks dirty but does not re-add to the list.
 				element.Start();
 			}
@@ -148,6 +149,7 @@ namespace Or.Display
 		void Start()
 		{
 			m_sortingElement = (ISortingElement)GetComponent(typeof(ISortingElement));
+			UpdateParent();
 
 			s_dirty = true;
 		}
