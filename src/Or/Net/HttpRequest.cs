@@ -122,8 +122,8 @@ namespace Or.Net
                     }
                 }
             }
-            // Form headers such as the content type are only sent when a header dictionary is
-            // passed; keys the caller set win.
+            // Form headers such as the content type are always sent; keys the caller set win.
+            if(null == headers){ headers = new Dictionary<string, string>(); }
             if(null != headers)
             {
                 foreach(string key in form.headers.Keys)
@@ -162,8 +162,8 @@ namespace Or.Net
                                      HttpResponseDelegate onFailed = null,
                                      object args = null)
         {
-            // A null body becomes an empty Post, losing the headers and callbacks given here.
-            if(null == bytes){ return Post(url); }
+            // A null body becomes an empty Post, keeping the headers and callbacks given here.
+            if(null == bytes){ return Post(url, null, headers, onSucceed, onFailed); }
 
             this.url                         = url;
             this.postData                   = bytes;
