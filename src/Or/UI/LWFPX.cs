@@ -395,6 +395,7 @@ namespace Or.UI
 			else
 			{
 				if(LoopTurnFrame >= m_movie.totalFrames){ LoopTurnFrame = m_movie.totalFrames; }
+				m_loopCount = 0;
 				this.StopCoroutine("PlayLoop");
 				this.StartCoroutine("PlayLoop");
 			}
@@ -588,6 +589,7 @@ namespace Or.UI
 			m_SoundIndex = 0;
 			OnSoundFrames = _Frames;
 			OnPlaySounds = _SoundCodes;
+			OnPlaySoundsDungeonSE = null;
 
 			if(OnSoundFrames != null){ m_SoundIndexLimit = OnSoundFrames.Length; }
 			else { m_SoundIndexLimit = 0; }
