@@ -54,6 +54,8 @@ public class ShipmentQuestListItem : MonoBehaviour
 
     public void setListener()
     {
+        this.ButtonDetail.onClick.RemoveListener(this.OnclickDetail);
+        this.ButtonEnter.onClick.RemoveListener(this.OnclickEnter);
         this.ButtonDetail.onClick.AddListener(this.OnclickDetail);
         this.ButtonEnter.onClick.AddListener(this.OnclickEnter);
     }
@@ -109,8 +111,8 @@ public class ShipmentQuestListItem : MonoBehaviour
                 {
                     this.txt_need_drink.text = (string)normalquestdata["need_drink_count"];
 
-                    // The enter button is only ever disabled here and never enabled again, so a
-                    // reused row stays locked.
+                    // The enter button is disabled when the drink held is below the requirement
+                    // and enabled otherwise.
                     if (_drink < (long)normalquestdata["need_drink_count"])
                     {
                         this.ButtonEnter.interactable = false;
@@ -118,6 +120,7 @@ public class ShipmentQuestListItem : MonoBehaviour
                     }
                     else
                     {
+                        this.ButtonEnter.interactable = true;
                         this.txt_need_drink.color = Color.black;
                     }
                 }
@@ -137,8 +140,7 @@ public class ShipmentQuestListItem : MonoBehaviour
             this.txt_need_bread.text = need_resource["food"].ToString();
         }
 
-        // Adds listeners on every call; calling setParams again on the same row doubles each
-        // click.
+        // Replaces the listeners on every call, so each click fires once.
         setListener();
         return isNull;
     }
