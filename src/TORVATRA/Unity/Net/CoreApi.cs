@@ -80,12 +80,12 @@ namespace TORVATRA.Unity.Net
                 makeRequestParams["url"] = callbackUrl;
                 makeRequestParams["httpMethod"] = "POST";
                 makeRequestParams["headers"] = "application/x-www-form-urlencoded";
-                // Pairs with an empty key are dropped. Pairs are joined unescaped here, and the
-                // whole string is escaped once below as a single field, e.g. {a:1, b:x} gives
+                // Pairs with an empty key are dropped. Keys and values are escaped here, and the
+                // whole string is escaped once more below as a single field, e.g. {a:1, b:x} gives
                 // "a=1&b=x".
                 makeRequestParams["postData"] = string.Join("&", postData
                     .Where(x => !string.IsNullOrEmpty(x.Key))
-                    .Select(x => x.Key + "=" + x.Value)
+                    .Select(x => Uri.EscapeDataString(x.Key) + "=" + Uri.EscapeDataString(x.Value ?? string.Empty))
                     .ToArray()
                 );
                 makeRequestParams["authz"] = "signed";
@@ -347,8 +347,8 @@ namespace TORVATRA.Unity.Net
         }
 
         /// <summary>
-        /// Returns null for a null stream. Otherwise it reads up to length bytes and stops early at
-        /// end of stream, leaving the rest of the array zeroed.
+        /// Returns null for a null stream. A negative length reads to end of stream. Otherwise it
+        /// reads up to length bytes and stops early at end of stream, leaving the rest of the array zeroed.
         /// </summary>
         public static byte[] ToBytesFromStream(Stream stream, long length)
         {
@@ -361,6 +361,20 @@ namespace TORVATRA.Unity.Net
             if (length > int.MaxValue)
             {
                 throw new OverflowException("stream length is too large, that must be <= " + int.MaxValue);
+            }
+
+            if (length < 0)
+            {
+                using (var memory = new MemoryStream())
+                {
+                    var buffer = new byte[4096];
+                    int count;
+                    while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                    {
+                        memory.Write(buffer, 0, count);
+                    }
+                    return memory.ToArray();
+                }
             }
 
             var data = new byte[length];
