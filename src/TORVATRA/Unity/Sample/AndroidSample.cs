@@ -117,6 +117,7 @@ namespace TORVATRA.Unity.Sample
 					// large as the longest burst between clears.
 					foreach (RectTransform t in LogViewScrollRect.content)
 					{
+						if (!t.gameObject.activeSelf) continue;
 						t.gameObject.SetActive(false);
 						textObjectCache.Push(t.gameObject.GetComponent<Text>());
 					}
