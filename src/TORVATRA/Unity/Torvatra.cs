@@ -195,7 +195,7 @@ namespace TORVATRA.Unity {
 			TaskEventType eventType = (TaskEventType)(int)obj["eventType"];
 
 			JsonData resultObj = obj["result"];
-			string error = (string)obj["error"];
+			string error = obj["error"] != null ? (string)obj["error"] : null;
 			
 			TaskEventArgs args = new TaskEventArgs(methodType, eventType);
 			if (resultObj != null) {
