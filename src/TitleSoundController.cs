@@ -22,8 +22,8 @@ public class TitleSoundController : MonoBehaviour {
 		UserSettingsService settings = DI.Container.Get<UserSettingsService>();
 		this.m_songID = settings.opThemeSong;
 
-		// Only the selected source gets mute and volume; switching songs later leaves the new
-		// source at its own settings.
+		// Only the selected source gets mute and volume; switching songs later applies them to
+		// the new source.
 		this.bgm[this.m_songID].mute = settings.mute;
 		this.bgm[this.m_songID].volume = (float)settings.bgmVolume;
 
@@ -90,6 +90,8 @@ public class TitleSoundController : MonoBehaviour {
 		UserSettingsService settings = DI.Container.Get<UserSettingsService>();
 
 		settings.opThemeSong = this.m_songID;
+		this.bgm[this.m_songID].mute = settings.mute;
+		this.bgm[this.m_songID].volume = (float)settings.bgmVolume;
 
 		this.titleBGMplay ();
 	}
