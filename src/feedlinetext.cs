@@ -12,6 +12,7 @@ public class feedlinetext : MonoBehaviour {
 	public GameObject UnderLine;
 	
 	private bool isLFMessage;				// LFメッセージ差別化フラグ
+	private int flashCount;					// 実行中のColorFlash数
 
 	/// <summary>
 	/// 日付をセットするやつ.
@@ -69,6 +70,7 @@ public class feedlinetext : MonoBehaviour {
 		_t.color = this.SetColor (colorVal);
 		
 		// The coroutine is started by name so ColorFlashFinalize can stop it by name.
+		flashCount++;
 		StartCoroutine ("ColorFlash", _t);
 	}
 
@@ -130,6 +132,10 @@ public class feedlinetext : MonoBehaviour {
 
 	private void ColorFlashFinalize()
 	{
-		StopCoroutine ("ColorFlash");
+		flashCount--;
+		if (flashCount <= 0) {
+			flashCount = 0;
+			StopCoroutine ("ColorFlash");
+		}
 	}
 }
