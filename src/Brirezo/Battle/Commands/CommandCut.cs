@@ -32,6 +32,9 @@ namespace Brirezo.Battle.Commands {
         }
 
         protected override void OnDispose() {
+            if (m_unit != null) {
+                m_unit.CompleteAnimationEvent -= OnCompleteAnimation;
+            }
             m_unit = null;
         }
 
