@@ -37,7 +37,7 @@ namespace Brirezo.Views
         // The handler is attached before parenting, so the choice is clickable as soon as it
         // appears under the UI.
         choice.ClickEvent += OnClickChoice;
-        choice.transform.SetParent(view.choicesUI.transform);
+        choice.transform.SetParent(view.choicesUI.transform, false);
       });
 
       // Nothing waits for a click; the choice is reported later through ChoiceEvent.
