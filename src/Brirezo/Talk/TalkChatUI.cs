@@ -215,8 +215,8 @@ namespace Brirezo.Talk
             // The fade uses iTween's "onupdate" by method name. Renaming OnUpdateShowCharacter
             // breaks it silently.
             iTween.ValueTo(gameObject, iTween.Hash(
-                "from", 0d,
-                "to", 1d,
+                "from", 0f,
+                "to", 1f,
                 "time", m_fadeTime,
                 "easetype", iTween.EaseType.easeOutQuint,
                 "onupdate", "OnUpdateShowCharacter"));
