@@ -80,16 +80,16 @@ namespace Brirezo.Battle
 				if (isBattle || (!isBattle && !lose))
 				{
 					//開始地点をバトルコマンドの場所へ
-					commandStartIndex = commandsJson.FindIndex(i => (string)i["command_type"] == "battle");
+					commandStartIndex = Math.Max(0, commandsJson.FindIndex(i => (string)i["command_type"] == "battle"));
 				}
 
 				//復元専用fairy、background、colorコマンド取得
 				this.CreateRestoreCommand(commandsJson, commands);
 			}
 
-			// For a non-battle restore this adds the first bgm in the list, after the one
-			// CreateRestoreCommand may already have added.
-			if (!isBattle)
+			// For a non-battle start with no restore this adds the first bgm in the list; a restore
+			// already added the most recent one in CreateRestoreCommand.
+			if (!isBattle && (int)baseJson["current"] < 1)
 			{
 				//復元専用bgmコマンド取得
 				this.CreateRestoreBgmCommand(commandsJson, commands);
