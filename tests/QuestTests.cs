@@ -140,6 +140,8 @@ namespace Brirezo.Tests
             Assert.Equal(0, Game.Find("choiceEasyPrefab") + Game.Find("choiceHardPrefab"));
             Tap("Sneak round the back");
             FrameLoop.RunUntil(() => Game.Screen().Contains("m_target: Quietly, then."), 30);
+            // No unit has escaped, so no status slot shows the escape mark.
+            Assert.Null(GameObject.Find("m_EscapeImage"));
             Tap("m_clickableArea");
 
             WaitFor<BattleResultFirstPrizeAction>(120);
