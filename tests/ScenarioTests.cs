@@ -244,6 +244,9 @@ namespace Brirezo.Tests
             WaitFor<TestBattleAction>();
             Assert.True(Server.WasCalled("Quest.has_quest"));
             Assert.Contains("[gui] The Snow Pass", Game.Screen());
+            // LargeBoss opens no popup, so the screen's buttons stay.
+            TapGui("LargeBoss");
+            Assert.Contains("[gui] The Snow Pass", Game.Screen());
             TapGui("The Old Mill");
             Assert.Contains(Server.Requests, r => r.Command == "Quest.main_stages" && r.Args[0].ToString() == "2");
             TapGui("Bandits at the Mill");
