@@ -116,6 +116,18 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void ThreeMinutesOnMyPageReportTheIdleVoiceOnce()
+        {
+            LoginToMypage();
+            // The secretary's idle voice comes after 3 minutes and reports the achievement once.
+            float start = Time.time;
+            FrameLoop.Speed = 16f;
+            FrameLoop.RunUntil(() => Time.time > start + 190f, 400f);
+            FrameLoop.Speed = 8f;
+            Assert.Single(Server.Requests, r => r.Command == "Achievement.on_waiting_voice");
+        }
+
+        [Fact]
         public void MyPageRaisesTheLevelShowsPosterMaintenanceAndCampaign()
         {
             LoginToMypage();

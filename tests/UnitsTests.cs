@@ -162,6 +162,8 @@ namespace Brirezo.Tests
             Assert.True(Disabled("filterButton"));
             // Alice (main card, deck) and Bianca (deck, level 40) cannot be picked.
             Tap("AutoSelectButton");
+            // A picked card's empty equipment slots show no clickable button.
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<EquipBoxIcon>(), i => i.equipmentInfo == null && i.button.interactable);
             Tap("confirmButton");
             WaitFor<AllUnitBulkLayoffConfirmAction>();
             Assert.Contains("featherItemText: x4", Game.Screen());
