@@ -81,6 +81,21 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void ARefusedDrawShowsTheGamesAlertWhenNoSpecialGachaIsOn()
+        {
+            // get_looks answers 404 when no special gacha runs; that must not hide a later failure.
+            Server.Edit(d => { d["rpc_status"]["Gacha.get_looks"] = 404; d["rpc_status"]["Gacha.draw"] = 500; });
+            LoginToMypage();
+            Server.Edit(d => d["user"]["resources"]["magic"] = 500);
+            OpenGachaTop();
+            Tap("adoptButton");
+            WaitFor<GachaMagicStonePopupAction>();
+            Tap("usePopupWindow_acceptButton");
+            Play(3f);
+            Assert.Contains("ModalAlert", Game.Screen());
+        }
+
+        [Fact]
         public void AFreeDrawSkipsTheStonesAndAFullRosterStopsTheDraw()
         {
             Server.Edit(d => d["rpc"]["Gacha.can_draw_free"] = true);
