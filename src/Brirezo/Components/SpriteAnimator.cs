@@ -52,9 +52,10 @@ namespace Brirezo.Components
             RemoveMaterials();
             RemoveSprite();
             m_texture2D = texture;
-            // This destroys the material returned by Resources.Load, so it relies on that material
-            // being a separate object.
-            Material material = Resources.Load<Material>("materials/Sprites-ColorMatrix");
+            m_paletteImageTexture = null;
+            // A copy of the loaded material asset is changed here, so other users of that asset
+            // keep their own texture.
+            Material material = new Material(Resources.Load<Material>("materials/Sprites-ColorMatrix"));
                 material.mainTexture = texture;
                 material.SetMatrix("_ColorMatrix", m_colorMatrix);
             spriteRenderer.material = material;
