@@ -682,6 +682,15 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void TheGateOpensForAPlayerWithoutBossEquipment()
+        {
+            Server.Edit(d => d["rpc"]["LargeBoss.get"]["equipments"] = System.Text.Json.Nodes.JsonNode.Parse("[]"));
+            OpenGate();
+            Tap("Fixed_On");
+            WaitFor<LargeBossGateFixedPopupAction>();
+        }
+
+        [Fact]
         public void AGrownEquipmentIsChosenAgainstTheSavedOneBeforeItIsSaved()
         {
             // The notice holds the equipment saved before it grew, at level 2.

@@ -216,6 +216,11 @@ namespace Brirezo.Tests
             Game.Settle();
             Assert.DoesNotContain(Game.OpenActions(), a => a is TalkAction);
             Assert.True(Server.WasCalled("Dungeon.finish_scenario"));
+
+            // A prologue without scenes leaves the screen usable.
+            Server.Edit(d => d["rpc"]["Dungeon.get_scenario"] = System.Text.Json.Nodes.JsonNode.Parse("{}"));
+            Tap("prologueButton");
+            Tap("AreaButton");
         }
 
         // Title -> the platform id (debug builds) -> debug menu.
