@@ -16,6 +16,7 @@ public class Event16122801feedlinetext : MonoBehaviour {
 	public GameObject UnderLine;
 
 	private bool isLFMessage = false;
+	private int flashCount = 0;	// 実行中のColorFlash数
 
 	// 日付テキストの決定
 	public void setDatetext (string colorVal, string date, bool isLF) {
@@ -62,8 +63,8 @@ public class Event16122801feedlinetext : MonoBehaviour {
 		childText.text = message;
 		childText.color = SetColor(colorVal);
 
-		// Started by name so ColorFlashFinalize can stop it by name; this also stops every other
-		// ColorFlash running on this object.
+		// Started by name so ColorFlashFinalize can stop it by name once no other ColorFlash runs.
+		flashCount++;
 		StartCoroutine ("ColorFlash", childText);
 	}
 
@@ -115,6 +116,10 @@ public class Event16122801feedlinetext : MonoBehaviour {
 
 	private void ColorFlashFinalize() {
 
-		StopCoroutine ("ColorFlash");
+		flashCount--;
+		if (flashCount <= 0) {
+			flashCount = 0;
+			StopCoroutine ("ColorFlash");
+		}
 	}
 }
