@@ -73,13 +73,13 @@ public class BathArrow : MonoBehaviour {
 	}
 	
 	public void IconMoveFinalize(){
-		// Calling this stops the loop. Move() restarts the coroutine, but isAnimation stays false
-		// until Init runs again.
+		// Calling this stops the loop. Move() sets isAnimation again and restarts the coroutine.
 		isAnimation = false;
 		StopCoroutine ("IconMove");
 	}
 
 	public void Move(){
+		isAnimation = true;
 		IconMoveInit();
 	}
 }
