@@ -130,6 +130,21 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void BathEventStaffTalkShowsABalloonAfterAWindowLine()
+        {
+            Server.Edit(d => d["rpc"]["Event16102801.listen_staff_talk"]["staff_talk"].AsArray().Add(JsonNode.Parse(
+                "{\"card_id\":\"10100101\",\"card_name\":\"Alice\",\"honor_name\":\"\",\"staff_type\":\"2\",\"is_damaged\":\"0\",\"frame_type\":\"1\",\"message\":\"またね\"}")));
+            Open<Event16102801Action>("16102801");
+            Tap("MenButton");
+            WaitFor<Event16102801MenBathTopAction>();
+            Tap("ListenButton");
+            Frames(100);
+            Tap("m_clickableArea");     // the window line
+            Tap("m_clickableArea");     // a balloon again
+            Shows("またね");
+        }
+
+        [Fact]
         public void LampEventHandsInOilAndShowsTheItem()
         {
             Open<Event16120901Action>("16120901");
@@ -474,6 +489,15 @@ namespace Brirezo.Tests
             Tap("ItemConfirm");
             Sent("Event16072901.skip_bake_use_item", "[2]");
             WaitFor<Event17072801FinishPopupAction>();
+        }
+
+        [Fact]
+        public void BakeEventWithoutHintsIgnoresTheBalloonTap()
+        {
+            Server.Edit(d => d["rpc"]["Event16072901.get"]["hint_message"] = new JsonArray());
+            Open<Event17072801Action>("17072801");
+            Tap("BaloonMessageButton");
+            Shows("text_fuel_Count: 12");
         }
 
         [Fact]
