@@ -270,7 +270,7 @@ namespace Brirezo.Components.Scenario
             // Tweens 0 to 1 over m_fadeTime; OnUpdateShowCharacter turns each value into alpha and
             // x position.
             iTween.ValueTo(gameObject, iTween.Hash(
-               "from", 0d, "to", 1d, "time", m_fadeTime, "easetype", iTween.EaseType.easeOutQuint, "onupdate", "OnUpdateShowCharacter"
+               "from", 0f, "to", 1f, "time", m_fadeTime, "easetype", iTween.EaseType.easeOutQuint, "onupdate", "OnUpdateShowCharacter"
             ));
         }
 
