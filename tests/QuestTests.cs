@@ -799,6 +799,24 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void AFirstPrizeOfOnlyAnItemStillComesBeforeTheRecords()
+        {
+            Server.Edit(d =>
+            {
+                d["rpc"]["LargeBoss.exists"] = true;
+                d["rpc"]["LargeBoss.finish"]["first_prize_list"] = new System.Text.Json.Nodes.JsonArray(d["rpc"]["LargeBoss.finish"]["boxes"][0].DeepClone());
+            });
+            RegisterANewPlayer();
+            WaitFor<LargeBossReopenPopupAction>();
+            Tap("yesButton");
+            WaitFor<LargeBossResultAction>(120);
+            Assert.DoesNotContain("text_level", Game.Screen());
+            Tap("nextButton");
+            Assert.Contains("text_level: 5", Game.Screen());
+            Assert.Equal(1, Game.Controls().Count(c => c.name == "buttonUI"));
+        }
+
+        [Fact]
         public void AnUnfinishedLargeBossBattleCanBeGivenUpAtLogin()
         {
             Server.Edit(d => d["rpc"]["LargeBoss.exists"] = true);
