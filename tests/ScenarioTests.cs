@@ -318,6 +318,10 @@ namespace Brirezo.Tests
             Tap("itemButtons1");
             Assert.Equal("1\ntitle-Stones\nprice-120", payment.view.message.text);
             Assert.DoesNotContain(Server.Requests, r => r.Path.Contains("payment") || r.Path.Contains("appstore"));
+            // Two products fill the two name slots in order.
+            payment.SendMessage("ReciveProductItems", "[{title:Stones,price:120},{title:Gems,price:50}]");
+            Game.Settle();
+            Assert.Contains("itemNames1: Gems", Game.Screen());
         }
 
         [Fact]
