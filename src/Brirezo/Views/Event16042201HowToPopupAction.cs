@@ -30,10 +30,17 @@ namespace Brirezo.Views
 
             var path1= ImageHelper.GetEventImagePath(16042201, "howto", ImageHelper.EventImageTypes.PNG);
             view.howToImage.GetComponent<ImageLazyLoader>().Load(path1);
-            
+            view.header.closeButton.OnClickAsObservable().Subscribe(_ => OnClose());
+            // The view stays hidden until this load ends, so the wait for the image runs on its
+            // own; a failed load does not keep the popup hidden and unclosable.
+            StartCoroutine(FitImage());
+            yield break;
+        }
+
+        private IEnumerator FitImage()
+        {
             // Waits until the lazy loader assigns a sprite, then sizes the image to the texture's
-            // pixel size. If the load never succeeds, this loop never ends and close is never
-            // wired.
+            // pixel size.
             bool isLoading = true;
             while (isLoading)
             {
@@ -45,10 +52,6 @@ namespace Brirezo.Views
 
                 yield return null;
             }
-            
-            // Close is subscribed only after the image appears, so the popup cannot be closed
-            // while it is loading.
-            view.header.closeButton.OnClickAsObservable().Subscribe(_ => OnClose());
         }
 
         private void OnClose() {

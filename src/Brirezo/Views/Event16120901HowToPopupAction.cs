@@ -48,9 +48,19 @@ namespace Brirezo.Views
 			m_isFirstAccess = m_args.isFirstAccess;
 			var howtoImagePath = ImageHelper.GetEventImagePath( 16120901, "howto", ImageHelper.EventImageTypes.JPG);
 			view.howToImage.GetComponent<ImageLazyLoader>().Load(howtoImagePath);
+			view.header.closeButton.OnClickAsObservable()
+				.Subscribe (_ => {OnClose();});
+			// The view stays hidden until this load ends, so the wait for the image runs on its
+			// own; a failed load does not keep the popup hidden and unclosable.
+			StartCoroutine(FitImage());
+			yield break;
+		}
+
+		private IEnumerator FitImage()
+		{
 			bool isLoading = true;
 			// Waits for the lazy loader to assign the sprite, then sizes the image to the
-			// texture's pixel size. If loading never finishes, this loop does not end.
+			// texture's pixel size.
 			while (isLoading) {
 				if (view.howToImage.sprite != null) {
 					isLoading = false;
@@ -59,9 +69,6 @@ namespace Brirezo.Views
 				}
 				yield return null;
 			}
-			// Close is wired only after the image loads, so the popup cannot close earlier.
-			view.header.closeButton.OnClickAsObservable()
-				.Subscribe (_ => {OnClose();});
 		}
 
 		private void OnClose()

@@ -44,10 +44,23 @@ namespace Brirezo.Views
 
             string EventPath = ImageHelper.GetEventImagePath(16122801, "howto", ImageHelper.EventImageTypes.JPG);
             view.howToImage.GetComponent<Brirezo.Helpers.ImageLazyLoader> ().Load (EventPath);
+            // 閉じるボタン
+            view.header.closeButton
+                .OnClickAsObservable()
+                .Subscribe(_ => {
+                    OnClose();
+                });
+            // The view stays hidden until this load ends, so the wait for the image runs on its
+            // own; a failed load does not keep the popup hidden and unclosable.
+            StartCoroutine(FitImage());
+            yield break;
+        }
+
+        private IEnumerator FitImage()
+        {
             bool isLoading = true;
             // The loop waits frame by frame until the lazy loader assigns a sprite, then sizes the
-            // image to the texture's pixel size. If loading never finishes, the close button is
-            // never wired.
+            // image to the texture's pixel size.
             while (isLoading) {
                 if (view.howToImage.sprite != null)
                 {
@@ -57,13 +70,6 @@ namespace Brirezo.Views
 
                 yield return null;
             }
-
-            // 閉じるボタン
-            view.header.closeButton
-                .OnClickAsObservable()
-                .Subscribe(_ => {
-                    OnClose();
-                });
         }
 
         /// 閉じるボタンを押したさいの処理
