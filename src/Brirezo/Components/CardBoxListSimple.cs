@@ -46,7 +46,7 @@ namespace Brirezo.Components
 			{
 				// Takes the first hidden pooled icon, and creates a new one only when none is
 				// free, so each icon subscribes to clicks once.
-				var icon = m_icons.Find(i => !i.gameObject.activeInHierarchy);
+				var icon = m_icons.Find(i => !i.gameObject.activeSelf);
 				if (icon == null)
 				{
 					icon = Instantiate(m_baseIcon);

@@ -69,7 +69,7 @@ namespace Brirezo.Views.Event16102801
 			{
 				// Hidden icons are reused before new ones are made; click handlers are attached
 				// only when an icon is created, so reuse adds no duplicate subscriptions.
-				var icon = m_icons.Find(i => !i.gameObject.activeInHierarchy);
+				var icon = m_icons.Find(i => !i.gameObject.activeSelf);
 				if (icon == null)
 				{
 					icon = Instantiate(m_baseIcon);
