@@ -160,9 +160,9 @@ namespace Brirezo.Views
 
 			//会話開始
 			MessageWindowActive(true);
-			// TalkDict must hold at least one page. With no "talk" data it is null, and this line
-			// throws.
-			PlayText((string)TalkDict[0]["message"]);
+			// Page 0 plays straight away when messages were loaded.
+			if (TalkPages > 0)
+				PlayText((string)TalkDict[0]["message"]);
 			isTalkInit = true;
 		}
 
