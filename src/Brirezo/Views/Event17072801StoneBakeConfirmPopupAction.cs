@@ -54,6 +54,7 @@ namespace Brirezo.Views
 		private int need_stone = 1;
 		private JsonDictionary m_Check_resDict;
 		private JsonDictionary m_setGrillRes;
+		private bool m_isBaking;
 		
 		//----- menuLoad ---------
 		protected override IEnumerator OnViewLoad(ViewLoadEvent eventData)
@@ -136,6 +137,9 @@ namespace Brirezo.Views
     			return;
     		}
     		
+			// Presses after the grill request has started are ignored, so it is sent only once.
+			if (m_isBaking) return;
+			m_isBaking = true;
 			StopCoroutine("Bake");
 			StartCoroutine("Bake");
 		}
