@@ -334,6 +334,17 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void FirstAnniversaryAnsweredWithAnErrorGoesBackToMyPage()
+        {
+            Server.Edit(d => d["rpc"]["Event15090101.get_lineup"] = new JsonObject { ["error"] = "event_id" });
+            Running("15090101");
+            var mypage = LoginToMypage();
+            Tap("EventButtonPlayer(Clone)");
+            FrameLoop.RunUntil(() => Game.OpenActions().OfType<MypageAction>().Any(a => a != mypage), 30f);
+            Assert.Contains(Game.OpenActions(), a => a is MypageAction && a != mypage);
+        }
+
+        [Fact]
         public void FirstAnniversaryShowsTheDetailAndOpensTheVote()
         {
             OpenEvent<FirstAnniversaryAction>("15090101");
