@@ -79,6 +79,22 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void BathEventRivalTalkWithoutAGiftStillFinishes()
+        {
+            Answer("Event16102801.rival_talk_finish", "{\"result\":true}");
+            Open<Event16102801Action>("16102801");
+            Tap("MenButton");
+            WaitFor<Event16102801MenBathTopAction>();
+            Tap("RivalButton");
+            Tap("m_clickableArea");
+            Server.ClearRequests();
+            Tap("m_clickableArea");
+            Frames(120);
+            Assert.True(Server.WasCalled("Event16102801.rival_talk_finish"));
+            Assert.True(Server.WasCalled("Event16102801.rival_talk"));     // the finish step fetches the next talk
+        }
+
+        [Fact]
         public void BathEventShopAndRestingStaffReturn()
         {
             Open<Event16102801Action>("16102801");
