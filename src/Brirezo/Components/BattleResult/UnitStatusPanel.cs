@@ -131,11 +131,12 @@ namespace Brirezo.Components.BattleResult
                     // The text duration is counted in gauge fills, one second per fill: the rest of
                     // the first level, each full level-up, then the final fraction. The gauge
                     // target counts whole fills, which PlayGauge caps at 1.
-                    expTextSec = 1f - m_expGaugeFrom + m_levelupCount - 2f + m_expGaugeTo;
+                    expTextSec = 1f - m_expGaugeFrom + m_levelupCount - 1f + m_expGaugeTo;
                     expGaugeSec = m_levelupCount + m_expGaugeTo;
                 }
 
                 expText.Play(m_expFrom, m_expTo, expTextSec);
+                expGauge.CompleteEvent -= OnCompleteGauge;
                 expGauge.CompleteEvent += OnCompleteGauge;
                 PlayGauge(m_expGaugeFrom, expGaugeSec);
                 return true;

@@ -121,9 +121,8 @@ namespace Brirezo.Views.Event16102801
                     // The text animation span: the rest of the first level, plus the full levels
                     // in between, plus the final fraction.
                     to = 1f - m_expGaugeFrom + m_levelupCount - 1f + m_expGaugeTo;
-                    // Total gauge distance across levels, e.g. from 0.6 with 2 level-ups to 0.3
-                    // gives 1.7.
-                    plusTo = m_levelupCount + m_expGaugeTo - m_expGaugeFrom;
+                    // The gauge target counts whole fills, which PlayGauge caps at 1.
+                    plusTo = m_levelupCount + m_expGaugeTo;
                 }
                 expText.Play (m_expFrom, m_expTo, to, null);
                 // The gauge steps one level at a time; each completion calls back to advance or
