@@ -54,7 +54,7 @@ namespace Brirezo.Battle.Commands
 
 		protected override void OnUpdate()
 		{
-			// Only once the tutorial is done, and only when the current turn is one of the stop
+			// Only while a tutorial is open, and only when the current turn is one of the stop
 			// indexes; the first stop index is then removed, whichever one matched.
 			if( Container.Get<TutorialService>().already && m_stopTurnIndexes != null && 0 < m_stopTurnIndexes.Count && m_stopTurnIndexes.FindIndex( i => i == currentTurn ) > -1 )
 			{
