@@ -30,10 +30,10 @@ public class BaloonLoader : MonoBehaviour {
         // Detaches and destroys a balloon already spawned before loading the new one.
         if (baloonObj != null)
         {
-            var oldBl = baloonObj.GetComponent<MessageBaloon>();
-            if (oldBl != null)
+            var oldBaloon = baloonObj.GetComponent<MessageBaloon>();
+            if (oldBaloon != null)
             {
-                oldBl.FinalizeEvent -= OnBaloonFinalize;
+                oldBaloon.FinalizeEvent -= OnBaloonFinalize;
             }
             GameObject.Destroy(baloonObj);
             baloonObj = null;
