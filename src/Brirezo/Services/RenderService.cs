@@ -37,7 +37,7 @@ namespace Brirezo.Services
                 return null;
             }
 
-            // The render target width follows the camera aspect, not size.x; a 100x100 request on
+            // The render target width follows the camera aspect, at least size.x; a 100x100 request on
             // a 16:9 camera renders 177x100 with a 24-bit depth buffer.
             RenderTexture texture = new RenderTexture(Mathf.Max((int)(size.y * camera.aspect), Mathf.CeilToInt(size.x)), (int)size.y, 24);
             Texture2D result = new Texture2D((int)size.x, (int)size.y, format, false);
