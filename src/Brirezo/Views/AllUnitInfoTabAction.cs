@@ -141,8 +141,7 @@ namespace Brirezo.Views
             modal.OpenLoading();
             engine.rpc.Call(command, (JsonObject r) =>
                     {
-                        // This refresh passes m_LargeBossState, like
-                        // the secretary refresh.
+                        // This refresh passes m_LargeBossState, like the secretary refresh.
                         view.SetCard(m_card, m_LargeBossState
                             );
                         if (UpdatedCardEvent != null)
