@@ -48,7 +48,7 @@ namespace Brirezo.Talk.Extensions
         }
 
         /// <summary>
-        /// The insert uses startIndex - 1, capped at their count, into the copied items, not the source list.
+        /// The value is inserted into the copied items, not the source list, at startIndex - 1 or at most at their end.
         /// </summary>
         public static List<T> Splice<T>(this List<T> self, int startIndex, int deleteCount, T value)
         {
