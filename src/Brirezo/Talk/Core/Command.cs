@@ -121,9 +121,9 @@ namespace Brirezo.Talk.Core
             this.OnUpdate();
             // Advances by frames at 30 per second, capped at one frame per update, e.g. 0.05 s
             // gives 1.5, counted as 1.
-            float num = 30f * Time.smoothDeltaTime;
-            num = ((num < 1f) ? num : 1f);
-            this.m_frameCount += num;
+            float frameStep = 30f * Time.smoothDeltaTime;
+            frameStep = ((frameStep < 1f) ? frameStep : 1f);
+            this.m_frameCount += frameStep;
             // Only "manual" commands end by reaching the frame limit; the count is clamped so
             // ratio never exceeds 1.
             if (this.m_breakType == BREAKTYPE_MANUAL && this.m_frameCount >= this.m_frameMax)
@@ -163,9 +163,9 @@ namespace Brirezo.Talk.Core
             Command command = null;
             foreach (Command current in commands)
             {
-                string text = current.GetType().ToString();
-                text = text.Substring(text.LastIndexOf(".") + 1);
-                switch (text)
+                string typeName = current.GetType().ToString();
+                typeName = typeName.Substring(typeName.LastIndexOf(".") + 1);
+                switch (typeName)
                 {
                     case "CommandSet":
                         command = (current as Brirezo.Talk.Commands.CommandSet).Find(match);
