@@ -273,20 +273,20 @@ namespace Brirezo.Views
 			Or.DI.Container.Get<Brirezo.Services.SoundService>(null).Se.Play(Brirezo.Types.SystemSoundType.Codes.CLICK, true);
 			this.m_selectChara = (from i in view.characterList where i.jobRank == chara.jobRank select i).FirstOrDefault<Brirezo.Views.AllUnit.AllUnit3DChara>();
 				
-			using (List<Brirezo.Views.AllUnit.AllUnit3DChara>.Enumerator enumerator = view.characterList.GetEnumerator())
+			using (List<Brirezo.Views.AllUnit.AllUnit3DChara>.Enumerator characterEnumerator = view.characterList.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (characterEnumerator.MoveNext())
 				{
-					Brirezo.Views.AllUnit.AllUnit3DChara character = enumerator.Current;
+					Brirezo.Views.AllUnit.AllUnit3DChara character = characterEnumerator.Current;
 					character.selectImg.SetActive(false);
 				}
 			}
 				
-			using (List<Brirezo.Views.AllUnit.AllUnitCostumeUnit>.Enumerator enumerator2 = this.m_units.GetEnumerator())
+			using (List<Brirezo.Views.AllUnit.AllUnitCostumeUnit>.Enumerator unitEnumerator = this.m_units.GetEnumerator())
 			{
-				while (enumerator2.MoveNext())
+				while (unitEnumerator.MoveNext())
 				{
-					Brirezo.Views.AllUnit.AllUnitCostumeUnit unitChara = enumerator2.Current;
+					Brirezo.Views.AllUnit.AllUnitCostumeUnit unitChara = unitEnumerator.Current;
 					// Only the picked figure plays; all others are stopped and lose their
 					// highlight.
 					unitChara.Stop();
