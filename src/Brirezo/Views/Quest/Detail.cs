@@ -285,7 +285,7 @@ namespace Brirezo.Views.Quest
         /// </summary>
         void OnClickRareItemButton(JsonDictionary drop, int number)
         {
-            int num = 0;
+            int childIndex = 0;
 
             if (m_selectedNumber == number)
             {
@@ -307,12 +307,12 @@ namespace Brirezo.Views.Quest
                 var script = child.GetComponent<RareItem>();
                 script.selectImg.SetActive(false);
 
-                if (num == number)
+                if (childIndex == number)
                 {
                     m_selectedNumber = number;
                     script.selectImg.SetActive(true);
                 }
-                num++;
+                childIndex++;
             }
 
             ClickRareItemButton(drop, number);
