@@ -68,8 +68,8 @@ namespace Brirezo.Views
 
                 var response = engine.rpc.ObtainResponse();
                 yield return engine.rpc.CallWait(CardBook.GetCardSituationText(m_cardId, SITUATION_ID), response);
-                string text = (string)response.result;
-                view.messageText.text = text;
+                string situationText = (string)response.result;
+                view.messageText.text = situationText;
                 view.message.SetActive(false);
             }
             else
@@ -79,8 +79,8 @@ namespace Brirezo.Views
                 // situation_text is missing, the text keeps its prior content.
                 if (m_args.eventAttain.ContainsKey("situation_text"))
                 {
-                    string text = m_args.eventAttain["situation_text"].ToString();
-                    view.messageText.text = text;
+                    string situationText = m_args.eventAttain["situation_text"].ToString();
+                    view.messageText.text = situationText;
                 }
                 view.message.SetActive(false);
             }
