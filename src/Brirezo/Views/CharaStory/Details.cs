@@ -97,7 +97,7 @@ namespace Brirezo.Views.CharaStory
                 Destroy(tr.gameObject);
             }
 
-            int num = 0;
+            int dropCount = 0;
             // Resets the scroll content to the left so a new episode never opens partly scrolled.
             this.rareItemRect.anchoredPosition3D = Vector3.zero;
 
@@ -124,12 +124,12 @@ namespace Brirezo.Views.CharaStory
                     }
                     rareitem.setIsMaxDrop(isMax);
 
-                    num++;
+                    dropCount++;
                 }
 
                 // Three drops fit without scrolling; with four or more, the arrows and dragging
                 // are turned on.
-                if (num > 3)
+                if (dropCount > 3)
                 {
                     ArrowL.SetActive(true);
                     ArrowR.SetActive(true);
