@@ -122,10 +122,10 @@ namespace Brirezo.Views
 			
 			// Red marks an unmet need: level below maxLevel, gold below the cost, or fewer items
 			// held than needed.
-			string text = (this.m_card.level < this.m_card.maxLevel) ? "red" : "white";
-			this.view.needLevel.text = string.Format("<color={0}>{1}</color>", text, this.NumberToText((int)this.m_card.maxLevel));
-			string text2 = (this.engine.user.resource.money < (long)cost["cost"]) ? "red" : "white";
-			this.view.needGold.text = string.Format("<color={0}>{1}</color>", text2, this.NumberToText((int)cost["cost"]));
+			string levelColor = (this.m_card.level < this.m_card.maxLevel) ? "red" : "white";
+			this.view.needLevel.text = string.Format("<color={0}>{1}</color>", levelColor, this.NumberToText((int)this.m_card.maxLevel));
+			string moneyColor = (this.engine.user.resource.money < (long)cost["cost"]) ? "red" : "white";
+			this.view.needGold.text = string.Format("<color={0}>{1}</color>", moneyColor, this.NumberToText((int)cost["cost"]));
 			this.m_needCost = cost;
 			// Remembers the gold the panel was built with, so a user update that leaves gold
 			// unchanged does not rebuild it.
@@ -156,13 +156,13 @@ namespace Brirezo.Views
 				Brirezo.Views.AllUnitClassupTabView.ButtonGroup buttonGroup2 = this.view.buttons[k];
 				buttonGroup2.itemName.text = (string)jsonDictionary["item_name"];
 				buttonGroup2.itemImage.Load(Brirezo.Helpers.ImageHelper.GetItemIconPath((int)jsonDictionary["image_id"]), -1f, false);
-				string text3 = ((int)jsonDictionary["quantity"] < (int)jsonDictionary["need_quantity"]) ? "red" : "white";
-				buttonGroup2.itemQuantity.text = string.Format("<color={0}>{1}</color>/{2}", text3, jsonDictionary["quantity"], jsonDictionary["need_quantity"]);
+				string quantityColor = ((int)jsonDictionary["quantity"] < (int)jsonDictionary["need_quantity"]) ? "red" : "white";
+				buttonGroup2.itemQuantity.text = string.Format("<color={0}>{1}</color>/{2}", quantityColor, jsonDictionary["quantity"], jsonDictionary["need_quantity"]);
 				// Each button is enabled on its own: the card must allow class-up, that item's
 				// quantity must be met, and gold must cover the cost.
-				bool flag = this.CanClassup(this.m_card, jsonDictionary, (int)cost["cost"]);
-				buttonGroup2.button.GetComponent<Brirezo.Components.UI.ImageSelector>().selectedKey = (flag ? "enable" : "disable");
-				buttonGroup2.button.interactable = flag;
+				bool canClassup = this.CanClassup(this.m_card, jsonDictionary, (int)cost["cost"]);
+				buttonGroup2.button.GetComponent<Brirezo.Components.UI.ImageSelector>().selectedKey = (canClassup ? "enable" : "disable");
+				buttonGroup2.button.interactable = canClassup;
 			}
 		}
 
