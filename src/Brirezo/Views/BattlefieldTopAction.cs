@@ -167,8 +167,7 @@ namespace Brirezo.Views
 			list.Add("10850006");
 			list.Add("10850007");
 			list.Add("10340008");
-			List<string> list2 = list;
-			foreach (string current in list2)
+			foreach (string current in list)
 			{
 				this.engine.userSettings.setIsPlaySpecialVoice(current, false);
 			}
