@@ -40,8 +40,8 @@ namespace Brirezo.Views
             // The text is cast to string, so the result must be a string; this differs from the
             // ToString call in the 15121101 popup.
             yield return engine.rpc.CallWait(CardBook.GetCardSituationText((int)_card["card_id"], SITUATION_ID), response);
-            string text = (string)response.result;
-            view.messageText.text = text;
+            string situationText = (string)response.result;
+            view.messageText.text = situationText;
             // The message frame is hidden only after its text is set, and it is revealed at frames
             // 55 to 57.
             view.message.SetActive(false);
