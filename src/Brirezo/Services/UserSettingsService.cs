@@ -225,8 +225,8 @@ namespace Brirezo.Services
         {
             // An unset key returns an empty string. Whatever Json.Deserialize gives back for that
             // reaches MergeSettings and FilterSettings, and both treat null as "nothing stored".
-            string text = PlayerPrefs.GetString(key);
-            return Json.Deserialize(text);
+            string settingsJson = PlayerPrefs.GetString(key);
+            return Json.Deserialize(settingsJson);
         }
 
         /// <summary>
