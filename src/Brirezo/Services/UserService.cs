@@ -157,8 +157,8 @@ namespace Brirezo.Services
 			if (System.IO.File.Exists(path) == true)
 			{
 				byte[] cryptText = System.IO.File.ReadAllBytes(path);
-				string text = Security.CryptAes.Decrypt(cryptText, config.ENCRYPT_PASSWORD);
-				this.authenticationData = JsonMapper.ToObject<UserService.AuthenticationData>(text);
+				string authenticationJson = Security.CryptAes.Decrypt(cryptText, config.ENCRYPT_PASSWORD);
+				this.authenticationData = JsonMapper.ToObject<UserService.AuthenticationData>(authenticationJson);
 			}
 
 			if (this.authenticationData == null || string.IsNullOrEmpty(this.authenticationData.guestPlatformId) == true || string.IsNullOrEmpty(this.authenticationData.guestSecureToken) == true)
@@ -177,8 +177,8 @@ namespace Brirezo.Services
 				System.IO.Directory.CreateDirectory(directoryPath);
 			}
 
-			string text = JsonMapper.ToJson(this.authenticationData);
-			byte[] cryptText = Security.CryptAes.Encrypt(text, config.ENCRYPT_PASSWORD);
+			string authenticationJson = JsonMapper.ToJson(this.authenticationData);
+			byte[] cryptText = Security.CryptAes.Encrypt(authenticationJson, config.ENCRYPT_PASSWORD);
 			// Overwrites the whole file each time; the directory is created first because
 			// WriteAllBytes does not create it.
 			System.IO.File.WriteAllBytes(path, cryptText);
