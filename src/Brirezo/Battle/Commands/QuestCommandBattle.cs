@@ -51,11 +51,11 @@ namespace Brirezo.Battle.Commands
 			if (Command.engine.restoreJson != null)
 			{
 				JsonDictionary restoreJson = Command.engine.restoreJson;
-				bool flag = restoreJson.ContainsKey("is_battle") && (bool)restoreJson["is_battle"];
-				bool flag2 = restoreJson.ContainsKey("lose") && (bool)restoreJson["lose"];
-				if (flag)
+				bool isBattle = restoreJson.ContainsKey("is_battle") && (bool)restoreJson["is_battle"];
+				bool isLose = restoreJson.ContainsKey("lose") && (bool)restoreJson["lose"];
+				if (isBattle)
 				{
-					if (flag2)
+					if (isLose)
 					{
 						OnLose();
 					}
@@ -73,7 +73,7 @@ namespace Brirezo.Battle.Commands
 				}
 				// If the saved state is outside a battle, has progress above zero and no loss, the
 				// battle is treated as already won.
-				if ((int)restoreJson["base"]["current"] > 0 && !flag2)
+				if ((int)restoreJson["base"]["current"] > 0 && !isLose)
 				{
 					OnWin();
 					return;
@@ -120,8 +120,8 @@ namespace Brirezo.Battle.Commands
 					Command.engine.enablePlayerSkillButton = false;
 					if (result["win"] != null)
 					{
-						bool flag = (bool)result["win"];
-						if (flag)
+						bool isWin = (bool)result["win"];
+						if (isWin)
 						{
 							OnWin();
 						}
