@@ -478,9 +478,9 @@ namespace Brirezo.Helpers
 			}
 			// For int arguments, Random.Range excludes the upper bound, so every index from 0 to
 			// Length-1 can be picked. The played flag is then stored under the bare card id.
-			int num = units[UnityEngine.Random.Range(0, units.Length)].cardId;
-			engine.resources.LoadAndPlayVoice(num, "v011");
-			Container.Get<UserSettingsService>().setIsPlaySpecialVoice(num.ToString(), isPlay: true);
+			int cardId = units[UnityEngine.Random.Range(0, units.Length)].cardId;
+			engine.resources.LoadAndPlayVoice(cardId, "v011");
+			Container.Get<UserSettingsService>().setIsPlaySpecialVoice(cardId.ToString(), isPlay: true);
 			Container.Get<UserSettingsService>().Save();
 		}
 
@@ -562,13 +562,13 @@ namespace Brirezo.Helpers
 			{
 				return;
 			}
-			int num = m_specialVoiceCardId;
-			if (num == 10850006)
+			int cardId = m_specialVoiceCardId;
+			if (cardId == 10850006)
 			{
 				Container.Get<UserSettingsService>().setIsPlaySpecialVoice("10850006", isPlay: true);
 				engine.resources.LoadAndPlayVoice(m_specialVoiceCardId, "v029");
 			}
-			else if (num == 10850007)
+			else if (cardId == 10850007)
 			{
 				Container.Get<UserSettingsService>().setIsPlaySpecialVoice("10850007", isPlay: true);
 				engine.resources.LoadAndPlayVoice(m_specialVoiceCardId, "v029");
@@ -577,7 +577,7 @@ namespace Brirezo.Helpers
 			{
 				// Only ids listed here are flagged and played. Any other id set into
 				// m_specialVoiceCardId still reaches Save but plays nothing.
-				switch (num)
+				switch (cardId)
 				{
 				case 10639001:
 					Container.Get<UserSettingsService>().setIsPlaySpecialVoice("10639001", isPlay: true);
@@ -697,8 +697,8 @@ namespace Brirezo.Helpers
 			// Every deck card must carry "stature", because there is no ContainsKey guard. For
 			// example, statures 1650, 1690 and 1720 give a count of 2, so the result is true
 			// ("v019"). A count of 0 or 1 gives false ("v029").
-			int num = collection.Count((JsonObject i) => (int)i.dictionary["stature"] < 1700);
-			if (num > 1)
+			int shortCardCount = collection.Count((JsonObject i) => (int)i.dictionary["stature"] < 1700);
+			if (shortCardCount > 1)
 			{
 				return true;
 			}
