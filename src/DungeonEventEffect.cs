@@ -100,26 +100,26 @@ public class DungeonEventEffect : MonoBehaviour
     {
       // portal_id is zero-based while the clip names start at 1. For example, portal_id 0 gives
       // "portal01".
-      int num = (int)eventDic["portal_id"];
-      num++;
-      result = "portal0" + num;
+      int portalNumber = (int)eventDic["portal_id"];
+      portalNumber++;
+      result = "portal0" + portalNumber;
     }
     if (event_type == "box")
     {
-      int num2 = (int)eventDic["box"]["rarity"];
+      int rarity = (int)eventDic["box"]["rarity"];
       // A rarity outside 1 to 3 still shows the copper box, but with an empty caption.
       result = "box_copper";
-      if (num2 == 1)
+      if (rarity == 1)
       {
         result = "box_copper";
         window_text = "アイテムを発掘！\n宝箱を入手した";
       }
-      if (num2 == 2)
+      if (rarity == 2)
       {
         result = "box_silver";
         window_text = "アイテムを発掘！\n宝箱を入手した";
       }
-      if (num2 == 3)
+      if (rarity == 3)
       {
         result = "box_gold";
         window_text = "アイテムを発掘！\n宝箱を入手した";
