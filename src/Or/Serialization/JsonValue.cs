@@ -108,8 +108,8 @@ namespace Or.Serialization
 		//キャストエラー
 		static InvalidCastException GetInvalidCastException(object value)
 		{
-			string text = ((value!=null) ? value.ToString() : "null");
-			return new InvalidCastException(string.Format("invalid cast: {0}", text));
+			string valueText = ((value!=null) ? value.ToString() : "null");
+			return new InvalidCastException(string.Format("invalid cast: {0}", valueText));
 		}
 
 		//辞書タイプか
