@@ -66,11 +66,7 @@ namespace Brirezo.Views
 		private JsonDictionary CalcEquipment()
 		{
 			// A shallow copy of selectEquipment, so the "after" stats leave the caller's data as is.
-			var result = new JsonDictionary(null);
-			foreach (var pair in m_args.selectEquipment)
-			{
-				result.Add(pair.Key, pair.Value);
-			}
+			var result = new JsonDictionary(m_args.selectEquipment);
 
 			var shareKeys = new string[]{ "attack", "defence", "mattack", "mdefence", "accuracy",
 				"evasion", "critical" };
