@@ -57,7 +57,7 @@ namespace Brirezo.Talk.Extensions
             // A null value is not inserted.
             if (value != null)
             {
-                items.Insert(startIndex - 1 > items.Count ? items.Count : startIndex - 1, value);
+                items.Insert(System.Math.Min(startIndex - 1, items.Count), value);
             }
 
             return items;
