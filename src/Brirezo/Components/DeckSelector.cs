@@ -132,8 +132,8 @@ namespace Brirezo.Components
 			}
 			if (cards != null)
 			{
-				// After a flick an empty deck is skipped in the same direction, at most once per
-				// deck.
+				// After a flick an empty deck is skipped in the same direction, at most as many
+				// times as there are decks.
 				if (_FlickStatus != 0 && cards.Count == 0 && m_skippedDecks < m_decksJson.Count)
 				{
 					m_skippedDecks++;
