@@ -56,28 +56,18 @@ namespace UniRx
         }
     }
 
-    /// <summary>Subscriptions held together: Clear disposes and forgets them, Dispose also disposes later ones.</summary>
-    public sealed class CompositeDisposable : IDisposable
+    /// <summary>Subscriptions held together; Clear disposes and forgets them.</summary>
+    public sealed class CompositeDisposable
     {
         readonly List<IDisposable> m_items = new List<IDisposable>();
-        bool m_disposed;
 
-        public void Add(IDisposable item)
-        {
-            if (m_disposed) item.Dispose(); else m_items.Add(item);
-        }
+        public void Add(IDisposable item) { m_items.Add(item); }
 
         public void Clear()
         {
             var items = m_items.ToArray();
             m_items.Clear();
             foreach (var item in items) item.Dispose();
-        }
-
-        public void Dispose()
-        {
-            m_disposed = true;
-            Clear();
         }
     }
 
