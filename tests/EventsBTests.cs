@@ -318,6 +318,17 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void NewYearHowToClosesWhenItsImageFailsToLoad()
+        {
+            Server.Edit(d => d["asset_bundles"].AsArray().Remove(d["asset_bundles"].AsArray().First(b => b.ToString() == "EventImages/17010101")));
+            Open<Event17010101Action>("17010101");
+            Tap("howToButton");
+            WaitFor<Event17010101HowToAction>();
+            Tap("closeButton");
+            Assert.DoesNotContain(Game.OpenActions(), a => a is Event17010101HowToAction);
+        }
+
+        [Fact]
         public void AliceBookShowsPageQuestsMovesByBookmarkAndShops()
         {
             Open<Event17022401Action>("17022401");

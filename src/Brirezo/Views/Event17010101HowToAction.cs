@@ -49,9 +49,20 @@ namespace Brirezo.Views
 			string path1 = ImageHelper.GetEventImagePath(17010101, "howto", ImageHelper.EventImageTypes.JPG);
 			view.image.GetComponent<ImageLazyLoader>().Load(path1);
 
+			view.header.closeButton.OnClickAsObservable().Subscribe(_ => 
+			{
+				OnClose();
+			});
+			// The view stays hidden until this load ends, so the wait for the image runs on its
+			// own; a failed load does not keep the popup hidden and unclosable.
+			StartCoroutine(FitImage());
+			yield break;
+		}
+
+		private IEnumerator FitImage()
+		{
 			bool isLoading = true;
-			// Waits until the lazy loader has set a sprite. If loading never finishes, this loop
-			// never ends and close is never wired.
+			// Waits until the lazy loader has set a sprite.
 			while(isLoading)
 			{
 				if(view.image.sprite != null)
@@ -62,11 +73,6 @@ namespace Brirezo.Views
 				}
 				yield return null;
 			}
-
-			view.header.closeButton.OnClickAsObservable().Subscribe(_ => 
-			{
-				OnClose();
-			});
 		}
 
 		private void OnClose()
