@@ -581,5 +581,27 @@ namespace Brirezo.Tests
             Tap("optionButton");
             WaitFor<OptionAction>();
         }
+
+        [Fact]
+        public void AWaitedCallTheServerFailsEndsWithTheAlert()
+        {
+            LoginToMypage();
+            Server.Edit(d => d["rpc_status"]["Poster.get"] = 500);
+            var rpc = Or.DI.Container.Get<RpcService>();
+            var response = rpc.ObtainResponse();
+            bool resumed = false;
+            rpc.StartCoroutine(WaitThen(rpc.CallWait(Commands.Poster.Get(), response), () => resumed = true));
+            FrameLoop.RunUntil(() => Game.Screen().Contains("ModalAlert"), 30f);
+            Assert.Contains("通信に失敗しました", Game.Screen());
+            // The error's clean-up ends the wait; the caller goes on with no result.
+            Assert.True(resumed);
+            Assert.Null(response.result);
+        }
+
+        static System.Collections.IEnumerator WaitThen(Coroutine wait, System.Action then)
+        {
+            yield return wait;
+            then();
+        }
     }
 }

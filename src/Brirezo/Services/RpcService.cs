@@ -76,6 +76,8 @@ namespace Brirezo.Services
 			{
 				m_caller.Terminate();
 			}
+			// Calls dropped here or failed before are never answered, so their waits end here.
+			isReleaseWait = true;
 		}
 
 		// *** メソッドの説明 ***
@@ -218,8 +220,8 @@ namespace Brirezo.Services
 			});
 
 
-			// Without success this loop ends only when the release flag is set; any other failure
-			// keeps it yielding every frame.
+			// Without success this loop ends only when the release flag is set: by a listed 404, or
+			// by Terminate, which the error handling of any other failure reaches.
 			while(!isDone) {
                 //WAITで追加
                 if (isReleaseWait)
