@@ -603,5 +603,19 @@ namespace Brirezo.Tests
             yield return wait;
             then();
         }
+
+        [Fact]
+        public void ASideArrowKeepsItsTurnWhenItsTimingIsReset()
+        {
+            var go = new GameObject("arrow", typeof(RectTransform), typeof(Image));
+            var arrow = go.AddComponent<Components.UI.ArrowSprite>();
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            typeof(Components.UI.ArrowSprite).GetField("m_rotate", flags).SetValue(arrow, Components.UI.ArrowSprite.RotateValue.LEFT);
+            typeof(Components.UI.ArrowSprite).GetField("rectT", flags).SetValue(arrow, go.GetComponent<RectTransform>());
+            typeof(Components.UI.ArrowSprite).GetField("ArrowImage", flags).SetValue(arrow, go.GetComponent<Image>());
+            arrow.Init();
+            arrow.OnArrowSpriteTimingReset();
+            Assert.Equal(270f, go.transform.localEulerAngles.z, 3);
+        }
     }
 }

@@ -55,8 +55,7 @@ namespace Brirezo.Components.UI
         }
 
         /// <summary>
-        /// Rotate adds to the current rotation, so each call to Init turns a LEFT or RIGHT arrow a
-        /// further 90 degrees.
+        /// LEFT and RIGHT set the rotation outright, so calling Init again leaves the arrow as it is.
         /// </summary>
         void setRotate()
         {
@@ -73,11 +72,11 @@ namespace Brirezo.Components.UI
                     break;
                 case RotateValue.LEFT:
                     rectT.localScale = new Vector3(1, 1, 1);
-                    rectT.Rotate(new Vector3(0, 0, -90));
+                    rectT.localEulerAngles = new Vector3(0, 0, -90);
                     break;
                 case RotateValue.RIGHT:
                     rectT.localScale = new Vector3(1, 1, 1);
-                    rectT.Rotate(new Vector3(0, 0, 90));
+                    rectT.localEulerAngles = new Vector3(0, 0, 90);
                     break;
             }
         }
