@@ -105,5 +105,15 @@ namespace Brirezo.Tests
             Assert.DoesNotContain("ModalAlert", Game.Screen());
             Assert.True(Server.WasCalled("/world/maintenance_sp"));
         }
+
+        [Fact]
+        public void TheFairyVoicesCallBackOnceLoaded()
+        {
+            BootTo<TitleAction>();
+            bool loaded = false;
+            Or.DI.Container.Get<Services.SoundService>().Voice.LoadFairyVoiceAll(() => loaded = true);
+            FrameLoop.RunUntil(() => loaded, 30f);
+            Assert.True(loaded);
+        }
     }
 }

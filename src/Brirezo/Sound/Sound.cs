@@ -235,8 +235,7 @@ namespace Brirezo.Sound
 					paths[j - 1] = SoundHelper.GetCharaVoicePath("fairy", "v0" + j);
 				}
 			}
-			// The callback argument is ignored here.
-			m_loader.Load(paths, null);
+			m_loader.Load(paths, callback);
 		}
 
 		public Coroutine LoadFairyVoiceAllWait(System.Action callback = null)
