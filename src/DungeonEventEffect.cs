@@ -187,7 +187,8 @@ public class DungeonEventEffect : MonoBehaviour
       codes = new List<Brirezo.Types.SystemSoundType.CodesDungeon>
       {
         Brirezo.Types.SystemSoundType.CodesDungeon.DUNGEON_30801400,
-        Brirezo.Types.SystemSoundType.CodesDungeon.DUNGEON_20060302
+        Brirezo.Types.SystemSoundType.CodesDungeon.DUNGEON_20060302,
+        Brirezo.Types.SystemSoundType.CodesDungeon.DUNGEON_31002200
       };
       result = "debuff";
       window_text = "弱体の魔法陣…\n探索終了まで部隊の能力が低下";

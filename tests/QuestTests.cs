@@ -580,6 +580,22 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void ADebuffCellOnTheDungeonWalkPlaysItsEffectAndTheWalkMovesOn()
+        {
+            Server.Edit(d => d["rpc"]["Dungeon.enter"]["cells"][2]["event"] = new System.Text.Json.Nodes.JsonObject { ["event_type"] = "debuff", ["debuff_type"] = "patkdown" });
+            LoginToMypage();
+            OpenFromMenu("Dungeon");
+            WaitFor<DungeonAction>();
+            Tap("AreaButton");
+            Tap("UImodeChange_forQuest");
+            Tap("hit_4");
+            TapPart<DungeonEnterButton>(b => Private<Button>(b, "EnterButton"));
+            // The debuff's effect plays its sounds to its end, and only then is the move sent.
+            FrameLoop.RunUntil(() => Server.WasCalled("Dungeon.move"), 60);
+            Assert.Contains(Server.Requests, r => r.Command == "Dungeon.move" && r.Args.ToJsonString() == "[2]");
+        }
+
+        [Fact]
         public void TheDungeonHowToOpensAndAnUnfinishedDungeonOrAWalkIsGivenUp()
         {
             Server.Edit(d => d["rpc"]["Dungeon.exists"] = true);
