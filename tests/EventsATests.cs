@@ -504,6 +504,22 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void Event16052701ShortOfFoodClosingTheShopDoesNotEnter()
+        {
+            Server.Edit(d => d["rpc"]["Event16052701.get"]["food"] = 50);
+            OpenEvent<Event16052701Action>("16052701");
+            Server.Edit(d => d["user"]["resources"]["food"] = 50);
+            Tap("startButton");
+            WaitFor<Event16052701EnterPopupAction>();
+            TapIn<Event16052701EnterPopupAction>("ConfirmButton");
+            WaitFor<Event16052701FoodShopAction>();
+            See("foodHaveCount: 50");
+            TapIn<Event16052701FoodShopAction>("closeButton");
+            Wait(() => Server.Requests.Count(r => r.Command == "Event16052701.get") >= 2, "the screen was not refreshed");
+            Assert.False(Server.WasCalled("Event16052701.enter_conquest"));
+        }
+
+        [Fact]
         public void Event16052701SearchRunsOutAndShowsTheResult()
         {
             var main = OpenEvent<Event16052701Action>("16052701");

@@ -8,7 +8,7 @@ namespace Brirezo.Views
 {
     /// <summary>
     /// Entry confirmation. If food is below need_resource, the food shop opens first, and entry
-    /// then goes ahead once the shop closes.
+    /// then goes ahead once the shop closes with enough food; otherwise it ends as cancelled.
     /// </summary>
     public class Event16052701EnterPopupAction : Action<Event16052701EnterPopupView>
     {
@@ -50,7 +50,7 @@ namespace Brirezo.Views
                     args,
                     onRemovedAction: result =>
                     {
-                        RemoveSelf(new Result());
+                        RemoveSelf(engine.user.resource.food >= m_args.need_resource ? new Result() : null);
 
                     },
                     showLoading: true
