@@ -196,6 +196,21 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void XmasSortedByNameListsBothGirlsOfTheSameName()
+        {
+            Server.Edit(d => d["rpc"]["Event15121101.get_send_card_list"]["card_list"].AsArray().Add(new JsonObject { ["card_id"] = 10100102, ["card_name"] = "Alice", ["card_no"] = 2, ["job_id"] = 101, ["base_job_rank"] = 4, ["is_send"] = false }));
+            OpenEvent<Event2015XmasAction>("15121101");
+            Tap("girlPresentButton");
+            var girls = WaitFor<Event2015XmasGirlPresentAction>();
+            Tap("buttonUI");
+            WaitFor<CardFilterPopupAction>();
+            Tap("cardNameSort");
+            Tap("decideButton");
+            var shown = girls.view.cardBoxList.icons.Where(i => i.gameObject.activeSelf).Select(i => (int)i.card["card_id"]);
+            Assert.Equal(new[] { 10100101, 10100102 }, shown.OrderBy(id => id));
+        }
+
+        [Fact]
         public void NewYearBuysALuckyBagWithMagic()
         {
             OpenEvent<Event2016NewYearAction>("16010101", magic: 500);

@@ -218,9 +218,9 @@ namespace Brirezo.Views
                 q = q.OrderBy(i => i).ToList();
 
                 foreach (string name in q) {
-                    // Each card is found again by its name. If two cards share a name, the first
-                    // match is added twice and the other card is dropped.
-                    result.AddObject (list.Where (i => (string)i ["card_name"] == name).FirstOrDefault ());
+                    // Each card is found again by its name; a card already added is skipped, so
+                    // two cards that share a name are both listed.
+                    result.AddObject (list.Where (i => (string)i ["card_name"] == name && !result.Contains (i)).FirstOrDefault ());
                 }
             } else {
                 var q = new List<int>();
@@ -230,9 +230,9 @@ namespace Brirezo.Views
                 q = q.OrderBy(i => i).ToList();
 
                 foreach (int no in q) {
-                    // The same applies to card_no: duplicate numbers repeat the first matching
-                    // card.
-                    result.AddObject (list.Where (i => (int)i ["card_no"] == no).FirstOrDefault ());
+                    // The same applies to card_no: cards with the same number are each listed
+                    // once.
+                    result.AddObject (list.Where (i => (int)i ["card_no"] == no && !result.Contains (i)).FirstOrDefault ());
                 }
             }
             // 絞り込みタイプ項目
