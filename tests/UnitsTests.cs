@@ -100,6 +100,25 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void AWeaponLockWithNoCardListedLeavesNoLoadingOpen()
+        {
+            LoginToMypage();
+            OpenFromMenu("AllUnit");
+            WaitFor<AllUnitAction>();
+            Tap("filterButton");
+            Tap("ronin");
+            Tap("decideButton");
+            Tap("menuButton");
+            Tap("itemButton");
+            Tap("weaponTab");
+            TapItem("Steel Sword");
+            Tap("lockButton");
+            Assert.True(Server.WasCalled("EquipmentBox.unlock"));
+            Game.Settle();
+            Assert.DoesNotContain("ModalLoading", Game.Screen());
+        }
+
+        [Fact]
         public void TheInfoTabTakesTheCardToCompose()
         {
             LoginToMypage();

@@ -574,12 +574,12 @@ namespace Brirezo.Views {
             DI.Container.Get<ModalService>().OpenLoading();
 
             // Cards are fetched again and the current selection is kept by matching cardSeqId,
-            // since the new card objects are different instances. m_selectedCard must not be null
-            // here.
+            // since the new card objects are different instances. With no card selected (an empty
+            // filtered list) none is matched and SetCardList picks the first card.
             engine.rpc.Call(CardBox.GetCardsAll(), (r) => {
                 var cards = ModelHelper.GetArray<Card>(r.collection);
                 Card initCard = null;
-                initCard = cards.Where(i => i.cardSeqId == m_selectedCard.cardSeqId).FirstOrDefault();
+                initCard = cards.Where(i => m_selectedCard != null && i.cardSeqId == m_selectedCard.cardSeqId).FirstOrDefault();
                 SetCardList(cards, initCard);
                 DI.Container.Get<ModalService>().CloseLoading();
             });
@@ -590,7 +590,7 @@ namespace Brirezo.Views {
             engine.rpc.Call(CardBox.GetCardsAll(), (r) => {
                 var cards = ModelHelper.GetArray<Card>(r.collection);
                 Card initCard = null;
-                initCard = cards.Where(i => i.cardSeqId == m_selectedCard.cardSeqId).FirstOrDefault();
+                initCard = cards.Where(i => m_selectedCard != null && i.cardSeqId == m_selectedCard.cardSeqId).FirstOrDefault();
                 SetCardList(cards, initCard);
                 DI.Container.Get<ModalService>().CloseLoading();
             });
@@ -608,7 +608,7 @@ namespace Brirezo.Views {
             engine.rpc.Call(CardBox.GetCardsAll(), (r) => {
                 var cards = ModelHelper.GetArray<Card>(r.collection);
                 Card initCard = null;
-                initCard = cards.Where(i => i.cardSeqId == m_selectedCard.cardSeqId).FirstOrDefault();
+                initCard = cards.Where(i => m_selectedCard != null && i.cardSeqId == m_selectedCard.cardSeqId).FirstOrDefault();
                 SetCardList(cards, initCard);
                 DI.Container.Get<ModalService>().CloseLoading();
             });
