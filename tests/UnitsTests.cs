@@ -761,6 +761,28 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void ExpanderSetWithTwoGemsCountsTheSwordsOwnSpecialOnce()
+        {
+            Server.Edit(d => d["rpc_by_arg"]["EquipmentBox.get_equipments_at_part"]["0"][8]["slot_count"] = 3);
+            OpenAtelier("attach");
+            TapItem("Steel Sword");
+            Tap("changeEquipButton");
+            TapItem("Guard Gem");
+            Tap("changeExpanderButton");
+            // The unused Power Gem shows with every gem listed.
+            Tap("_button");
+            Tap("expander0Filter");
+            Tap("acceptButton");
+            TapItem("Power Gem");
+            Tap("changeExpanderButton");
+            Assert.Contains("selectExpanderCountText: 2", Game.Screen());
+            Tap("setExpanderButton");
+            WaitFor<ExpanderSetConfirmAction>();
+            // The sword's ATK+5 and the two gems' ATK+5 each.
+            Assert.Contains("ATK+15", Game.Screen());
+        }
+
+        [Fact]
         public void ExpanderStrongFusesARuneIntoAGem()
         {
             OpenAtelier("strong");

@@ -82,6 +82,14 @@ namespace Brirezo.Views
         private JsonDictionary MergeExpanders(JsonDictionary afterEquipment, List<JsonDictionary> expanders)
         {
             var mergedSpecials = new List<JsonDictionary>();
+            // The equipment's own specials are copied once, ahead of every card's specials.
+            if (afterEquipment.ContainsKey("specials"))
+            {
+                foreach (JsonDictionary special in afterEquipment["specials"].collection)
+                {
+                    mergedSpecials.Add(new JsonDictionary(special));
+                }
+            }
             foreach (var expander in expanders)
             {
                 // Flat stats are added straight across, for example attack "30" on the equipment
@@ -124,16 +132,6 @@ namespace Brirezo.Views
                     }
                 }
 
-                // The equipment's specials are copied again for every card, so with two cards its
-                // own specials appear twice in the list handed to MergeSpecials and are summed
-                // twice.
-                if (afterEquipment.ContainsKey("specials"))
-                {
-                    foreach (JsonDictionary special in afterEquipment["specials"].collection)
-                    {
-                        mergedSpecials.Add(new JsonDictionary(special));
-                    }
-                }
                 foreach (JsonDictionary special in expander["specials"].collection)
                 {
                     mergedSpecials.Add(new JsonDictionary(special));
