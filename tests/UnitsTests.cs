@@ -884,6 +884,20 @@ namespace Brirezo.Tests
         }
 
         [Fact]
+        public void ARuneWithoutParamsShowsNoRowOfTheRuneBefore()
+        {
+            Server.Edit(d => d["rpc"]["EquipmentExpanderBox.get_runes_all"].AsArray().Add(JsonNode.Parse(
+                "{\"rune_seq_id\": 402, \"rune_id\": 4502, \"icon_id\": 4502, \"rune_name\": \"Blank Rune\", \"sale_price\": 100, \"min_cost\": 1, \"max_cost\": 1, \"new\": 0, \"priority\": 1, \"tags\": [1], \"sort_tags\": [], \"mounted\": false, \"params\": []}")));
+            LoginToMypage();
+            Tap("itemButton");
+            Tap("runeTab");
+            TapItem("Flame Rune");
+            Assert.Contains("+4", Game.Screen());
+            TapItem("Blank Rune");
+            Assert.DoesNotContain("+4", Game.Screen());
+        }
+
+        [Fact]
         public void AllUnitsShowsHomeAgainAfterTheBulkLayoff()
         {
             LoginToMypage();

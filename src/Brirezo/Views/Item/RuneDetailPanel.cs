@@ -81,13 +81,11 @@ namespace Brirezo.Views.Item
 			// The ability area is hidden first and turned back on only when an ability row is
 			// created.
 			abilityArea.SetActive(false);
-			// On null or empty params the rows from the previous rune are not destroyed, so they
-			// remain on screen.
-			if (runeParams == null || runeParams.Count == 0)
-				return;
-
+			// The rows of the previous rune go first, so null or empty params leave none.
 			_properties.ForEach(Destroy);
 			_properties.Clear();
+			if (runeParams == null || runeParams.Count == 0)
+				return;
 
 			foreach (JsonDictionary param in runeParams)
 			{
